@@ -1,0 +1,189 @@
+using Microsoft.CSharp.RuntimeBinder;
+using Microsoft.Extensions.Hosting;
+using Newtonsoft.Json.Linq;
+using Quartz.Impl;
+using PrinoVex.Web.DataProvider;
+using PrinoVex.Web.DataProvider.Model.Master;
+using PrinoVex.Web.DataProvider.Repositories;
+using PrinoVex.Web.EmbeddedContent.Service;
+using PrinoVex.Web.ExecutionHandler;
+using PrinoVex.Web.ExecutionService.Utility;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Model = PrinoVex.Web.DataProvider.Model;
+
+namespace PrinoVex.Web.ExecutionService
+{
+    public partial class ExecutionHandlerService : BackgroundService
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void StartProcessing(HandlerCommandParams commandParameters, IRepository iRepository, StandardJob job)
+        {
+            var project = commandParameters.Project;
+            // The busy state is saved before the try block, so every failure after this point
+            // resets it through the catch.
+            project.State = Model.ProjectState.BEING_PROCESSED;
+            iRepository.MasterRepo.ProjectRepo.Update(project);
+            try
+            {
+                //Check for specific process handler path
+                var pathKey = project.Name + EmbeddedProcessHandlerFactory.BackGroundTaskSubFolder() + job.ResourceName.ToString();
+                // A non-null result means a handler already exists for this project, task folder
+                // and resource, so it is reused instead of built again.
+                dynamic processPackageInfo = GetProcessHandlerPackageInfoForKey(pathKey);
+                    //Do the processing
+                    if (processPackageInfo == null)
+                {
+                    var sourceProviderFacade = ProviderFacadesUtil.GetInitializedProviderFacade(commandParameters.Project.GetDefaultSourceAuthConfig(), commandParameters.Project.SourceType);
+                    var destinationProviderFacade = ProviderFacadesUtil.GetInitializedProviderFacade(commandParameters.Project.GetDefaultDestinationAuthConfig(), commandParameters.Project.DestinationType);
+                    switch (project.ProjectMode)
+                    {
+                        // A vault export always uses the user handler, whatever the job's resource
+                        // name.
+                        case Model.ProjectMode.GOOGLE_VAULT_EXPORT:
+                            processPackageInfo = new GoogleVaultHandler<User, UserJob>((int)commandParameters.Project.ID, sourceProviderFacade, destinationProviderFacade, iRepository);
+                            break;
+                        default:
+                            switch (job.ResourceName)
+                            {
+                                case Common.ResourceName.User:
+                                    // Users in REVIEW mode get the live-processing handler; every
+                                    // other user run gets the standard handler.
+                                    if (project.ProjectUIMode == Model.ProjectUIMode.REVIEW)
+                                    {
+                                        processPackageInfo = new LiveProcessingHandler<User, UserJob>((int)commandParameters.Project.ID, sourceProviderFacade, destinationProviderFacade, iRepository);
+                                    }
+                                    else
+                                    {
+                                        processPackageInfo = new Handler<User, UserJob>((int)commandParameters.Project.ID, sourceProviderFacade, destinationProviderFacade, iRepository, null);
+                                    }
+                                    break;
+                                case Common.ResourceName.Site:
+                                    processPackageInfo = new Handler<Site, SiteJob>((int)commandParameters.Project.ID, sourceProviderFacade, destinationProviderFacade, iRepository, null);
+                                    break;
+                                case Common.ResourceName.Team:
+                                    processPackageInfo = new Handler<Team, TeamJob>((int)commandParameters.Project.ID, sourceProviderFacade, destinationProviderFacade, iRepository, null);
+                                    break;
+                                case Common.ResourceName.Group:
+                                    processPackageInfo = new Handler<Group, GroupJob>((int)commandParameters.Project.ID, sourceProviderFacade, destinationProviderFacade, iRepository, null);
+                                    break;
+                                default:
+                                    break;
+                            }
+                            break;
+                    }
+
+                    // Only a newly built handler is initialised and stored under pathKey; the
+                    // reuse branch skips both.
+                    processPackageInfo.BackgroundTaskInstance();
+                    ciI5dtSSL.Add(pathKey, processPackageInfo);
+                }
+                else
+                {
+                    // A reused handler is unloaded before being given a new context and started
+                    // again.
+                    processPackageInfo.Unload();
+                }
+
+                    if (commandParameters.Context != null)
+                    {
+                        // Without a context, the handler keeps whatever running context it already
+                        // holds.
+                        processPackageInfo.SetRunningContext(commandParameters.Context);
+                    }
+
+                    // Read before any ProjectJob is inserted or updated below, so it reflects the
+                    // previous run rather than the one being started here.
+                    var lastJob = iRepository.MasterRepo.ProjectJobRepo.Search(item => item.ProjectID == commandParameters.Project.ID).LastOrDefault();
+                    //Update the job to support single process
+
+                    var processJob = iRepository.MasterRepo.ProjectJobRepo.Get(item => item.ProjectID == commandParameters.Project.ID
+                        && item.Status != Model.ExecutionStatus.STOPPED
+                        && item.Status != Model.ExecutionStatus.FAILED
+                        && item.Status != Model.ExecutionStatus.COMPLETED);
+                    // Any job that is not stopped, failed or completed is reused, so a project has
+                    // at most one open run and a restart keeps its job ID.
+                    if (processJob == null)
+                    {
+                        processJob = new ProjectJob()
+                        {
+                            ProjectID = commandParameters.Project.ID,
+                            From = commandParameters.Project.From,
+                            To = DateTime.Now,
+                            Status = Model.ExecutionStatus.RUNNING,
+                            StartedOn = DateTime.Now,
+                            HandlerContext = commandParameters.Context
+                        };
+                        iRepository.MasterRepo.ProjectJobRepo.Insert(processJob);
+                    }
+                    else
+                    {
+                        // A reused job keeps its From/To window and status; only the start time
+                        // and context are refreshed.
+                        processJob.StartedOn = DateTime.Now;
+                        processJob.HandlerContext = commandParameters.Context;
+                        iRepository.MasterRepo.ProjectJobRepo.Update(processJob);
+                    }
+
+                    // The IDs are narrowed to int, so they must fit in the int range.
+                    HandlerStartParams startParams = new HandlerStartParams
+                    {
+                        ProjectID = (int)commandParameters.Project.ID,
+                        ProjectJobID = (int)processJob.ID
+                    };
+                    if (!string.IsNullOrEmpty(job.JobConfiguration))
+                    {
+                        // A non-empty JobConfiguration must hold both ExecutionType and
+                        // ResourceIDList, because both are read before the switch, even on the
+                        // default branch that ignores the ID list.
+                        dynamic jobConfigurationJson = JObject.Parse(job.JobConfiguration);
+                        Model.ExecutionType executionType = jobConfigurationJson.ExecutionType;
+                        List<long> resourceProcessID = jobConfigurationJson.ResourceIDList.ToObject<List<long>>();
+                        switch (executionType)
+                        {
+                            case Model.ExecutionType.FAILED_TAKE_RANGE_ITEMS:
+                                // Retrying failed items works only on the listed resource IDs.
+                                startParams.FailedItemsRetry = true;
+                                startParams.ResourceIDList = resourceProcessID.ToArray();
+                                break;
+                            case Model.ExecutionType.SELECTED_ITEMS_RESTART:
+                                // Restarting selected items ignores the start-date offset so the
+                                // listed items are processed again from the beginning.
+                                startParams.IgnoreStartDateOffSet = true;
+                                startParams.ResourceIDList = resourceProcessID.ToArray();
+                                break;
+                            case Model.ExecutionType.SELECTED_ITEMS_RUN:
+                                startParams.ResourceIDList = resourceProcessID.ToArray();
+                                break;
+                            default:
+                                // A plain run that follows a completed run starts without the
+                                // start-date offset; otherwise the offset applies as usual.
+                                if (lastJob != null && lastJob.Status == Model.ExecutionStatus.COMPLETED)
+                                {
+                                    startParams.IgnoreStartDateOffSet = true;
+                                }
+                                break;
+                        }
+                    }
+                    processPackageInfo.Start(startParams);                    
+                    // PROCESSED is saved once Start returns, so this state does not show that the
+                    // migration itself has finished.
+                    project.State = Model.ProjectState.PROCESSED;
+                    iRepository.MasterRepo.ProjectRepo.Update(project);
+            }
+            catch (Exception)
+            {
+                if (project != null)
+                {
+                    // A failed start still ends in PROCESSED, so the project is not left marked
+                    // busy; the exception is then rethrown to the caller.
+                    project.State = Model.ProjectState.PROCESSED;
+                    iRepository.MasterRepo.ProjectRepo.Update(project);
+                }
+                throw;
+            }
+        }
+    }
+}

@@ -1,0 +1,363 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.IO;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using PrinoVex.Web.Common;
+using PrinoVex.Web.DataProvider;
+using PrinoVex.Web.DataProvider.Model;
+using PrinoVex.Web.DataProvider.Model.Master;
+using PrinoVex.Web.DataProvider.Paging;
+using PrinoVex.Web.DataProvider.Repositories;
+using PrinoVex.Web.ExecutionService.Services;
+using PrinoVex.Web.ExecutionService.Utility;
+using PrinoVex.Web.ProviderFacade;
+
+namespace PrinoVex.Web.ExecutionService
+{
+    public partial class ExecutionHandlerService : Microsoft.Extensions.Hosting.BackgroundService
+    {
+        /// <summary>
+        /// Imports site mappings from the job's CSV: column 0 source URL (match key), column 1
+        /// destination URL, column 2 the marked-for-execution flag; w is the required column count.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ImportSites(HandlerCommandParams c, IRepository f, StandardJob r, int w)
+        {
+            var repo = f.MasterRepo.SiteRepo;
+            using (var reader = OpenStandardJobFile(r.Name))
+            {
+                var row = string.Empty;
+                var toUpdateList = new List<Site>();
+                reader.ReadLine();
+                // Counts data rows after the skipped header, so file line number = doneCount + 1
+                // (first data row: doneCount 1, file line 2).
+                int doneCount = 0;
+                while ((row = reader.ReadLine()) != null)
+                {
+                    var fields = row.Split(',');
+                    ++doneCount;
+                    // w is the exact column count; a row with fewer or extra commas is logged and
+                    // skipped but still counted in doneCount and progress. Quoted fields
+                    // containing commas are split too.
+                    if (fields.Length != w)
+                    {
+                        JMes63GNm.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
+                        continue;
+                    }
+
+                    var site = repo.Get(x => x.SourceUrl.Equals(fields[0].Trim(), StringComparison.CurrentCultureIgnoreCase));
+                    if (site == null)
+                    {
+                        site = new Site();
+                    }
+
+                    site.ProjectID = c.Project.ID;
+                    site.SourceUrl = fields[0].Trim();
+                    site.DestinationUrl = fields[1].Trim();
+                    // bool.Parse throws on anything other than true/false (case-insensitive,
+                    // surrounding whitespace allowed), which aborts the whole import rather than
+                    // skipping the row.
+                    site.MarkedForExecution = bool.Parse(fields[2]);
+                    if (site.SourceEmailID == "")
+                    {
+                        site.SourceEmailID = null;
+                    }
+
+                    // A URL repeated in the file replaces the earlier pending entry, so the last
+                    // row wins and one batch never holds the same site twice.
+                    var indx = toUpdateList.FindIndex(x => x.SourceUrl.Equals(fields[0].Trim(), StringComparison.CurrentCultureIgnoreCase));
+                    if (indx > -1)
+                    {
+                        toUpdateList.RemoveAt(indx);
+                    }
+                    toUpdateList.Add(site);
+                    // Flushes every 100 pending items; because duplicates are removed before the
+                    // add, Count can fall back below a multiple of 100 and that batch simply grows
+                    // until the next one.
+                    if (toUpdateList != null && toUpdateList.Count % 100 == 0)
+                    {
+                        repo.Update(toUpdateList);
+                        toUpdateList.Clear();
+                    }
+
+                    // The difference is negative when LastUpdatedOn is in the past, hence
+                    // Math.Abs; progress is written at most about once per 10 seconds.
+                    var timeElapsedFromLastUpdate = r.LastUpdatedOn - DateTime.Now;
+                    if (Math.Abs(timeElapsedFromLastUpdate.TotalSeconds) > 10)
+                    {
+                        r.TotalWork = r.CompletedWork = doneCount;
+                        r.LastUpdatedOn = DateTime.Now;
+                        f.MasterRepo.StandardJobRepo.Update(r);
+                    }
+                }
+
+                // The final progress write only happens when a partial batch is left; if the row
+                // count is an exact multiple of 100, TotalWork/CompletedWork keep the last timed
+                // value.
+                if (toUpdateList?.Count > 0)
+                {
+                    r.TotalWork = r.CompletedWork = doneCount;
+                    r.LastUpdatedOn = DateTime.Now;
+                    f.MasterRepo.StandardJobRepo.Update(r);
+                    repo.Update(toUpdateList);
+                }
+            }
+        }
+        /// <summary>
+        /// Imports team mappings from the job's CSV: column 0 is the source email, column 1 the
+        /// destination name; w is the required column count.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ImportTeams(HandlerCommandParams c, IRepository f, StandardJob r, int w)
+        {
+            var repo = f.MasterRepo.TeamRepo;
+            using (var reader = OpenStandardJobFile(r.Name))
+            {
+                var row = string.Empty;
+                var toUpdateList = new List<Team>();
+                reader.ReadLine();
+                int doneCount = 0;
+                while ((row = reader.ReadLine()) != null)
+                {
+                    var fields = row.Split(',');
+                    ++doneCount;
+                    if (fields.Length != w)
+                    {
+                        JMes63GNm.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
+                        continue;
+                    }
+
+                    // Teams are matched on SourceEmailID case-insensitively under the current
+                    // culture; same last-row-wins and 100-item batching rules as ImportSites.
+                    var resource = repo.Get(x => x.SourceEmailID.Equals(fields[0].Trim(), StringComparison.CurrentCultureIgnoreCase));
+
+                    if (resource == null)
+                    {
+                        resource = new Team();
+                    }
+
+                    resource.ProjectID = c.Project.ID;
+                    resource.SourceEmailID = fields[0].Trim();
+                    resource.DestinationName = fields[1].Trim();
+                    var indx = toUpdateList.FindIndex(x => x.SourceEmailID.Equals(fields[0].Trim(), StringComparison.CurrentCultureIgnoreCase));
+                    if (indx > -1)
+                    {
+                        toUpdateList.RemoveAt(indx);
+                    }
+
+                    toUpdateList.Add(resource);
+                    if (toUpdateList != null && toUpdateList.Count % 100 == 0)
+                    {
+                        repo.Update(toUpdateList);
+                        toUpdateList.Clear();
+                    }
+
+                    var timeElapsedFromLastUpdate = r.LastUpdatedOn - DateTime.Now;
+                    if (Math.Abs(timeElapsedFromLastUpdate.TotalSeconds) > 10)
+                    {
+                        r.TotalWork = r.CompletedWork = doneCount;
+                        r.LastUpdatedOn = DateTime.Now;
+                        f.MasterRepo.StandardJobRepo.Update(r);
+                    }
+                }
+
+                if (toUpdateList?.Count > 0)
+                {
+                    r.TotalWork = r.CompletedWork = doneCount;
+                    r.LastUpdatedOn = DateTime.Now;
+                    f.MasterRepo.StandardJobRepo.Update(r);
+                    repo.Update(toUpdateList);
+                }
+            }
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private StreamReader OpenStandardJobFile(DataProvider.Model.StandardJobName c)
+        {
+            // File name comes from the job name enum, e.g. a job named ImportSites reads
+            // "<AppData>\ImportSites.csv". Read as ASCII, so non-ASCII bytes do not survive.
+            var path = Common.Helper.GetAppDataFolderPath() + "\\" + c.ToString() + ".csv";
+            var fs = File.OpenRead(path);
+            return new StreamReader(fs, System.Text.Encoding.ASCII);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void GenerateWorkloadReport(HandlerCommandParams c, IRepository f, StandardJob r)
+        {
+            if (!string.IsNullOrEmpty(r.JobConfiguration))
+            {
+                dynamic config = JObject.Parse(r.JobConfiguration);
+                // JobConfiguration must be JSON with an "ids" array of numeric resource IDs; an
+                // empty or missing selection ends the job without a report.
+                List<long> ids = config.ids.FromObject<List<long>>();
+                if (ids == null || ids.Count == 0)
+                {
+                    JMes63GNm.LogError("Nothing is selected to execute");
+                    return;
+                }
+
+                r.TotalWork = ids.Count;
+                f.MasterRepo.StandardJobRepo.Update(r);
+                using (var scope = this.Services.CreateScope())
+                {
+                    ICSVService csvService = scope.ServiceProvider.GetRequiredService<ICSVService>();
+                    string reportName = ProjectUtil.GetReportName(c.Project);
+                    // Invariant culture keeps the month abbreviation in English regardless of
+                    // server locale, e.g. "_Mar_05_2024.csv".
+                    string suffix = "_" + DateTime.Now.ToString("MMM_dd_yyyy", System.Globalization.CultureInfo.InvariantCulture) + ".csv";
+                    var name = reportName + suffix;
+                    // Colons are not allowed in Windows file names, and the report name may
+                    // contain them.
+                    name = name.Replace(':', '_');
+
+                    var path = Helper.GetAppDataFolderPath() + "\\" + name;
+
+                    // Resource types not listed produce no file, yet reportPath is still recorded
+                    // below.
+                    switch (c.ResourceName)
+                    {
+                        case ResourceName.User:
+                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.User>(path, c.Project, ids, f, csvService, r);
+                            break;
+                        case ResourceName.Site:
+                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.Site>(path, c.Project, ids, f, csvService, r);
+                            break;
+                        case ResourceName.Team:
+                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.Team>(path, c.Project, ids, f, csvService, r);
+                            break;
+                        case ResourceName.Group:
+                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.Group>(path, c.Project, ids, f, csvService, r);
+                            break;
+                    }
+                    // The report path is written back into the job configuration so the location
+                    // can be read from the stored job.
+                    config.reportPath = path;
+                    r.JobConfiguration = config.ToString();
+
+                    f.MasterRepo.StandardJobRepo.Update(r);
+                }
+            }
+
+        }
+        /// <summary>
+        /// Pages through resources marked for execution (50 per page) and queues one validation
+        /// context per item to consumerCount consumers. Provider item lists are fetched once up
+        /// front and shared by all contexts; every context also shares one pending-update list,
+        /// guarded by locking the StandardJob.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ValidateMarkedResources<P, L>(HandlerCommandParams c, IRepository f, StandardJob r, bool fetchProviderResources, int consumerCount, ProducerConsumer<ResourceValidateContext<P, L>>.ConsumerFunction consumerFunction) where P : Resource where L : ProviderItem
+        {
+            bool isTargetPresent = false;
+            PagedList<P> list = null;
+            var param = new PagingParams { PageNumber = 1, PageSize = 50 };
+            var sourceUserFilter = (string.IsNullOrEmpty(r.JobConfiguration) || r.JobConfiguration == "{}") ? new FilterParams() : JsonConvert.DeserializeObject<FilterParams>(r.JobConfiguration);
+            var sourceFacade = ProviderFacadesUtil.GetInitializedProviderFacade(c.Project.GetDefaultSourceAuthConfig(), c.Project.SourceType);
+            var destFacade = ProviderFacadesUtil.GetInitializedProviderFacade(c.Project.GetDefaultDestinationAuthConfig(), c.Project.DestinationType);
+            // Only these project modes compare against a target, so validation checks the
+            // destination only for them.
+            if (c.Project.ProjectMode == DataProvider.Model.ProjectMode.Full || c.Project.ProjectMode == DataProvider.Model.ProjectMode.ScanOnlyTargetComparison || c.Project.ProjectMode == DataProvider.Model.ProjectMode.ExecutiveDashboard)
+            {
+                isTargetPresent = true;
+            }
+            Common.ResourceName resourceName = Common.Helper.GetResourNameEnum(typeof(P).FullName);
+            var producerConsumer = new ProducerConsumer<ResourceValidateContext<P, L>>($"CSV {resourceName}", consumerCount, consumerFunction);
+            producerConsumer.StartConsumer();
+            var ResourceParam = DataProviderHelper.PrepareResourceDBParam<P>();
+            IResourceRepository<P> r1 = f.MasterRepo.GetResourceRepo<P>(ResourceParam);
+            List<L> sourceResources = fetchProviderResources ? ProviderFacadesUtil.GetResources<L>(sourceFacade, resourceName) : new List<L>();
+            List<L> destResoruces = fetchProviderResources ? ProviderFacadesUtil.GetResources<L>(destFacade, resourceName) : new List<L>();
+            var ToUpdadateResourceItems = new List<P>();
+            do
+            {
+                list = r1.GetMarkedForExecution(c.Project.ID, param, sourceUserFilter);
+                if (list == null || list.Items == null)
+                {
+                    // Returning here leaves the consumers started but never told adding is
+                    // complete, and skips the final flush.
+                    return;
+                }
+
+                // TotalWork follows the current total from the database, since the marked set can
+                // change while paging.
+                if (r.TotalWork != list.Pages.TotalItems)
+                {
+                    r.TotalWork = list.Pages.TotalItems;
+                    f.MasterRepo.StandardJobRepo.Update(r);
+                }
+                if (list.Items != null)
+                {
+                    foreach (var u in list.Items)
+                    {
+                        var validateUser = new ResourceValidateContext<P, L>(u, c.Project, f, r, isTargetPresent);
+                        validateUser.SourceFacade = sourceFacade;
+                        validateUser.DestinationFacade = destFacade;
+                        validateUser.SourceResourceItems = sourceResources;
+                        validateUser.DestinationResourceItems = destResoruces;
+                        validateUser.ToUpdadateResourceItems = ToUpdadateResourceItems;
+                        producerConsumer.AddItem(validateUser);
+                    }
+                }
+                param.PageNumber++;
+            } while (list.Pages.HasNextPage);
+            // Must signal completion before waiting, otherwise WaitToFinish never returns; the
+            // final flush happens only after all consumers finish so no item is added during it.
+            producerConsumer.AddingCompleted();
+            producerConsumer.WaitToFinish();
+            f.MasterRepo.StandardJobRepo.Update(r);
+            if (ToUpdadateResourceItems.Count > 0)
+            {
+                r1.Update(ToUpdadateResourceItems);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ValidateUserResource(ResourceValidateContext<User, UserItem> c)
+        {
+            try
+            {
+                User user = c.Resource;
+                ResourceUtil.ValidateUser(c, JMes63GNm);
+                // For live Office 365 mailboxes with an empty internal ID, the source internal ID
+                // is used instead. Only the first source auth config is checked.
+                if (c.Project.SourceType == ProviderType.Office365 && c.Project.SourceAuthConfigs[0].AuthConfig.IsLiveMailbox && user.UserInternalID == "")
+                {
+                    user.UserInternalID = user.SourceInternalID;
+                }
+                // Consumers run concurrently; the shared list and counter are only touched under
+                // the StandardJob lock.
+                lock (c.StandardJob)
+                {
+                    c.ToUpdadateResourceItems.Add(user);
+                    c.StandardJob.CompletedWork++;
+                }
+                // Read outside the lock, so several consumers may pass the check at once; the
+                // flush inside the lock is then repeated with a possibly empty list.
+                var timeElapsedFromLastUpdate = c.StandardJob.LastUpdatedOn - DateTime.Now;
+                if (Math.Abs(timeElapsedFromLastUpdate.TotalSeconds) > 10)
+                {
+                    lock (c.StandardJob)
+                    {
+                        c.Repository.MasterRepo.UserRepo.Update(c.ToUpdadateResourceItems);
+                        c.ToUpdadateResourceItems.Clear();
+                        c.StandardJob.LastUpdatedOn = DateTime.Now;
+                        c.Repository.MasterRepo.StandardJobRepo.Update(c.StandardJob);
+                    }
+                }
+
+            }
+            catch (Exception ex)
+            {
+                // Errors are logged per item so one failure does not stop the other consumers; the
+                // failed item is not counted in CompletedWork.
+                JMes63GNm.LogError("Exception is: " + ex);
+            }
+        }
+    }
+
+}

@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+
+namespace PrinoVex.Forensic.Common.IndexerParams
+{
+    /// <summary>
+    /// Request body for creating an index, combining a name with the tokenizer and analyzer to use.
+    /// </summary>
+    public class CreateIndexRequest
+    {
+        public string indexName { get; set; }
+        public Tokenizer tokenizer { get; set; }
+        public LanguageAnalyzer analyzer { get; set; }
+    }   
+}

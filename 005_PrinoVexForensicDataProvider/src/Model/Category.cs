@@ -1,0 +1,9 @@
+namespace PrinoVex.Forensic.DataProvider.Model
+{
+    public enum Category
+    {
+        UserDefined,
+        Default,
+        System
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace PrinoVex.Forensic.DataProvider.Model
+{
+    /// <summary>
+    /// ID has no setter here, so callers through this interface can only read it.
+    /// </summary>
+    public interface SelreNiaEntity
+    {
+        DateTime CreatedOn { get; set; }
+        long ID { get; }
+        string Name { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Runtime.CompilerServices;
+using TORTEZA.SysMessagingItems;
+using PrinoVex.Forensic.IndexerItems;
+
+namespace PrinoVex.Forensic.ForensicsFramework.Preprocessors
+{
+    /// <summary>
+    /// Pre processor for cal items from dat providers
+    /// </summary>
+    public class CalendarItemPreprocessor : MailContainerPreprocessor<CalendarItem, AppointmentItem>
+    {
+        /// <summary>
+        /// Generate the folder id for each cal item ( EvidenceID_FolderShortID) while browsing
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override string GenerateFolderID(CalendarItem CalendarItem)
+        {
+            // The folder ID is the evidence ID, an underscore, then the source folder ID with
+            // every "br>" removed, so items from different evidence sources never share a folder
+            // ID.
+            return $"{CalendarItem.EvidenceID}_{CalendarItem.Appointment_ID.m_objFolderID.m_strFolderID.Replace("br>", string.Empty)}";
+        }
+        /// <summary>
+        /// Generate the item id for cal items
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override string GenerateItemID(CalendarItem CalendarItem)
+        {
+            // No separator is added here, and FolderID must already be set before this runs.
+            return CalendarItem.FolderID + CalendarItem.Appointment_ID.m_strGenericID.Replace("br>", string.Empty);
+        }
+    }
+}

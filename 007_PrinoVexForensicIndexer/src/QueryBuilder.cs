@@ -1,0 +1,996 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Nest;
+using PrinoVex.Forensic.Common;
+using Operator = PrinoVex.Forensic.Common.Operator;
+
+
+namespace PrinoVex.Forensic.Indexer
+{
+
+
+
+    /// <summary>
+    /// Builds a query tree for the search index from a nested RuleGroup. SetFilter or ProcessFilter
+    /// fills QueryContainer, and Build returns it. The instance keeps state between calls:
+    /// NestedUniqueIdentifier grows with every nested default-field query, so inner-hit names stay
+    /// distinct across every rule processed by one builder.
+    /// </summary>
+    public class QueryBuilder : IQueryBuilder
+    {
+
+        private QueryContainer QueryContainer { get; set; }
+        private DefaultSearchFields DefaultSearchFields { get; set; }
+        /// <summary>
+        /// Suffix appended to nested inner-hit names. Each default nested field gets
+        /// "&lt;field&gt;&lt;n&gt;", for example "attachments.name0" and then "attachments.name1".
+        /// Two clauses over the same field therefore never share a name. It is never reset, so the
+        /// numbers depend on how many queries were built before on this instance.
+        /// </summary>
+        int NestedUniqueIdentifier;
+        public QueryBuilder()
+        {
+            NestedUniqueIdentifier = 0;
+            // Build called before SetFilter returns this bare MultiMatchQuery and never null.
+            QueryContainer = new MultiMatchQuery();
+        }
+        /// <summary>
+        /// Sets the filter criteria
+        /// </summary>
+        /// <param name="RuleGroup">RuleGroup object with the appropriate search criteria</param>
+        /// <returns></returns>
+        public IQueryBuilder SetFilter(RuleGroup RuleGroup)
+        {
+            if (RuleGroup == null) throw new ArgumentNullException("RuleGroup");
+            QueryContainer = ProcessFilter(RuleGroup);
+            return this;
+        }
+
+        /// <summary>
+        /// DefaultSearchFields must be set before SetFilter or ProcessFilter whenever any rule has
+        /// an empty Field. The rule methods read it without a null check.
+        /// </summary>
+        public IQueryBuilder SetDefaultSearchFields(DefaultSearchFields Fields)
+        {
+            if (Fields == null) throw new ArgumentNullException("Fields");
+            DefaultSearchFields = Fields;
+            return this;
+        }
+        /// <summary>
+        /// Pre-processing of the filter rule in order to generate the appropriate queries
+        /// </summary>
+        /// <param name="RuleGroup">The filter received</param>
+        /// <returns>An elastic search query</returns>
+        public QueryContainer ProcessFilter(RuleGroup RuleGroup)
+        {
+            // LC1, LC2 and LC3 collect the AND, OR and NOT children. A group has one Condition, so
+            // only one list is ever filled per group.
+            List<QueryContainer> LC1 = new List<QueryContainer>();
+            List<QueryContainer> LC2 = new List<QueryContainer>();
+            List<QueryContainer> LC3 = new List<QueryContainer>();
+
+            QueryContainer queryContainer1, queryContainer2, queryContainer3;
+
+            QueryContainer subQuery;
+
+            // A null Rules list is treated like an empty one. ProcessRule may return null for
+            // unknown search or data types, and that null is added as it stands.
+            if (RuleGroup.Rules != null)
+            {
+                foreach (Rule Rule in RuleGroup.Rules)
+                {
+                    subQuery = ProcessRule(Rule);
+                    switch (RuleGroup.Condition)
+                    {
+                        case Condition.AND:
+                            LC1.Add(subQuery);
+                            break;
+                        case Condition.OR:
+                            LC2.Add(subQuery);
+                            break;
+                        case Condition.NOT:
+                            LC3.Add(subQuery);
+                            break;
+                    }
+                }
+            }
+
+            QueryContainer subQuery1;
+
+            // The null-conditional means a null RuleGroups list is skipped the same way as an
+            // empty one. Child groups recurse and are placed in the same list as this group's
+            // rules.
+            if (RuleGroup.RuleGroups?.Count > 0)
+            {
+                foreach (RuleGroup ChildRuleGroup in RuleGroup.RuleGroups)
+                {
+                    subQuery1 = ProcessFilter(ChildRuleGroup);
+                    switch (RuleGroup.Condition)
+                    {
+                        case Condition.AND:
+                            LC1.Add(subQuery1);
+                            break;
+                        case Condition.OR:
+                            LC2.Add(subQuery1);
+                            break;
+                        case Condition.NOT:
+                            LC3.Add(subQuery1);
+                            break;
+                    }
+                }
+            }
+
+            // NegateCriteria wraps the whole AND block in a NOT, with the operator ! on the
+            // QueryContainer. It does not flip the individual rules inside.
+            queryContainer1 = !RuleGroup.NegateCriteria ? (QueryContainer) new BoolQuery
+                                  {Must = LC1} : !new BoolQuery {Must = LC1};
+            queryContainer2 = !RuleGroup.NegateCriteria ? (QueryContainer) new BoolQuery
+                                  {Should = LC2} : !new BoolQuery {Should = LC2};
+            // Combining with && merges the pieces into one bool query. An empty BoolQuery or
+            // MultiMatchQuery from NEST is treated as conditionless and drops out. For example, an
+            // OR group with two rules ends up as a single should clause holding those two rules.
+            // LC3 is filled but never used here.
+            queryContainer3 = new MultiMatchQuery() && queryContainer1 && queryContainer2;
+            return queryContainer3;
+        }
+        /// <summary>
+        /// Building the query
+        /// </summary>
+        /// <V><T>There is no need of any input parameter here the RuleGroup has to be set before invoking Build</T></V>
+        /// <returns>An elastic search query!</returns>
+        public QueryContainer Build()
+        {
+            return QueryContainer;
+        }
+
+        /// <summary>
+        /// Processing a single rule
+        /// </summary>
+        /// <param name="Rule">The search criteria</param>
+        /// <returns>An elastic search query</returns>
+        private QueryContainer ProcessRule(Rule Rule)
+        {
+            // Phrase goes through GetFuzzyQuery, not GetPhraseQuery. GetPhraseQuery is reached
+            // only from GetQueryForText, when the value is wrapped in double quotes. Unhandled
+            // search types return null.
+            switch (Rule.SearchType)
+            {
+                case SearchType.General:
+                    return GetGeneralQuery(Rule);
+                case SearchType.Phrase:
+                    return GetFuzzyQuery(Rule);
+                case SearchType.Proximity:
+                    return GetProximityQuery(Rule);
+                case SearchType.Stem:
+                    return GetStemQuery(Rule);
+                case SearchType.Regex:
+                    return GetRegxQuery(Rule);
+                case SearchType.Wildcard:
+                    return GetWildcardQuery(Rule);
+                case SearchType.Term:
+                    return GetTermsQuery(Rule);
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// Processes a general type search
+        /// </summary>
+        /// <param name="Rule">The search criteria</param>
+        /// <returns>An elastic search query</returns>
+        private QueryContainer GetGeneralQuery(Rule Rule)
+        {
+            // This handles General searches only. The data type picks the query shape, and an
+            // unknown type yields null.
+            switch (Rule.Type)
+            {
+                case FieldDataType.Text:
+                    return GetQueryForText(Rule);
+                case FieldDataType.Date:
+                    return GetQueryForDateRange(Rule);
+                case FieldDataType.Number:
+                    return GetQueryForNumberRange(Rule);
+                case FieldDataType.Bool:
+                    return GetQueryForBoolean(Rule);
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// Handles processing for a phrase query type
+        /// </summary>
+        /// <param name="Rule">The search criteria</param>
+        /// <returns>An elastic search query</returns>
+        private QueryContainer GetPhraseQuery(Rule Rule)
+        {
+            // With no Field, the phrase is matched against the configured general default fields.
+            // Each additional nested field is also wrapped in its own nested query, and the two
+            // sets are combined as should clauses, so a match in either counts.
+            if (string.IsNullOrEmpty(Rule.Field))
+            {
+                var query = new MultiMatchQuery
+                {
+                    Query = Rule.Value,
+                    Fields = DefaultSearchFields.GeneralSearch.Fields,
+                    Type = Nest.TextQueryType.Phrase
+                };
+                if (DefaultSearchFields.GeneralSearch.AdditionalNestedFields != null)
+                {
+                    List<QueryContainer> list = new List<QueryContainer>();
+                    foreach (string _Field in DefaultSearchFields.GeneralSearch.AdditionalNestedFields)
+                    {
+                        QueryContainer multiquery = new MultiMatchQuery
+                        {
+                            Query = Rule.Value,
+                            Fields = _Field,
+                            Type = Nest.TextQueryType.Phrase
+                        };
+                        // The nested path is the text before the first dot. For "emails.subject",
+                        // the path is "emails". A field with no dot uses its whole name as the
+                        // path.
+                        string nestedPath = _Field.Split('.')[0];
+                        multiquery = GetNestedQuery(nestedPath, $"{_Field}{NestedUniqueIdentifier++}", multiquery);
+                        list.Add(multiquery);
+                    }
+                    list.Add(query);
+                    return new BoolQuery { Should = list };
+                }
+                else
+                {
+                    return query;
+                }
+            }
+            else
+            {
+                return new MatchPhraseQuery { Field = Rule.Field, Query = Rule.Value };
+            }
+        }
+
+        /// <summary>
+        /// Returns a multi match query
+        /// </summary>
+        /// <param name="Rule">The search criteria</param>
+        /// <returns>An elastic search query</returns>
+        private QueryContainer GetMultimatchQuery(Rule Rule)
+        {
+            // With no Field and nested defaults configured, this returns early with a BoolQuery.
+            // The IsNestedField handling in GetQueryForText then wraps that whole bool in a nested
+            // query.
+            MultiMatchQuery query = new MultiMatchQuery { Query = Rule.Value };
+            if (string.IsNullOrEmpty(Rule.Field))
+            {
+                query.Fields = DefaultSearchFields.GeneralSearch.Fields;
+                if (DefaultSearchFields.GeneralSearch.AdditionalNestedFields != null)
+                {
+                    List<QueryContainer> list = new List<QueryContainer>();
+                    foreach (string _Field in DefaultSearchFields.GeneralSearch.AdditionalNestedFields)
+                    {
+                        QueryContainer multiquery = new MultiMatchQuery { Query = Rule.Value, Fields = _Field };
+                        string nestedPath = _Field.Split('.')[0];
+                        multiquery = GetNestedQuery(nestedPath, $"{_Field}{NestedUniqueIdentifier++}", multiquery);
+                        list.Add(multiquery);
+                    }
+                    list.Add(query);
+                    return new BoolQuery { Should = list };
+                }
+            }
+            else
+            {
+                query.Fields = Rule.Field;
+            }
+            return query;
+        }
+
+        /// <summary>
+        /// Handles processing for a fuzzy query type
+        /// </summary>
+        /// <param name="Rule">The search criteria</param>
+        /// <returns>An elastic search query</returns>
+        private Nest.QueryContainer GetFuzzyQuery(PrinoVex.Forensic.Common.Rule Rule)
+        {
+            // Operators ordered before Includes or after DoesNotInclude take the general branch.
+            // That branch is negated unless the operator is Is. Includes and DoesNotInclude, plus
+            // any enum value between them, go to the edge_ngrammed subfield. This relies on the
+            // declared order of the Operator enum.
+            if (PrinoVex.Forensic.Common.Operator.Includes > Rule.Operator ||
+                 PrinoVex.Forensic.Common.Operator.DoesNotInclude < Rule.Operator)
+            {
+                MultiMatchQuery query = new Nest.MultiMatchQuery
+                {
+                    Query = Rule.Value,
+                    Fuzziness = Nest.Fuzziness.Auto
+                };
+                // The early return with nested defaults skips the Is/negation step below. With an
+                // empty Field, a negating operator is therefore not applied in that case.
+                if (string.IsNullOrEmpty(Rule.Field))
+                {
+                    query.Fields = DefaultSearchFields.FuzzySearch.Fields;
+                    if (DefaultSearchFields.FuzzySearch.AdditionalNestedFields != null)
+                    {
+                        List<QueryContainer> list = new List<QueryContainer>();
+                        foreach (string _Field in DefaultSearchFields.FuzzySearch.AdditionalNestedFields)
+                        {
+                            QueryContainer multiquery = new Nest.MultiMatchQuery
+                            {
+                                Query = Rule.Value,
+                                Fields = _Field,
+                                Fuzziness = Nest.Fuzziness.Auto
+                            };
+                            string nestedPath = _Field.Split('.')[0];
+                            multiquery = GetNestedQuery(nestedPath, $"{_Field}{NestedUniqueIdentifier++}", multiquery);
+                            list.Add(multiquery);
+                        }
+                        list.Add(query);
+                        return new BoolQuery { Should = list };
+                    }
+                }
+                else
+                {
+                    query.Fields = Rule.Field;
+                }
+                if (Rule.IsNestedField)
+                {
+                    var nestedQueryContainer = GetNestedQuery(Rule, query);
+                    return Rule.Operator == PrinoVex.Forensic.Common.Operator.Is ? nestedQueryContainer : !nestedQueryContainer;
+                }
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Is ? query : !query;
+            }
+            else
+            {
+                // This branch reads Rule.Field directly. An empty Field produces the field name
+                // ".edge_ngrammed".
+                QueryContainer wildcardquery = new Nest.MultiMatchQuery
+                {
+                    Fields = Rule.Field + ".edge_ngrammed",
+                    Query = Rule.Value,
+                    Fuzziness = Nest.Fuzziness.Auto
+                };
+                // This changes the caller's Rule so the highlighter targets the subfield that
+                // actually matched.
+                Rule.FieldToHighlight = Rule.Field + ".edge_ngrammed";
+                if (Rule.IsNestedField)
+                    wildcardquery = GetNestedQuery(Rule, wildcardquery);
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Includes ? wildcardquery : !wildcardquery;
+            }
+        }
+
+        /// <summary>
+        /// Handles processing for a proximity query type
+        /// </summary>
+        /// <param name="Rule">The search criteria</param>
+        /// <returns>An elastic search query</returns>
+        private Nest.QueryContainer GetProximityQuery(Rule Rule)
+        {
+            // This uses the same enum-order split as GetFuzzyQuery. Slop is the number of
+            // positions the phrase terms may move apart. Slop 0 means an exact phrase.
+            if (PrinoVex.Forensic.Common.Operator.Includes > Rule.Operator ||
+                 PrinoVex.Forensic.Common.Operator.DoesNotInclude < Rule.Operator)
+            {
+                // The default-field path returns without applying negation or IsNestedField. Only
+                // the explicit-field path below honours Is against other operators.
+                if (string.IsNullOrEmpty(Rule.Field))
+                {
+                    MultiMatchQuery query = new MultiMatchQuery
+                    {
+                        Fields = DefaultSearchFields.ProximitySearch.Fields,
+                        Query = Rule.Value,
+                        Slop = Rule.Slop,
+                        Type = TextQueryType.Phrase
+                    };
+                    if (DefaultSearchFields.ProximitySearch.AdditionalNestedFields != null)
+                    {
+                        List<QueryContainer> list = new List<QueryContainer>();
+                        foreach (string _Field in DefaultSearchFields.ProximitySearch.AdditionalNestedFields)
+                        {
+                            QueryContainer multiquery = new MultiMatchQuery
+                            {
+                                Query = Rule.Value,
+                                Fields = _Field,
+                                Slop = Rule.Slop,
+                                Type = Nest.TextQueryType.Phrase
+                            };
+                            string nestedPath = _Field.Split('.')[0];
+                            multiquery = GetNestedQuery(nestedPath, $"{_Field}{NestedUniqueIdentifier++}", multiquery);
+                            list.Add(multiquery);
+                        }
+                        list.Add(query);
+                        return new BoolQuery { Should = list };
+                    }
+                    else
+                    {
+                        return query;
+                    }
+                }
+                else
+                {
+                    QueryContainer query = new MatchPhraseQuery
+                    {
+                        Field = Rule.Field,
+                        Query = Rule.Value,
+                        Slop = Rule.Slop
+                    };
+                    return Rule.Operator == Common.Operator.Is ? query : !query;
+                }
+            }
+            else
+            {
+                // Includes and DoesNotInclude use the phrase on the edge_ngrammed subfield. The
+                // nested wrap happens before negation, so DoesNotInclude excludes parents that
+                // have any matching sub-record.
+                QueryContainer phraseQuery = new MatchPhraseQuery
+                {
+                    Field = Rule.Field + ".edge_ngrammed",
+                    Query = Rule.Value,
+                    Slop = Rule.Slop
+                };
+                Rule.FieldToHighlight = Rule.Field + ".edge_ngrammed";
+                if (Rule.IsNestedField)
+                    phraseQuery = GetNestedQuery(Rule, phraseQuery);
+                return Rule.Operator == Operator.Includes ? phraseQuery : !phraseQuery;
+            }
+        }
+
+        /// <summary>
+        /// Processes filter and builds a query for STEM type search
+        /// </summary>
+        /// <param name="Rule">The search criteria</param>
+        /// <returns>An Elastic Search Query</returns>
+        private QueryContainer GetStemQuery(Rule Rule)
+        {
+            // With an explicit Field, the ".stemmed" subfield is searched. Default fields are used
+            // exactly as configured, without the suffix.
+            if (PrinoVex.Forensic.Common.Operator.Includes > Rule.Operator || PrinoVex.Forensic.Common.Operator.DoesNotInclude < Rule.Operator)
+            {
+                MultiMatchQuery query = new Nest.MultiMatchQuery { Query = Rule.Value };
+                if (string.IsNullOrEmpty(Rule.Field))
+                {
+                    query.Fields = DefaultSearchFields.StemSearch.Fields;
+                    if (DefaultSearchFields.StemSearch.AdditionalNestedFields != null)
+                    {
+                        List<QueryContainer> list = new List<QueryContainer>();
+                        foreach (string _Field in DefaultSearchFields.StemSearch.AdditionalNestedFields)
+                        {
+                            QueryContainer multiquery = new Nest.MultiMatchQuery { Query = Rule.Value, Fields = _Field };
+                            string nestedPath = _Field.Split('.')[0];
+                            multiquery = GetNestedQuery(nestedPath, $"{_Field}{NestedUniqueIdentifier++}", multiquery);
+                            list.Add(multiquery);
+                        }
+                        list.Add(query);
+                        return new BoolQuery { Should = list };
+                    }
+                }
+                else
+                {
+                    query.Fields = Rule.Field + ".stemmed";
+                }
+                QueryContainer stemquery = query;
+                if (Rule.IsNestedField)
+                    stemquery = GetNestedQuery(Rule, stemquery);
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Is ? stemquery : !stemquery;
+            }
+            else
+            {
+                // IsVerbatim keeps NEST from dropping the query as conditionless, for example when
+                // Value is empty.
+                QueryContainer stemquery = new Nest.MatchQuery
+                {
+                    Field = Rule.Field + ".stemmed",
+                    Query = Rule.Value,
+                    IsVerbatim = true
+                };
+                Rule.FieldToHighlight = Rule.Field + ".stemmed";
+                if (Rule.IsNestedField)
+                    stemquery = GetNestedQuery(Rule, stemquery);
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Includes ? stemquery : !stemquery;
+            }
+        }
+
+        /// <summary>
+        /// Handles processing the filter and returns a ES type regex query
+        /// </summary>
+        /// <param name="Rule">The search criteria</param>
+        /// <returns>The Elastic Search Query</returns>
+        private QueryContainer GetRegxQuery(Rule Rule)
+        {
+            // A regex over default fields is an OR across each default field plus each nested
+            // default field. With an empty field list and no nested fields, the should list is
+            // empty.
+            if (Operator.Includes > Rule.Operator || Operator.DoesNotInclude < Rule.Operator)
+            {
+                if (!string.IsNullOrEmpty(Rule.Field))
+                {
+                    QueryContainer regxquery = new Nest.RegexpQuery { Field = Rule.Field, Value = Rule.Value };
+
+                    if (Rule.IsNestedField)
+                        regxquery = GetNestedQuery(Rule, regxquery);
+                    return Rule.Operator == Operator.Is ? regxquery : !regxquery;
+                }
+                else
+                {
+                    List<QueryContainer> queryies = new List<QueryContainer>();
+                    foreach (string field in DefaultSearchFields.RegexSearch.Fields)
+                    {
+                        Nest.RegexpQuery localquery = new Nest.RegexpQuery
+                        {
+                            Field = field,
+                            Value = Rule.Value
+                        };
+                        queryies.Add(localquery);
+                    }
+                    if (DefaultSearchFields.RegexSearch.AdditionalNestedFields != null)
+                    {
+                        foreach (string _Field in DefaultSearchFields.RegexSearch.AdditionalNestedFields)
+                        {
+                            QueryContainer regxquery = new Nest.RegexpQuery { Field = _Field, Value = Rule.Value };
+                            string path = _Field.Split('.')[0];
+                            regxquery = GetNestedQuery(path, $"{_Field}{NestedUniqueIdentifier++}", regxquery);
+                            queryies.Add(regxquery);
+                        }
+                        return new BoolQuery { Should = queryies };
+                    }
+                    return new BoolQuery { Should = queryies };
+                }
+            }
+            else
+            {
+                QueryContainer regxquery = new Nest.RegexpQuery
+                {
+                    Field = Rule.Field + ".edge_ngrammed",
+                    Value = Rule.Value
+                };
+                Rule.FieldToHighlight = Rule.Field + ".edge_ngrammed";
+                if (Rule.IsNestedField)
+                    regxquery = GetNestedQuery(Rule, regxquery);
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Includes ? regxquery : !regxquery;
+            }
+        }
+
+        /// <summary>
+        /// Handles processing the filter, and returns the ES WildCard Query
+        /// </summary>
+        /// <param name="Rule">The search criteria</param>
+        /// <returns>Elastic Search Query</returns>
+        private QueryContainer GetWildcardQuery(Rule Rule)
+        {
+            if (PrinoVex.Forensic.Common.Operator.Includes > Rule.Operator || PrinoVex.Forensic.Common.Operator.DoesNotInclude < Rule.Operator)
+            {
+                // Any non-Includes operator except EndsWith falls into the default-field or
+                // explicit-field wildcard. EndsWith drops out to the suffix match below.
+                if (PrinoVex.Forensic.Common.Operator.EndsWith != Rule.Operator)
+                {
+                    if (string.IsNullOrEmpty(Rule.Field))
+                    {
+                        // QueryStringQuery parses Value with query-string syntax, so characters
+                        // such as * and ? keep their wildcard meaning. AnalyzeWildcard runs the
+                        // analyzer on wildcard terms.
+                        QueryContainer wildcardquery = new QueryStringQuery
+                        {
+                            Fields = DefaultSearchFields.WildcardSearch.Fields,
+                            Query = Rule.Value,
+                            AnalyzeWildcard = true
+                        };
+                        if (DefaultSearchFields.WildcardSearch.AdditionalNestedFields != null)
+                        {
+                            List<QueryContainer> list = new List<QueryContainer>();
+                            foreach (string _Field in DefaultSearchFields.WildcardSearch.AdditionalNestedFields)
+                            {
+                                QueryContainer multiquery = new QueryStringQuery
+                                {
+                                    Fields = _Field,
+                                    Query = Rule.Value,
+                                    AnalyzeWildcard = true
+                                };
+                                string nestedPath = _Field.Split('.')[0];
+                                multiquery = GetNestedQuery(nestedPath, $"{_Field}{NestedUniqueIdentifier++}", multiquery);
+                                list.Add(multiquery);
+                            }
+                            list.Add(wildcardquery);
+                            return new BoolQuery { Should = list };
+                        }
+                        else
+                        {
+                            return wildcardquery;
+                        }
+                    }
+                    else
+                    {
+                        return new Nest.WildcardQuery
+                        {
+                            Field = Rule.Field,
+                            Value = Rule.Value,
+                            CaseInsensitive = true
+                        };
+                    }
+                }
+                // EndsWith prepends "*" to the value and matches against the not_analyzed
+                // subfield. For example, "log.txt" becomes "*log.txt". This branch never wraps in
+                // a nested query, and GetQueryForText adds that wrap itself.
+                Rule.FieldToHighlight = Rule.Field + ".not_analyzed";
+                return new Nest.WildcardQuery
+                {
+                    Field = Rule.Field + ".not_analyzed",
+                    Value = "*" + Rule.Value,
+                    CaseInsensitive = true
+                };
+            }
+            else
+            {
+                QueryContainer wildcardquery = new Nest.WildcardQuery
+                {
+                    Field = Rule.Field + ".edge_ngrammed",
+                    Value = Rule.Value,
+                    CaseInsensitive = true
+                };
+                Rule.FieldToHighlight = Rule.Field + ".edge_ngrammed";
+                if (Rule.IsNestedField)
+                    wildcardquery = GetNestedQuery(Rule, wildcardquery);
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Includes ? wildcardquery : !wildcardquery;
+            }
+        }
+
+        /// <summary>
+        /// The inner-hit name is the rule's Value. Two nested rules with the same Value would
+        /// produce the same inner-hit name.
+        /// </summary>
+        private QueryContainer GetNestedQuery(Rule Rule, QueryContainer QueryToNest)
+        {
+            return new NestedQuery
+            {
+                ScoreMode = NestedScoreMode.Max,
+                Path = Rule.Field.Split('.')[0],
+                InnerHits = new InnerHits { Name = Rule.Value },
+                Query = QueryToNest,
+                IsVerbatim = true
+            };
+        }
+        private QueryContainer GetNestedQuery(string Path, string InnerHitsName, QueryContainer QueryToNest)
+        {
+            return new NestedQuery
+            {
+                ScoreMode = NestedScoreMode.Max,
+                Path = Path,
+                InnerHits = new InnerHits { Name = InnerHitsName },
+                Query = QueryToNest,
+                IsVerbatim = true
+            };
+        }
+        /// <summary>
+        /// A comma in Value becomes a terms query over the split parts, so "a,b" matches either "a"
+        /// or "b". The parts are not trimmed, so "a, b" looks for " b".
+        /// </summary>
+        private QueryContainer GetNestedQuery(Rule Rule)
+        {
+            if (Rule.Value.Contains(','))
+            {
+                var values = Rule.Value.Split(',').ToList();
+                var termquery = new TermsQuery { Field = Rule.Field, Terms = values };
+                return new NestedQuery
+                {
+                    ScoreMode = NestedScoreMode.Max,
+                    Path = Rule.Field.Split('.')[0],
+                    InnerHits = new InnerHits { Name = Rule.Value },
+                    Query = termquery
+                };
+            }
+            else
+            {
+                var queryToNest = new MatchQuery { Field = Rule.Field, Query = Rule.Value };
+                return new NestedQuery
+                {
+                    ScoreMode = NestedScoreMode.Max,
+                    Path = Rule.Field.Split('.')[0],
+                    InnerHits = new InnerHits { Name = Rule.Value },
+                    Query = queryToNest
+                };
+            }
+        }
+        /// <summary>
+        /// This is an exact-term search with no analysis. A comma means "any of" these values.
+        /// </summary>
+        public QueryContainer GetTermsQuery(Rule Rule)
+        {
+            if (Rule.Value.Contains(','))
+            {
+                var values = Rule.Value.Split(',').ToList();
+                return new TermsQuery { Field = Rule.Field, Terms = values };
+            }
+            else
+            {
+                return new TermQuery
+                {
+                    Field = Rule.Field,
+                    Value = Rule.Value
+                };
+            }
+        }
+
+        private QueryContainer GetQueryForText(Rule Rule)
+        {
+            // Operators not listed fall into default. There, a value wrapped in double quotes
+            // becomes a phrase search, and anything else a multi-match. Then the whole thing is
+            // negated unless the operator is Is.
+            switch (Rule.Operator)
+            {
+                default:
+
+                    // A single `"` character satisfies both StartsWith and EndsWith, so it is also
+                    // routed to GetPhraseQuery.
+                    QueryContainer queryContainer1 = Rule.Value.StartsWith("\"") && Rule.Value.EndsWith("\"")
+
+                        ? GetPhraseQuery(Rule)
+                        : GetMultimatchQuery(Rule);
+
+                    if (Rule.IsNestedField) queryContainer1 = GetNestedQuery(Rule, queryContainer1);
+
+                    return Rule.Operator == Common.Operator.Is ? queryContainer1 : !queryContainer1;
+                case Common.Operator.Includes:
+                case Common.Operator.DoesNotInclude:
+
+                    QueryContainer queryContainer2 = new MultiMatchQuery
+                    {
+                        Fields = Rule.Field + ".edge_ngrammed",
+                        Query = Rule.Value,
+                        Type = TextQueryType.Phrase,
+                        Slop = 0
+                    };
+
+                    Rule.FieldToHighlight = Rule.Field + ".edge_ngrammed";
+
+                    if (Rule.IsNestedField)
+                        queryContainer2 = GetNestedQuery(Rule, queryContainer2);
+
+                    return Rule.Operator == Common.Operator.Includes ? queryContainer2 : !queryContainer2;
+
+                case Common.Operator.BeginsWith:
+
+                    // BeginsWith has no negated form and always returns the positive prefix match.
+                    QueryContainer queryContainer3 = new MatchPhrasePrefixQuery
+                    {
+                        Field = Rule.Field + ".not_analyzed",
+                        Query = Rule.Value
+                    };
+
+                    Rule.FieldToHighlight = Rule.Field + ".not_analyzed";
+
+                    if (Rule.IsNestedField)
+                        queryContainer3 = GetNestedQuery(Rule, queryContainer3);
+
+                    return queryContainer3;
+
+                case Common.Operator.EndsWith:
+
+                    // GetWildcardQuery may already have wrapped the query as nested through its
+                    // own branches, so this can add a second nested layer.
+                    QueryContainer queryContainer4 = GetWildcardQuery(Rule);
+
+                    if (Rule.IsNestedField)
+                        queryContainer4 = GetNestedQuery(Rule, queryContainer4);
+
+                    return queryContainer4;
+
+                case Common.Operator.Exists:
+                case Common.Operator.DoesNotExist:
+
+                    // "Missing" means either an empty value in not_analyzed or no field at all.
+                    // The two are joined as should clauses.
+                    List<QueryContainer> list = new List<QueryContainer>();
+
+                    QueryContainer queryContainer5 = new MatchQuery
+                    {
+                        Field = Rule.Field + ".not_analyzed",
+                        Query = "",
+                        IsVerbatim = true
+                    };
+
+                    Rule.FieldToHighlight = Rule.Field + ".not_analyzed";
+
+                    list.Add(queryContainer5);
+
+                    QueryContainer queryContainer6 = !new ExistsQuery { Field = Rule.Field, IsVerbatim = true };
+
+                    list.Add(queryContainer6);
+
+                    QueryContainer queryContainer7 = new BoolQuery { Should = list };
+
+                    // Value must parse as "true" or "false", in any letter case, or a
+                    // FormatException is thrown. Exists with false behaves the same as
+                    // DoesNotExist with true.
+                    bool parseBoolean = bool.Parse(Rule.Value);
+
+                    if (Rule.Operator == Common.Operator.Exists)
+                    {
+                        return parseBoolean ? queryContainer7 : !queryContainer7;
+                    }
+
+                    return parseBoolean ? !queryContainer7 : queryContainer7;
+            }
+        }
+
+        private QueryContainer GetQueryForDateRange(Rule Rule)
+        {
+            // This token is swapped for today's local date as yyyy-MM-dd. The Rule is changed in
+            // place, so a later reuse of the same Rule sees the literal date instead of the token.
+            var isFromCtDate = Rule.Value == "__#CURRENT_DATE__";
+            if (isFromCtDate)
+                Rule.Value = DateTime.Now.ToString("yyyy-MM-dd");
+            var isToCtDate = Rule.ValueTo == "__#CURRENT_DATE__";
+            if (isToCtDate)
+                Rule.ValueTo = DateTime.Now.ToString("yyyy-MM-dd");
+            QueryContainer queryContainer1;
+
+            switch (Rule.Operator)
+            {
+
+                case Operator.GreaterThan:
+                    queryContainer1 = new DateRangeQuery
+                    {
+                        Field = Rule.Field,
+                        GreaterThan = DateMath.FromString(Rule.Value)
+                    };
+                    break;
+                case Operator.GreaterThanOrEqualTo:
+                    queryContainer1 = new DateRangeQuery
+                    {
+                        Field = Rule.Field,
+                        GreaterThanOrEqualTo = DateMath.FromString(Rule.Value)
+
+                    };
+                    break;
+                case Operator.LessThan:
+                    queryContainer1 = new DateRangeQuery
+                    {
+                        Field = Rule.Field,
+                        LessThan = DateMath.FromString(Rule.Value)
+                    };
+                    break;
+                case Operator.LessThanOrEqualTo:
+                    queryContainer1 = new DateRangeQuery
+                    {
+                        Field = Rule.Field,
+                        LessThanOrEqualTo = DateMath.FromString(Rule.Value)
+                    };
+                    break;
+                case Operator.Between:
+                    QueryContainer queryContainer2 = new DateRangeQuery
+                    {
+                        Field = Rule.Field,
+                        GreaterThanOrEqualTo = DateMath.FromString(Rule.Value)
+                    };
+                    QueryContainer queryContainer3 = new DateRangeQuery
+                    {
+                        Field = Rule.Field,
+                        LessThanOrEqualTo = DateMath.FromString(Rule.ValueTo)
+                    };
+                    queryContainer1 = queryContainer2 && queryContainer3;
+                    break;
+                // NotBetween excludes both endpoints from the outside range. For example,
+                // 2020-01-01 to 2020-01-31 matches dates before the first or after the
+                // thirty-first.
+                case Operator.NotBetween:
+                    QueryContainer queryContainer4 = new DateRangeQuery
+                    {
+                        Field = Rule.Field,
+                        LessThan = DateMath.FromString(Rule.Value)
+                    };
+                    QueryContainer queryContainer5 = new DateRangeQuery
+                    {
+                        Field = Rule.Field,
+                        GreaterThan = DateMath.FromString(Rule.ValueTo)
+                    };
+                    queryContainer1 = queryContainer4 || queryContainer5;
+                    break;
+                // Any other operator, Is included, is an exact date match through an inclusive
+                // range from Value to Value. All operators except Is negate it.
+                default:
+                    QueryContainer queryContainer6 = new DateRangeQuery
+                    {
+                        Field = Rule.Field,
+                        GreaterThanOrEqualTo = DateMath.FromString(Rule.Value),
+                        LessThanOrEqualTo = DateMath.FromString(Rule.Value)
+                    };
+                    queryContainer1 = Rule.Operator == Common.Operator.Is ? queryContainer6 : !queryContainer6;
+                    break;
+            }
+            return queryContainer1;
+        }
+
+        private QueryContainer GetQueryForNumberRange(Rule Rule)
+        {
+            QueryContainer queryContainer1;
+
+            // long.Parse throws on empty text, non-numeric text or values outside the Int64 range.
+            switch (Rule.Operator)
+            {
+                case Operator.GreaterThan:
+                    QueryContainer queryContainer2 = new LongRangeQuery
+                    {
+                        Field = Rule.Field,
+                        GreaterThan = new long?(long.Parse(Rule.Value))
+                    };
+                    queryContainer1 = queryContainer2;
+                    break;
+                case Operator.GreaterThanOrEqualTo:
+                    QueryContainer queryContainer3 = new LongRangeQuery
+                    {
+                        Field = Rule.Field,
+                        GreaterThanOrEqualTo = new long?(long.Parse(Rule.Value))
+                    };
+                    queryContainer1 = queryContainer3;
+                    break;
+                case Operator.LessThan:
+                    QueryContainer queryContainer4 = new LongRangeQuery
+                    {
+                        Field = Rule.Field,
+                        LessThan = new long?(long.Parse(Rule.Value))
+                    };
+                    queryContainer1 = queryContainer4;
+                    break;
+                case Operator.LessThanOrEqualTo:
+                    QueryContainer queryContainer5 = new LongRangeQuery
+                    {
+                        Field = Rule.Field,
+                        LessThanOrEqualTo = new long?(long.Parse(Rule.Value))
+                    };
+                    queryContainer1 = queryContainer5;
+                    break;
+                case Operator.Between:
+                    QueryContainer queryContainer6 = new LongRangeQuery
+                    {
+                        Field = Rule.Field,
+                        GreaterThanOrEqualTo = new long?(long.Parse(Rule.Value))
+                    };
+                    QueryContainer queryContainer7 = new LongRangeQuery
+                    {
+                        Field = Rule.Field,
+                        LessThanOrEqualTo = new long?(long.Parse(Rule.ValueTo))
+                    };
+                    queryContainer1 = queryContainer6 && queryContainer7;
+                    break;
+                // Unlike the date version, these bounds are inclusive. With 10 and 20, both 10 and
+                // 20 match NotBetween, and both also match Between.
+                case Operator.NotBetween:
+                    QueryContainer queryContainer8 = new LongRangeQuery
+                    {
+                        Field = Rule.Field,
+                        LessThanOrEqualTo = new long?(long.Parse(Rule.Value))
+                    };
+                    QueryContainer queryContainer9 = new LongRangeQuery
+                    {
+                        Field = Rule.Field,
+                        GreaterThanOrEqualTo = new long?(long.Parse(Rule.ValueTo))
+                    };
+                    queryContainer1 = queryContainer8 || queryContainer9;
+                    break;
+                default:
+                    QueryContainer queryContainer10 = new TermQuery
+                    {
+                        Field = Rule.Field,
+                        Value = long.Parse(Rule.Value)
+                    };
+                    QueryContainer queryContainer11 = queryContainer10;
+                    queryContainer1 = Rule.Operator != Operator.Is ? !queryContainer11 : queryContainer11;
+                    break;
+            }
+            return queryContainer1;
+        }
+
+        /// <summary>
+        /// Value must be "true" or "false". Any operator other than Is negates the term.
+        /// </summary>
+        private QueryContainer GetQueryForBoolean(Rule Rule)
+        {
+            QueryContainer queryContainer = new TermQuery
+            {
+                Field = Rule.Field,
+                Value = bool.Parse(Rule.Value)
+            };
+            return Rule.Operator == PrinoVex.Forensic.Common.Operator.Is ? queryContainer : !queryContainer;
+        }
+
+    }
+
+
+}

@@ -1,0 +1,14 @@
+using Nest;
+using PrinoVex.Forensic.Common.Logger;
+using PrinoVex.Forensic.IndexerItems;
+
+namespace PrinoVex.Forensic.Indexer.Repositories
+{
+    /// <summary>
+    /// Document repository for calendar items
+    /// </summary>
+    public partial class CalendarRepository : DocumentRepository<CalendarItem>, ICalendarRepository
+    {
+        
+    }
+}

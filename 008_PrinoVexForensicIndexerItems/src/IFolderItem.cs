@@ -1,0 +1,14 @@
+namespace PrinoVex.Forensic.IndexerItems
+{
+    /// <summary>
+    /// Members are read-only here; implementers decide how values are set.
+    /// </summary>
+    public interface IFolderItem: SelreNiaItem
+    {
+        string Name { get;  }
+        string FolderPath { get;  }
+        string ParentFolderID { get;  }
+        FolderType FolderType { get;  }
+        
+    }
+}

@@ -1,0 +1,19 @@
+using PrinoVex.Forensic.MailXaminerServerProxy.Proxy.ClientService;
+using System.Net.Http;
+
+namespace PrinoVex.Forensic.MailXaminerServerProxy.Proxy
+{
+    public class ClientServiceProxy : IClientServiceProxy
+    {
+        public string AuthToken { get; private set; }
+        public IInvokePluginApi InvokePluginApi { get; private set; }
+
+        public ClientServiceProxy(string BaseUrl, string AuthToken, HttpClient HttpClient)
+        {
+            this.AuthToken = AuthToken;
+            // The plugin client gets an empty token, so its requests carry no Authorization
+            // header; the token is only kept on AuthToken.
+            InvokePluginApi = new InvokePluginApi(BaseUrl ?? string.Empty, string.Empty, HttpClient);
+        }
+    }
+}

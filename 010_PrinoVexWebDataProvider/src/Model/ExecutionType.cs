@@ -1,0 +1,17 @@
+using System;
+
+namespace PrinoVex.Web.DataProvider.Model
+{
+    /// <summary>
+    /// Every member includes the Full bit: Full=1, Delta=3, ReRunFailed=5, RunAllJobs=7, so
+    /// HasFlag(Full) is true for all of them.
+    /// </summary>
+    [Flags]
+    public enum ExecutionType
+    {
+        Full = 1 << 0,
+        Delta = ( 1 << 0 )+ (1 << 1),
+        ReRunFailed = ( 1 << 0 )+ (1 << 2),
+        RunAllJobs = ( 1 << 0 )+ (1 << 1) + (1 << 2)
+    }
+}

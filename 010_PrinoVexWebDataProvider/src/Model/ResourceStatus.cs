@@ -1,0 +1,46 @@
+using System.Diagnostics.CodeAnalysis;
+using PrinoVex.Web.Common;
+using PrinoVex.Web.DataProvider.Model.Resource;
+
+namespace PrinoVex.Web.DataProvider.Model
+{
+    /// <summary>
+    /// The implicit values follow declaration order from 0, so inserting a member shifts every
+    /// later value.
+    /// </summary>
+    public enum ResourceStatus
+    {
+        [EnumString("N/A")]
+        None,
+
+        [EnumString("Disabled")]
+        Disabled,
+
+        [EnumString("Already Exist")]
+        AlreadyExsist,
+
+        [EnumString("Creation Successful")]
+        CreationSucessful,
+
+        [EnumString("Creation Failed")]
+        CreationFailed,
+
+        [EnumString("In Migration Mode")]
+        InMigrationMode,
+
+        [EnumString("Migration Mode Completed")]
+        MigrationCompleted
+    }
+
+    /// <summary>
+    /// None (0) is the default before any validation has run.
+    /// </summary>
+    public enum ResourceValidationStatus
+    {
+        None,
+
+        Successfull,
+
+        Failed
+    }
+}

@@ -1,0 +1,396 @@
+namespace PrinoVex.Web.MicrosoftExchange
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Runtime.CompilerServices;
+    using System.Text;
+    using System.DirectoryServices;
+    using PrinoVex.Web.Microsoft;
+    using PrinoVex.Web.Common;
+    using log4net;
+
+
+
+    /// <summary>
+    /// Lets directory calls be passed as deferred work to ExchangeHelper.InvokeApiCall, which
+    /// receives the provider alongside.
+    /// </summary>
+    public delegate TResult InvokeApi<TResult>();
+    /// <summary>
+    /// Provider to handle all user's related request 
+    /// and this provider is subject to Microsoft Exchange
+    /// </summary>
+    public class UserProvider : ExchangeBaseProvider<UserItem>, IUserProvider<UserItem>
+    {
+        #region Methods
+
+        /// <summary>
+        /// Read user account from the Exchange server's Active Directory
+        /// </summary>
+        /// <param name="ProviderSelect">ProviderSelect</param>
+        /// <returns>UserItem</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override UserItem Read(ProviderSelect ProviderSelect)
+        {
+            DirectoryEntry Site = new DirectoryEntry();
+            string email = null;
+            try
+            {
+                Site.Username = this.Authenticator.AuthenticationConfig.AdminEmailID;
+                Site.Password = this.Authenticator.AuthenticationConfig.Password;
+                Site.Path = ExchangeConstant.Protocol
+                                + this.Authenticator.AuthenticationConfig.ExchangeServer.ActiveDirectoryIP;
+                // The address is matched against proxyaddresses with an upper-case SMTP: prefix,
+                // which marks the primary address. ItemID is escaped first so that '*', '(' or ')'
+                // in it cannot widen or reshape the filter.
+                DirectorySearcher directorySearcher = new DirectorySearcher(Site, "(&(objectClass=user)(proxyaddresses=SMTP:" + EscapeLdapFilterValue(ProviderSelect.ItemID) + "))");
+                InvokeApi<DirectoryEntry> invokeApi = () =>
+                {
+                    // FindOne returns null when nothing matches. GetDirectoryEntry then throws,
+                    // and the catch below reports that as a ProviderException rather than an empty
+                    // result.
+                    return directorySearcher.FindOne().GetDirectoryEntry();
+                };
+                var ADsPath = ExchangeHelper.InvokeApiCall(invokeApi, this);
+                foreach (string email1 in ADsPath.Properties[ExchangeConstant.EmailAddress])
+                {
+                    // The check is case-sensitive, so lower-case smtp: secondary addresses are
+                    // skipped and the first upper-case entry wins. If there is none, email stays
+                    // null and the UserItem is built with a null address.
+                    if (email1.ToString().Contains("SMTP:"))
+                    {
+                        // Replace strips every "SMTP:" in the value, not only the prefix.
+                        email = email1.ToString().Replace("SMTP:", string.Empty);
+                        break;
+                    }
+                }
+                return new UserItem(email, ADsPath);
+            }
+            catch (Exception exception)
+            {
+                // Any failure, including a missing user, is surfaced as InternalError with the
+                // original exception attached.
+                throw new ProviderException("Error reading user", new Error(ErrorCode.InternalError, exception));
+            }
+        }
+
+        /// <summary>
+        /// Escapes the characters that have a meaning in an LDAP search filter
+        /// </summary>
+        /// <param name="value">Value to put into the filter</param>
+        /// <returns>Escaped value</returns>
+        private static string EscapeLdapFilterValue(string value)
+        {
+            // Null or empty input is returned unchanged.
+            if (string.IsNullOrEmpty(value))
+            {
+                return value;
+            }
+            StringBuilder builder = new StringBuilder(value.Length);
+            foreach (char character in value)
+            {
+                switch (character)
+                {
+                    // Each character is mapped on its own, so an inserted backslash is never
+                    // escaped twice. For example, "a*b(" becomes "a\2ab\28".
+                    case '\\':
+                        builder.Append("\\5c");
+                        break;
+                    case '*':
+                        builder.Append("\\2a");
+                        break;
+                    case '(':
+                        builder.Append("\\28");
+                        break;
+                    case ')':
+                        builder.Append("\\29");
+                        break;
+                    case '\0':
+                        builder.Append("\\00");
+                        break;
+                    // All other characters, including non-ASCII ones, pass through as they are.
+                    default:
+                        builder.Append(character);
+                        break;
+                }
+            }
+            return builder.ToString();
+        }
+
+        /// <summary>
+        /// Read the user's Meta Data
+        /// </summary>
+        /// <param name="UserItem">UserItem</param>
+        /// <returns>UserMetaData</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public UserMetaData GetUserMetaData(UserItem UserItem)
+        {
+            UserMetaData UserMetaData = null;
+            try
+            {
+                // The configuration is switched to this user and authentication runs before any
+                // metadata is built. If authentication fails, the exception is wrapped below and
+                // no metadata is returned.
+                this.Authenticator
+                    .Initialize(this.Authenticator.AuthenticationConfig
+                                            .SetUserID(UserItem.UserEmailID))
+                    .Authenticate();
+                UserMetaData = new UserMetaData(UserItem.UserEmailID);
+                UserAppMetaData UserAppMetaData = new UserAppMetaData(UserItem.UserEmailID);
+                // After authentication succeeds, existence and the mail, calendar and contact
+                // flags are set to true without any further per-service check.
+                UserMetaData.SetIsUserExist(true);
+                UserMetaData.SetUserAppMetaData(UserAppMetaData);
+                // Each AppMetaData is created before its Enabled flag is set, so none of the three
+                // is left null.
+                UserMetaData.UserAppMetaData.Email = new AppMetaData();
+                UserMetaData.UserAppMetaData.Email.Enabled = true;
+                UserMetaData.UserAppMetaData.Calendar = new AppMetaData();
+                UserMetaData.UserAppMetaData.Calendar.Enabled = true;
+                UserMetaData.UserAppMetaData.Contact = new AppMetaData();
+                UserMetaData.UserAppMetaData.Contact.Enabled = true;
+            }
+            catch (Exception exception)
+            {
+                throw new ProviderException("Error in GetUserMetaData ", new Error(ErrorCode.InternalError, exception));
+            }
+            return UserMetaData;
+        }
+
+        /// <summary>
+        /// Identity user neing a admin or not
+        /// </summary>
+        /// <param name="UserItem">UserItem</param>
+        /// <returns>true = admin ; false = not admin</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool IsAdminUser(UserItem UserItem)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        /// <summary>
+        /// Read user's iterator 
+        /// </summary>
+        /// <param name="ProviderQuery">Items Filter and skipping specification</param>
+        /// <returns>Iterator Collection to use items</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override IPageIterator<UserItem> Read(ProviderQuery ProviderQuery)
+        {
+            // Initialize must run before the iterator is handed out, because GetPageData uses the
+            // searcher it creates.
+            UserIterator userIterator = new UserIterator(this);
+            userIterator.Initialize(ProviderQuery);
+            return userIterator;
+        }
+
+        /// <summary>
+        /// Read folder not implemented yet
+        /// </summary>
+        /// <param name="ProviderSelect">ProviderSelect</param>
+        /// <returns>FolderItem</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override FolderItem ReadFolder(ProviderSelect ProviderSelect)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        /// <summary>
+        /// Read folder poage data not implemented yet
+        /// </summary>
+        /// <param name="ProviderQuery">Items Filter and skipping specification</param>
+        /// <returns>Iterator Collection to use items</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override IPageIterator<FolderItem> ReadFolder(ProviderQuery ProviderQuery)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        /// <summary>
+        /// Write User Item not implemented yet
+        /// </summary>
+        /// <param name="Item">Item to Create/Update</param>
+        /// <returns>Created/Updated User Item</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override UserItem Write(UserItem Item)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        /// <summary>
+        /// Write User Items not implemented yet
+        /// </summary>
+        /// <param name="Items">Items to Create/Update</param>
+        /// <returns>Dictionary of Created/Updated User Item withe their ids </returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override System.Collections.Generic.Dictionary<string, UserItem> Write(System.Collections.Generic.List<UserItem> Items)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        /// <summary>
+        /// Write Folder Item not implemented yet
+        /// </summary>
+        /// <param name="Item">Item to Create/Update</param>
+        /// <returns>Created/Updated Folder Item</returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override FolderItem WriteFolder(FolderItem Item)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        #endregion Methods
+
+        /// <summary>
+        /// Used to iterates through each page data of users
+        /// </summary>
+        public class UserIterator : BasePageIterator<UserItem>
+        {
+            #region Data
+
+            private readonly UserProvider Context;
+            private DirectorySearcher UserDirectorySearcherObj;
+
+            #endregion Data
+
+            #region Initialization
+
+            /// <summary>
+            /// Initializes a new instance of the UserIterator class
+            /// </summary>
+            /// <param name="Context">User Provider instance</param>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public UserIterator(UserProvider Context)
+            {
+                this.Context = Context;
+                // The iterator takes the provider's user and authenticator at construction. Later
+                // changes to the provider's fields are not seen by it.
+                this.UserEmailID = this.Context.UserEmailID;
+                this.Authenticator = this.Context.Authenticator;
+            }
+
+            #endregion Initialization
+
+            #region Methods
+
+            /// <summary>
+            /// Gets the current data iterated by HasNextPage
+            /// </summary>
+            /// <returns>List of user items</returns>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public override List<UserItem> GetPageData()
+            {
+                // Paging is set on the searcher in Initialize, so enumerating FindAll pulls every
+                // server page in turn. One call returns all matching users, which is why
+                // HasNextPage always answers false. Each call runs the whole search again.
+                InvokeApi<SearchResultCollection> dr = () =>
+                {
+                    return this.UserDirectorySearcherObj.FindAll();
+                };
+                List<UserItem> UserItems = new List<UserItem>();
+                try
+                {
+                    foreach (var item in ExchangeHelper.InvokeApiCall(dr, Context))
+                    {
+                        var directoryEntry = ((SearchResult)item).GetDirectoryEntry();
+                        var mails = directoryEntry.Properties[ExchangeConstant.EmailAddress];
+                        for (int i = 0; i < mails.Count; i++)
+                        {
+                            // Only case-sensitive "SMTP:" values count. An entry with several such
+                            // values yields one UserItem per value, all sharing the same directory
+                            // entry.
+                            if (mails[i] != null && !string.IsNullOrEmpty(mails[i].ToString())
+                                                && mails[i].ToString().StartsWith("SMTP:"))
+                            {
+                                UserItem userItem = new UserItem(mails[i].ToString().Substring(mails[i].ToString().IndexOf(":") + 1,
+                                                                                              mails[i].ToString().Length -
+                                                                                              (mails[i].ToString().IndexOf(":") + 1)),
+                                                                                              directoryEntry);
+                                // Value is null when the attribute is absent, so the names are
+                                // then null rather than empty.
+                                userItem.FirstName = directoryEntry.Properties[ExchangeConstant.GivenName].Value?.ToString();
+                                userItem.LastName = directoryEntry.Properties[ExchangeConstant.LastName].Value?.ToString();
+                                UserItems.Add(userItem);
+                            }
+                        }
+                        // Clearing the local after each entry does not change the results, since
+                        // it is reassigned on the next pass.
+                        mails = null;
+                    }
+                    return UserItems;
+                }
+                catch (Exception exception)
+                {
+                    // An error part-way through the enumeration discards the users already
+                    // collected, and no partial list is returned.
+                    throw new ProviderException("Error getting user page data", new Error(ErrorCode.InternalError, exception));
+                }
+            }
+
+            /// <summary>
+            /// Flag to specify. current data contains more data or not
+            /// </summary>
+            /// <returns>true = has next data ; false = no next data</returns>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public override bool HasNextPage()
+            {
+                return false;
+            }
+
+            /// <summary>
+            /// Initialize the pagination iterator
+            /// </summary>
+            /// <param name="ProviderQuery">Max Items per page and skipping specification</param>
+            /// <returns>true = successfully inited ; false = failed initiation</returns>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public override bool Initialize(ProviderQuery ProviderQuery)
+            {
+                try
+                {
+                    DirectoryEntry PropertyValueCollection = new DirectoryEntry();
+                    PropertyValueCollection.Username = this.Authenticator.AuthenticationConfig.AdminEmailID;
+                    PropertyValueCollection.Password = this.Authenticator.AuthenticationConfig.Password;
+                    // IncludeSubDomain only chooses a different protocol prefix for the same
+                    // ActiveDirectoryIP.
+                    if (Authenticator.AuthenticationConfig.ExchangeServer.IncludeSubDomain)
+                    {
+                        PropertyValueCollection.Path = ExchangeConstant.ProtocolIncludeSubDomain
+                        + this.Authenticator.AuthenticationConfig.ExchangeServer.ActiveDirectoryIP;
+                    }
+                    else
+                    {
+                        PropertyValueCollection.Path = ExchangeConstant.Protocol
+                                                  + this.Authenticator.AuthenticationConfig.ExchangeServer.ActiveDirectoryIP;
+                    }
+                    // objectCategory=* requires the attribute to be present, in addition to
+                    // objectClass=user.
+                    this.UserDirectorySearcherObj = new DirectorySearcher("(&(objectCategory=*)(objectClass=user))");
+                    // The search root carries the admin credentials, so the search runs as the
+                    // admin account.
+                    this.UserDirectorySearcherObj.SearchRoot = PropertyValueCollection;
+                    this.UserDirectorySearcherObj.SearchScope = System.DirectoryServices.SearchScope.Subtree;
+                    // Referrals are not followed, so objects held in other naming contexts do not
+                    // appear in the results.
+                    this.UserDirectorySearcherObj.ReferralChasing = System.DirectoryServices.ReferralChasingOption.None;
+                    // Only these attributes are fetched in the search results. GetPageData,
+                    // however, reads them through GetDirectoryEntry, which binds to each object
+                    // separately.
+                    this.UserDirectorySearcherObj.PropertiesToLoad.Add(ExchangeConstant.GivenName);
+                    this.UserDirectorySearcherObj.PropertiesToLoad.Add(ExchangeConstant.SamAccountName);
+                    this.UserDirectorySearcherObj.PropertiesToLoad.Add(ExchangeConstant.LastName);
+                    this.UserDirectorySearcherObj.PropertiesToLoad.Add(ExchangeConstant.EmailAddress);
+                    // A PageSize of zero turns paging off, and the server's size limit then caps
+                    // the result count.
+                    this.UserDirectorySearcherObj.PageSize = ProviderQuery.PageSize;
+                    return true;
+                }
+                catch (Exception exception)
+                {
+                    throw new ProviderException("Error initialize user provider iterator", new Error(ErrorCode.InternalError, exception));
+                }
+            }
+
+            #endregion Methods
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using PrinoVex.Web.PST.DataProvider.Model;
+
+namespace PrinoVex.Web.PST.DataProvider.Repositories
+{
+    /// <summary>
+    /// Folder lookups matching the file repository's shape.
+    /// </summary>
+    public interface IFolderRepository : SelreNiaRepository<FilesystemFolder>
+    {
+        FilesystemFolder GetBySourceID(string SourceID);
+        FilesystemFolder GetByPath(string Path);
+    }
+}

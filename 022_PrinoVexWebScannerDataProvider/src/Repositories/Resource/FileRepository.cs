@@ -1,0 +1,41 @@
+using Microsoft.EntityFrameworkCore;
+using PrinoVex.Web.DataProvider.Contracts.Repositories;
+using PrinoVex.Web.DataProvider.Contracts.Query;
+using PrinoVex.Web.DataProvider.Contracts.Command.WithForeignKey;
+using PrinoVex.Web.Common.Utilities;
+using PrinoVex.Web.Common.Extensions;
+using PrinoVex.Web.DataProvider.Model;
+using File = PrinoVex.Web.ScannerDataProvider.Model.Resource.File;
+using PrinoVex.Web.Common;
+using PrinoVex.Web.Common.Dynamics;
+
+namespace PrinoVex.Web.ScannerDataProvider.Repositories.Resource
+{
+    public class FileRepository : ScannerResourceBaseRepository<File>, IFileRepository
+    {
+        public FileRepository(RepositoryContext Context) : base(Context)
+        {
+        }
+        /// <summary>
+        /// True only when the record exists and its status is exactly Ready; a missing ID gives
+        /// false.
+        /// </summary>
+        public bool IsCompeted(long ID)
+        {
+            return GetExists(File => (File.ID == ID) && (File.ScanStatus == ExecutionStatus.Ready));
+        }
+        public void MarkExecutionStatus(long ID, ExecutionStatus ExecutionStatus)
+        {
+            // Does nothing when no record matches the ID.
+            var File = GetByID(ID);
+            if (File != null)
+            {
+                // Queries are untracked, so the status change is persisted only by the explicit
+                // update that follows.
+                File.ScanStatus = ExecutionStatus;
+                Update(File);
+            }
+        }
+        
+    }
+}
