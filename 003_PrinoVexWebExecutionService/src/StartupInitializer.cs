@@ -8,6 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.IdentityModel.Tokens;
 using PrinoVex.Web.ExecutionService.Helpers;
+using PrinoVex.Web.ExecutionService.Services;
 
 namespace PrinoVex.Web.ExecutionService
 {
@@ -45,6 +46,7 @@ namespace PrinoVex.Web.ExecutionService
             services.Configure<AppSettings>(Configuration.GetSection(nameof(AppSettings)));
             services.AddCors();
             services.AddControllers().AddNewtonsoftJson();
+            services.AddScoped<ICSVService, CSVService>();
 
             var auth = ConfigurationUtility.Configuration.Auth;
             services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
