@@ -39,8 +39,6 @@ namespace Aspose.Email.Mapi
 
         public int Count => items.Count;
 
-        public MapiAttachment this[int index] => items[index];
-
         public void Add(string name, byte[] data)
         {
             items.Add(new MapiAttachment(name, data));

@@ -130,21 +130,7 @@ namespace Aspose.Email.Mapi
         [JsonProperty]
         private readonly Dictionary<long, MapiProperty> items = new Dictionary<long, MapiProperty>();
 
-        public MapiProperty this[long tag]
-        {
-            get { return items.TryGetValue(tag, out var p) ? p : null; }
-            set
-            {
-                if (value == null)
-                    items.Remove(tag);
-                else
-                    items[tag] = value;
-            }
-        }
-
-        public int Count => items.Count;
-
-        public bool ContainsKey(long tag) => items.ContainsKey(tag);
+        public MapiProperty this[long tag] => items.TryGetValue(tag, out var p) ? p : null;
 
         internal void Set(MapiProperty property) => items[property.Tag] = property;
 

@@ -31,13 +31,15 @@ namespace Aspose.Email.Mapi
             RecipientType = recipientType;
         }
 
-        public string EmailAddress { get; set; }
+        public string EmailAddress { get; }
 
-        public string DisplayName { get; set; }
+        public string DisplayName { get; }
 
-        public MapiRecipientType RecipientType { get; set; }
+        public MapiRecipientType RecipientType { get; }
 
-        public MapiRecipientTrackStatus RecipientTrackStatus { get; set; }
+        /// <summary>The attendee's answer to a meeting request.</summary>
+        [JsonProperty]
+        public MapiRecipientTrackStatus RecipientTrackStatus { get; internal set; }
     }
 
     [JsonObject(MemberSerialization.OptIn)]
@@ -47,8 +49,6 @@ namespace Aspose.Email.Mapi
         private readonly List<MapiRecipient> items = new List<MapiRecipient>();
 
         public int Count => items.Count;
-
-        public MapiRecipient this[int index] => items[index];
 
         public MapiRecipient Add(string address, string displayName, MapiRecipientType recipientType)
         {

@@ -148,11 +148,6 @@ namespace Aspose.Email.Storage.Pst
             return JsonConvert.DeserializeObject<MapiMessage>(json, StoreJson.Settings);
         }
 
-        public MapiMessage ExtractMessage(MessageInfo messageInfo)
-        {
-            return ExtractMessage(messageInfo.EntryIdString);
-        }
-
         public void Dispose()
         {
         }
