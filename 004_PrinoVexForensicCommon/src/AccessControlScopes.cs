@@ -1,4 +1,3 @@
-using PrinoVex.Forensic.Common.Resources;
 using System;
 using System.Collections.Generic;
 

@@ -12,6 +12,7 @@ namespace PrinoVex.Forensic.Common
     public enum PSTExportMode
     {
         Normal,
-        Speedup
+        Speedup,
+        OUTLOOK
     }
 }

@@ -1,10 +1,7 @@
 namespace PrinoVex.Forensic.Common
 {
-    public class Error
+    public partial class Error
     {
-        public ErrorCode ErrorCode { get; set; }
-        public string ErrorMessage { get; set; }
-
         public string ErrorDetail { get; set; }
     }
 
@@ -47,6 +44,13 @@ namespace PrinoVex.Forensic.Common
         /// Other is 50000, which sits below IndexCreateFailed and SearchFailed. A member added
         /// after it with no value would get 50001 and clash with IndexCreateFailed.
         /// </summary>
-        Other = 50000
+        Other = 50000,
+        IndexNotFound = 50003,
+        IndexAlreadyDeletedError = 50004,
+        FailedToDeleteByQuery = 50005,
+        QueryExecutionError = 50006,
+        ElasticSearch_Pipeline_Create_Failed = 50007,
+        Indexer_Unable_to_Initialize = 50008,
+        Indexer_Inde_Name_Not_Valid = 50009
     }
 }

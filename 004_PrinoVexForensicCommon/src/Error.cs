@@ -4,7 +4,7 @@ using System;
 
 namespace PrinoVex.Forensic.Common
 {
-    public class Error
+    public partial class Error
     {
         public Exception ErrorException { get; set; }
         public ErrorCode ErrorCode { get; set; }

@@ -97,6 +97,10 @@ namespace PrinoVex.Forensic.Common
         turkish,
         /** @link https://lucene.apache.org/core/6_5_0/analyzers-common/org/apache/lucene/analysis/th/ThaiAnalyzer.html */
         thai,
+        /// <summary>
+        /// No language: only the common filters are applied.
+        /// </summary>
+        None,
     }
 
     /// <summary>
@@ -201,6 +205,8 @@ namespace PrinoVex.Forensic.Common
         [ScopeMetaData("mailxaminer.module.linkanalysis", ModuleScope = true)]
         MailXaminer_Module_LinkAnalysis,
 
+        ManageUsersAndRoles,
+
     }
 
     /// <summary>
@@ -213,6 +219,7 @@ namespace PrinoVex.Forensic.Common
         String,
         Date,
         Boolean,
-        Number
+        Number,
+        NoAnalysis
     }
 }

@@ -50,5 +50,29 @@ namespace PrinoVex.Forensic.Common
 
         [EnumString("Not Between")]
         NotBetween,
+
+        [EnumString("Like")]
+        Like,
+
+        [EnumString("Wildcard")]
+        WildCard,
+
+        [EnumString("Fuzzy")]
+        Fuzzy,
+
+        [EnumString("Is Not Null")]
+        IsNotNull,
+
+        [EnumString("Matches")]
+        MATCHES,
+
+        [EnumString("And")]
+        And,
+
+        [EnumString("Or")]
+        Or,
+
+        [EnumString("None")]
+        None,
     }
 }

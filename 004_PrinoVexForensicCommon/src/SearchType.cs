@@ -11,6 +11,11 @@ namespace PrinoVex.Forensic.Common
         Regx,
         Wildcard,
         Stem,
-        Terms
+        Terms,
+        Partial,
+        StartsWith,
+        ANY_TERM,
+        PROPERTY_TYPE,
+        ExtractedText
     }
 }

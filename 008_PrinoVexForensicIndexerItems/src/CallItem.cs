@@ -1,6 +1,5 @@
 using FileItems;
 using Nest;
-using PrinoVex.FileSystemItems;
 using System;
 using System.Runtime.CompilerServices;
 

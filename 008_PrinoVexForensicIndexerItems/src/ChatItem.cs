@@ -1,6 +1,5 @@
 using FileItems;
 using Nest;
-using PrinoVex.FileSystemItems;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
