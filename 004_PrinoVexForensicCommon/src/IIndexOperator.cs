@@ -98,9 +98,9 @@ namespace PrinoVex.Forensic.Common
         /** @link https://lucene.apache.org/core/6_5_0/analyzers-common/org/apache/lucene/analysis/th/ThaiAnalyzer.html */
         thai,
         /// <summary>
-        /// No language: only the common filters are applied.
+        /// No language: "_none_" is the empty stop-word list.
         /// </summary>
-        None,
+        none,
     }
 
     /// <summary>

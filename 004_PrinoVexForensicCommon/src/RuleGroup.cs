@@ -18,5 +18,17 @@ namespace PrinoVex.Forensic.Common
         public IList<RuleGroup> RuleGroups { get; set; }
 
         public Aggregation Aggregation { get; set; }
+
+        /// <summary>
+        /// This group followed by every group nested under it, depth first.
+        /// </summary>
+        public IEnumerable<RuleGroup> Flatten()
+        {
+            yield return this;
+            if (RuleGroups == null) yield break;
+            foreach (var child in RuleGroups)
+                foreach (var group in child.Flatten())
+                    yield return group;
+        }
     }
 }

@@ -84,7 +84,7 @@ namespace PrinoVex.Forensic.DataProvider
                 RuleGroup = new Common.RuleGroup()
                 {
                     ID = GetUniqueID(),
-                    Condition = Condition.OR,
+                    Condition = Condition.Or,
                     Rules = new List<Rule>(),
                     RuleGroups = new List<Common.RuleGroup>()
                 },

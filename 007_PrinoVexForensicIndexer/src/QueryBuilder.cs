@@ -83,13 +83,13 @@ namespace PrinoVex.Forensic.Indexer
                     subQuery = ProcessRule(Rule);
                     switch (RuleGroup.Condition)
                     {
-                        case Condition.AND:
+                        case Condition.And:
                             LC1.Add(subQuery);
                             break;
-                        case Condition.OR:
+                        case Condition.Or:
                             LC2.Add(subQuery);
                             break;
-                        case Condition.NOT:
+                        case Condition.Not:
                             LC3.Add(subQuery);
                             break;
                     }
@@ -108,13 +108,13 @@ namespace PrinoVex.Forensic.Indexer
                     subQuery1 = ProcessFilter(ChildRuleGroup);
                     switch (RuleGroup.Condition)
                     {
-                        case Condition.AND:
+                        case Condition.And:
                             LC1.Add(subQuery1);
                             break;
-                        case Condition.OR:
+                        case Condition.Or:
                             LC2.Add(subQuery1);
                             break;
-                        case Condition.NOT:
+                        case Condition.Not:
                             LC3.Add(subQuery1);
                             break;
                     }
@@ -151,24 +151,24 @@ namespace PrinoVex.Forensic.Indexer
         /// <returns>An elastic search query</returns>
         private QueryContainer ProcessRule(Rule Rule)
         {
-            // Phrase goes through GetFuzzyQuery, not GetPhraseQuery. GetPhraseQuery is reached
+            // Fuzzy goes through GetFuzzyQuery, not GetPhraseQuery. GetPhraseQuery is reached
             // only from GetQueryForText, when the value is wrapped in double quotes. Unhandled
             // search types return null.
             switch (Rule.SearchType)
             {
                 case SearchType.General:
                     return GetGeneralQuery(Rule);
-                case SearchType.Phrase:
+                case SearchType.Fuzzy:
                     return GetFuzzyQuery(Rule);
                 case SearchType.Proximity:
                     return GetProximityQuery(Rule);
                 case SearchType.Stem:
                     return GetStemQuery(Rule);
-                case SearchType.Regex:
+                case SearchType.Regx:
                     return GetRegxQuery(Rule);
                 case SearchType.Wildcard:
                     return GetWildcardQuery(Rule);
-                case SearchType.Term:
+                case SearchType.Terms:
                     return GetTermsQuery(Rule);
                 default:
                     return null;
@@ -186,13 +186,13 @@ namespace PrinoVex.Forensic.Indexer
             // unknown type yields null.
             switch (Rule.Type)
             {
-                case FieldDataType.Text:
+                case FieldDataType.String:
                     return GetQueryForText(Rule);
                 case FieldDataType.Date:
                     return GetQueryForDateRange(Rule);
                 case FieldDataType.Number:
                     return GetQueryForNumberRange(Rule);
-                case FieldDataType.Bool:
+                case FieldDataType.Boolean:
                     return GetQueryForBoolean(Rule);
                 default:
                     return null;
@@ -291,19 +291,19 @@ namespace PrinoVex.Forensic.Indexer
         /// <returns>An elastic search query</returns>
         private Nest.QueryContainer GetFuzzyQuery(PrinoVex.Forensic.Common.Rule Rule)
         {
-            // Operators ordered before Includes or after DoesNotInclude take the general branch.
-            // That branch is negated unless the operator is Is. Includes and DoesNotInclude, plus
+            // Operators ordered before Contains or after NotContains take the general branch.
+            // That branch is negated unless the operator is Equal. Contains and NotContains, plus
             // any enum value between them, go to the edge_ngrammed subfield. This relies on the
             // declared order of the Operator enum.
-            if (PrinoVex.Forensic.Common.Operator.Includes > Rule.Operator ||
-                 PrinoVex.Forensic.Common.Operator.DoesNotInclude < Rule.Operator)
+            if (PrinoVex.Forensic.Common.Operator.Contains > Rule.Operator ||
+                 PrinoVex.Forensic.Common.Operator.NotContains < Rule.Operator)
             {
                 MultiMatchQuery query = new Nest.MultiMatchQuery
                 {
                     Query = Rule.Value,
                     Fuzziness = Nest.Fuzziness.Auto
                 };
-                // The early return with nested defaults skips the Is/negation step below. With an
+                // The early return with nested defaults skips the Equal/negation step below. With an
                 // empty Field, a negating operator is therefore not applied in that case.
                 if (string.IsNullOrEmpty(Rule.Field))
                 {
@@ -334,9 +334,9 @@ namespace PrinoVex.Forensic.Indexer
                 if (Rule.IsNestedField)
                 {
                     var nestedQueryContainer = GetNestedQuery(Rule, query);
-                    return Rule.Operator == PrinoVex.Forensic.Common.Operator.Is ? nestedQueryContainer : !nestedQueryContainer;
+                    return Rule.Operator == PrinoVex.Forensic.Common.Operator.Equal ? nestedQueryContainer : !nestedQueryContainer;
                 }
-                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Is ? query : !query;
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Equal ? query : !query;
             }
             else
             {
@@ -353,7 +353,7 @@ namespace PrinoVex.Forensic.Indexer
                 Rule.FieldToHighlight = Rule.Field + ".edge_ngrammed";
                 if (Rule.IsNestedField)
                     wildcardquery = GetNestedQuery(Rule, wildcardquery);
-                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Includes ? wildcardquery : !wildcardquery;
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Contains ? wildcardquery : !wildcardquery;
             }
         }
 
@@ -366,11 +366,11 @@ namespace PrinoVex.Forensic.Indexer
         {
             // This uses the same enum-order split as GetFuzzyQuery. Slop is the number of
             // positions the phrase terms may move apart. Slop 0 means an exact phrase.
-            if (PrinoVex.Forensic.Common.Operator.Includes > Rule.Operator ||
-                 PrinoVex.Forensic.Common.Operator.DoesNotInclude < Rule.Operator)
+            if (PrinoVex.Forensic.Common.Operator.Contains > Rule.Operator ||
+                 PrinoVex.Forensic.Common.Operator.NotContains < Rule.Operator)
             {
                 // The default-field path returns without applying negation or IsNestedField. Only
-                // the explicit-field path below honours Is against other operators.
+                // the explicit-field path below honours Equal against other operators.
                 if (string.IsNullOrEmpty(Rule.Field))
                 {
                     MultiMatchQuery query = new MultiMatchQuery
@@ -412,13 +412,13 @@ namespace PrinoVex.Forensic.Indexer
                         Query = Rule.Value,
                         Slop = Rule.Slop
                     };
-                    return Rule.Operator == Common.Operator.Is ? query : !query;
+                    return Rule.Operator == Common.Operator.Equal ? query : !query;
                 }
             }
             else
             {
-                // Includes and DoesNotInclude use the phrase on the edge_ngrammed subfield. The
-                // nested wrap happens before negation, so DoesNotInclude excludes parents that
+                // Contains and NotContains use the phrase on the edge_ngrammed subfield. The
+                // nested wrap happens before negation, so NotContains excludes parents that
                 // have any matching sub-record.
                 QueryContainer phraseQuery = new MatchPhraseQuery
                 {
@@ -429,7 +429,7 @@ namespace PrinoVex.Forensic.Indexer
                 Rule.FieldToHighlight = Rule.Field + ".edge_ngrammed";
                 if (Rule.IsNestedField)
                     phraseQuery = GetNestedQuery(Rule, phraseQuery);
-                return Rule.Operator == Operator.Includes ? phraseQuery : !phraseQuery;
+                return Rule.Operator == Operator.Contains ? phraseQuery : !phraseQuery;
             }
         }
 
@@ -442,7 +442,7 @@ namespace PrinoVex.Forensic.Indexer
         {
             // With an explicit Field, the ".stemmed" subfield is searched. Default fields are used
             // exactly as configured, without the suffix.
-            if (PrinoVex.Forensic.Common.Operator.Includes > Rule.Operator || PrinoVex.Forensic.Common.Operator.DoesNotInclude < Rule.Operator)
+            if (PrinoVex.Forensic.Common.Operator.Contains > Rule.Operator || PrinoVex.Forensic.Common.Operator.NotContains < Rule.Operator)
             {
                 MultiMatchQuery query = new Nest.MultiMatchQuery { Query = Rule.Value };
                 if (string.IsNullOrEmpty(Rule.Field))
@@ -469,7 +469,7 @@ namespace PrinoVex.Forensic.Indexer
                 QueryContainer stemquery = query;
                 if (Rule.IsNestedField)
                     stemquery = GetNestedQuery(Rule, stemquery);
-                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Is ? stemquery : !stemquery;
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Equal ? stemquery : !stemquery;
             }
             else
             {
@@ -484,7 +484,7 @@ namespace PrinoVex.Forensic.Indexer
                 Rule.FieldToHighlight = Rule.Field + ".stemmed";
                 if (Rule.IsNestedField)
                     stemquery = GetNestedQuery(Rule, stemquery);
-                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Includes ? stemquery : !stemquery;
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Contains ? stemquery : !stemquery;
             }
         }
 
@@ -498,7 +498,7 @@ namespace PrinoVex.Forensic.Indexer
             // A regex over default fields is an OR across each default field plus each nested
             // default field. With an empty field list and no nested fields, the should list is
             // empty.
-            if (Operator.Includes > Rule.Operator || Operator.DoesNotInclude < Rule.Operator)
+            if (Operator.Contains > Rule.Operator || Operator.NotContains < Rule.Operator)
             {
                 if (!string.IsNullOrEmpty(Rule.Field))
                 {
@@ -506,7 +506,7 @@ namespace PrinoVex.Forensic.Indexer
 
                     if (Rule.IsNestedField)
                         regxquery = GetNestedQuery(Rule, regxquery);
-                    return Rule.Operator == Operator.Is ? regxquery : !regxquery;
+                    return Rule.Operator == Operator.Equal ? regxquery : !regxquery;
                 }
                 else
                 {
@@ -544,7 +544,7 @@ namespace PrinoVex.Forensic.Indexer
                 Rule.FieldToHighlight = Rule.Field + ".edge_ngrammed";
                 if (Rule.IsNestedField)
                     regxquery = GetNestedQuery(Rule, regxquery);
-                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Includes ? regxquery : !regxquery;
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Contains ? regxquery : !regxquery;
             }
         }
 
@@ -555,9 +555,9 @@ namespace PrinoVex.Forensic.Indexer
         /// <returns>Elastic Search Query</returns>
         private QueryContainer GetWildcardQuery(Rule Rule)
         {
-            if (PrinoVex.Forensic.Common.Operator.Includes > Rule.Operator || PrinoVex.Forensic.Common.Operator.DoesNotInclude < Rule.Operator)
+            if (PrinoVex.Forensic.Common.Operator.Contains > Rule.Operator || PrinoVex.Forensic.Common.Operator.NotContains < Rule.Operator)
             {
-                // Any non-Includes operator except EndsWith falls into the default-field or
+                // Any non-Contains operator except EndsWith falls into the default-field or
                 // explicit-field wildcard. EndsWith drops out to the suffix match below.
                 if (PrinoVex.Forensic.Common.Operator.EndsWith != Rule.Operator)
                 {
@@ -627,7 +627,7 @@ namespace PrinoVex.Forensic.Indexer
                 Rule.FieldToHighlight = Rule.Field + ".edge_ngrammed";
                 if (Rule.IsNestedField)
                     wildcardquery = GetNestedQuery(Rule, wildcardquery);
-                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Includes ? wildcardquery : !wildcardquery;
+                return Rule.Operator == PrinoVex.Forensic.Common.Operator.Contains ? wildcardquery : !wildcardquery;
             }
         }
 
@@ -711,7 +711,7 @@ namespace PrinoVex.Forensic.Indexer
         {
             // Operators not listed fall into default. There, a value wrapped in double quotes
             // becomes a phrase search, and anything else a multi-match. Then the whole thing is
-            // negated unless the operator is Is.
+            // negated unless the operator is Equal.
             switch (Rule.Operator)
             {
                 default:
@@ -725,9 +725,9 @@ namespace PrinoVex.Forensic.Indexer
 
                     if (Rule.IsNestedField) queryContainer1 = GetNestedQuery(Rule, queryContainer1);
 
-                    return Rule.Operator == Common.Operator.Is ? queryContainer1 : !queryContainer1;
-                case Common.Operator.Includes:
-                case Common.Operator.DoesNotInclude:
+                    return Rule.Operator == Common.Operator.Equal ? queryContainer1 : !queryContainer1;
+                case Common.Operator.Contains:
+                case Common.Operator.NotContains:
 
                     QueryContainer queryContainer2 = new MultiMatchQuery
                     {
@@ -742,11 +742,11 @@ namespace PrinoVex.Forensic.Indexer
                     if (Rule.IsNestedField)
                         queryContainer2 = GetNestedQuery(Rule, queryContainer2);
 
-                    return Rule.Operator == Common.Operator.Includes ? queryContainer2 : !queryContainer2;
+                    return Rule.Operator == Common.Operator.Contains ? queryContainer2 : !queryContainer2;
 
-                case Common.Operator.BeginsWith:
+                case Common.Operator.StartsWith:
 
-                    // BeginsWith has no negated form and always returns the positive prefix match.
+                    // StartsWith has no negated form and always returns the positive prefix match.
                     QueryContainer queryContainer3 = new MatchPhrasePrefixQuery
                     {
                         Field = Rule.Field + ".not_analyzed",
@@ -771,8 +771,8 @@ namespace PrinoVex.Forensic.Indexer
 
                     return queryContainer4;
 
-                case Common.Operator.Exists:
-                case Common.Operator.DoesNotExist:
+                case Common.Operator.IsNotEmpty:
+                case Common.Operator.IsEmpty:
 
                     // "Missing" means either an empty value in not_analyzed or no field at all.
                     // The two are joined as should clauses.
@@ -796,11 +796,11 @@ namespace PrinoVex.Forensic.Indexer
                     QueryContainer queryContainer7 = new BoolQuery { Should = list };
 
                     // Value must parse as "true" or "false", in any letter case, or a
-                    // FormatException is thrown. Exists with false behaves the same as
-                    // DoesNotExist with true.
+                    // FormatException is thrown. IsNotEmpty with false behaves the same as
+                    // IsEmpty with true.
                     bool parseBoolean = bool.Parse(Rule.Value);
 
-                    if (Rule.Operator == Common.Operator.Exists)
+                    if (Rule.Operator == Common.Operator.IsNotEmpty)
                     {
                         return parseBoolean ? queryContainer7 : !queryContainer7;
                     }
@@ -831,7 +831,7 @@ namespace PrinoVex.Forensic.Indexer
                         GreaterThan = DateMath.FromString(Rule.Value)
                     };
                     break;
-                case Operator.GreaterThanOrEqualTo:
+                case Operator.GreaterThanEqual:
                     queryContainer1 = new DateRangeQuery
                     {
                         Field = Rule.Field,
@@ -846,7 +846,7 @@ namespace PrinoVex.Forensic.Indexer
                         LessThan = DateMath.FromString(Rule.Value)
                     };
                     break;
-                case Operator.LessThanOrEqualTo:
+                case Operator.LessThanEqual:
                     queryContainer1 = new DateRangeQuery
                     {
                         Field = Rule.Field,
@@ -882,8 +882,8 @@ namespace PrinoVex.Forensic.Indexer
                     };
                     queryContainer1 = queryContainer4 || queryContainer5;
                     break;
-                // Any other operator, Is included, is an exact date match through an inclusive
-                // range from Value to Value. All operators except Is negate it.
+                // Any other operator, Equal included, is an exact date match through an inclusive
+                // range from Value to Value. All operators except Equal negate it.
                 default:
                     QueryContainer queryContainer6 = new DateRangeQuery
                     {
@@ -891,7 +891,7 @@ namespace PrinoVex.Forensic.Indexer
                         GreaterThanOrEqualTo = DateMath.FromString(Rule.Value),
                         LessThanOrEqualTo = DateMath.FromString(Rule.Value)
                     };
-                    queryContainer1 = Rule.Operator == Common.Operator.Is ? queryContainer6 : !queryContainer6;
+                    queryContainer1 = Rule.Operator == Common.Operator.Equal ? queryContainer6 : !queryContainer6;
                     break;
             }
             return queryContainer1;
@@ -912,7 +912,7 @@ namespace PrinoVex.Forensic.Indexer
                     };
                     queryContainer1 = queryContainer2;
                     break;
-                case Operator.GreaterThanOrEqualTo:
+                case Operator.GreaterThanEqual:
                     QueryContainer queryContainer3 = new LongRangeQuery
                     {
                         Field = Rule.Field,
@@ -928,7 +928,7 @@ namespace PrinoVex.Forensic.Indexer
                     };
                     queryContainer1 = queryContainer4;
                     break;
-                case Operator.LessThanOrEqualTo:
+                case Operator.LessThanEqual:
                     QueryContainer queryContainer5 = new LongRangeQuery
                     {
                         Field = Rule.Field,
@@ -971,14 +971,14 @@ namespace PrinoVex.Forensic.Indexer
                         Value = long.Parse(Rule.Value)
                     };
                     QueryContainer queryContainer11 = queryContainer10;
-                    queryContainer1 = Rule.Operator != Operator.Is ? !queryContainer11 : queryContainer11;
+                    queryContainer1 = Rule.Operator != Operator.Equal ? !queryContainer11 : queryContainer11;
                     break;
             }
             return queryContainer1;
         }
 
         /// <summary>
-        /// Value must be "true" or "false". Any operator other than Is negates the term.
+        /// Value must be "true" or "false". Any operator other than Equal negates the term.
         /// </summary>
         private QueryContainer GetQueryForBoolean(Rule Rule)
         {
@@ -987,7 +987,7 @@ namespace PrinoVex.Forensic.Indexer
                 Field = Rule.Field,
                 Value = bool.Parse(Rule.Value)
             };
-            return Rule.Operator == PrinoVex.Forensic.Common.Operator.Is ? queryContainer : !queryContainer;
+            return Rule.Operator == PrinoVex.Forensic.Common.Operator.Equal ? queryContainer : !queryContainer;
         }
 
     }

@@ -59,7 +59,7 @@ namespace PrinoVex.Forensic.Indexer
                 Rule.Field = "[GlobalFields]";
             switch (Rule.Operator)
             {
-                case Operator.EqualTo:
+                case Operator.Equal:
                 case Operator.LessThan:
                 case Operator.LessThanEqual:
                 case Operator.GreaterThan:

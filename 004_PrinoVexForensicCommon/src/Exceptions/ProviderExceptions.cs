@@ -9,6 +9,11 @@ namespace PrinoVex.Forensic.Common.Exceptions
     public class IndexerException : Exception
     {
         public readonly Error Error;
+
+        public IndexerException(string Message, Error Error) : base(Message)
+        {
+            this.Error = Error;
+        }
     }
 
     /// <summary>
@@ -17,5 +22,10 @@ namespace PrinoVex.Forensic.Common.Exceptions
     public class ProviderException : Exception
     {
         public readonly Error Error;
+
+        public ProviderException(string Message, Error Error) : base(Message)
+        {
+            this.Error = Error;
+        }
     }
 }

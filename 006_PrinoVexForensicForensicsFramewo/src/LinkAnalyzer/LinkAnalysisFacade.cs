@@ -72,15 +72,15 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer
             // null, so callers must check the result before using it.
             switch (WorkloadType)
             {
-                case WorkloadType.MAIL:
+                case WorkloadType.Email:
                     return this.EmailLinkAnalyzer.GenerateEntityLinks(Participants, AppliedSearchCriteria);
-                case WorkloadType.CALENDAR:
+                case WorkloadType.Calendar:
                     return this.CalendarLinkAnalyzer.GenerateEntityLinks(Participants, AppliedSearchCriteria);
-                case WorkloadType.CHAT:
+                case WorkloadType.Chat:
                     return this.ChatLinkAnalyzer.GenerateEntityLinks(Participants, AppliedSearchCriteria);
-                case WorkloadType.CALL:
+                case WorkloadType.Call:
                     return this.CallLinkAnalyzer.GenerateEntityLinks(Participants, AppliedSearchCriteria);
-                case WorkloadType.SMS:
+                case WorkloadType.Sms:
                     return this.SmsLinkAnalyzer.GenerateEntityLinks(Participants, AppliedSearchCriteria);
                 default:
                     return null;

@@ -61,7 +61,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer
                     {
                         EffectiveRuleGroup = new RuleGroup()
                         {
-                            Condition = Condition.AND,
+                            Condition = Condition.And,
                             RuleGroups = new List<RuleGroup>
                         {
                             LinkRuleGroup,

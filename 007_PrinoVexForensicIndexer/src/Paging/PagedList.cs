@@ -51,7 +51,7 @@ namespace PrinoVex.Forensic.Indexer.Paging
             // An invalid or missing response is raised as a SearchError instead of giving an empty
             // page.
             if (eir is null || !eir.IsValid)
-                throw new IndexerException("Error Searching", new Common.Error(Common.ErrorCode.SearchError));
+                throw new IndexerException("Error Searching", new Common.Error(Common.ErrorCode.SearchFailed));
 
             var highlights = eir.HitsMetadata.Hits.Select(h => h.Highlight);
             if (highlights != null && highlights.Any())

@@ -12,7 +12,9 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
-using PrinoVex.Forensic.Common.Metadata;
+using CreateIndexRequest = PrinoVex.Forensic.Common.IndexerParams.CreateIndexRequest;
+using LanguageAnalyzer = PrinoVex.Forensic.Common.LanguageAnalyzer;
+using Error = PrinoVex.Forensic.Common.Error;
 // ReSharper disable All
 
 namespace PrinoVex.Forensic.Indexer.Repositories
@@ -76,104 +78,104 @@ namespace PrinoVex.Forensic.Indexer.Repositories
 
             switch (languageAnalyzer)
             {
-                case LanguageAnalyzer.Arabic:
+                case LanguageAnalyzer.arabic:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Armenian:
+                case LanguageAnalyzer.armenian:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Basque:
+                case LanguageAnalyzer.basque:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Bengali:
+                case LanguageAnalyzer.bengali:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Brazilian:
+                case LanguageAnalyzer.brazilian:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Bulgarian:
+                case LanguageAnalyzer.bulgarian:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Catalan:
+                case LanguageAnalyzer.catalan:
                     tokenFilter =
                         tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()))
                             .Elision("catalan_elision",
                                 x => x.Articles("d", "l", "m", "n", "s", "t").ArticlesCase(true));
                     break;
 
-                case LanguageAnalyzer.Cjk:
+                case LanguageAnalyzer.cjk:
                     // CJK text also drops English stop words, under a separately named filter so
                     // that it does not replace the "stopwords" filter.
-                    tokenFilter = tokenFilter.Stop("stopwords_english", x => x.StopWords(new StopWords($"_{LanguageAnalyzer.English}_")));
+                    tokenFilter = tokenFilter.Stop("stopwords_english", x => x.StopWords(new StopWords($"_{LanguageAnalyzer.english}_")));
                     break;
 
-                case LanguageAnalyzer.Czech:
+                case LanguageAnalyzer.czech:
 
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Danish:
+                case LanguageAnalyzer.danish:
 
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Dutch:
+                case LanguageAnalyzer.dutch:
 
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()))
                         .StemmerOverride("stemmer_override", x => x.Rules("fiets=>fiets", "bromfiets=>bromfiets", "ei=>eier", "kind=>kinder"));
                     break;
 
-                case LanguageAnalyzer.English:
+                case LanguageAnalyzer.english:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Finnish:
+                case LanguageAnalyzer.finnish:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.French:
+                case LanguageAnalyzer.french:
                     // French, German, Italian, Portuguese and Spanish use the "light_" stemmer
                     // variant instead of the plain language stemmer.
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language($"light_{languageAnalyzer}"))
                         .Elision("french_elision", x => x.Articles("l", "m", "t", "qu", "n", "s", "j", "d", "c", "jusqu", "quoiqu", "lorsqu", "puisqu").ArticlesCase(true));
                     break;
 
-                case LanguageAnalyzer.Galician:
+                case LanguageAnalyzer.galician:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.German:
+                case LanguageAnalyzer.german:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language($"light_{languageAnalyzer}"));
 
                     break;
 
-                case LanguageAnalyzer.Greek:
+                case LanguageAnalyzer.greek:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()))
                         .Lowercase("greek_lowercase", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Hindi:
+                case LanguageAnalyzer.hindi:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
 
                     break;
 
-                case LanguageAnalyzer.Hungarian:
+                case LanguageAnalyzer.hungarian:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
 
                     break;
 
-                case LanguageAnalyzer.Indonesian:
+                case LanguageAnalyzer.indonesian:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
 
                     break;
 
-                case LanguageAnalyzer.Irish:
+                case LanguageAnalyzer.irish:
                     tokenFilter =
                         tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()))
                             .Stop("irish_hyphenation", x => x.StopWords("h", "n", "t").IgnoreCase(true))
@@ -181,64 +183,64 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                             .Lowercase("irish_lowercase", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Italian:
+                case LanguageAnalyzer.italian:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language($"light_{languageAnalyzer}"))
                         .Elision("italian_elision", x=>x.Articles("c", "l", "all", "dall", "dell", "nell", "sull", "coll", "pell", "gl", "agl", "dagl", "degl", "negl", "sugl", "un", "m", "t", "s", "v", "d").ArticlesCase(true));
                     break;
 
-                case LanguageAnalyzer.Latvian:
+                case LanguageAnalyzer.latvian:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
 
                     break;
 
-                case LanguageAnalyzer.Lithuanian:
+                case LanguageAnalyzer.lithuanian:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
 
                     break;
 
-                case LanguageAnalyzer.Norwegian:
+                case LanguageAnalyzer.norwegian:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
                     break;
 
-                case LanguageAnalyzer.Persian:
+                case LanguageAnalyzer.persian:
                     break;
 
-                case LanguageAnalyzer.Portuguese:
+                case LanguageAnalyzer.portuguese:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language($"light_{languageAnalyzer}"));
                     break;
 
-                case LanguageAnalyzer.Romanian:
+                case LanguageAnalyzer.romanian:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
 
                     break;
 
-                case LanguageAnalyzer.Russian:
+                case LanguageAnalyzer.russian:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
 
                     break;
 
-                case LanguageAnalyzer.Sorani:
+                case LanguageAnalyzer.sorani:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
 
                     break;
 
-                case LanguageAnalyzer.Spanish:
+                case LanguageAnalyzer.spanish:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language($"light_{languageAnalyzer}"));
 
                     break;
 
-                case LanguageAnalyzer.Swedish:
+                case LanguageAnalyzer.swedish:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()));
 
                     break;
 
-                case LanguageAnalyzer.Turkish:
+                case LanguageAnalyzer.turkish:
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()))
                         .Lowercase("turkish_lowercase", x => x.Language(languageAnalyzer.ToString()));
 
                     break;
 
-                case LanguageAnalyzer.Thai:
+                case LanguageAnalyzer.thai:
 
                     break;
 
@@ -257,192 +259,192 @@ namespace PrinoVex.Forensic.Indexer.Repositories
             AnalyzerFilter analyzerOptions = new AnalyzerFilter();
             switch (languageAnalyzer)
             {
-                case LanguageAnalyzer.Arabic:
+                case LanguageAnalyzer.arabic:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "decimal_digit", "arabic_normalization", "arabic_normalization" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.Armenian:
+                case LanguageAnalyzer.armenian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.Basque:
+                case LanguageAnalyzer.basque:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.Bengali:
+                case LanguageAnalyzer.bengali:
                     analyzerOptions.TokenFilters = new List<string>() { "decimal_digit", "indic_normalization", "bengali_normalization", "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.Brazilian:
+                case LanguageAnalyzer.brazilian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.Bulgarian:
+                case LanguageAnalyzer.bulgarian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.Catalan:
+                case LanguageAnalyzer.catalan:
                     analyzerOptions.TokenFilters = new List<string>() { "catalan_elision", "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
                 // CJK and Thai set no stemming filters, so StemmingTokenFilters stays at its
                 // default for them.
-                case LanguageAnalyzer.Cjk:
+                case LanguageAnalyzer.cjk:
                     analyzerOptions.TokenFilters = new List<string>() { "cjk_width", "cjk_bigram", "stopwords", "stopwords_english" };
                     break;
 
-                case LanguageAnalyzer.Czech:
+                case LanguageAnalyzer.czech:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.Danish:
+                case LanguageAnalyzer.danish:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.Dutch:
+                case LanguageAnalyzer.dutch:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "dutch_override" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.English:
+                case LanguageAnalyzer.english:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.Finnish:
+                case LanguageAnalyzer.finnish:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.French:
+                case LanguageAnalyzer.french:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "french_elision" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.Galician:
+                case LanguageAnalyzer.galician:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
                     break;
 
-                case LanguageAnalyzer.German:
+                case LanguageAnalyzer.german:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "german_normalization" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Greek:
+                case LanguageAnalyzer.greek:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "greek_lowercase" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Hindi:
+                case LanguageAnalyzer.hindi:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "decimal_digit", "indic_normalization", "hindi_normalization" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Hungarian:
+                case LanguageAnalyzer.hungarian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Indonesian:
+                case LanguageAnalyzer.indonesian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Irish:
+                case LanguageAnalyzer.irish:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "irish_hyphenation", "irish_elision", "irish_lowercase" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Italian:
+                case LanguageAnalyzer.italian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "italian_elision" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Latvian:
+                case LanguageAnalyzer.latvian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Lithuanian:
+                case LanguageAnalyzer.lithuanian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Norwegian:
+                case LanguageAnalyzer.norwegian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Persian:
+                case LanguageAnalyzer.persian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "decimal_digit", "arabic_normalization", "persian_normalization", "persian_stop" };
                     // This char filter name must match the mapping defined for Persian in
                     // AddLanguageSpecificCharFilters.
                     analyzerOptions.CharFilters = new List<string>() { "zero_width_spaces" };
                     break;
 
-                case LanguageAnalyzer.Portuguese:
+                case LanguageAnalyzer.portuguese:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Romanian:
+                case LanguageAnalyzer.romanian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Russian:
+                case LanguageAnalyzer.russian:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Sorani:
+                case LanguageAnalyzer.sorani:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "sorani_normalization", "decimal_digit" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Spanish:
+                case LanguageAnalyzer.spanish:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Swedish:
+                case LanguageAnalyzer.swedish:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Turkish:
+                case LanguageAnalyzer.turkish:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "apostrophe", "turkish_lowercase" };
                     analyzerOptions.StemmingTokenFilters = new List<string>() { "language-stemmer" };
 
                     break;
 
-                case LanguageAnalyzer.Thai:
+                case LanguageAnalyzer.thai:
                     analyzerOptions.TokenFilters = new List<string>() { "stopwords", "decimal_digit" };
 
                     break;
@@ -456,7 +458,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
             CharFiltersDescriptor charFilters = new CharFiltersDescriptor();
             switch (languageAnalyzer)
             {
-                case LanguageAnalyzer.Persian:
+                case LanguageAnalyzer.persian:
                     // Replaces the zero-width non-joiner with an ordinary space before tokenizing,
                     // so that the words it separates are split into separate tokens.
                     charFilters = charFilters.Mapping("zero_width_spaces",
@@ -1030,7 +1032,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
         {
             var client = GetElasticClient();
             if (!client.Indices.Exists(_indexName).Exists)
-                throw new IndexerException("Index " + _indexName + " does not exist", new Error(ErrorCode.IndexDoesNotExist));
+                throw new IndexerException("Index " + _indexName + " does not exist", new Error(ErrorCode.IndexNotFound));
 
             var searchRequest = new SearchRequest<T>(Indices.Index(_alias));
             IQueryBuilder queryBuilder = new QueryBuilder();
@@ -1106,7 +1108,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
         {
             var client = GetElasticClient();
             if (!client.Indices.Exists(_indexName).Exists)
-                throw new IndexerException("Index " + _indexName + " does not exist", new Error(ErrorCode.IndexDoesNotExist));
+                throw new IndexerException("Index " + _indexName + " does not exist", new Error(ErrorCode.IndexNotFound));
 
             // A size of 0 returns only the aggregation results and no hits.
             var sr = new SearchRequest<T>(Indices.Index(_alias))
@@ -1136,14 +1138,14 @@ namespace PrinoVex.Forensic.Indexer.Repositories
         {
             switch (AggregationType)
             {
-                case AggregationType.GroupBy:
+                case AggregationType.ValueCount:
                     // Only the first filter's field is used for GroupBy, Sum, Count and
                     // DateHistogram. An empty filter list makes FirstOrDefault return null, and
                     // reading Field then throws.
                     var vca = new ValueCountAggregation(AggregationName, Infer.Field(filters.FirstOrDefault().Field));
                     return vca;
 
-                case AggregationType.Query:
+                case AggregationType.Filters:
                     var filterAgg = new FiltersAggregation(AggregationName);
                     var queryFilters = new NamedFiltersContainer();
                     foreach (var filter in filters)
@@ -1156,7 +1158,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                     var sumAgg = new SumAggregation(AggregationName, Infer.Field(filters.FirstOrDefault().Field));
                     return sumAgg;
 
-                case AggregationType.Count:
+                case AggregationType.Terms:
                     // The terms aggregation asks for up to 100000 buckets so that the counts
                     // include every distinct value, not just the top ten returned by default.
                     var ca = new TermsAggregation(AggregationName) { Field = filters.FirstOrDefault().Field, Size = 100000 };
@@ -1170,7 +1172,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                     };
                     return dha;
 
-                case AggregationType.SignificantTerm:
+                case AggregationType.SignificantText:
                     var stref = new AggregationDictionary();
                     foreach (var filter in filters)
                     {
@@ -1199,13 +1201,13 @@ namespace PrinoVex.Forensic.Indexer.Repositories
             List<AggregationResponse> aggregationResponses = new List<AggregationResponse>();
             switch (AggregationType)
             {
-                case AggregationType.GroupBy:
+                case AggregationType.ValueCount:
                     {
                         var ag = SearchResponse.Aggregations.ValueCount(AggregationName);
                         aggregationResponses.Add(new AggregationResponse(AggregationName) { Value = ag.Value.ToString() });
                         break;
                     }
-                case AggregationType.Query:
+                case AggregationType.Filters:
                     {
                         var ag = SearchResponse.Aggregations.Filters(AggregationName);
                         foreach (var key in ag.Keys)
@@ -1226,7 +1228,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                         aggregationResponses.Add(new AggregationResponse(AggregationName) { Value = AggregationValue });
                         break;
                     }
-                case AggregationType.Count:
+                case AggregationType.Terms:
                     {
                         var ag = SearchResponse.Aggregations.Terms(AggregationName);
                         foreach (var item in ag.Buckets)
@@ -1244,7 +1246,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                         }
                         break;
                     }
-                case AggregationType.SignificantTerm:
+                case AggregationType.SignificantText:
                     {
                         var ag = SearchResponse.Aggregations;
                         // Each significant-text aggregation is keyed by its own filter name rather

@@ -1,5 +1,4 @@
 using Nest;
-using PrinoVex.Forensic.Common.Logger;
 using PrinoVex.Forensic.IndexerItems;
 
 namespace PrinoVex.Forensic.Indexer.Repositories

@@ -1,10 +1,6 @@
 using PrinoVex.Forensic.IndexerItems;
 using Nest;
 using System;
-using PrinoVex.Forensic.Common.Models;
-using PrinoVex.Forensic.Common.Helpers;
-using PrinoVex.Forensic.Common.MetricHandlers;
-using PrinoVex.Forensic.Common.Events;
 
 namespace PrinoVex.Forensic.Indexer.Repositories
 {

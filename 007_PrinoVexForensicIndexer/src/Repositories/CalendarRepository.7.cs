@@ -20,7 +20,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
             // INDEX_NOT_EXISTS rather than as an empty result.
             if (!elasticClient.Indices.Exists(_indexName).Exists)
             {
-                throw new IndexerException("Index Not Exists", new Error(ErrorCode.INDEX_NOT_EXISTS));
+                throw new IndexerException("Index Not Exists", new Error(ErrorCode.IndexNotFound));
             }
             RuleGroup ruleGroup = new RuleGroup
             {

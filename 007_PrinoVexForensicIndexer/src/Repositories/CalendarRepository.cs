@@ -10,19 +10,16 @@ using Nest;
 using PrinoVex.Forensic.Common;
 using PrinoVex.Forensic.Common.Exceptions;
 using PrinoVex.Forensic.Common.IndexerParams;
-using PrinoVex.Forensic.Indexer.Runtasks;
 using PrinoVex.Forensic.IndexerItems;
-using PrinoVex.Forensic.SysMessagingItems;
-using PrinoVex.Forensic.Common.Logger;
 using PrinoVex.Forensic.Indexer.Analyzers;
-using PrinoVex.Forensic.Indexer.Tokenizers;
 using PrinoVex.Forensic.Indexer.Filters;
 using PrinoVex.Forensic.Indexer.CharFilters;
 using CreateIndexRequest = PrinoVex.Forensic.Common.IndexerParams.CreateIndexRequest;
+using IndexerParams = PrinoVex.Forensic.Common.IndexerParams;
 
 namespace PrinoVex.Forensic.Indexer.Repositories
 {
-    public class CalendarRepository : DocumentRepository<CalendarItem>, ICalendarRepository
+    public partial class CalendarRepository : DocumentRepository<CalendarItem>, ICalendarRepository
     {
         #region Constructor
 
@@ -66,16 +63,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                         .IndexedCharacters(5000000) //setting this will help in case of large file containing large number of words
                         .TargetField("attachment")
                         .IgnoreMissing(true)
-                        .Properties(ap => ap.
-                                ContentType().
-                                ContentLength().
-                                Content().
-                                Title().
-                                Author().
-                                Name().
-                                Language().
-                                Date()
-                            )
+                        .Properties("content_type", "content_length", "content", "title", "author", "name", "language", "date")
                     )
                     .Remove<dynamic>(rem =>
                     {
@@ -93,7 +81,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
             // index behind that would later reject inserts naming the missing pipeline.
             if (!ResAttachpipeline.IsValid)
             {
-                throw new IndexerException("Failed to create attachment pipeline", new Error(ErrorCode.CalendarriedIndexCreationFailed));
+                throw new IndexerException("Failed to create attachment pipeline", new Error(ErrorCode.IndexCreateFailed));
             }
             else
             {
@@ -115,16 +103,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                         .IndexedCharacters(5000000) //setting this will help in case of large file containing large number of words
                         .TargetField("attachment")
                         .IgnoreMissing(true)
-                        .Properties(ap => ap.
-                                ContentType().
-                                ContentLength().
-                                Content().
-                                Title().
-                                Author().
-                                Name().
-                                Language().
-                                Date()
-                            )
+                        .Properties("content_type", "content_length", "content", "title", "author", "name", "language", "date")
                     )
                     .Remove<dynamic>(rem =>
                     {
@@ -136,7 +115,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
             );
             if (!ResAttachpipeline.IsValid)
             {
-                throw new IndexerException("Failed to create attachment pipeline", new Error(ErrorCode.CalendarriedIndexCreationFailed));
+                throw new IndexerException("Failed to create attachment pipeline", new Error(ErrorCode.IndexCreateFailed));
             }
             else
             {
@@ -243,7 +222,6 @@ namespace PrinoVex.Forensic.Indexer.Repositories
             var InsdocRes = Client.Index(entity, i => i
                                         .Index(_indexName)
                                         .Pipeline("attachmentpipeline")
-                                        .Type(IndexerTypeName)
                                         );
             // A null response is treated as failure instead of throwing.
             return (InsdocRes != null && InsdocRes.IsValid);
@@ -260,9 +238,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
             var insVar = new BulkDescriptor();
             foreach (var document in entityList)
             {
-                // The bulk path indexes as dynamic and sets no Type here, unlike the async bulk
-                // path and the single inserts, so the document type comes from the client's
-                // defaults rather than IndexerTypeName.
+                // The bulk path indexes as dynamic; NEST 7 has no document types, so none is set.
                 insVar.Index<dynamic>(b => b
                     .Index(_indexName)
                     .Pipeline("attachmentpipeline")
@@ -286,7 +262,6 @@ namespace PrinoVex.Forensic.Indexer.Repositories
             var InsdocRes = await Client.IndexAsync(entity, i => i
                                     .Index(_indexName)
                                     .Pipeline("attachmentpipeline")
-                                    .Type(IndexerTypeName)
                                     );
             return (InsdocRes != null && InsdocRes.IsValid);
         }
@@ -300,11 +275,9 @@ namespace PrinoVex.Forensic.Indexer.Repositories
             var insVar = new BulkDescriptor();
             foreach (var document in entityList)
             {
-                // Same as the synchronous bulk insert, but with the type set explicitly to
-                // IndexerTypeName.
+                // Same as the synchronous bulk insert.
                 insVar.Index<dynamic>(b => b
                     .Index(_indexName)
-                    .Type(IndexerTypeName)
                     .Pipeline("attachmentpipeline")
                       .Document(document)
                 );
@@ -337,7 +310,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                         // the result comes from inner hits, not from the top-level document.
                         Field = "nAttachments.ID",
                         Value = AttachmentID.ToString(),
-                        SearchType = SearchType.Match,
+                        SearchType = SearchType.General,
                         IsNestedField = true
                     }
                 }
@@ -385,7 +358,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                     {
                         Field = "nAttachments.ID",
                         Value = AttachmentID.ToString(),
-                        SearchType = SearchType.Match,
+                        SearchType = SearchType.General,
                         IsNestedField = true
                     }
                 }

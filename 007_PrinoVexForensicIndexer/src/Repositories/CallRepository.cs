@@ -4,10 +4,9 @@ namespace PrinoVex.Forensic.Indexer.Repositories
     using System.Collections.Generic;
     using System.Linq;
     using Common.IndexerParams;
-    using Descriptors;
     using IndexerItems;
-    using Items;
     using Nest;
+    using CreateIndexRequest = Common.IndexerParams.CreateIndexRequest;
 
     public class CallRepository : DocumentRepository<CallItem>, ICallRepository
     {

@@ -1,4 +1,5 @@
 using Nest;
+using CreateIndexRequest = PrinoVex.Forensic.Common.IndexerParams.CreateIndexRequest;
 using PrinoVex.Forensic.Common.IndexerParams;
 using PrinoVex.Forensic.IndexerItems;
 using System;

@@ -1,4 +1,5 @@
 using Nest;
+using CreateIndexRequest = PrinoVex.Forensic.Common.IndexerParams.CreateIndexRequest;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PrinoVex.Forensic.Common;
@@ -369,7 +370,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                     {
                         Field = "nAttachments.ID",
                         Value = AttachmentID.ToString(),
-                        SearchType = SearchType.Term,
+                        SearchType = SearchType.Terms,
                         IsNestedField = true
                     }
                 }
@@ -410,7 +411,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                     {
                         Field = "nAttachments.ID",
                         Value = AttachmentID.ToString(),
-                        SearchType = SearchType.Term,
+                        SearchType = SearchType.Terms,
                         IsNestedField = true
                     }
                 }

@@ -1,7 +1,7 @@
 #region #using Directives
 using Nest;
+using CreateIndexRequest = PrinoVex.Forensic.Common.IndexerParams.CreateIndexRequest;
 using Newtonsoft.Json.Linq;
-using PrinoVex.Forensic.Common.Indexer;
 using PrinoVex.Forensic.Common.IndexerParams;
 using PrinoVex.Forensic.IndexerItems;
 using System;

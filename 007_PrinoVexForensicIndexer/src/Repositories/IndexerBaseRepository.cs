@@ -2,7 +2,6 @@ using Nest;
 using PrinoVex.Forensic.Indexer.Repositories;
 using PrinoVex.Forensic.IndexerItems;
 using Newtonsoft.Json;
-using PrinoVex.Forensic.Common.Log;
 using PrinoVex.Forensic.Common.IndexerParams;
 
 namespace PrinoVex.Forensic.Indexer.Repositories

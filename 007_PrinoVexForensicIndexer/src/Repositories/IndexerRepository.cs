@@ -27,16 +27,16 @@ namespace PrinoVex.Forensic.Indexer.Repositories
         {
             // Index names come from the IndexNames enum, so renaming an enum value changes which
             // index its items are stored in.
-            EmailRepo = new EmailRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.Email));
-            FolderRepo = new FolderRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.Folder));
-            CalendarRepo = new CalendarRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.Calendar));
-            FileRepo = new FileRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.File));
+            EmailRepo = new EmailRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.Mails));
+            FolderRepo = new FolderRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.Folders));
+            CalendarRepo = new CalendarRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.Calendars));
+            FileRepo = new FileRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.Files));
             ChatRepo = new ChatRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.Chat));
-            CallRepo = new CallRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.Call));
-            SmsRepo = new SmsRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.Sms));
+            CallRepo = new CallRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.Calls));
+            SmsRepo = new SmsRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.SMS));
             // Entity metadata uses the EntitiesMetadata index name, not a name matching the
             // repository.
-            EntityMetadataRepo = new EntityMetadataRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.EntitiesMetadata));
+            EntityMetadataRepo = new EntityMetadataRepository(InitializeSettings, caseId, EnumExtension.GetEnumString(IndexNames.EntityMetadata));
         }
     }
 }

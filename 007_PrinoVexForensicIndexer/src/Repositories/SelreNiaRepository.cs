@@ -1,4 +1,5 @@
 using Nest;
+using IndexerParams = PrinoVex.Forensic.Common.IndexerParams;
 using PrinoVex.Forensic.Common;
 using PrinoVex.Forensic.IndexerItems;
 using System.Collections.Generic;

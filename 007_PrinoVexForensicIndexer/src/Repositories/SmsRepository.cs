@@ -1,12 +1,10 @@
 using Nest;
+using CreateIndexRequest = PrinoVex.Forensic.Common.IndexerParams.CreateIndexRequest;
 using PrinoVex.Forensic.Common.IndexerParams;
-using PrinoVex.Forensic.Common.Strings;
-using PrinoVex.Forensic.Indexer.Response;
 using PrinoVex.Forensic.IndexerItems;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static PrinoVex.Forensic.Common.General;
 
 namespace PrinoVex.Forensic.Indexer.Repositories
 {

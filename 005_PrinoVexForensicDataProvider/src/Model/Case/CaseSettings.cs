@@ -236,8 +236,8 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
             NamingConventionCurrentBatesNumber = 0;
             BatesNumberOfDigitIsOn = false;
             BatesNumbering = false;
-            BatesNumberPosition = Position.TopLeft;
-            DateStampPosition = Position.TopLeft;
+            BatesNumberPosition = Position.TOP_LEFT;
+            DateStampPosition = Position.TOP_LEFT;
             DateTimeFormat = "";
             FontType = "";
             FontSize = 8;

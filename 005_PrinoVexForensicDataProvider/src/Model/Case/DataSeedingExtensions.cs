@@ -909,7 +909,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // spelling included.
                             Field = "isMarkAsPrivilage",
                             Value = "true",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -929,7 +929,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // Matches documents whose isBookmark property equals "true".
                             Field = "isBookmark",
                             Value = "true",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -948,7 +948,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // Matches documents whose isDeleted property equals "true".
                             Field = "isDeleted",
                             Value = "true",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -991,7 +991,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // field holds the extension.
                             Field = string.Empty,
                             Value = "xlsx,xls,xlm",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1012,7 +1012,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // field holds the extension.
                             Field = string.Empty,
                             Value = "docx,doc,docm",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1033,7 +1033,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // field holds the extension.
                             Field = string.Empty,
                             Value = "pptx,ppt,pptm",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1054,7 +1054,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // field holds the extension.
                             Field = string.Empty,
                             Value = "accdb,mdb",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1082,7 +1082,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // its own.
                             Field = string.Empty,
                             Value = "zip,rar,7zip,7z",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1107,7 +1107,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // extension.
                             Field = string.Empty,
                             Value = "pdf",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1132,7 +1132,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // extension.
                             Field = string.Empty,
                             Value = "xml",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1157,7 +1157,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // extension.
                             Field = string.Empty,
                             Value = "txt",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1183,7 +1183,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // extension.
                             Field = string.Empty,
                             Value = "eml,emlx,msg",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1208,7 +1208,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // extension.
                             Field = string.Empty,
                             Value = "exe",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1233,7 +1233,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // extension.
                             Field = string.Empty,
                             Value = "mp4,3gp,mov,avi,mkv,wmv,flv,avchd,webm",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1258,7 +1258,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // extension.
                             Field = string.Empty,
                             Value = "mp3,wav,aac",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },
@@ -1283,7 +1283,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // extension.
                             Field = string.Empty,
                             Value = "jpg,jpeg,png,gif,bmp,tif,tiff,webp,tga,pcx",
-                            Operator = Common.Operator.EQUAL,
+                            Operator = Common.Operator.Equal,
                             SearchType = Common.SearchType.PROPERTY_TYPE
                         }
                     },

@@ -53,7 +53,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Master
                 Description = "Access control for migrator api",
                 Scopes = new List<string>()
                 {
-                    Scopes.FullAccess.GetScopeString()
+                    Scopes.MailXaminer_All.GetScopeString()
                 }
             };
 

@@ -57,7 +57,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
         {
             RuleGroup SenderRules = new RuleGroup()
             {
-                Condition = Condition.AND,
+                Condition = Condition.And,
                 Rules = new List<Rule>(),
                 RuleGroups = new List<RuleGroup>()
             };
@@ -69,7 +69,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                 case EntityType.Email:
                     SenderRules.RuleGroups.Add(new RuleGroup()
                     {
-                        Condition = Condition.OR,
+                        Condition = Condition.Or,
                         Rules = new List<Rule>( )
                         {
                             new Rule()
@@ -94,7 +94,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                 case EntityType.Domain:
                     SenderRules.RuleGroups.Add(new RuleGroup()
                     {
-                        Condition = Condition.OR,
+                        Condition = Condition.Or,
                         Rules = new List<Rule>( )
                         {
                             new Rule()
@@ -125,7 +125,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                 case EntityType.Email:
                     SenderRules.RuleGroups.Add(new RuleGroup()
                     {
-                        Condition = Condition.OR,
+                        Condition = Condition.Or,
                         Rules = new List<Rule>( )
                         {
                             new Rule()
@@ -178,7 +178,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                 case EntityType.Domain:
                     SenderRules.RuleGroups.Add(new RuleGroup()
                     {
-                        Condition = Condition.OR,
+                        Condition = Condition.Or,
                         Rules = new List<Rule>( )
                         {
                             new Rule()

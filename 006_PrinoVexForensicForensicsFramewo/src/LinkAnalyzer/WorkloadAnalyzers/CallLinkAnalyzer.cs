@@ -46,7 +46,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
         {
             RuleGroup SenderRules = new RuleGroup()
             {
-                Condition = Condition.AND,
+                Condition = Condition.And,
                 Rules = new List<Rule>(),
                 RuleGroups = new List<RuleGroup>()
             };

@@ -49,7 +49,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                 var Email = new EntityMetadataItem()
                 {
                     Entity = item.ToLower(),
-                    EntityType = EntityType.EmailAddress
+                    EntityType = EntityType.Email
                 };
                 metadata.Add(Email);
             }
@@ -92,7 +92,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
             //Sender
             switch (Sender.EntityType)
             {
-                case EntityType.PersonName:
+                case EntityType.Person:
                     Root.Rules.Add(new Rule()
                     {
                         Field = Utility.Config.MailConfig.MailField.Participants, //participants
@@ -112,7 +112,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                         Operator = Common.Operator.Or
                     });
                     break;
-                case EntityType.EmailAddress:
+                case EntityType.Email:
                     Root.Rules.Add(new Rule()
                     {
                         Field = Utility.Config.MailConfig.MailField.Participants, //participants
@@ -121,7 +121,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                         Operator = Common.Operator.Or
                     });
                     break;
-                case EntityType.DomainName:
+                case EntityType.Domain:
                     break;
                 default:
                     break;
@@ -131,7 +131,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
             {
                 // A person receiver may be in CC, To or BCC, so the three field rules sit in a
                 // group joined by Or.
-                case EntityType.PersonName:
+                case EntityType.Person:
                     Root.RuleGroups.Add(new RuleGroup()
                     {
                         Condition = Condition.Or,
@@ -170,7 +170,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                         Operator = Common.Operator.Or
                     });
                     break;
-                case EntityType.EmailAddress:
+                case EntityType.Email:
                     Root.RuleGroups.Add(new RuleGroup()
                     {
                         Condition = Condition.Or,
@@ -200,7 +200,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                         }
                     });
                     break;
-                case EntityType.DomainName:
+                case EntityType.Domain:
                     break;
                 default:
                     break;
