@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using PrinoVex.Forensic.Common;
-using PrinoVex.Forensic.Common.Extensions;
 using PrinoVex.Forensic.DataProvider.Model.Case;
 
 namespace PrinoVex.Forensic.DataProvider
@@ -19,8 +18,7 @@ namespace PrinoVex.Forensic.DataProvider
         {
             var appDataPath = Helper.GetAppDataFolderPath();
             if (!Directory.Exists(appDataPath)) Directory.CreateDirectory(appDataPath);
-            // A plain backslash join, so the result depends on Windows path separators.
-            return appDataPath = appDataPath + @"\MasterDatabase.db";
+            return appDataPath = Path.Combine(appDataPath, "MasterDatabase.db");
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -53,9 +51,9 @@ namespace PrinoVex.Forensic.DataProvider
         public static string GetExportTrackerDatabasePath(string JobName, string CaseName)
         {
             var appDataPath = Helper.GetAppDataCasePath(CaseName);
-            // The trailing backslash is required because the job name is concatenated straight
+            // The trailing separator is required because the job name is concatenated straight
             // onto this folder.
-            appDataPath = System.IO.Path.Combine(appDataPath, @"Jobs") + @"\";
+            appDataPath = System.IO.Path.Combine(appDataPath, @"Jobs") + Path.DirectorySeparatorChar;
             if (!Directory.Exists(appDataPath)) Directory.CreateDirectory(appDataPath);
             var path = appDataPath + JobName + ".db";
             return path;

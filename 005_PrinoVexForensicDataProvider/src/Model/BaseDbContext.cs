@@ -188,6 +188,17 @@ public override int SaveChanges()
         }
 
 
+        /// <summary>
+        /// EF Core 3 and later read and write properties through their backing fields; this
+        /// model was made for the earlier way, where values are read through the getters (so
+        /// BaseEntity.ID fills itself in) and fields are used only while materializing.
+        /// </summary>
+        protected override void OnModelCreating(ModelBuilder modelBuilder)
+        {
+            modelBuilder.UsePropertyAccessMode(PropertyAccessMode.PreferFieldDuringConstruction);
+            base.OnModelCreating(modelBuilder);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BaseDbContext() : base() { }
         

@@ -13,6 +13,9 @@ namespace PrinoVex.Forensic.DataProvider.Model
         Document = 1 << 2,
         Chat = 1 << 3,
         Call = 1 << 4,
-        Sms = 1 << 5
+        Sms = 1 << 5,
+        Json = 1 << 6,
+        PST = 1 << 7,
+        DiskEmail = 1 << 8
     }
 }

@@ -12,7 +12,6 @@ using System.Linq.Dynamic.Core;
 using PrinoVex.Forensic.DataProvider.Paging;
 using PrinoVex.Forensic.Common;
 using PrinoVex.Forensic.DataProvider.Model;
-using PrinoVex.Forensic.Common.Helpers;
 
 namespace PrinoVex.Forensic.DataProvider.Repositories
 {

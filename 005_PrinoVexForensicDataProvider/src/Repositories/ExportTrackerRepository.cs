@@ -1,5 +1,4 @@
 using log4net;
-using PrinoVex.Forensic.Common.Utilities;
 using PrinoVex.Forensic.DataProvider.Model.Case;
 using PrinoVex.Forensic.DataProvider.Repositories.Case;
 

@@ -1,6 +1,5 @@
 using log4net;
 using Newtonsoft.Json;
-using PrinoVex.Forensic.Common.Utilities;
 using PrinoVex.Forensic.DataProvider.Model.Master;
 using PrinoVex.Forensic.DataProvider.Repositories.Master;
 

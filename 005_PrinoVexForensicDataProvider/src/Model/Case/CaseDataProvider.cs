@@ -1,4 +1,3 @@
-using PrinoVex.Forensic.DataProvider.Base;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using PrinoVex.Forensic.DataProvider.Model.Case.Relationships;

@@ -7,6 +7,8 @@ using System.Runtime.CompilerServices;
 
 namespace PrinoVex.Forensic.DataProvider.Model.Case
 {
+    using Common = PrinoVex.Forensic.Common;
+
     /// <summary>
     /// Puts the starting rows of the case database into the EF Core model through HasData, so
     /// migrations and database creation insert them.

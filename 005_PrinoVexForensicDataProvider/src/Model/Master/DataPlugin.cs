@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
 using Microsoft.EntityFrameworkCore;
-using PrinoVex.Forensic.Common.FilePath;
 
 namespace PrinoVex.Forensic.DataProvider.Model.Master
 {

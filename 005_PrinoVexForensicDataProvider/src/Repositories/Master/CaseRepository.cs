@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using PrinoVex.Forensic.Common;
-using PrinoVex.Forensic.DataProvider.Extensions;
 using PrinoVex.Forensic.DataProvider.Model;
 using PrinoVex.Forensic.DataProvider.Model.Master;
 using PrinoVex.Forensic.DataProvider.Model.Master.Relationships;
@@ -11,6 +10,8 @@ using System.Threading.Tasks;
 
 namespace PrinoVex.Forensic.DataProvider.Repositories.Master
 {
+    using Case = Model.Master.Case;
+
     /// <summary>
     /// Repository for cases and for the UserCase join rows that link users to cases.
     /// </summary>

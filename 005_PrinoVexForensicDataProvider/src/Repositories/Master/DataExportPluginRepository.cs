@@ -1,5 +1,4 @@
 using PrinoVex.Forensic.Common;
-using PrinoVex.Forensic.DataProvider.Extensions;
 using PrinoVex.Forensic.DataProvider.Model;
 using PrinoVex.Forensic.DataProvider.Model.Master;
 

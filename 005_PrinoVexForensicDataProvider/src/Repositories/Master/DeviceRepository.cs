@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using PrinoVex.Forensic.Common;
-using PrinoVex.Forensic.DataProvider.Extensions;
 using PrinoVex.Forensic.DataProvider.Model;
 using PrinoVex.Forensic.DataProvider.Model.Master;
 using PrinoVex.Forensic.DataProvider.Model.Master.Relationships;

@@ -1,5 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using PrinoVex.Forensic.DataProvider.Db_Sqlite_context;
 using PrinoVex.Forensic.DataProvider.Model.Master;
 using System.Linq;
 using System.Threading.Tasks;

@@ -1,5 +1,4 @@
 using PrinoVex.Forensic.Common;
-using PrinoVex.Forensic.DataProvider.Db_Sqlite_context;
 using PrinoVex.Forensic.DataProvider.Model.Master;
 using PrinoVex.Forensic.DataProvider.Model.Master.Relationships;
 using PrinoVex.Forensic.DataProvider.Paging;

@@ -13,6 +13,8 @@ using PrinoVex.Forensic.DataProvider.Repositories;
 
 namespace PrinoVex.Forensic.DataProvider.Repositories.Master
 {
+    using Case = Model.Master.Case;
+
     public class UserRepository : BaseMasterRepository<User>, IUserRepository
     {
         public async Task<UserRole> GetUserRoleAsync(long UserID, long RoleID)
