@@ -42,6 +42,12 @@ namespace PrinoVex.Forensic.MailXaminerServerProxy.Proxy {
     }
 
     public class AuthenticationApi : HttpProxy, IAuthenticationApi, IHttpProxy {
+        /// <summary>
+        /// No token: this is the call that gets one.
+        /// </summary>
+        public AuthenticationApi(string URI, HttpClient HttpClient) : base(URI, null, HttpClient) {
+        }
+
         public async Task<AuthenticationResponse> ReadAndDeserializeResponseAsync(HttpResponseMessage responseMessage) {
             using (Stream responseStream = await responseMessage.Content.ReadAsStreamAsync()) {
                 StreamReader streamReader = new StreamReader(responseStream);

@@ -23,7 +23,7 @@ namespace PrinoVex.Forensic.MailXaminerServerProxy.Proxy
         /// A null Resource targets URI itself; otherwise it is appended after a "/", so Resource
         /// should not start with one.
         /// </summary>
-        public Task<HttpResponseMessage> ExecuteAsync(HttpMethod Method, string Resource, object RequestBody, Dictionary<string, StringValues> headers = null)
+        public Task<HttpResponseMessage> ExecuteAsync(HttpMethod Method, string Resource, object RequestBody = null, Dictionary<string, StringValues> headers = null)
         {
             string strResourceURI = URI;
             if (Resource != null)

@@ -14,6 +14,6 @@ namespace PrinoVex.Forensic.MailXaminerServerProxy.Proxy
         /// Resource is a path, not a full URL; headers may be null, and each header may carry
         /// several values.
         /// </summary>
-        Task<HttpResponseMessage> ExecuteAsync(HttpMethod Method, string Resource, object RequestBody, Dictionary<string, StringValues> headers = null);
+        Task<HttpResponseMessage> ExecuteAsync(HttpMethod Method, string Resource, object RequestBody = null, Dictionary<string, StringValues> headers = null);
     }
 }

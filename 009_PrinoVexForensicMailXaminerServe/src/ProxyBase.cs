@@ -11,7 +11,6 @@ using PrinoVex.Forensic.Common;
 using PrinoVex.Forensic.DataProvider.Model;
 using PrinoVex.Forensic.DataProvider.Paging;
 using PrinoVex.Forensic.MailXaminerServerProxy.Exceptions;
-using PrinoVex.Forensic.MailXaminerServerProxy.Interface;
 
 namespace PrinoVex.Forensic.MailXaminerServerProxy.Proxy
 {
@@ -97,6 +96,21 @@ namespace PrinoVex.Forensic.MailXaminerServerProxy.Proxy
 		/// Blocking counterpart of UpdateAsync; failures surface through Result wrapped in an
 		/// AggregateException.
 		/// </summary>
+		public async Task<T> DeleteAsync(long ID)
+		{
+			HttpResponseMessage responseMessage = await ExecuteAsync(HttpMethod.Delete, $"{ID}");
+
+			if (!responseMessage.IsSuccessStatusCode)
+			{
+				var ResponseBody = await ReadResponseAsync(responseMessage);
+				throw new ServerProxyException((int)responseMessage.StatusCode, ResponseBody);
+			}
+
+			// The server answers with the entity it removed.
+			T result = await ReadAndDeserializeResponseAsync(responseMessage);
+			return result;
+		}
+
 		public T Update(long ID, T RequestBody)
 		{
 			HttpResponseMessage responseMessage = ExecuteAsync(HttpMethod.Put, $"{ID}", RequestBody).Result;
@@ -198,7 +212,7 @@ namespace PrinoVex.Forensic.MailXaminerServerProxy.Proxy
 		/// Uri.EscapeDataString. With page 2, size 50 and descending set, the result is
 		/// "PageNumber=2&amp;PageSize=50&amp;Descending=True".
 		/// </summary>
-		protected string GeneratePagingAndFilterQueryString(PagingParams pagingParams, FilterParams filterParams)
+		protected string GeneratePagingAndFilterQueryString(PagingParams pagingParams, FilterParams filterParams = null)
 		{
 			List<string> queryStringParams = new List<string>();
 			if (pagingParams != null)
