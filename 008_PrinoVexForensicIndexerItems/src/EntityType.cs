@@ -9,7 +9,11 @@ namespace PrinoVex.Forensic.IndexerItems
     {
         Person = 0,
         IP = 1,
-        Domain=2
+        Domain=2,
+        User = 3,
+        Email = 4,
+        PhoneNumber = 5,
+        ORGName = 6
     }
     
 }

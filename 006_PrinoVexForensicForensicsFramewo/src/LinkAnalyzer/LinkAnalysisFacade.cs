@@ -2,7 +2,6 @@ using PrinoVex.Forensic.Common;
 using PrinoVex.Forensic.DataProvider.Model;
 using PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers;
 using PrinoVex.Forensic.IndexerItems;
-using PrinoVex.Forensic.Indexer.DataWrapper.Contracts;
 using PrinoVex.Forensic.Indexer.Repositories;
 using System.Collections.Generic;
 

@@ -3,9 +3,7 @@ using System.Text.RegularExpressions;
 using PrinoVex.Forensic.IndexerItems;
 using PrinoVex.Forensic.Indexer.Repositories;
 using PrinoVex.Forensic.Common;
-using PrinoVex.Forensic.IndexerItems.Contracts;
 using PrinoVex.Forensic.DataProvider.Model;
-using PrinoVex.Forensic.Indexer.DataWrapper.Contracts;
 
 namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer
 {

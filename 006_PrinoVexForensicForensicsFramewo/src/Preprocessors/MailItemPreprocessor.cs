@@ -1,6 +1,4 @@
-using PrinoVex.Forensic.ForensicsFramework.Contracts;
 using PrinoVex.Forensic.IndexerItems;
-using PrinoVex.Forensic.IndexerItems.Contracts;
 using System;
 
 namespace PrinoVex.Forensic.ForensicsFramework.Preprocessors
