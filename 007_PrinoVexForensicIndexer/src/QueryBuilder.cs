@@ -129,10 +129,11 @@ namespace PrinoVex.Forensic.Indexer
                                   {Should = LC2} : !new BoolQuery {Should = LC2};
             // Combining with && merges the pieces into one bool query. An empty BoolQuery or
             // MultiMatchQuery from NEST is treated as conditionless and drops out. For example, an
-            // OR group with two rules ends up as a single should clause holding those two rules.
-            // LC3 is filled but never used here.
-            queryContainer3 = new MultiMatchQuery() && queryContainer1 && queryContainer2;
-            return queryContainer3;
+            // OR group with two rules ends up as a single should clause holding those two rules,
+            // and a NOT group as a must_not clause that none of its rules may match.
+            queryContainer3 = !RuleGroup.NegateCriteria ? (QueryContainer) new BoolQuery
+                                  {MustNot = LC3} : !new BoolQuery {MustNot = LC3};
+            return new MultiMatchQuery() && queryContainer1 && queryContainer2 && queryContainer3;
         }
         /// <summary>
         /// Building the query
@@ -802,10 +803,10 @@ namespace PrinoVex.Forensic.Indexer
 
                     if (Rule.Operator == Common.Operator.IsNotEmpty)
                     {
-                        return parseBoolean ? queryContainer7 : !queryContainer7;
+                        return parseBoolean ? !queryContainer7 : queryContainer7;
                     }
 
-                    return parseBoolean ? !queryContainer7 : queryContainer7;
+                    return parseBoolean ? queryContainer7 : !queryContainer7;
             }
         }
 
@@ -949,18 +950,17 @@ namespace PrinoVex.Forensic.Indexer
                     };
                     queryContainer1 = queryContainer6 && queryContainer7;
                     break;
-                // Unlike the date version, these bounds are inclusive. With 10 and 20, both 10 and
-                // 20 match NotBetween, and both also match Between.
+                // As in the date version, the bounds themselves belong to Between, not NotBetween.
                 case Operator.NotBetween:
                     QueryContainer queryContainer8 = new LongRangeQuery
                     {
                         Field = Rule.Field,
-                        LessThanOrEqualTo = new long?(long.Parse(Rule.Value))
+                        LessThan = new long?(long.Parse(Rule.Value))
                     };
                     QueryContainer queryContainer9 = new LongRangeQuery
                     {
                         Field = Rule.Field,
-                        GreaterThanOrEqualTo = new long?(long.Parse(Rule.ValueTo))
+                        GreaterThan = new long?(long.Parse(Rule.ValueTo))
                     };
                     queryContainer1 = queryContainer8 || queryContainer9;
                     break;
