@@ -4,6 +4,7 @@ namespace PrinoVex.Forensic.DataProvider.Model
     {
         UserDefined,
         Default,
-        System
+        System,
+        Mailbox
     }
 }

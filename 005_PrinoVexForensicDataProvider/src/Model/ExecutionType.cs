@@ -10,6 +10,10 @@ namespace PrinoVex.Forensic.DataProvider.Model
         /// DataExport is 3, which is DataLoad (1) plus bit 2. HasFlag(DataLoad) is therefore true
         /// for DataExport too.
         /// </summary>
-        DataExport = 3       
+        DataExport = 3,
+        /// <summary>
+        /// Plugins invoked one after another.
+        /// </summary>
+        Sequential = 4
     }
 }
