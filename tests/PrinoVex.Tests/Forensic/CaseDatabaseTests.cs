@@ -12,14 +12,13 @@ using Xunit;
 namespace PrinoVex.Tests.Forensic
 {
     /// <summary>
-    /// The case database is made on first use in a fresh folder and read back through the case
-    /// repositories. One class, so the data folder setting is not shared between threads.
+    /// One fresh data folder for the class, removed at its end; the tests use cases of their own.
     /// </summary>
-    public class CaseDatabaseTests : IDisposable
+    public sealed class ForensicDataFolder : IDisposable
     {
         readonly string root = Path.Combine(Path.GetTempPath(), "prinovex-case-" + Guid.NewGuid().ToString("N"));
 
-        public CaseDatabaseTests()
+        public ForensicDataFolder()
         {
             Environment.SetEnvironmentVariable(Helper.DataFolderVariable, root);
         }
@@ -27,9 +26,18 @@ namespace PrinoVex.Tests.Forensic
         public void Dispose()
         {
             Environment.SetEnvironmentVariable(Helper.DataFolderVariable, null);
-            try { Directory.Delete(root, true); } catch (IOException) { }
+            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+            log4net.LogManager.ShutdownRepository(typeof(Helper).Assembly);
+            Directory.Delete(root, true);
         }
+    }
 
+    /// <summary>
+    /// The case and master databases are made on first use in a fresh folder and read back through
+    /// their repositories. One class, so the data folder setting is not shared between threads.
+    /// </summary>
+    public class CaseDatabaseTests : IClassFixture<ForensicDataFolder>
+    {
         [Fact]
         public void CaseDatabaseIsCreatedSeededAndReadBack()
         {
