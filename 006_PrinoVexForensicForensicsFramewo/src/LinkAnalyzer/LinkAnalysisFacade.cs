@@ -2,7 +2,6 @@ using PrinoVex.Forensic.Common;
 using PrinoVex.Forensic.DataProvider.Model;
 using PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers;
 using PrinoVex.Forensic.IndexerItems;
-using PrinoVex.Forensic.Indexer.DataWrapper.Contracts;
 using PrinoVex.Forensic.Indexer.Repositories;
 using System.Collections.Generic;
 
@@ -72,15 +71,15 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer
             // null, so callers must check the result before using it.
             switch (WorkloadType)
             {
-                case WorkloadType.MAIL:
+                case WorkloadType.Email:
                     return this.EmailLinkAnalyzer.GenerateEntityLinks(Participants, AppliedSearchCriteria);
-                case WorkloadType.CALENDAR:
+                case WorkloadType.Calendar:
                     return this.CalendarLinkAnalyzer.GenerateEntityLinks(Participants, AppliedSearchCriteria);
-                case WorkloadType.CHAT:
+                case WorkloadType.Chat:
                     return this.ChatLinkAnalyzer.GenerateEntityLinks(Participants, AppliedSearchCriteria);
-                case WorkloadType.CALL:
+                case WorkloadType.Call:
                     return this.CallLinkAnalyzer.GenerateEntityLinks(Participants, AppliedSearchCriteria);
-                case WorkloadType.SMS:
+                case WorkloadType.Sms:
                     return this.SmsLinkAnalyzer.GenerateEntityLinks(Participants, AppliedSearchCriteria);
                 default:
                     return null;

@@ -3,9 +3,7 @@ using System.Text.RegularExpressions;
 using PrinoVex.Forensic.IndexerItems;
 using PrinoVex.Forensic.Indexer.Repositories;
 using PrinoVex.Forensic.Common;
-using PrinoVex.Forensic.IndexerItems.Contracts;
 using PrinoVex.Forensic.DataProvider.Model;
-using PrinoVex.Forensic.Indexer.DataWrapper.Contracts;
 
 namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer
 {
@@ -61,7 +59,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer
                     {
                         EffectiveRuleGroup = new RuleGroup()
                         {
-                            Condition = Condition.AND,
+                            Condition = Condition.And,
                             RuleGroups = new List<RuleGroup>
                         {
                             LinkRuleGroup,
