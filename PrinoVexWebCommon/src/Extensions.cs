@@ -2,7 +2,7 @@ using System;
 
 namespace PrinoVex.Web.Common
 {
-    public static class Extensions
+    public static partial class Extensions
     {
         /// <summary>
         /// The EnumString text of the value; the member name when the value has no named field or
