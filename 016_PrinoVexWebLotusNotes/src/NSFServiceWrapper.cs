@@ -310,7 +310,7 @@ namespace PrinoVex.Web.LotusNotes
             // A new process means any cached channel and session are stale.
             NoteSessionResponse = null;
             LotusNotesService = null;
-            var nServicePath = LotusNotesConstant.NSFServiceFolderPath + ServiceExeName + ".exe";
+            var nServicePath = LotusNotesConstant.NSFServiceFolderPath + ServiceExeName + (OperatingSystem.IsWindows() ? ".exe" : "");
             var nUserTempPath = Helper.GetAppTempFolderPath();
             Helper.CleanDirectory(nUserTempPath + Path.DirectorySeparatorChar + ServerConfig.PortNumber);
             if (!File.Exists(nServicePath))
