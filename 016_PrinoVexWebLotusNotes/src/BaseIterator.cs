@@ -5,10 +5,8 @@ using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Paging;
 using PrinoVex.Web.DataProvider.Repositories;
-using PrinoVex.Web.DataProvider.Services;
 using PrinoVex.Web.ScannerDataProvider.Model;
 using PrinoVex.Web.ScannerDataProvider.Model.Resource;
-using PrinoVex.Web.ScannerDataProvider.Misc.Repositories.Misc;
 using PrinoVex.Web.ScannerDataProvider.Repositories;
 using PrinoVex.Web.ScannerDataProvider.Repositories.Resource;
 

@@ -4,7 +4,6 @@ using PrinoVex.Web.Common;
 using System.Resources;
 using System.Globalization;
 using PrinoVex.Web.LotusNotes.NSFServiceContract;
-using PrinoVex.Web.ScannerDataProvider.Misc.Repositories.Misc;
 using System.Runtime.InteropServices;
 using System.Reflection.Emit;
 

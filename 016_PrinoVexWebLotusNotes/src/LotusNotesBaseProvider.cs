@@ -17,6 +17,7 @@ using PrinoVex.Web.DataProvider.Paging;
 using System.Net.Http;
 using Grpc.Core;
 using Grpc.Net.Client;
+using WorkLoadType = PrinoVex.Web.ScannerDataProvider.Model.WorkLoadType;
 
 namespace PrinoVex.Web.LotusNotes
 {
