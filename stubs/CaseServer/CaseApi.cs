@@ -30,6 +30,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.JsonPatch;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -59,7 +60,8 @@ namespace CaseServer
         {
             string body;
             using (var reader = new StreamReader(http.Request.Body)) body = await reader.ReadToEndAsync();
-            var segs = http.Request.Path.Value.Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToList();
+            var raw = http.Features.Get<IHttpRequestFeature>()?.RawTarget ?? http.Request.Path.Value;
+            var segs = raw.Split('?')[0].Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToList();
             if (segs.Count > 0 && segs[0].Equals("api", StringComparison.OrdinalIgnoreCase)) segs.RemoveAt(0);
             int status = 200;
             JToken result;

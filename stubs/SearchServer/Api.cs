@@ -15,6 +15,7 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
 
 namespace SearchServer
 {
@@ -31,7 +32,9 @@ namespace SearchServer
             http.Response.Headers["X-elastic-product"] = "Elasticsearch";
             string body;
             using (var reader = new StreamReader(req.Body)) body = await reader.ReadToEndAsync();
-            var segs = req.Path.Value.Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToArray();
+            // The raw target keeps an escaped "/" or "%" inside a document ID as sent.
+            var raw = http.Features.Get<IHttpRequestFeature>()?.RawTarget ?? req.Path.Value;
+            var segs = raw.Split('?')[0].Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToArray();
             int status;
             JsonNode result;
             try

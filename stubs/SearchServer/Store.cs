@@ -316,6 +316,7 @@ namespace SearchServer
                         def = Infer(v);
                         props[kv.Key] = def;
                     }
+                    if (Json.Str(def["enabled"]) == "false") continue;
                     if (v is JsonObject child)
                     {
                         var t = Json.Str(def["type"]);
@@ -348,7 +349,7 @@ namespace SearchServer
         static void Check(JsonObject def, JsonNode v, string path, string index)
         {
             var type = Json.Str(def["type"]);
-            if (type == null && def["properties"] != null)
+            if ((type == null && def["properties"] != null) || type == "object" || type == "nested")
                 throw new EsError(400, "mapper_parsing_exception", $"object mapping for [{path}] tried to parse field [{path}] as object, but found a concrete value", index);
             var s = Json.Str(v);
             bool bad = Values.IsNumeric(type) ? Values.Number(v) == null
