@@ -7,6 +7,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.IdentityModel.Tokens;
+using PrinoVex.Web.ExecutionService.Extensions;
 using PrinoVex.Web.ExecutionService.Helpers;
 using PrinoVex.Web.ExecutionService.Services;
 
@@ -65,11 +66,12 @@ namespace PrinoVex.Web.ExecutionService
         public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
         {
             CrmHelper.Initialize(env);
+            app.UseExceptionHandler(env);
             app.UseRouting();
-            app.UseCors(x => x.AllowAnyOrigin().AllowAnyMethod().AllowAnyHeader());
+            app.CorsAllowAll();
             app.UseAuthentication();
             app.UseAuthorization();
-            app.UseEndpoints(endpoints => endpoints.MapControllers());
+            app.UseEndpoints();
         }
     }
 

@@ -17,6 +17,7 @@ using System;
 using System.Net;
 using System.Text;
 using PrinoVex.Web.Common;
+using ErrorCode = PrinoVex.Web.ExecutionService.Model.ErrorCode;
 
 namespace PrinoVex.Web.ExecutionService.Extensions
 {
