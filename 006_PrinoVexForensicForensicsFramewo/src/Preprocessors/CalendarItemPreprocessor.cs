@@ -1,5 +1,10 @@
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using AutoMapper;
 using TORTEZA.SysMessagingItems;
+using PrinoVex.Forensic.DataProvider.Model.Case;
+using PrinoVex.Forensic.ForensicsFramework.Attachments;
+using PrinoVex.Forensic.Indexer.Repositories;
 using PrinoVex.Forensic.IndexerItems;
 
 namespace PrinoVex.Forensic.ForensicsFramework.Preprocessors
@@ -9,6 +14,15 @@ namespace PrinoVex.Forensic.ForensicsFramework.Preprocessors
     /// </summary>
     public class CalendarItemPreprocessor : MailContainerPreprocessor<CalendarItem, AppointmentItem>
     {
+        /// <summary>
+        /// Without ItemPropertiesForHashing (as for embedded appointments), the hash takes the
+        /// default properties of an appointment.
+        /// </summary>
+        public CalendarItemPreprocessor(long CaseID, Evidence Evidence, IMapper Mapper, IAttachmentWriter AttachmentWriter, IIndexerRepository IndexerRepository, List<string> ItemPropertiesForHashing = null)
+            : base(CaseID, Evidence, Mapper, AttachmentWriter, IndexerRepository, ItemPropertiesForHashing)
+        {
+        }
+
         /// <summary>
         /// Generate the folder id for each cal item ( EvidenceID_FolderShortID) while browsing
         /// </summary>

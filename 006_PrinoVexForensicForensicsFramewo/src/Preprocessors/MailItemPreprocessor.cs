@@ -1,10 +1,24 @@
+using AutoMapper;
+using PrinoVex.Forensic.DataProvider.Model.Case;
+using PrinoVex.Forensic.ForensicsFramework.Attachments;
+using PrinoVex.Forensic.Indexer.Repositories;
 using PrinoVex.Forensic.IndexerItems;
 using System;
+using System.Collections.Generic;
 
 namespace PrinoVex.Forensic.ForensicsFramework.Preprocessors
 {
     public class MailItemPreprocessor : MailContainerPreprocessor<MailItem, TORTEZA.SysMessagingItems.Mail>
     {
+        /// <summary>
+        /// Without ItemPropertiesForHashing (as for embedded mails), the hash takes the default
+        /// properties of a mail.
+        /// </summary>
+        public MailItemPreprocessor(long CaseID, Evidence Evidence, IMapper Mapper, IAttachmentWriter AttachmentWriter, IIndexerRepository IndexerRepository, List<string> ItemPropertiesForHashing = null)
+            : base(CaseID, Evidence, Mapper, AttachmentWriter, IndexerRepository, ItemPropertiesForHashing)
+        {
+        }
+
         protected override string GenerateFolderID(MailItem MailItem)
         {
             // Folder IDs combine the evidence ID and the folder ID with hyphens removed, so equal
