@@ -11,7 +11,11 @@ namespace PrinoVex.Forensic.IndexerItems
         IP = 1,
         Domain=2,
         User = 3,
-        Email = 4,
+        /// <summary>
+        /// An e-mail address: the link analyzers extract addresses as User and match them as
+        /// Email, so the two names are one value.
+        /// </summary>
+        Email = User,
         PhoneNumber = 5,
         ORGName = 6
     }

@@ -128,7 +128,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                 case LanguageAnalyzer.dutch:
 
                     tokenFilter = tokenFilter.Stemmer("language-stemmer", x => x.Language(languageAnalyzer.ToString()))
-                        .StemmerOverride("stemmer_override", x => x.Rules("fiets=>fiets", "bromfiets=>bromfiets", "ei=>eier", "kind=>kinder"));
+                        .StemmerOverride("dutch_override", x => x.Rules("fiets=>fiets", "bromfiets=>bromfiets", "ei=>eier", "kind=>kinder"));
                     break;
 
                 case LanguageAnalyzer.english:
@@ -396,7 +396,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                     break;
 
                 case LanguageAnalyzer.persian:
-                    analyzerOptions.TokenFilters = new List<string>() { "stopwords", "decimal_digit", "arabic_normalization", "persian_normalization", "persian_stop" };
+                    analyzerOptions.TokenFilters = new List<string>() { "stopwords", "decimal_digit", "arabic_normalization", "persian_normalization" };
                     // This char filter name must match the mapping defined for Persian in
                     // AddLanguageSpecificCharFilters.
                     analyzerOptions.CharFilters = new List<string>() { "zero_width_spaces" };

@@ -165,7 +165,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                     Root.Rules.Add(new Rule()
                     {
                         Field = Utility.Config.MailConfig.MailField.Subject,
-                        Value = string.Format("*{0}*",Receiver),
+                        Value = string.Format("*{0}*",Receiver.Entity),
                         SearchType = Common.SearchType.Wildcard,
                         Operator = Common.Operator.Or
                     });
