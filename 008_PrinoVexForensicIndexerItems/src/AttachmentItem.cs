@@ -142,9 +142,10 @@ namespace PrinoVex.Forensic.IndexerItems
         public object ExtraMailProperties { get; set; }
 
         /// <summary>
-        /// Not indexed; whatever object is assigned is serialised into the source only.
+        /// Left out of the indexed document, as the indexer's connection settings also say (an
+        /// attribute that maps it while the settings ignore it breaks NEST 7's nested mapping).
         /// </summary>
-        [Nest.Text(Index = false)]
+        [Nest.Text(Ignore = true)]
         public object EmbeddedMessage { get; set; }
         /// <summary>
         /// Mapped as an object field; each list entry is a set of name-to-score pairs.

@@ -141,20 +141,13 @@ namespace PrinoVex.Forensic.Indexer.Repositories
         }
 
         /// <summary>
-        /// AutoMap maps CalendarItem's properties, then attachment string properties get an extra
-        /// stemmed sub-field, which the ".stemmed" search and highlight fields rely on.
+        /// AutoMap maps CalendarItem's properties, then the bodies, subject and attachment text get
+        /// the extra stemmed sub-field that the ".stemmed" search and highlight fields rely on
+        /// (MapCalendarItem; an object mapped here without a name cannot be sent).
         /// </summary>
         protected override Func<TypeMappingDescriptor<CalendarItem>, ITypeMapping> GetFieldMappings()
         {
-            return map => map
-                    .AutoMap()
-                    .Properties(ps => ps
-                      .Object<Attachment>(c => c.
-                        Properties(p => p
-                          .Object<string>(d => d.Fields(_afdf => _afdf.Stemmed()))
-                        )
-                      )
-              );
+            return MapCalendarItem;
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ using Xunit;
 namespace PrinoVex.Tests.Forensic
 {
     /// <summary>
-    /// One fresh data folder for the class, removed at its end; the tests use cases of their own.
+    /// One fresh data folder for the collection, removed at its end; the tests use cases of their own.
     /// </summary>
     public sealed class ForensicDataFolder : IDisposable
     {
@@ -34,9 +34,10 @@ namespace PrinoVex.Tests.Forensic
 
     /// <summary>
     /// The case and master databases are made on first use in a fresh folder and read back through
-    /// their repositories. One class, so the data folder setting is not shared between threads.
+    /// their repositories. In one collection, so the data folder setting is not shared between threads.
     /// </summary>
-    public class CaseDatabaseTests : IClassFixture<ForensicDataFolder>
+    [Collection("Forensic data folder")]
+    public class CaseDatabaseTests
     {
         [Fact]
         public void CaseDatabaseIsCreatedSeededAndReadBack()
