@@ -43,7 +43,7 @@ namespace PrinoVex.Web.ElasticSearch
         {
             try
             {
-               Forensic.IndexerItems.CalendarItem calendarItem = Item.Item;
+               Forensic.IndexerItems.CalendarItem calendarItem = (Forensic.IndexerItems.CalendarItem)Item.Item;
                 // Add information to Field Description
                 calendarItem.CaseID = this.CaseID;
                 calendarItem.CustodianID = this.Custodian.ID;

@@ -75,7 +75,7 @@ namespace PrinoVex.Web.ElasticSearch {
 			CaseID = MailXaminerConfig.CaseID;
 			CreateIndexRequest = new CreateIndexRequest {
 				analyzer = LoadSettings.IndexSetting.LanguageAnalyzer,
-				tokenizer = Tokenizer.Standard
+				tokenizer = Tokenizer.standard
 			};
 			// A UserProvider sets only the URL, case and index request. Custodian, evidence, job,
 			// repositories and link analysis stay null for it, so WriteFolder and Close depend on
@@ -114,16 +114,16 @@ namespace PrinoVex.Web.ElasticSearch {
 			DataLoadJob = MailXaminerProxy.CreateDataLodJob(CaseApiProxy, Evidence.ID);
 			// A job that is already in progress is left untouched, so a resumed run keeps its
 			// original start time and its task state.
-			if (DataLoadJob.ExecutionStatus != Status.InProgress) {
+			if (DataLoadJob.ExecutionStatus != Status.Inprogress) {
 				DataLoadJob.StartedOn = DataLoadJob.LastModifiedOn = DateTime.UtcNow;
-				DataLoadJob.ExecutionStatus = Status.InProgress;
+				DataLoadJob.ExecutionStatus = Status.Inprogress;
 				if (DataLoadJob.Tasks?.Count > 0) {
-					DataLoadTask task = DataLoadJob.Tasks.FirstOrDefault(x => x.DataTaskType== DataTaskType.DataCrawl);
+					DataLoadTask task = DataLoadJob.Tasks.FirstOrDefault(x => x.DataTaskType== DataTaskType.INGEST);
 					if (task != null) {
                     // This shares one UtcNow call between the task start and the job's
                     // LastModifiedOn; StartedOn on the job keeps the earlier value.
                     task.StartedOn = DataLoadJob.LastModifiedOn = DateTime.UtcNow;
-                    task.Status= Status.InProgress;
+                    task.Status= Status.Inprogress;
 					// The task is updated separately because the job patch carries only job-level
 					// fields, not Tasks.
 					CaseApiProxy.DataLoadJobApi.UpdateDataLoadTaskAsync(DataLoadJob.ID, task.ID, task).Wait();
@@ -218,7 +218,7 @@ namespace PrinoVex.Web.ElasticSearch {
 			RuleGroup SearchParam = new RuleGroup {
 				Rules = new List<Rule> {
 					new Rule { Field= "evidenceID", Value=Evidence.ID.ToString()},
-					new Rule { Field= "isEmbedded", Value="false", Type=FieldDataType.Bool, SearchType= SearchType.Equals}
+					new Rule { Field= "isEmbedded", Value="false", Type=FieldDataType.Boolean, SearchType= SearchType.General}
 				}
 			};
 			// A Rule without an explicit Type or SearchType uses whatever defaults the Rule class

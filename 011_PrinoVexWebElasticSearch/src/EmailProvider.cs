@@ -8,8 +8,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using TORTEZA.MessagingHelper;
-using SysMessagingItems.MimeClasses;
-using SysMessagingItems.MessagingClasses;
+using Error = PrinoVex.Web.Common.Error;
+using ErrorCode = PrinoVex.Web.Common.ErrorCode;
 
 namespace PrinoVex.Web.ElasticSearch
 {
@@ -282,6 +282,7 @@ namespace PrinoVex.Web.ElasticSearch
             public EmailIterator(EmailProvider Context)
             {
                 this.Context = Context;
+                this.UserEmailID = Context.UserEmailID;
             }
 
             public override bool Initialize(ProviderQuery ProviderQuery)
@@ -291,7 +292,7 @@ namespace PrinoVex.Web.ElasticSearch
 
                 ruleGroup = new RuleGroup()
                 {
-                    Condition = Condition.AND,
+                    Condition = Condition.And,
                     Rules = new List<Rule>()
                     {
                         new Rule() {
@@ -299,16 +300,16 @@ namespace PrinoVex.Web.ElasticSearch
                             // as the query's parent ID, with exact, non-analyzed matches.
                             Field = "custodianID",
                             Value = Context.Custodian.ID.ToString(),
-                            SearchType = SearchType.ExactPhrase,
+                            SearchType = SearchType.Terms,
                             Type = FieldDataType.NoAnalysis,
-                            Operator = Operator.IsEqualTo
+                            Operator = Operator.Equal
                         },
                         new Rule() {
                             Field = "FolderID",
                             Value = ProviderQuery.ParentID,
-                            SearchType = SearchType.ExactPhrase,
+                            SearchType = SearchType.Terms,
                             Type = FieldDataType.NoAnalysis,
-                            Operator = Operator.IsEqualTo
+                            Operator = Operator.Equal
                         }
                     }
                 };
@@ -383,7 +384,7 @@ namespace PrinoVex.Web.ElasticSearch
                 PagingParams = new PagingParams() { PageNumber = 1, PageSize = ProviderQuery.PageSize };
                 RuleGroup = new RuleGroup()
                 {
-                    Condition = Condition.AND,
+                    Condition = Condition.And,
                     Rules = new List<Rule>()
                     {
                         new Rule() {
@@ -391,9 +392,9 @@ namespace PrinoVex.Web.ElasticSearch
                             // custodian is listed regardless of parent.
                             Field = "custodianID",
                             Value = Context.Custodian.ID.ToString(),
-                            SearchType = SearchType.ExactPhrase,
+                            SearchType = SearchType.Terms,
                             Type = FieldDataType.NoAnalysis,
-                            Operator = Operator.IsEqualTo
+                            Operator = Operator.Equal
 
                         }
                     }

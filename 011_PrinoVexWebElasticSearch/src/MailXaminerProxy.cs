@@ -13,6 +13,7 @@ using System.Linq;
 using System.Net.Http;
 using Custodian = PrinoVex.Forensic.DataProvider.Model.Case.Custodian;
 using Evidence = PrinoVex.Forensic.DataProvider.Model.Case.Evidence;
+using FolderItem = PrinoVex.Forensic.IndexerItems.FolderItem;
 
 namespace PrinoVex.Web.ElasticSearch
 {
@@ -95,12 +96,12 @@ namespace PrinoVex.Web.ElasticSearch
             return CaseApiProxy.EvidenceApi.GetFolderAsync(FolderID)?.Result;
         }
 
-        public static IPagedList<MailItem> GetCustodianEmails(ICaseApiProxy CaseApiProxy, RuleGroup ruleGroup, PagingParams PagingParams, string IncludedFields, string ExcludedFields, bool Highlight, bool IncludeEmbedded)
+        public static IPagedList<MailItem> GetCustodianEmails(ICaseApiProxy CaseApiProxy, RuleGroup ruleGroup, PagingParams PagingParams, string IncludedFields, string ExcludedFields = null, bool Highlight = false, bool IncludeEmbedded = false)
         {
             return CaseApiProxy.SearchApi.Search<MailItem>(ruleGroup, WorkloadType.Email, PagingParams, IncludedFields, ExcludedFields, Highlight, IncludeEmbedded)?.Result;
         }
 
-        public static MailItem GetCustodianEmailByID(ICaseApiProxy CaseApiProxy, string ItemId, string IncludedFields, string ExcludedFields, bool Highlight)
+        public static MailItem GetCustodianEmailByID(ICaseApiProxy CaseApiProxy, string ItemId, string IncludedFields, string ExcludedFields = null, bool Highlight = false)
         {
             return CaseApiProxy.SearchApi.GetItembyID<MailItem>(ItemId, WorkloadType.Email, IncludedFields, ExcludedFields, Highlight)?.Result;
         }
@@ -191,7 +192,7 @@ namespace PrinoVex.Web.ElasticSearch
                 {
                     IndexSetting = new LoadSettings.IndexSettings
                     {
-                        LanguageAnalyzer = LanguageAnalyzer.None
+                        LanguageAnalyzer = LanguageAnalyzer.none
                     },
                     HashSetting = new LoadSettings.HashSettings(),
                     GeneralSetting = new LoadSettings.GeneralSettings(),
@@ -209,9 +210,9 @@ namespace PrinoVex.Web.ElasticSearch
                 // from the caller.
                 var caseApiProxy = ServerProxy.GetCaseApiProxyClient(CaseId);
 
-                // Only the first Import task is marked. If the job has none, nothing is sent and
+                // Only the first INGEST task is marked. If the job has none, nothing is sent and
                 // the method returns quietly.
-                var IngestTask = DataLoadJob.Tasks.FirstOrDefault(x => x.DataTaskType == DataTaskType.Import);
+                var IngestTask = DataLoadJob.Tasks.FirstOrDefault(x => x.DataTaskType == DataTaskType.INGEST);
                 if (IngestTask == null) return;
 
                 IngestTask.Status = Status.Completed;
@@ -227,9 +228,9 @@ namespace PrinoVex.Web.ElasticSearch
         {
             try
             {
-                List<long> TasksToRun = DataLoadJob.Tasks.Where(x => x.DataTaskType != DataTaskType.Import)?.Select(x => x.ID)?.ToList();
+                List<long> TasksToRun = DataLoadJob.Tasks.Where(x => x.DataTaskType != DataTaskType.INGEST)?.Select(x => x.ID)?.ToList();
 
-                // When no non-import tasks exist the list is empty and nothing is invoked. The
+                // When no non-ingest tasks exist the list is empty and nothing is invoked. The
                 // check uses ?. so a null list would fall through rather than return here.
                 if (TasksToRun?.Count == 0)
                 {
