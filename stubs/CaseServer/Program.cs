@@ -2,7 +2,7 @@
 // HTTP server answering the calls of the 009 proxies (PrinoVex.Forensic.MailXaminerServerProxy).
 //
 // Start: dotnet run --project stubs/CaseServer -- --Port 5000 [--ClientServicePort 5000]
-//        [--DataFile path] [--SearchServerUrl http://127.0.0.1:9200] [--DataLoadTasks DataCrawl,Import]
+//        [--DataFile path] [--SearchServerUrl http://127.0.0.1:9200] [--DataLoadTasks INGEST]
 // Every route is served with or without a leading "/api", on Port and on ClientServicePort (when
 // set and different), both on 127.0.0.1. The data file defaults to
 // <PRINOVEX_STANDIN_ROOT>/case/case-server.json (root default <temp>/prinovex-standin).
@@ -36,7 +36,7 @@ namespace CaseServer
                     ? root : Path.Combine(Path.GetTempPath(), "prinovex-standin"), "case", "case-server.json");
             var store = new CaseStore(file);
             var search = new CaseSearch(config["SearchServerUrl"] ?? "http://127.0.0.1:9200");
-            var tasks = (config["DataLoadTasks"] ?? "DataCrawl,Import").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            var tasks = (config["DataLoadTasks"] ?? "INGEST").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             var app = builder.Build();
             app.Run(new CaseApi(store, search, tasks).Handle);
             return app;

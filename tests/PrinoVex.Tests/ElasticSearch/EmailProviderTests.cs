@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
+using PrinoVex.Forensic.Common;
+using PrinoVex.Forensic.Common.IndexerParams;
+using PrinoVex.Forensic.Indexer;
+using PrinoVex.Forensic.Indexer.Repositories;
+using PrinoVex.Forensic.IndexerItems;
+using PrinoVex.Web.Common;
+using PrinoVex.Web.ElasticSearch;
+using TORTEZA.SysMessagingItems;
+using Xunit;
+
+namespace PrinoVex.Tests.ElasticSearch
+{
+    /// <summary>
+    /// Mail migrated into the forensic index: 011 signs in to the case server, makes the
+    /// custodian, evidence and data load job there, writes each message into the search server's
+    /// index, and closes the job with the count of what the index holds. In the forensic data
+    /// folder collection, whose tests the indexer's one client per process would otherwise serve
+    /// at another address: this test points that client at its own search server for its run.
+    /// </summary>
+    [Collection("Forensic data folder")]
+    public class EmailProviderTests : IDisposable
+    {
+        const long CaseID = 42;
+        readonly string root = Path.Combine(Path.GetTempPath(), "prinovex-standin-" + Guid.NewGuid().ToString("N"));
+        readonly WebApplication search, cases;
+        readonly string caseFile;
+
+        public EmailProviderTests()
+        {
+            if (Environment.GetEnvironmentVariable("PRINOVEX_APPDATA") == null)
+                Environment.SetEnvironmentVariable("PRINOVEX_APPDATA", Path.Combine(Path.GetTempPath(), "prinovex-tests-" + Guid.NewGuid()));
+            // The case server's users, case and data load plugin, entered by hand as its README says.
+            caseFile = Path.Combine(root, "case", "case-server.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(caseFile));
+            File.WriteAllText(caseFile, new JObject
+            {
+                ["Users"] = new JArray(new JObject { ["LoginID"] = "MigratorApi", ["PasswordHash"] = "<API_PASSCODE>" }),
+                ["Collections"] = new JObject
+                {
+                    ["cases"] = new JArray(new JObject { ["ID"] = CaseID, ["Name"] = "Migration" }),
+                    ["master/plugins/dataload"] = new JArray(new JObject { ["ID"] = ElasticConstant.MigratorPluginID, ["Name"] = "Migrator" })
+                }
+            }.ToString());
+            search = SearchServer.SearchServerHost.Build(new[] { "--Port", "0" });
+            search.StartAsync().Wait();
+            cases = CaseServer.CaseServerHost.Build(new[] { "--Port", "0", "--DataFile", caseFile, "--SearchServerUrl", search.Urls.First() });
+            cases.StartAsync().Wait();
+            ForgetIndexClient();
+        }
+
+        /// <summary>The indexer keeps the first client it makes, at the first address it is given.</summary>
+        static void ForgetIndexClient() =>
+            typeof(ESClient).GetProperty("ElasticClient", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+
+        static EmailItem Message(string id, string subject, string body) => new EmailItem("alice@example.com", new MailItem
+        {
+            ID = id,
+            Subject = subject,
+            Body = body,
+            SenderEmailAddress = "alice@example.com",
+            To = "bob@example.org; 'carol@example.net'",
+            ReceivedDateTime = new DateTime(2021, 3, 4, 5, 6, 7, DateTimeKind.Utc),
+            m_objMailID = new MailID { m_strMailID = id, m_objFolderID = new FolderID { m_strFolderID = "inbox" } }
+        }) { SizeEstimate = 100 };
+
+        [Fact]
+        public void WrittenMailIsFoundInTheIndex()
+        {
+            var config = new AuthenticationConfig().SetUserID("alice@example.com");
+            config.MailXaminer = new MailXaminer
+            {
+                MailXaminerServerUrl = cases.Urls.First() + "/api",
+                DataIngestionUrl = search.Urls.First(),
+                CaseID = CaseID,
+                AssignedDomain = "example.com"
+            };
+            var authenticator = new Authenticator().Initialize(config);
+            Assert.True(authenticator.Authenticate());
+
+            var provider = new EmailProvider();
+            provider.SetAuthenticator(authenticator);
+            provider.Initialize();
+            var written = new[]
+            {
+                provider.Write(Message("m/1", "Quarterly budget", "The budget for the second quarter is attached.")),
+                provider.Write(Message("m2", "Lunch", "Shall we meet at noon?"))
+            };
+            Assert.True(provider.Close());
+            Assert.True(authenticator.LogOFF());
+
+            // The IDs are prefixed with the evidence the case server made for the mailbox.
+            var data = JObject.Parse(File.ReadAllText(caseFile));
+            var evidence = (JObject)data["Collections"][$"cases/{CaseID}/evidences"].Single();
+            Assert.Equal("alice@example.com", (string)evidence["Name"]);
+            Assert.Equal(200, (long)evidence["Size"]);
+            Assert.Equal(new[] { $"{evidence["ID"]}m1", $"{evidence["ID"]}m2" }, written.Select(w => w.ItemID));
+
+            // The job counts the top-level mails of the evidence; its ingest task is complete.
+            var job = data["Collections"][$"cases/{CaseID}/dataloadjobs"].Single();
+            Assert.Equal(2, (int)job["ProcessedCount"]);
+            Assert.Equal((int)PrinoVex.Forensic.DataProvider.Model.Status.Completed, (int)job["ExecutionStatus"]);
+            Assert.Equal("Completed", (string)job["Tasks"].Single(t => (string)t["DataTaskType"] == "INGEST")["Status"]);
+
+            // A search through the indexer finds the budget mail by a word of its body, in the
+            // custodian's mails of the case.
+            IndexerMappingConfig.TryLoadConfig(out var mapping);
+            var repo = new IndexerRepository(new InitializeSettings(new Uri(search.Urls.First())) { IndexerMappingConfig = mapping }, CaseID);
+            var found = repo.EmailRepo.Search(new RuleGroup
+            {
+                Condition = Condition.And,
+                Rules = new List<Rule>
+                {
+                    new Rule { Field = "body", Value = "quarter", SearchType = SearchType.General, Type = FieldDataType.String, Operator = Operator.Equal },
+                    new Rule { Field = "custodianID", Value = (string)data["Collections"][$"cases/{CaseID}/custodians"].Single()["ID"], SearchType = SearchType.Terms, Operator = Operator.Equal }
+                }
+            }, new PagingParams { PageNumber = 1, PageSize = 10 });
+            var mail = Assert.Single(found.Items);
+            Assert.Equal("Quarterly budget", mail.Subject);
+            Assert.Equal(new[] { "bob@example.org", "carol@example.net" }, mail.RecipientsFieldForReport);
+            Assert.Equal(new[] { "example.com", "example.org", "example.net" }, mail.DomainFieldForReport);
+        }
+
+        public void Dispose()
+        {
+            ForgetIndexClient();
+            cases.StopAsync().Wait();
+            search.StopAsync().Wait();
+            Directory.Delete(root, true);
+        }
+    }
+}
