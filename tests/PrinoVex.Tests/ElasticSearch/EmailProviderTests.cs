@@ -108,6 +108,14 @@ namespace PrinoVex.Tests.ElasticSearch
             Assert.Equal((int)PrinoVex.Forensic.DataProvider.Model.Status.Completed, (int)job["ExecutionStatus"]);
             Assert.Equal("Completed", (string)job["Tasks"].Single(t => (string)t["DataTaskType"] == "INGEST")["Status"]);
 
+            // The mailbox is now a user of the case, as the facade's user provider lists and reads them.
+            var custodianID = (string)data["Collections"][$"cases/{CaseID}/custodians"].Single()["ID"];
+            var users = new UserProvider();
+            users.SetAuthenticator(authenticator);
+            users.Initialize();
+            Assert.Equal(new[] { ("alice@example.com", custodianID) }, users.Read(new ProviderQuery { PageSize = 10 }).GetPageData().Select(u => (u.ItemID, u.UserInternalID)));
+            Assert.Null(users.Read(new ProviderSelect("bob@example.org")));
+
             // A search through the indexer finds the budget mail by a word of its body, in the
             // custodian's mails of the case.
             IndexerMappingConfig.TryLoadConfig(out var mapping);
@@ -118,7 +126,7 @@ namespace PrinoVex.Tests.ElasticSearch
                 Rules = new List<Rule>
                 {
                     new Rule { Field = "body", Value = "quarter", SearchType = SearchType.General, Type = FieldDataType.String, Operator = Operator.Equal },
-                    new Rule { Field = "custodianID", Value = (string)data["Collections"][$"cases/{CaseID}/custodians"].Single()["ID"], SearchType = SearchType.Terms, Operator = Operator.Equal }
+                    new Rule { Field = "custodianID", Value = custodianID, SearchType = SearchType.Terms, Operator = Operator.Equal }
                 }
             }, new PagingParams { PageNumber = 1, PageSize = 10 });
             var mail = Assert.Single(found.Items);
