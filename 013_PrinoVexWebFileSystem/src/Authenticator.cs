@@ -124,6 +124,8 @@ namespace PrinoVex.Web.FileSystem
         bool HasFolderWritePermission(string destDir)
         {
             if (string.IsNullOrEmpty(destDir) || !Directory.Exists(destDir)) return false;
+            // Folders off Windows have no access control list: their owner's write bit decides.
+            if (!OperatingSystem.IsWindows()) return (File.GetUnixFileMode(destDir) & UnixFileMode.UserWrite) != 0;
             var dirInfo = new DirectoryInfo(destDir);
             var dirSecurity = dirInfo.GetAccessControl();
             var users = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);

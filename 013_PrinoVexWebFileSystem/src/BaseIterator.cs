@@ -61,7 +61,7 @@ namespace PrinoVex.Web.FileSystem
 
             List<PrinoVex.Web.Common.FolderItem> FolderList = DirectoryList.Select(folderentry => new Common.FolderItem(UserEmailID, folderentry)
             {
-                ItemName = folderentry.Split('\\').Last(),
+                ItemName = folderentry.Split(System.IO.Path.DirectorySeparatorChar).Last(),
                 ItemID = folderentry.Substring(Context.ContextRootPath.Length + 1).Replace(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar),
                 FolderType = GetFolderType(Context.Workload),
                 ParentItemID = FileSystemHelper.GetParent(folderentry.Substring(Context.ContextRootPath.Length + 1)),

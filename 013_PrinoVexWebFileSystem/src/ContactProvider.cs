@@ -5,7 +5,6 @@ using System.Text;
 using PrinoVex.Web.Common;
 using System.Runtime.CompilerServices;
 using PrinoVex.Web.FileSystem;
-using PrinoVex.Web.Email.Outlook;
 
 using Aspose.Email.PersonalInfo.VCard;
 using PrinoVex.Web.FileSystem.Documents.VCards;

@@ -17,6 +17,7 @@ namespace PrinoVex.Web.Common
         public string ParentItemID { get; set; }
         public string Path { get; set; }
         public DateTime ItemDateTime { get; set; }
+        public DateTime? ItemCreatedDateTime { get; set; }
         public long SizeEstimate { get; set; }
         public bool IsPartialData { get; set; }
         public bool IsItemDeleted { get; set; }
