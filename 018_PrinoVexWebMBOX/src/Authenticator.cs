@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using PrinoVex.Web.Common;
 
 namespace PrinoVex.Web.MBOX
@@ -113,6 +114,12 @@ namespace PrinoVex.Web.MBOX
 			if (string.IsNullOrEmpty(destDir) || !System.IO.Directory.Exists(destDir))
 			{
 				return false;
+			}
+
+			// Folders off Windows have no access control list: their owner's write bit decides.
+			if (!OperatingSystem.IsWindows())
+			{
+				return (File.GetUnixFileMode(destDir) & UnixFileMode.UserWrite) != 0;
 			}
 
 			try

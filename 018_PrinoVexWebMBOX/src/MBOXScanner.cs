@@ -94,7 +94,7 @@ namespace PrinoVex.Web.MBOX
             // every archive whose scan is not complete.
             var SourceFileList = MBOXRepository.UserRepo.GetCurrentUser().SourceFileList ?? MBOXRepository.MBOXFileRepo.Search(mboxfile => mboxfile.ScanCompleted == false, "FilePath", false).ToList();
             
-            string FolderPath = AuthenticationConfig.FileSystem.FolderPath + "\\" + AuthenticationConfig.UserID;
+            string FolderPath = AuthenticationConfig.FileSystem.FolderPath + Path.DirectorySeparatorChar + AuthenticationConfig.UserID;
             // Called for its side effect of inserting any folders not yet in the database.
             GetLocalFolders(FolderPath);
             if (SourceFileList != null)
@@ -142,7 +142,7 @@ namespace PrinoVex.Web.MBOX
                         new FilesystemFolder
                         {
                             SourceID = folderPath.Substring(GetUserFolderPath(folderPath).Length + 1).Replace("\\", "/"),
-                            Name = folderPath.Split('\\').Last(),
+                            Name = folderPath.Split(Path.DirectorySeparatorChar).Last(),
                             Path = folderPath,
                             ItemType = personalFolder,
                             ParentID = MBOXHelper.GetParent(folderPath.Substring(GetUserFolderPath(folderPath).Length + 1)),
@@ -162,7 +162,7 @@ namespace PrinoVex.Web.MBOX
             }
             catch (System.Exception ex)
             {
-                throw new ProviderException("Error getting folders: ", new Error(50000, ex));
+                throw new ProviderException("Error getting folders: ", new Error((ErrorCode)50000, ex));
             }
         }
 
@@ -182,7 +182,7 @@ namespace PrinoVex.Web.MBOX
             }
             catch (Exception ex)
             {
-                throw new ProviderException("Error while Scanning the file : ", new Error(50000, ex));
+                throw new ProviderException("Error while Scanning the file : ", new Error((ErrorCode)50000, ex));
             }
             return true;
         }
@@ -211,7 +211,7 @@ namespace PrinoVex.Web.MBOX
 
             try
             {
-                string FolderPath = MBOXFilePath.Substring(0, MBOXFilePath.LastIndexOf("\\"));
+                string FolderPath = MBOXFilePath.Substring(0, MBOXFilePath.LastIndexOf(Path.DirectorySeparatorChar));
                 File = new CFile(MBOXFilePath);
 
                 if (!File.OpenFile())
@@ -458,7 +458,7 @@ namespace PrinoVex.Web.MBOX
             }
             catch (Exception ex)
             {
-                throw new ProviderException("Error while Reading mail Offset  : ", new Error(50000, ex));
+                throw new ProviderException("Error while Reading mail Offset  : ", new Error((ErrorCode)50000, ex));
             }
             finally
             {
@@ -476,7 +476,7 @@ namespace PrinoVex.Web.MBOX
             // measured.
             if (Path.Contains(".mbox"))
             {
-                int LastIndex1 = Path.LastIndexOf("\\");
+                int LastIndex1 = Path.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 RelativePath = Path.Substring(0, LastIndex1);
             }
             else
@@ -487,7 +487,7 @@ namespace PrinoVex.Web.MBOX
             // Length of the user root folder, root + "\" + UserID, plus one character. With root
             // "C:\data" and user "7" this is 9 + 1 = 10, so the first 10 characters of the path
             // are taken.
-            int sizeofUserFolder = (AuthenticationConfig.FileSystem.FolderPath+"\\"+AuthenticationConfig.UserID).Length + 1;
+            int sizeofUserFolder = (AuthenticationConfig.FileSystem.FolderPath+System.IO.Path.DirectorySeparatorChar+AuthenticationConfig.UserID).Length + 1;
             return MBOXHelper.GetParent(RelativePath.Substring(0, sizeofUserFolder));
         }
 

@@ -22,6 +22,14 @@ namespace PrinoVex.Web.MBOX
             return this;
         }
 
+        /// <summary>
+        /// Users are not stored as files or folders: no stored record converts to a user.
+        /// </summary>
+        public override TItem ConvertToItem<TItem>(FileEntity Item, bool IsPartialData = true)
+        {
+            return null;
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public UserMetaData GetUserMetaData(UserItem UserItem)
         {

@@ -76,9 +76,9 @@ namespace PrinoVex.Web.MBOX.DataProvider
             string Path = Common.Helper.GetAppDataDomainUserPath(DomainName, UserEmail);
             if (!System.IO.Directory.Exists(Path))
                 System.IO.Directory.CreateDirectory(Path);
-            // Yields "<userpath>\<email>_MBOX.db"; the folder is created first so SQLite can
+            // Yields "<userpath>/<email>_MBOX.db"; the folder is created first so SQLite can
             // create the file.
-            Path = Path + @"\" + UserEmail + "_MBOX.db";
+            Path = Path + System.IO.Path.DirectorySeparatorChar + UserEmail + "_MBOX.db";
             return Path;
         }
         #endregion

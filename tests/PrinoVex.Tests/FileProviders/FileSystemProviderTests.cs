@@ -37,9 +37,7 @@ namespace PrinoVex.Tests.FileProviders
             var Config = new AuthenticationConfig(AuthenticationType.BasicAuth).SetAuthenticationMode(Mode).SetUserID(UserID)
                 .SetFileSystem(new FileSystemConfig { FolderPath = FolderPath });
             Config.WorkSpaceName = "ws-" + Guid.NewGuid();
-            Authenticator.Initialize(Config);
-            Assert.True(Authenticator.Authenticate());
-            return Authenticator;
+            return Authenticator.Initialize(Config);
         }
 
         // The loop the handler runs over a provider's iterator.
@@ -52,7 +50,7 @@ namespace PrinoVex.Tests.FileProviders
             return Items;
         }
 
-        private static P Open<P, T>(IAuthenticator Authenticator) where P : IProvider<T>, new() where T : ProviderItem
+        internal static P Open<P, T>(IAuthenticator Authenticator) where P : IProvider<T>, new() where T : ProviderItem
         {
             var Provider = new P();
             Provider.SetAuthenticator(Authenticator);
@@ -77,6 +75,7 @@ namespace PrinoVex.Tests.FileProviders
             Put("Calendar/Work/meet.ics", "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nBEGIN:VEVENT\r\nUID:1\r\nDTSTART:20240102T100000Z\r\nDTEND:20240102T110000Z\r\nSUMMARY:Review\r\nLOCATION:Room 4\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
             Put("Contact/Friends/bob.vcf", "VERSION:3.0\r\nFN:Bob Stone\r\nN:Stone;Bob;;;\r\nEMAIL;TYPE=WORK:bob@example.org\r\nEND:VCARD\r\n");
             var Authenticator = SignIn(new FS.Authenticator(), Root, AuthenticationMode.FileSystemRead);
+            Assert.True(Authenticator.Authenticate());
             Assert.True(Authenticator.FetchPermissions(PermissionMode.Read).Email.Read.Value);
 
             var Mail = Open<FS.EmailProvider, EmailItem>(Authenticator);

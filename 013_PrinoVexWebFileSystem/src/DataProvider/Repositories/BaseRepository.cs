@@ -80,10 +80,11 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Repositories
                 query = context.Set<T>();
             }
 
-            // A null OrderBy falls back to "Name". The property is read from each entity through
-            // reflection when sorting runs.
+            // A null OrderBy falls back to "Name". The ordering names the property itself, which
+            // the database sorts by; a reflection call in it cannot be translated to SQL.
             PropertyInfo prop = typeof(T).GetProperty(OrderBy ?? "Name"); // Use reflection to get the property dynamically
-            System.Linq.Expressions.Expression<System.Func<T, object>> expression = column => prop.GetValue(column, null); // For sorting purpose
+            var column = System.Linq.Expressions.Expression.Parameter(typeof(T), "column");
+            System.Linq.Expressions.Expression<System.Func<T, object>> expression = System.Linq.Expressions.Expression.Lambda<System.Func<T, object>>(System.Linq.Expressions.Expression.Convert(System.Linq.Expressions.Expression.Property(column, prop), typeof(object)), column); // For sorting purpose
             
             // Ordering is always applied, so results never come back unordered.
             if (OrderDescending)

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Reflection;
 using Microsoft.EntityFrameworkCore;
 using PrinoVex.Web.MBOX.DataProvider.Model.Paging;
-using PrinoVex.Web.MBOX.DataProvider.Repositories.Enumerations;
 using PrinoVex.Web.MBOX.DataProvider.Model;
 
 namespace PrinoVex.Web.MBOX.DataProvider.Repositories
@@ -106,14 +105,17 @@ namespace PrinoVex.Web.MBOX.DataProvider.Repositories
             else
                 iqueryable = dbContext.Set<T>();
 
-           // GetProperty returns null for an unknown name, and the ordering lambda then throws
-           // when the query runs.
+           // GetProperty returns null for an unknown name, and building the ordering then throws.
            var propertyInfo = typeof(T).GetProperty(OrderBy ?? "Name");
+           // The ordering names the property itself, which the database sorts by; a reflection
+           // call in it cannot be translated to SQL.
+           var column = Expression.Parameter(typeof(T), "column");
+           var orderBy = Expression.Lambda<Func<T, object>>(Expression.Convert(Expression.Property(column, propertyInfo), typeof(object)), column);
 
            if (OrderDescending)
-                iqueryable = iqueryable.OrderByDescending(column => propertyInfo.GetValue(column, null));
+                iqueryable = iqueryable.OrderByDescending(orderBy);
             else
-                iqueryable = iqueryable.OrderBy(column => propertyInfo.GetValue(column, null));
+                iqueryable = iqueryable.OrderBy(orderBy);
             return iqueryable;
         }
 

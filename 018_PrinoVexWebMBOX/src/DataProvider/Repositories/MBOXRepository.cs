@@ -23,7 +23,7 @@ namespace PrinoVex.Web.MBOX.DataProvider.Repositories
         /// Each repository is built with the same user email and domain, so all four work against
         /// that one user's data.
         /// </summary>
-        public MBOXRepository(string UserEmailID, string DomainName)
+        public MBOXRepository(string DomainName, string UserEmailID)
         {
             this.fileRepo = new FileRepository(UserEmailID, DomainName);
             this.folderRepo = new FolderRepository(UserEmailID, DomainName);

@@ -64,15 +64,17 @@ namespace PrinoVex.Web.PST.DataProvider.Repositories
             else
                 IQuery = DBContext.Set<T>();
                    
-            // A name that matches no property leaves propertyInfo null, and ordering then fails
-            // when the query runs.
+            // A name that matches no property leaves propertyInfo null, and building the ordering
+            // then fails.
             PropertyInfo propertyInfo = typeof(T).GetProperty(OrderBy ?? "Name");
-            // The sort key is read by reflection, so the provider cannot translate it and the
-            // ordering is applied on the client.
+            // The ordering names the property itself, which the database sorts by; a reflection
+            // call in it cannot be translated to SQL.
+            ParameterExpression column = Expression.Parameter(typeof(T), "column");
+            Expression<Func<T, object>> orderBy = Expression.Lambda<Func<T, object>>(Expression.Convert(Expression.Property(column, propertyInfo), typeof(object)), column);
             if (OrderDescending)
-                IQuery = IQuery.OrderByDescending(column => propertyInfo.GetValue(column, null));
+                IQuery = IQuery.OrderByDescending(orderBy);
             else
-                IQuery = IQuery.OrderBy(column => propertyInfo.GetValue(column, null));
+                IQuery = IQuery.OrderBy(orderBy);
             return IQuery;
         }
 
