@@ -246,7 +246,7 @@ namespace PrinoVex.Web.PST
 					this.PSTFile = new PSTFile()
 					{
 						User = new User() { SourceEmailID = Authenticator.AuthenticationConfig.UserID },
-						FilePath = Authenticator.AuthenticationConfig.FileSystem.FolderPath + @"\" + Authenticator.AuthenticationConfig.UserID + @"\" + Authenticator.AuthenticationConfig.UserID + ".pst",
+						FilePath = Path.Combine(Authenticator.AuthenticationConfig.FileSystem.FolderPath, Authenticator.AuthenticationConfig.UserID, Authenticator.AuthenticationConfig.UserID + ".pst"),
 						IsActive = true
 					};
 				}
@@ -608,14 +608,15 @@ namespace PrinoVex.Web.PST
 		{
 			// The counter goes up from 1 until a path that does not exist is found. The base
 			// UserEmailID.pst is returned when it is free.
-			string PSTFilePath = this.Authenticator.AuthenticationConfig.FileSystem.FolderPath + @"\" + Authenticator.UserEmailID + @"\" + Authenticator.UserEmailID + ".pst";
+			string PSTFilePath = Path.Combine(this.Authenticator.AuthenticationConfig.FileSystem.FolderPath, Authenticator.UserEmailID, Authenticator.UserEmailID + ".pst");
 
 			int Counter = 1;
 			string FilePath = PSTFilePath;
 			while (File.Exists(FilePath))
 			{
+				// The counter goes into the full path itself, e.g. ".../a@b.com/a@b.com (1).pst".
 				string FileWithCounter = Helper.PrepareFileFolderNameWithCounter(PSTFilePath, Counter);
-				FilePath = this.Authenticator.AuthenticationConfig.FileSystem.FolderPath + @"\" + Authenticator.UserEmailID + @"\" + FileWithCounter;
+				FilePath = FileWithCounter;
 				Counter++;
 			}
 			

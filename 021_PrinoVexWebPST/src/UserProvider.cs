@@ -15,6 +15,14 @@ namespace PrinoVex.Web.PST
             return ItemType.User;
         }
 
+        /// <summary>
+        /// Users are not stored as files or folders: no stored record converts to a user.
+        /// </summary>
+        public override TItem ConvertToItem<TItem>(FileEntity Item, bool IsPartialData = true)
+        {
+            return null;
+        }
+
         /// <inheritdoc />
         [MethodImpl(MethodImplOptions.NoInlining)]
         public UserMetaData GetUserMetaData(UserItem UserItem)

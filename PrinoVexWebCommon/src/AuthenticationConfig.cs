@@ -189,6 +189,10 @@ namespace PrinoVex.Web.Common
     {
         public string FolderPath { get; set; }
         public string FilePath { get; set; }
+        /// <summary>
+        /// Size in gigabytes at which a data file written is split.
+        /// </summary>
+        public long FileSize { get; set; }
     }
 
     /// <summary>

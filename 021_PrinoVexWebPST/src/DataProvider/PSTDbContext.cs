@@ -53,7 +53,7 @@ namespace PrinoVex.Web.PST.DataProvider
 
             if (!Directory.Exists(UserDBDirectoryPath))
                 Directory.CreateDirectory(UserDBDirectoryPath);
-            return UserDBDirectoryPath + "\\" + UserEmail + "_PST.db";
+            return Path.Combine(UserDBDirectoryPath, UserEmail + "_PST.db");
         }
     }
 }

@@ -13,6 +13,7 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Model
         Email = 2,
         Calendar = 3,
         Contact = 4,
+        PST = 5,
     }
     /// <summary>
     /// Holds information about the files and folder

@@ -38,7 +38,7 @@ namespace PrinoVex.Web.PST.DataProvider.Repositories
         /// All repositories share the same user and domain, so they read and write the same
         /// per-user database file.
         /// </summary>
-        public PSTRepository(string UserEmailID, string DomainName)
+        public PSTRepository(string DomainName, string UserEmailID)
         {
             _FileRepo = new FileRepository(UserEmailID, DomainName);
             _FolderRepo = new FolderRepository(UserEmailID, DomainName);
