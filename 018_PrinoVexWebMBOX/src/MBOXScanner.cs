@@ -311,10 +311,11 @@ namespace PrinoVex.Web.MBOX
                                                 ParentID = FolderPath.Substring(GetUserFolderPath(MBOXFilePath).Length + 1).Replace("\\", "/"),
                                             };
 
-                                            // Skips ranges already stored, so scanning a changed
-                                            // archive again adds only new ranges rather than
-                                            // duplicates.
-                                            if (!MBOXRepository.FileRepo.GetExists(file => file.SourceID == sourceFile.SourceID))
+                                            // Skips messages already stored (same archive, same
+                                            // start), so scanning a changed archive again adds
+                                            // only new ones: the former last message, stored up to
+                                            // the old end of file, is not added a second time.
+                                            if (!MBOXRepository.FileRepo.GetExists(file => file.MBOXFile == sourceFile.MBOXFile && file.Start == sourceFile.Start))
                                             {
                                                 MBOXRepository.FileRepo.Insert(sourceFile);
                                             }
@@ -449,7 +450,7 @@ namespace PrinoVex.Web.MBOX
                             ParentID = FolderPath.Substring(GetUserFolderPath(MBOXFilePath).Length + 1).Replace("\\", "/"),
                         };
 
-                        if (!MBOXRepository.FileRepo.GetExists(file => file.SourceID == sourceFile.SourceID))
+                        if (!MBOXRepository.FileRepo.GetExists(file => file.MBOXFile == sourceFile.MBOXFile && file.Start == sourceFile.Start))
                         {
                             MBOXRepository.FileRepo.Insert(sourceFile);
                         }

@@ -102,5 +102,69 @@ namespace PrinoVex.Tests.FileProviders
             var Card = ReadFolderItems(Contacts, "Contact/Friends", "*.vcf").Single();
             Assert.Equal("bob@example.org", ((Aspose.Email.PersonalInfo.VCard.VCardContact)Card.Item).Emails.Single().EmailAddress);
         }
+    
+        // A folder ID from the query is taken relative to the user's root: one that leads out of
+        // it, or the workload folder itself, lists nothing.
+        [Theory]
+        [InlineData("../bob@example.org/Email/Inbox")]
+        [InlineData("Email/../../bob@example.org/Email/Inbox")]
+        [InlineData("Email")]
+        public void ListsNoFilesOutsideTheUsersFolders(string FolderID)
+        {
+            Put("../bob@example.org/Email/Inbox/secret.eml", "Subject: secret\r\n\r\n");
+            Put("Email/top.eml", "Subject: top\r\n\r\n");
+            var Mail = Open<FS.EmailProvider, EmailItem>(SignIn(new FS.Authenticator(), Root, AuthenticationMode.FileSystemRead));
+            Assert.Empty(ReadAll(Mail.Read(new ProviderQuery { ParentID = FolderID, PageSize = 10, Filter = new Filter { Value = "*" } })));
+        }
+
+        // As a destination: folders are made under the one their ParentItemID names (the
+        // workload folder for ROOT), items go into the folder named, and a name already taken
+        // gets a counter instead of overwriting.
+        [Fact]
+        public void WritesFoldersAndItemsIntoTheUsersTree()
+        {
+            var Authenticator = SignIn(new FS.Authenticator(), Root, AuthenticationMode.FileSystem);
+            Assert.True(Authenticator.FetchPermissions(PermissionMode.Write).Email.Write.Value);
+            var Mail = Open<FS.EmailProvider, EmailItem>(Authenticator);
+            var Inbox = Mail.WriteFolder(new FolderItem(User, null) { ItemID = "src-inbox", ItemName = "Inbox", ParentItemID = "ROOT" });
+            var Projects = Mail.WriteFolder(new FolderItem(User, null) { ItemID = "src-projects", ItemName = "Projects", ParentItemID = Inbox.ItemID });
+            Assert.Equal(Projects.ItemID, Mail.WriteFolder(new FolderItem(User, null) { ItemName = "Projects", ParentItemID = Inbox.ItemID }).ItemID);
+            foreach (string Body in new[] { "first", "second" })
+                Mail.Write(new EmailItem(User, "Subject: plan\r\nDate: Wed, 3 Jan 2024 09:00:00 +0000\r\n\r\n" + Body) { ItemID = Body, ItemName = "plan.eml", ParentItemID = Projects.ItemID });
+
+            string Folder = Path.Combine(Root, User, "Email", "Inbox", "Projects");
+            Assert.Equal(new[] { "plan (2).eml", "plan.eml" }, Directory.GetFiles(Folder).Select(Path.GetFileName).OrderBy(x => x));
+            var Read = ReadFolderItems(Mail, "Email/Inbox/Projects", "*.eml").OrderBy(x => x.ItemName).ToList();
+            Assert.Equal(new[] { "second", "first" }, Read.Select(x => x.Raw.Split("\r\n\r\n")[1].Trim()));
+        }
+
+        // Documents are recorded by a scan, listed folder by folder from that record, and moved
+        // in chunks: read from the source file, appended to the file written.
+        [Fact]
+        public void ScansDocumentsAndCopiesThemInChunks()
+        {
+            var Content = Enumerable.Range(0, 2500).Select(i => (byte)(i * 7)).ToArray();
+            File.WriteAllBytes(Put("Document/Reports/2024/q1.bin", ""), Content);
+            Put("Document/Reports/notes.txt", "notes");
+            var Source = Open<FS.DocumentProvider, DocumentItem>(SignIn(new FS.Authenticator(), Root, AuthenticationMode.FileSystemRead));
+            Assert.Null(Source.Analyze());
+            Assert.Null(Source.Analyze());
+
+            Assert.Equal(new[] { "Document/Reports", "Document/Reports/2024" }, ReadAll(Source.ReadFolder(new ProviderQuery { PageSize = 1 })).Select(x => x.ItemID));
+            var Query = new ProviderQuery { ParentID = "Document/Reports/2024", PageSize = 10, From = DateTime.MinValue, To = DateTime.MaxValue };
+            var Document = Source.Read(new ProviderSelect(ReadAll(Source.Read(Query)).Single().ItemID));
+            Assert.Equal(2500, Document.SizeEstimate);
+
+            var Destination = Open<FS.DocumentProvider, DocumentItem>(SignIn(new FS.Authenticator(), Path.Combine(Root, "copy"), AuthenticationMode.FileSystem));
+            var Written = Destination.Write(new DocumentItem(User, null) { ItemID = Document.ItemID, ItemName = "q1.bin", ParentItemID = "ROOT" });
+            var Chunk = new ChunkData(1000, Document.SizeEstimate);
+            do
+            {
+                ((IDocumentProvider<DocumentItem>)Source).ReadChunk(Document, ref Chunk);
+                Assert.True(((IDocumentProvider<DocumentItem>)Destination).WriteChunk(Written, ref Chunk));
+            }
+            while (!Chunk.IsEOF);
+            Assert.Equal(Content, File.ReadAllBytes(Path.Combine(Root, "copy", User, "Document", "q1.bin")));
+        }
     }
 }

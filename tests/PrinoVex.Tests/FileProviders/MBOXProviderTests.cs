@@ -38,5 +38,23 @@ namespace PrinoVex.Tests.FileProviders
             Assert.Contains("body 2\nFrom here on, a quoted line.", Messages[1].Raw.Replace("\r\n", "\n"));
             Assert.Equal(new DateTime(2024, 1, 2, 10, 3, 0, DateTimeKind.Utc), Messages[2].ItemDateTime.ToUniversalTime());
         }
+    
+        // Mail clients append to an archive; when it has changed since its scan, the next start
+        // scans it again and adds the messages that came, none twice.
+        [Fact]
+        public void RescansAnArchiveThatGrewForItsNewMessagesOnly()
+        {
+            string Archive = Path.Combine(Root, User, "Mail", "Inbox.mbox");
+            Directory.CreateDirectory(Path.GetDirectoryName(Archive));
+            File.WriteAllText(Archive, Message(1) + Message(2));
+            var Authenticator = SignIn(new MBOX.Authenticator(), Root, AuthenticationMode.ForFolders);
+            Assert.Equal(2, ReadAll(Open<MBOX.EmailProvider, EmailItem>(Authenticator).Read(new ProviderQuery { ParentID = "Mail", PageSize = 10 })).Count);
+
+            File.AppendAllText(Archive, Message(3));
+            File.SetLastWriteTime(Archive, DateTime.Now.AddMinutes(1));
+            var Provider = Open<MBOX.EmailProvider, EmailItem>(Authenticator);
+            var Items = ReadAll(Provider.Read(new ProviderQuery { ParentID = "Mail", PageSize = 10 }));
+            Assert.Equal(new[] { "note 1", "note 2", "note 3" }, Items.Select(x => Provider.Read(new ProviderSelect(x.ItemID)).ItemName).OrderBy(x => x));
+        }
     }
 }
