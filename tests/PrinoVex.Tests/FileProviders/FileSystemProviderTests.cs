@@ -136,6 +136,14 @@ namespace PrinoVex.Tests.FileProviders
             Assert.Equal(new[] { "plan (2).eml", "plan.eml" }, Directory.GetFiles(Folder).Select(Path.GetFileName).OrderBy(x => x));
             var Read = ReadFolderItems(Mail, "Email/Inbox/Projects", "*.eml").OrderBy(x => x.ItemName).ToList();
             Assert.Equal(new[] { "second", "first" }, Read.Select(x => x.Raw.Split("\r\n\r\n")[1].Trim()));
+
+            // A calendar event from a converter is written as iCalendar text that reads back.
+            var Calendar = Open<FS.CalendarProvider, CalendarItem>(Authenticator);
+            var Work = Calendar.WriteFolder(new FolderItem(User, null) { ItemName = "Work", ParentItemID = "ROOT" });
+            var Event = new FS.Documents.ICalendar.CalendarEvent { UID = "e1", Summary = "Review; plan", StartDate = "20240102T100000Z", EndDate = "20240102T110000Z", Location = "Room 4, east" };
+            Calendar.Write(new CalendarItem(User, Event) { ItemName = "Review", ParentItemID = Work.ItemID });
+            var Appointment = (Aspose.Email.Calendar.Appointment)Calendar.Read(new ProviderSelect(Path.Combine(Root, User, "Calendar", "Work", "Review"))).Item;
+            Assert.Equal("Room 4, east", Appointment.Location);
         }
 
         // Documents are recorded by a scan, listed folder by folder from that record, and moved
