@@ -36,7 +36,7 @@ namespace PrinoVex.Web.DataProvider
 
             if (!string.IsNullOrEmpty(ResourceDBParam.DBRelativePath))
             {
-                DatabaseDirectory += "/" + ResourceDBParam.DBRelativePath;
+                DatabaseDirectory += "/" + ResourceDBParam.DBRelativePath.Replace('\\', '/');
             }
 
             DatabaseDirectory += "/" + ResourceDBParam.ResourceName;

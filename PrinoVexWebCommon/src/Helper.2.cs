@@ -111,11 +111,14 @@ namespace PrinoVex.Web.Common
 
         /// <summary>
         /// The ResourceName of a resource class: its type name ("User"), or its plural for the
-        /// child resources ("TeamChannel" gives TeamChannels).
+        /// child resources ("TeamChannel" gives TeamChannels); a job class gives its resource's
+        /// ("UserJob" gives User), whose database holds it.
         /// </summary>
         public static ResourceName GetResourNameEnum(string ResourceTypeFullName)
         {
             string Name = GetResourName(ResourceTypeFullName);
+            if (Name.EndsWith("Job"))
+                Name = Name.Substring(0, Name.Length - 3);
             if (Enum.TryParse(Name, false, out ResourceName Value) || Enum.TryParse(Name + "s", false, out Value))
                 return Value;
             throw new ArgumentException($"No resource name for {ResourceTypeFullName}");

@@ -20,13 +20,15 @@ namespace PrinoVex.Web.Common
 
         /// <summary>
         /// The program's data folder, ending with a separator: the folder the environment variable
-        /// PRINOVEX_APPDATA names, else "AppData" beside the program. It is created when missing.
+        /// PRINOVEX_APPDATA names, else PrinoVex/AppData under the user's local application data,
+        /// so that the services the program starts from other folders (nsfsvc/) find the same
+        /// databases. It is created when missing.
         /// </summary>
         public static string GetAppDataFolderPath()
         {
             string Folder = Environment.GetEnvironmentVariable("PRINOVEX_APPDATA");
             if (string.IsNullOrWhiteSpace(Folder))
-                Folder = Path.Combine(AppContext.BaseDirectory, "AppData");
+                Folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PrinoVex", "AppData");
 
             Folder = Path.GetFullPath(Folder);
             if (!Folder.EndsWith(Path.DirectorySeparatorChar))

@@ -15,6 +15,8 @@ namespace PrinoVex.Web.DataProvider.Model
         Completed = 1 << 5,
         CompletedWithError = 1 << 6,
         Error = 1 << 7,
-        Stopped = 1 << 8
+        Stopped = 1 << 8,
+        // An item written again over its earlier copy; counted with Completed.
+        Updated = 1 << 9
     }
 }

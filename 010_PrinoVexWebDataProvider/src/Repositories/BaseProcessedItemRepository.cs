@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using PrinoVex.Web.DataProvider.Paging;
 using System.Linq.Expressions;
-using PrinoVex.Web.DataProvider.Extensions;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using PrinoVex.Web.DataProvider.Model.Resource.Views;

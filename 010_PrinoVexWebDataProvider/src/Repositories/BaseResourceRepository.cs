@@ -28,16 +28,16 @@ namespace PrinoVex.Web.DataProvider.Repositories
             DbContext _dbContext = null;
             switch (ResourceNameType)
             {
-                case ResourceName.Users:
+                case ResourceName.User:
                     _dbContext = new UserDataProvider(DomainName, ResourceDBParam);
                     break;
-                case ResourceName.Sites:
+                case ResourceName.Site:
                     _dbContext = new SiteDataProvider(DomainName, ResourceDBParam);
                     break;
-                case ResourceName.Teams:
+                case ResourceName.Team:
                     _dbContext = new TeamDataProvider(DomainName, ResourceDBParam);
                     break;
-                case ResourceName.Groups:
+                case ResourceName.Group:
                     _dbContext = new GroupDataProvider(DomainName, ResourceDBParam);
                     break;
                 case ResourceName.TeamChannels:

@@ -23,7 +23,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
             var db = GetDbContext(WorkLoadType);
             string SQLCommand = $" SELECT * FROM {WorkLoadType.ToString() + "_Folder_Failed"}";
             return new PagedList<ResourceWorkLoadDetails>(
-                 db.WorkLoadDetailsView.FromSql(SQLCommand).AsQueryable()
+                 db.WorkLoadDetailsView.FromSqlRaw(SQLCommand).AsQueryable()
                  , pagingParams);
         }
 
@@ -34,7 +34,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
             // for every work-load type passed in.
             string SQLCommand = $" SELECT * FROM {WorkLoadType.ToString() + "_Folder"}";
             return new PagedList<ResourceWorkLoadDetails>(
-                 db.WorkLoadDetailsView.FromSql(SQLCommand).AsQueryable()
+                 db.WorkLoadDetailsView.FromSqlRaw(SQLCommand).AsQueryable()
                  , pagingParams);
         }
     }

@@ -23,7 +23,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
 
                 }
                 // Returns the number of rows updated.
-                return dbContext.Database.ExecuteSqlCommand(Query);
+                return dbContext.Database.ExecuteSqlRaw(Query);
             }
         }
     }

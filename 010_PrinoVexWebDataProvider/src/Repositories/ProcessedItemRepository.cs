@@ -22,7 +22,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
             var db = GetDbContext(WorkLoadType);
             string SQLCommand = $" SELECT * FROM {WorkLoadType.ToString() + "_Failed"}";
             return new PagedList<ResourceWorkLoadDetails>(
-                 db.WorkLoadDetailsView.FromSql(SQLCommand).AsQueryable()
+                 db.WorkLoadDetailsView.FromSqlRaw(SQLCommand).AsQueryable()
                  , pagingParams);
         }
 
@@ -33,7 +33,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
             // or the query fails at run time.
             string SQLCommand = $" SELECT * FROM {WorkLoadType.ToString() + "_All"}";
             return new PagedList<ResourceWorkLoadDetails>(
-                 db.WorkLoadDetailsView.FromSql(SQLCommand).AsQueryable()
+                 db.WorkLoadDetailsView.FromSqlRaw(SQLCommand).AsQueryable()
                  , pagingParams);
         }
     }

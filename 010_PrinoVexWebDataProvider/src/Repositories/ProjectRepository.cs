@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.Common;
-using PrinoVex.Web.DataProvider.Model.Local;
 using System.Runtime.CompilerServices;
 
 

@@ -1,4 +1,3 @@
-using PrinoVex.Web.DataProvider.Model.Resource.MySQL;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Paging;

@@ -121,7 +121,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
                     Query = $"UPDATE Resource SET MarkedForExecution = 0;";
 
                 }
-                return dbContext.Database.ExecuteSqlCommand(Query);
+                return dbContext.Database.ExecuteSqlRaw(Query);
             }
         }
     }

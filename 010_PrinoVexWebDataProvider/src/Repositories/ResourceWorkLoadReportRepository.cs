@@ -1,6 +1,5 @@
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Resource;
-using PrinoVex.Web.DataProvider.Model.Resource.MySQL;
 using PrinoVex.Web.DataProvider.Model.Resource.Views;
 using PrinoVex.Web.DataProvider.Model.Resource.WorkloadDataProvider;
 using PrinoVex.Web.DataProvider.Paging;

@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using PrinoVex.Web.DataProvider.Paging;
-using PrinoVex.Web.DataProvider.Model.Resource.MySQL;
 using PrinoVex.Web.DataProvider.Model.Resource.WorkloadDataProvider;
 using Microsoft.EntityFrameworkCore;
 

@@ -17,7 +17,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
         {
             var UserDataProvider = new UserDataProvider(DomainName, new ResourceDBParam { ResourceName = "Users" });
             // Blocks on the async query; the context is not disposed afterwards.
-            var result = UserDataProvider.UserWorkLoadSummaryDetailsView.FromSql(@" SELECT * FROM UserWorkLoadSummaryDetails").ToListAsync().Result;
+            var result = UserDataProvider.UserWorkLoadSummaryDetailsView.FromSqlRaw(@" SELECT * FROM UserWorkLoadSummaryDetails").ToListAsync().Result;
             return result;
         }
     }

@@ -123,9 +123,9 @@ namespace PrinoVex.Web.DataProvider.Model.Master
         /// </summary>
         private void UpdateMigrationHistoryToUptoDate()
         {
-            Database.ExecuteSqlCommand(@"CREATE TABLE ""__EFMigrationsHistory"" ( ""MigrationId"" TEXT NOT NULL CONSTRAINT ""PK___EFMigrationsHistory"" PRIMARY KEY, ""ProductVersion"" TEXT NOT NULL);");
-            Database.ExecuteSqlCommand(@"INSERT INTO ""__EFMigrationsHistory"" VALUES (""20210101141413_V1"",""2.2.6-servicing-10079"");");
-            Database.ExecuteSqlCommand(@"INSERT INTO ""__EFMigrationsHistory"" VALUES (""20210101143829_V2"",""2.2.6-servicing-10079"");");
+            Database.ExecuteSqlRaw(@"CREATE TABLE ""__EFMigrationsHistory"" ( ""MigrationId"" TEXT NOT NULL CONSTRAINT ""PK___EFMigrationsHistory"" PRIMARY KEY, ""ProductVersion"" TEXT NOT NULL);");
+            Database.ExecuteSqlRaw(@"INSERT INTO ""__EFMigrationsHistory"" VALUES (""20210101141413_V1"",""2.2.6-servicing-10079"");");
+            Database.ExecuteSqlRaw(@"INSERT INTO ""__EFMigrationsHistory"" VALUES (""20210101143829_V2"",""2.2.6-servicing-10079"");");
         }
 
     }
@@ -199,7 +199,7 @@ namespace PrinoVex.Web.DataProvider.Model.Master
         {
             // The query type maps to "_UserWorkLoadSummaryDetailsView", while CreateDataBaseViews
             // creates a view named "UserWorkLoadSummaryDetails".
-            modelBuilder.Query<UserWorkLoadSummaryDetails>().ToView("_UserWorkLoadSummaryDetailsView");
+            modelBuilder.Entity<UserWorkLoadSummaryDetails>().HasNoKey().ToView("_UserWorkLoadSummaryDetailsView");
             modelBuilder.ApplyConfiguration(new UserConfiguration());
             modelBuilder.ApplyConfiguration(new UserJobConfiguration());
             base.OnModelCreating(modelBuilder);
@@ -213,10 +213,10 @@ namespace PrinoVex.Web.DataProvider.Model.Master
             try
             {
                 // Six workloads, which produces 1 + 6×4 = 25 columns in the view.
-                Database.ExecuteSqlCommand(PrepareSummaryView(new WorkLoadType[] { WorkLoadType.Email, WorkLoadType.Document, WorkLoadType.Calendar, WorkLoadType.Contact, WorkLoadType.Category, WorkLoadType.Task }, "UserWorkLoadSummaryDetails"));
+                Database.ExecuteSqlRaw(PrepareSummaryView(new WorkLoadType[] { WorkLoadType.Email, WorkLoadType.Document, WorkLoadType.Calendar, WorkLoadType.Contact, WorkLoadType.Category, WorkLoadType.Task }, "UserWorkLoadSummaryDetails"));
             }
             catch { }
         }
-        public DbQuery<UserWorkLoadSummaryDetails> UserWorkLoadSummaryDetailsView { get; set; }
+        public DbSet<UserWorkLoadSummaryDetails> UserWorkLoadSummaryDetailsView { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
-using static PrinoVex.Web.DataProvider.Constants.Constants;
 
 namespace PrinoVex.Web.DataProvider.Model.Master
 {

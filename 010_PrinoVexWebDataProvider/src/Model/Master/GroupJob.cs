@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations.Schema;
-using static PrinoVex.Web.DataProvider.Constants.Constants;
 
 namespace PrinoVex.Web.DataProvider.Model.Master
 {

@@ -5,7 +5,6 @@ using Microsoft.EntityFrameworkCore.Storage;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PrinoVex.Web.Common;
-using PrinoVex.Web.DataProvider.Model.Infrastructure;
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -58,9 +57,9 @@ namespace PrinoVex.Web.DataProvider.Model.Master
         /// </summary>
         void UpdateMigrationHistoryToUptoDate()
         {
-            this.Database.ExecuteSqlCommand("CREATE TABLE \"__EFMigrationsHistory\" ( \"MigrationId\" TEXT NOT NULL CONSTRAINT \"PK___EFMigrationsHistory\" PRIMARY KEY, \"ProductVersion\" TEXT NOT NULL);");
-            this.Database.ExecuteSqlCommand("INSERT INTO \"__EFMigrationsHistory\" VALUES (\"20210101141413_V1\",\"2.2.6-servicing-10079\");");
-            this.Database.ExecuteSqlCommand("INSERT INTO \"__EFMigrationsHistory\" VALUES (\"20210101143829_V2\",\"2.2.6-servicing-10079\");");
+            this.Database.ExecuteSqlRaw("CREATE TABLE \"__EFMigrationsHistory\" ( \"MigrationId\" TEXT NOT NULL CONSTRAINT \"PK___EFMigrationsHistory\" PRIMARY KEY, \"ProductVersion\" TEXT NOT NULL);");
+            this.Database.ExecuteSqlRaw("INSERT INTO \"__EFMigrationsHistory\" VALUES (\"20210101141413_V1\",\"2.2.6-servicing-10079\");");
+            this.Database.ExecuteSqlRaw("INSERT INTO \"__EFMigrationsHistory\" VALUES (\"20210101143829_V2\",\"2.2.6-servicing-10079\");");
         }
         DbSet<Project> ProjectEntity { get; set; }
         DbSet<ProjectJob> ProjectJobEntity { get; set; }

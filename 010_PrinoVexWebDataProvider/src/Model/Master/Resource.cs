@@ -290,7 +290,7 @@ namespace PrinoVex.Web.DataProvider.Model.Master
         public string Destination { get => destination; set => destination = value; }
     }
 
-    class ResourceConfiguration<TResource> : IEntityTypeConfiguration<TResource> where TResource : Resource
+    partial class ResourceConfiguration<TResource> : IEntityTypeConfiguration<TResource> where TResource : Resource
     {
     }
 }

@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using static PrinoVex.Web.DataProvider.Model.Master.ResourceBase;
 
 namespace PrinoVex.Web.DataProvider.Model.Master
 {

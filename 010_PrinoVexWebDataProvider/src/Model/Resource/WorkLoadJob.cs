@@ -106,7 +106,7 @@ namespace PrinoVex.Web.DataProvider.Model.Resource
             }
             set
             {
-                // Any malformed or partial JSON, a missing key or an unknown ErrorStatusCode name
+                // Any malformed or partial JSON, a missing key or an unknown ErrorCode name
                 // is swallowed here, leaving Error unchanged rather than failing the entity load.
                 try
                 {
@@ -116,10 +116,10 @@ namespace PrinoVex.Web.DataProvider.Model.Resource
                     {
                         JObject ErrorModelData = JsonConvert.DeserializeObject<JObject>(value);
                         Type ErrorModelType = typeof(Error);
-                        // ErrorStatusCode must be stored as the enum member name; Enum.Parse
+                        // ErrorCode must be stored as the enum member name; Enum.Parse
                         // throws on a number outside the names or an unknown name, which the catch
                         // then ignores.
-                        Error er = (Error) Activator.CreateInstance(ErrorModelType, new object[] { (ErrorCode)Enum.Parse(typeof(ErrorCode), (string)ErrorModelData["ErrorStatusCode"]) });
+                        Error er = (Error) Activator.CreateInstance(ErrorModelType, new object[] { (ErrorCode)Enum.Parse(typeof(ErrorCode), (string)ErrorModelData["ErrorCode"]) });
                         er.ErrorExceptionJson = ErrorModelData["ErrorException"].ToString();
                         // HTTPErrorCode must convert to int; a null or non-numeric token throws
                         // and the whole error is dropped.

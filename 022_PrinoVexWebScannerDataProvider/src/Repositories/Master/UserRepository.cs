@@ -1,4 +1,4 @@
-using PrinoVex.Web.ScannerDataProvider.Model.Resource;
+using PrinoVex.Web.ScannerDataProvider.Model.Master;
 using System.Runtime.CompilerServices;
 
 namespace PrinoVex.Web.ScannerDataProvider.Repositories.Master

@@ -1,13 +1,7 @@
 using Microsoft.EntityFrameworkCore;
-using PrinoVex.Web.DataProvider.Contracts.Repositories;
-using PrinoVex.Web.DataProvider.Contracts.Query;
-using PrinoVex.Web.DataProvider.Contracts.Command.WithForeignKey;
-using PrinoVex.Web.Common.Utilities;
-using PrinoVex.Web.Common.Extensions;
 using PrinoVex.Web.DataProvider.Model;
 using File = PrinoVex.Web.ScannerDataProvider.Model.Resource.File;
 using PrinoVex.Web.Common;
-using PrinoVex.Web.Common.Dynamics;
 
 namespace PrinoVex.Web.ScannerDataProvider.Repositories.Resource
 {
@@ -17,12 +11,12 @@ namespace PrinoVex.Web.ScannerDataProvider.Repositories.Resource
         {
         }
         /// <summary>
-        /// True only when the record exists and its status is exactly Ready; a missing ID gives
+        /// True only when the record exists and its status is exactly Completed; a missing ID gives
         /// false.
         /// </summary>
         public bool IsCompeted(long ID)
         {
-            return GetExists(File => (File.ID == ID) && (File.ScanStatus == ExecutionStatus.Ready));
+            return GetExists(File => (File.ID == ID) && (File.ScanStatus == ExecutionStatus.Completed));
         }
         public void MarkExecutionStatus(long ID, ExecutionStatus ExecutionStatus)
         {

@@ -1,6 +1,5 @@
 using PrinoVex.Web.DataProvider.Model;
 
-using PrinoVex.Web.ScannerDataProvider.Model.Master;
 using PrinoVex.Web.ScannerDataProvider.Model.Resource;
 using System;
 using System.Linq.Expressions;

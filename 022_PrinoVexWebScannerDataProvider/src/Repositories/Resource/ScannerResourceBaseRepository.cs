@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Linq.Expressions;
-using PrinoVex.Web.DataProvider.Contracts.Query;
 using PrinoVex.Web.DataProvider.Paging;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Repositories;
@@ -55,8 +54,8 @@ namespace PrinoVex.Web.ScannerDataProvider.Repositories.Resource
             {
                 Data = context.Set<T>();
             }
-            // The name must match a public property of T exactly, or the ordering lambdas throw a
-            // null reference when they run.
+            // The name must match a public property of T exactly, or the ordering lambdas throw
+            // when they run.
             var propertyInfo = typeof(T).GetProperty(OrderBy ?? "ID");
 
             if (!string.IsNullOrEmpty(ThenBy))
@@ -69,13 +68,12 @@ namespace PrinoVex.Web.ScannerDataProvider.Repositories.Resource
             {
                 if (ThenByPropertyInfo != null)
                 {
-                    // Reflection inside the sort key cannot be translated to SQL, so ordering may
-                    // be evaluated on the client after rows are loaded.
-                    Data = Data.OrderByDescending(column => propertyInfo.GetValue(column, null)).ThenByDescending(column => ThenByPropertyInfo.GetValue(column, null)); ;
+                    // The sort keys name the columns (EF.Property), so the ordering runs in SQL.
+                    Data = Data.OrderByDescending(column => EF.Property<object>(column, propertyInfo.Name)).ThenByDescending(column => EF.Property<object>(column, ThenByPropertyInfo.Name)); ;
                 }
                 else
                 {
-                    Data = Data.OrderByDescending(column => (propertyInfo.GetValue(column, null))); ;
+                    Data = Data.OrderByDescending(column => (EF.Property<object>(column, propertyInfo.Name))); ;
                 }
             }
             else
@@ -85,11 +83,11 @@ namespace PrinoVex.Web.ScannerDataProvider.Repositories.Resource
                 {
                     // Ties on the first key are broken by the ThenBy property in the same
                     // direction.
-                    Data = Data.OrderBy(column => propertyInfo.GetValue(column, null)).ThenBy(column => ThenByPropertyInfo.GetValue(column, null)); ;
+                    Data = Data.OrderBy(column => EF.Property<object>(column, propertyInfo.Name)).ThenBy(column => EF.Property<object>(column, ThenByPropertyInfo.Name)); ;
                 }
                 else
                 {
-                    Data = Data.OrderBy(column => (propertyInfo.GetValue(column, null))); ;
+                    Data = Data.OrderBy(column => (EF.Property<object>(column, propertyInfo.Name))); ;
                 }
             }
             return Data;

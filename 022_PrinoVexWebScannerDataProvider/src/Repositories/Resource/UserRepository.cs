@@ -1,14 +1,8 @@
 using System.Linq;
 using Microsoft.EntityFrameworkCore;
-using PrinoVex.Web.DataProvider.Contracts.Repositories;
-using PrinoVex.Web.DataProvider.Contracts.Query;
-using PrinoVex.Web.DataProvider.Contracts.Command.WithForeignKey;
-using PrinoVex.Web.Common.Utilities;
-using PrinoVex.Web.Common.Extensions;
 using PrinoVex.Web.DataProvider.Model;
 using User = PrinoVex.Web.ScannerDataProvider.Model.Resource.User;
 using PrinoVex.Web.Common;
-using PrinoVex.Web.Common.Dynamics;
 
 namespace PrinoVex.Web.ScannerDataProvider.Repositories.Resource
 {
@@ -28,9 +22,9 @@ namespace PrinoVex.Web.ScannerDataProvider.Repositories.Resource
         public bool IsCompeted()
         {
             var User = GetCurrentUser();
-            // Unlike the file check, any status at or above Ready counts as complete, and no user
+            // Unlike the file check, any status at or above Completed counts as complete, and no user
             // gives false.
-            return User != null && User.ScanStatus >= ExecutionStatus.Ready;
+            return User != null && User.ScanStatus >= ExecutionStatus.Completed;
         }
         public void MarkExecutionStatus(ExecutionStatus ExecutionStatus)
         {

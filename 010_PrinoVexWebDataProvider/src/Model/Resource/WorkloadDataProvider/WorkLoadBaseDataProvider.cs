@@ -20,7 +20,7 @@ namespace PrinoVex.Web.DataProvider.Model.Resource.WorkloadDataProvider
         protected DbSet<ProcessedItem> ProcessedItemEntity { get; set; }
         protected DbSet<WorkLoadJob> WorkLoadJobEntity { get; set; }
       
-        public DbQuery<ResourceWorkLoadDetails> WorkLoadDetailsView { get; set; }
+        public DbSet<ResourceWorkLoadDetails> WorkLoadDetailsView { get; set; }
 
         public WorkLoadBaseDataProvider(ResourceWorkLoadDataProviderContext Context, WorkLoadType WorkLoadType)
         {
@@ -59,6 +59,8 @@ namespace PrinoVex.Web.DataProvider.Model.Resource.WorkloadDataProvider
         {
             modelBuilder.ApplyConfiguration(new ProcessedItemConfiguration());
             modelBuilder.ApplyConfiguration(new FolderConfiguration());
+            // The views' rows have no key and no table of their own: they are read by SQL only.
+            modelBuilder.Entity<ResourceWorkLoadDetails>().HasNoKey().ToView(null);
 
             base.OnModelCreating(modelBuilder);
         }
@@ -72,13 +74,13 @@ namespace PrinoVex.Web.DataProvider.Model.Resource.WorkloadDataProvider
             {
                 IsFolderPathRequired = false;
             }
-            Database.ExecuteSqlCommand(PrepareAllItemsView(IsFolderPathRequired));
-            Database.ExecuteSqlCommand(PrepareAllFailedItemsView(IsFolderPathRequired));
-            Database.ExecuteSqlCommand(PrepareAllFolderItemsView());
-            Database.ExecuteSqlCommand(PrepareAllFailedFolderItemsView());
+            Database.ExecuteSqlRaw(PrepareAllItemsView(IsFolderPathRequired));
+            Database.ExecuteSqlRaw(PrepareAllFailedItemsView(IsFolderPathRequired));
+            Database.ExecuteSqlRaw(PrepareAllFolderItemsView());
+            Database.ExecuteSqlRaw(PrepareAllFailedFolderItemsView());
             // The summary view gets a fixed name, unlike the per-workload views, so it is unique
             // only because each workload has its own database file.
-            Database.ExecuteSqlCommand("CREATE VIEW  SummaryView AS " + PrepareWorkLoadSummaryQuery());
+            Database.ExecuteSqlRaw("CREATE VIEW  SummaryView AS " + PrepareWorkLoadSummaryQuery());
         }
         private string PrepareAllItemsView(bool FolderPathRequired = true)
         {
@@ -92,11 +94,11 @@ namespace PrinoVex.Web.DataProvider.Model.Resource.WorkloadDataProvider
         }
         private string PrepareAllFailedItemsView(bool FolderPathRequired = true)
         {
-            // Failed filter compares the stored integer value of ExecutionStatus.Failed, so the
+            // Failed filter compares the stored integer value of ExecutionStatus.Error, so the
             // enum numbering must match the data already written.
             if (FolderPathRequired)
-                return "CREATE VIEW " + ProviderWorkLoadType.ToString() + "_Failed AS " + PrepareItemFolderJoinQuery(FolderPathRequired) + " WHERE Item.Status = " + (Int32)ExecutionStatus.Failed + " GROUP BY Item.SourceID ORDER By SourceFolder.SourcePath, Item.sourceName";
-            return "CREATE VIEW " + ProviderWorkLoadType.ToString() + "_Failed AS " + PrepareItemFolderJoinQuery(FolderPathRequired) + " WHERE Item.Status = " + (Int32)ExecutionStatus.Failed + " GROUP BY Item.SourceID ORDER By Item.sourceName";
+                return "CREATE VIEW " + ProviderWorkLoadType.ToString() + "_Failed AS " + PrepareItemFolderJoinQuery(FolderPathRequired) + " WHERE Item.Status = " + (Int32)ExecutionStatus.Error + " GROUP BY Item.SourceID ORDER By SourceFolder.SourcePath, Item.sourceName";
+            return "CREATE VIEW " + ProviderWorkLoadType.ToString() + "_Failed AS " + PrepareItemFolderJoinQuery(FolderPathRequired) + " WHERE Item.Status = " + (Int32)ExecutionStatus.Error + " GROUP BY Item.SourceID ORDER By Item.sourceName";
         }
         private string PrepareAllFolderItemsView()
         {
@@ -106,7 +108,7 @@ namespace PrinoVex.Web.DataProvider.Model.Resource.WorkloadDataProvider
         private string PrepareAllFailedFolderItemsView()
         {
             // Same folder column set as the folder view, filtered to the Failed status value.
-            return "CREATE VIEW " + ProviderWorkLoadType.ToString() + "_Folder_Failed AS " + PrepareFolderQuery() + " WHERE Status = " + (Int32)ExecutionStatus.Failed + "  ORDER By SourcePath, sourceName";
+            return "CREATE VIEW " + ProviderWorkLoadType.ToString() + "_Folder_Failed AS " + PrepareFolderQuery() + " WHERE Status = " + (Int32)ExecutionStatus.Error + "  ORDER By SourcePath, sourceName";
         }
         private string PrepareItemFolderJoinQuery(bool FolderPathRequired)
         {
@@ -207,13 +209,13 @@ namespace PrinoVex.Web.DataProvider.Model.Resource.WorkloadDataProvider
                         " FROM ProcessedItem WHERE (Status = " + (Int32)ExecutionStatus.Completed + " or Status = " + (Int32)ExecutionStatus.Updated + ")" +
                         " UNION ALL SELECT '" + ProviderWorkLoadType.ToString() + "' WorkLoad, null TotalItems, null TotalItemsSize, null CompletedItems, null CompletedItemsSize, count(*) as FailedItems, null FailedItemsSizes, null TotalFolders, null FailedFolders" +
                         " FROM ProcessedItem " +
-                        " WHERE Status = " + (Int32)ExecutionStatus.Failed +
+                        " WHERE Status = " + (Int32)ExecutionStatus.Error +
                         " UNION ALL SELECT '" + ProviderWorkLoadType.ToString() + "' WorkLoad, null TotalItems, null TotalItemsSize, null CompletedItems, null CompletedItemsSize, null as FailedItems, sum(Size) FailedItemsSizes, null TotalFolders, null FailedFolders" +
-                        " FROM ProcessedItem WHERE Status = " + (Int32)ExecutionStatus.Failed +
+                        " FROM ProcessedItem WHERE Status = " + (Int32)ExecutionStatus.Error +
                         " UNION ALL SELECT '" + ProviderWorkLoadType.ToString() + "' WorkLoad, null TotalItems, null TotalItemsSize, null CompletedItems, null CompletedItemsSize, null as FailedItems, null FailedItemsSizes, count(*) TotalFolders, null FailedFolders" +
                         " FROM FolderItem " +
                         " UNION ALL SELECT '"+ ProviderWorkLoadType.ToString() + "' WorkLoad, null TotalItems, null TotalItemsSize, null CompletedItems, null CompletedItemsSize, null as FailedItems, null FailedItemsSizes, null TotalFolders, count(*) FailedFolders" +
-                        " FROM FolderItem WHERE Status = " + (Int32)ExecutionStatus.Failed + ") GROUP BY WorkLoad";
+                        " FROM FolderItem WHERE Status = " + (Int32)ExecutionStatus.Error + ") GROUP BY WorkLoad";
 
         }
     }
