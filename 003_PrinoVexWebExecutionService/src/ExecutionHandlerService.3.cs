@@ -24,7 +24,7 @@ namespace PrinoVex.Web.ExecutionService
             var project = commandParameters.Project;
             // The busy state is saved before the try block, so every failure after this point
             // resets it through the catch.
-            project.State = Model.ProjectState.BEING_PROCESSED;
+            project.State = Model.ProjectState.ExecutionInprogress;
             iRepository.MasterRepo.ProjectRepo.Update(project);
             try
             {
@@ -42,7 +42,7 @@ namespace PrinoVex.Web.ExecutionService
                     {
                         // A vault export always uses the user handler, whatever the job's resource
                         // name.
-                        case Model.ProjectMode.GOOGLE_VAULT_EXPORT:
+                        case Model.ProjectMode.GVaultDownloader:
                             processPackageInfo = new GoogleVaultHandler<User, UserJob>((int)commandParameters.Project.ID, sourceProviderFacade, destinationProviderFacade, iRepository);
                             break;
                         default:
@@ -100,9 +100,9 @@ namespace PrinoVex.Web.ExecutionService
                     //Update the job to support single process
 
                     var processJob = iRepository.MasterRepo.ProjectJobRepo.Get(item => item.ProjectID == commandParameters.Project.ID
-                        && item.Status != Model.ExecutionStatus.STOPPED
-                        && item.Status != Model.ExecutionStatus.FAILED
-                        && item.Status != Model.ExecutionStatus.COMPLETED);
+                        && item.Status != Model.ExecutionStatus.Stopped
+                        && item.Status != Model.ExecutionStatus.Error
+                        && item.Status != Model.ExecutionStatus.Completed);
                     // Any job that is not stopped, failed or completed is reused, so a project has
                     // at most one open run and a restart keeps its job ID.
                     if (processJob == null)
@@ -112,7 +112,7 @@ namespace PrinoVex.Web.ExecutionService
                             ProjectID = commandParameters.Project.ID,
                             From = commandParameters.Project.From,
                             To = DateTime.Now,
-                            Status = Model.ExecutionStatus.RUNNING,
+                            Status = Model.ExecutionStatus.Inprogress,
                             StartedOn = DateTime.Now,
                             HandlerContext = commandParameters.Context
                         };
@@ -143,7 +143,7 @@ namespace PrinoVex.Web.ExecutionService
                         List<long> resourceProcessID = jobConfigurationJson.ResourceIDList.ToObject<List<long>>();
                         switch (executionType)
                         {
-                            case Model.ExecutionType.FAILED_TAKE_RANGE_ITEMS:
+                            case Model.ExecutionType.ReRunFailed:
                                 // Retrying failed items works only on the listed resource IDs.
                                 startParams.FailedItemsRetry = true;
                                 startParams.ResourceIDList = resourceProcessID.ToArray();
@@ -160,7 +160,7 @@ namespace PrinoVex.Web.ExecutionService
                             default:
                                 // A plain run that follows a completed run starts without the
                                 // start-date offset; otherwise the offset applies as usual.
-                                if (lastJob != null && lastJob.Status == Model.ExecutionStatus.COMPLETED)
+                                if (lastJob != null && lastJob.Status == Model.ExecutionStatus.Completed)
                                 {
                                     startParams.IgnoreStartDateOffSet = true;
                                 }
@@ -170,7 +170,7 @@ namespace PrinoVex.Web.ExecutionService
                     processPackageInfo.Start(startParams);                    
                     // PROCESSED is saved once Start returns, so this state does not show that the
                     // migration itself has finished.
-                    project.State = Model.ProjectState.PROCESSED;
+                    project.State = Model.ProjectState.ExecutionCompleted;
                     iRepository.MasterRepo.ProjectRepo.Update(project);
             }
             catch (Exception)
@@ -179,7 +179,7 @@ namespace PrinoVex.Web.ExecutionService
                 {
                     // A failed start still ends in PROCESSED, so the project is not left marked
                     // busy; the exception is then rethrown to the caller.
-                    project.State = Model.ProjectState.PROCESSED;
+                    project.State = Model.ProjectState.ExecutionCompleted;
                     iRepository.MasterRepo.ProjectRepo.Update(project);
                 }
                 throw;

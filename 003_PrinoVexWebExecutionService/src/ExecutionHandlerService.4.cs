@@ -19,9 +19,9 @@ namespace PrinoVex.Web.ExecutionService
                 // The loop only ends on Completed, Failed or Cancelled. The status is read from
                 // the same object each time, so it only changes if something else updates that
                 // instance.
-                if (standardJob.Status == PrinoVex.Web.DataProvider.Model.ExecutionStatus.Completed |
-                    standardJob.Status == PrinoVex.Web.DataProvider.Model.ExecutionStatus.Failed |
-                    standardJob.Status == PrinoVex.Web.DataProvider.Model.ExecutionStatus.Cancelled
+                if (standardJob.Status == PrinoVex.Web.DataProvider.Model.JobStatus.Completed |
+                    standardJob.Status == PrinoVex.Web.DataProvider.Model.JobStatus.Failed |
+                    standardJob.Status == PrinoVex.Web.DataProvider.Model.JobStatus.Terminated
                     )
                 {
                     break;

@@ -261,7 +261,7 @@ namespace PrinoVex.Web.ExecutionService
             var destFacade = ProviderFacadesUtil.GetInitializedProviderFacade(c.Project.GetDefaultDestinationAuthConfig(), c.Project.DestinationType);
             // Only these project modes compare against a target, so validation checks the
             // destination only for them.
-            if (c.Project.ProjectMode == DataProvider.Model.ProjectMode.Full || c.Project.ProjectMode == DataProvider.Model.ProjectMode.ScanOnlyTargetComparison || c.Project.ProjectMode == DataProvider.Model.ProjectMode.ExecutiveDashboard)
+            if (c.Project.ProjectMode == DataProvider.Model.ProjectMode.Migration || c.Project.ProjectMode == DataProvider.Model.ProjectMode.ScanOnlyTargetComparison || c.Project.ProjectMode == DataProvider.Model.ProjectMode.ExecutiveDashboard)
             {
                 isTargetPresent = true;
             }
@@ -325,7 +325,7 @@ namespace PrinoVex.Web.ExecutionService
                 ResourceUtil.ValidateUser(c, JMes63GNm);
                 // For live Office 365 mailboxes with an empty internal ID, the source internal ID
                 // is used instead. Only the first source auth config is checked.
-                if (c.Project.SourceType == ProviderType.Office365 && c.Project.SourceAuthConfigs[0].AuthConfig.IsLiveMailbox && user.UserInternalID == "")
+                if (c.Project.SourceType == ProviderType.Microsoft_Office365 && c.Project.SourceAuthConfigs[0].AuthConfig.IsLiveMailbox && user.UserInternalID == "")
                 {
                     user.UserInternalID = user.SourceInternalID;
                 }

@@ -63,9 +63,9 @@ namespace PrinoVex.Web.ExecutionService
 
                 // A team already in TeamProvision keeps that status; any other team found in the
                 // destination becomes TeamReady.
-                if (Team.ResourceStatus != ResourceStatus.TeamProvision)
+                if (Team.ResourceStatus != ResourceStatus.Provision)
                 {
-                    Team.ResourceStatus = ResourceStatus.TeamReady;
+                    Team.ResourceStatus = ResourceStatus.AlreadyExsist;
                 }
 
                 PermissionUtil.SyncResourceExecutionOptionPermissions(Team, false, true);
@@ -97,7 +97,7 @@ namespace PrinoVex.Web.ExecutionService
                 var teamChannels = teamChannelsReader.GetPageData();
 
                 var settings = Settings.MSTeamsToMSTeams;
-                var teamChannelKindWorkLoadOption = HandlerHelper.GetModuleWorkLoadOptions(WorkLoadType.MSTeamsChannel, settings);
+                var teamChannelKindWorkLoadOption = HandlerHelper.GetModuleWorkLoadOptions(WorkLoadType.TeamChannel, settings);
 
                 // Channel records are stored per team under a path ending in the team's source
                 // email ID.
@@ -116,7 +116,7 @@ namespace PrinoVex.Web.ExecutionService
                 var mapedTeamChannels = teamChannels.Select(channel => new TeamChannel
                 {
                     AllMembersAdded = channelList.FirstOrDefault(e => e.ItemID.Equals(channel.ItemID))?.AllMembersAdded ?? false,
-                    ResourceValidationStatus = channelList.FirstOrDefault(e => e.ItemID.Equals(channel.ItemID))?.ResourceValidationStatus ?? ResourceValidationStatus.NotValidatedYet,
+                    ResourceValidationStatus = channelList.FirstOrDefault(e => e.ItemID.Equals(channel.ItemID))?.ResourceValidationStatus ?? ResourceValidationStatus.None,
                     ProjectId = c.Project.Id,
                     WorkLoadOptions = new ModuleWorkLoadOptions(teamChannelKindWorkLoadOption)
                     {
@@ -242,8 +242,8 @@ namespace PrinoVex.Web.ExecutionService
                 // stores its items in its own database.
                 var workLoadOptions = new List<WorkLoadType>
                 {
-                    WorkLoadType.MSSitesGenericList,
-                    WorkLoadType.MSSitesDocumentLibrary,
+                    WorkLoadType.SiteGenericList,
+                    WorkLoadType.SiteDocumentLibrary,
                 };
 
                 foreach (var w in workLoadOptions)
@@ -269,7 +269,7 @@ namespace PrinoVex.Web.ExecutionService
 
                     switch (w)
                     {
-                        case WorkLoadType.MSSitesDocumentLibrary:
+                        case WorkLoadType.SiteDocumentLibrary:
                             // A library is recorded only when its workload is marked for
                             // execution; otherwise the read above is discarded.
                             if (Site.WorkLoadOptions.SiteDocumentLibrary.MarkedForExecution)
@@ -307,7 +307,7 @@ namespace PrinoVex.Web.ExecutionService
                             }
                             break;
 
-                        case WorkLoadType.MSSitesGenericList:
+                        case WorkLoadType.SiteGenericList:
                             // The same rule applies to generic lists.
                             if (Site.WorkLoadOptions.SiteGenericList.MarkedForExecution)
                             {
@@ -404,7 +404,7 @@ namespace PrinoVex.Web.ExecutionService
                 // destination becomes Ready.
                 if (Group.ResourceStatus != ResourceStatus.Provision)
                 {
-                    Group.ResourceStatus = ResourceStatus.Ready;
+                    Group.ResourceStatus = ResourceStatus.AlreadyExsist;
                 }
 
                 PermissionUtil.SyncResourceExecutionOptionPermissions(Group, false, true);
@@ -412,7 +412,7 @@ namespace PrinoVex.Web.ExecutionService
             else
             {
                 // Unlike teams, a group with no destination match is reset to Unknown.
-                Group.ResourceStatus = ResourceStatus.Unknown;
+                Group.ResourceStatus = ResourceStatus.None;
                 PermissionUtil.SyncResourceExecutionOptionPermissions(Group, false, false);
             }
 

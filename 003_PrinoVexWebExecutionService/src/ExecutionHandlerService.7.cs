@@ -56,7 +56,7 @@ namespace PrinoVex.Web.ExecutionService
 				// so a later run can try it again.
 				var completeFlag = facade.CompleteMigrationMode(new TeamItem(team.DestinationEmailID, null) { ItemID = team.DestinationInternalID });
 				if (completeFlag) {
-					team.ResourceStatus = ResourceStatus.Completed;
+					team.ResourceStatus = ResourceStatus.MigrationCompleted;
 					team.MarkedForExecution = false;
 				}
 			}
@@ -65,8 +65,8 @@ namespace PrinoVex.Web.ExecutionService
 			// Only teams whose migration mode closed in this run count, so a group is marked
 			// finished only when its matching team succeeded; matching is by source email.
 			var groupList =
-				repository.MasterRepo.GroupRepo.Search(p => teamsList.Where(x => x.ResourceStatus == ResourceStatus.Completed).Select(x => x.SourceEmailID).Contains(p.SourceEmailID)).ToList();
-			groupList.ForEach(group => group.TeamStatus = TeamStatus.Completed);
+				repository.MasterRepo.GroupRepo.Search(p => teamsList.Where(x => x.ResourceStatus == ResourceStatus.MigrationCompleted).Select(x => x.SourceEmailID).Contains(p.SourceEmailID)).ToList();
+			groupList.ForEach(group => group.TeamStatus = TeamStatus.MigrationCompleted);
 			repository.MasterRepo.GroupRepo.Update(groupList);
 		}
 
@@ -95,7 +95,7 @@ namespace PrinoVex.Web.ExecutionService
 				Group.DestinationEmailID = DestinationTeam.DestinationEmailID;
 				Group.DestinationInternalID = DestinationTeam.DestinationInternalID;
 				Group.ResourceStatus = ResourceStatus.Updated;
-				Group.TeamStatus = TeamStatus.Created;
+				Group.TeamStatus = TeamStatus.InMigration;
 				groupRepo.Update(Group);
 			}
 		}

@@ -60,7 +60,7 @@ namespace PrinoVex.Web.ExecutionService
                     Web.Common.Error error = null;
                     // Starts as JobDone, but a normal run ends with JobAwaitingCompletion, and
                     // every failure path sets JobError before the finally block writes the status.
-                    JobStatus status = JobStatus.JobDone;
+                    JobStatus status = JobStatus.Completed;
 
                     try
                     {
@@ -72,14 +72,14 @@ namespace PrinoVex.Web.ExecutionService
                         // status write and only removes the tracking entry.
                         if (job == null)
                         {
-                            status = JobStatus.JobError;
+                            status = JobStatus.Failed;
                             logger.LogError($@"Failed to get job in GetByName.");
                             return;
                         }
 
                         // Marks the job as running and clears the counters before dispatch, so the
                         // discovery counts in UpdateResources start from zero.
-                        status = job.Status = JobStatus.JobInProgress;
+                        status = job.Status = JobStatus.Running;
                         job.CompletedWork = job.TotalWork = 0;
                         job.StartedOn = job.LastUpdatedOn = DateTime.Now;
                         repository.MasterRepo.StandardJobRepo.Update(job);
@@ -90,7 +90,7 @@ namespace PrinoVex.Web.ExecutionService
                             // end as JobAwaitingCompletion.
                             switch (commandParameters.StandardJobName)
                             {
-                                case StandardJobName.DiscoverOrgStructure:
+                                case StandardJobName.FetchSourceResources:
                                     switch (commandParameters.ResourceName)
                                     {
                                         case ResourceName.USER: UpdateResources<User, UserItem>
@@ -103,7 +103,7 @@ namespace PrinoVex.Web.ExecutionService
                                                 (true, commandParameters, repository, job, CreateGroupResource<Web.DataProvider.Model.Master.Group, GroupItem>, ResourceName.GROUP); break;
                                     }
                                     break;
-                                case StandardJobName.MigrationMailbox:
+                                case StandardJobName.StartExecution:
                                     switch (commandParameters.ResourceName)
                                     {
                                         case ResourceName.USER: MigrateResources<User, UserItem>(commandParameters, repository, job,
@@ -124,8 +124,8 @@ namespace PrinoVex.Web.ExecutionService
                                                 // Recovery, Archive and Migration projects use
                                                 // ProcessUserMailBoxFolders at level 2. Other modes
                                                 // use the older routine at level 3.
-                                                if (commandParameters.Project.ProjectMode == ProjectMode.Recovery ||
-                                                    commandParameters.Project.ProjectMode == ProjectMode.Archive ||
+                                                if (commandParameters.Project.ProjectMode == ProjectMode.Restore ||
+                                                    commandParameters.Project.ProjectMode == ProjectMode.Backup ||
                                                     commandParameters.Project.ProjectMode == ProjectMode.Migration)
                                                     UpdateMailBoxFolderStructure<User>(commandParameters, repository, job, 2, ProcessUserMailBoxFolders<User>);
                                                 else
@@ -147,7 +147,7 @@ namespace PrinoVex.Web.ExecutionService
                                             break;
                                     }
                                     break;
-                                case StandardJobName.ValidateContent:
+                                case StandardJobName.ValidateResources:
                                     switch (commandParameters.ResourceName)
                                     {
                                         case ResourceName.USER: ValidateContent<User, UserItem>(
@@ -190,7 +190,7 @@ namespace PrinoVex.Web.ExecutionService
                         {
                             logger.LogError($"{AuthenticatorException.FailedToAuthenticateUser}{ex}");
                             error = new(ErrorCode.UNAUTHORIZED, ex);
-                            status = JobStatus.JobError;
+                            status = JobStatus.Failed;
                             return;
                         }
                         catch (NotAnAdminException ex)
@@ -198,14 +198,14 @@ namespace PrinoVex.Web.ExecutionService
                             logger.LogError($"{Resources.Resources.NotAnAdminException}{ex}");
                             logger.LogError($"{AuthenticatorException.FailedToAuthenticateUser}{ex}");
                             error = new(ErrorCode.UNAUTHORIZED, ex);
-                            status = JobStatus.JobError;
+                            status = JobStatus.Failed;
                             return;
                         }
                         catch (Exception ex)
                         {
                             logger.LogError($"{Web.Resources.Resources.FailedToValidateJobExecutionPrerequisties}{ex}");
                             error = new(ErrorCode.INTERNAL_SERVER_ERROR, ex);
-                            status = JobStatus.JobError;
+                            status = JobStatus.Failed;
                             return;
                         }
 
@@ -214,7 +214,7 @@ namespace PrinoVex.Web.ExecutionService
                     catch (Exception ex)
                     {
                         error = new(ErrorCode.INTERNAL_SERVER_ERROR, ex);
-                        status = JobStatus.JobError;
+                        status = JobStatus.Failed;
                         logger.LogError($"{Web.Resources.Resources.FailedToValidateJobExecutionPrerequisties}{ex}");
                     }
                     finally

@@ -106,7 +106,7 @@ namespace PrinoVex.Web.ExecutionService
 
                         if (string.IsNullOrEmpty(SourceResource.DestinationEmailID) || !PrinoVex.Web.Common.Helper.ValidateEmailAddress(SourceResource.DestinationEmailID))
                         {
-                            SourceResource.ResourceStatus = ResourceStatus.Error;
+                            SourceResource.ResourceStatus = ResourceStatus.CreationFailed;
                             SourceResource.Error = new Error(ErrorCode.AccountWithDestinationEmailDoesNotExist, new Exception("Migration Failed"));
                             DestinationResourceList.Add(SourceResource);
                             continue;
@@ -124,7 +124,7 @@ namespace PrinoVex.Web.ExecutionService
                         {
                             // A resource already marked Executed keeps that status when it is
                             // matched again. Otherwise it becomes Matched.
-                            SourceResource.ResourceStatus = SourceResource.ResourceStatus == ResourceStatus.Executed ? ResourceStatus.Executed : ResourceStatus.Matched;
+                            SourceResource.ResourceStatus = SourceResource.ResourceStatus == ResourceStatus.CreationSucessful ? ResourceStatus.CreationSucessful : ResourceStatus.AlreadyExsist;
                         }
                         SourceResource.DestinationInternalID = DestinationResourceItem.ItemID;
                         DestinationResourceList.Add(SourceResource);
@@ -142,7 +142,7 @@ namespace PrinoVex.Web.ExecutionService
                         SourceResourceItem = (TResourceItem)ReadSingleMethod?.Invoke(SourceFacade, new object[] { new ProviderSelect(UseResourceInternalID ? SourceResource.SourceInternalID : SourceResource.SourceEmailID) });
                         if (SourceResourceItem == null)
                         {
-                            SourceResource.ResourceStatus = ResourceStatus.Error;
+                            SourceResource.ResourceStatus = ResourceStatus.CreationFailed;
                         }
                         else
                         {
@@ -163,7 +163,7 @@ namespace PrinoVex.Web.ExecutionService
                     }
                     catch (Exception Ex)
                     {
-                        SourceResource.ResourceStatus = ResourceStatus.Error;
+                        SourceResource.ResourceStatus = ResourceStatus.CreationFailed;
                         // The rethrow sends control to the outer catch, which records the error
                         // and still counts and saves the resource.
                         throw;
@@ -173,7 +173,7 @@ namespace PrinoVex.Web.ExecutionService
                     // method is null, so those cases end up as Error too.
                     if (UploadedItem == null)
                     {
-                        SourceResource.ResourceStatus = ResourceStatus.Error;
+                        SourceResource.ResourceStatus = ResourceStatus.CreationFailed;
                     }
                     else
                     {
@@ -188,7 +188,7 @@ namespace PrinoVex.Web.ExecutionService
                         }
                         else
                         {
-                            SourceResource.ResourceStatus = ResourceStatus.Executed;
+                            SourceResource.ResourceStatus = ResourceStatus.CreationSucessful;
                         }
 
                         // Adding the uploaded item lets a later resource in this page with the

@@ -145,7 +145,7 @@ namespace PrinoVex.Web.ExecutionService
             // Both Skipped and SkippedAndHide on the team map to a resource status of Skipped.
             // TeamStatus keeps the difference between them, and is left unchanged if the team was
             // not skipped.
-            group.ResourceStatus = (team != null && team.ResourceStatus == ResourceStatus.Skipped) || (team != null && team.ResourceStatus == ResourceStatus.SkippedAndHide) ? ResourceStatus.Skipped : ResourceStatus.NotProcessed;
+            group.ResourceStatus = (team != null && team.ResourceStatus == ResourceStatus.Skipped) || (team != null && team.ResourceStatus == ResourceStatus.SkippedAndHide) ? ResourceStatus.Skipped : ResourceStatus.None;
             if (team != null && team.ResourceStatus == ResourceStatus.Skipped)
             {
                 group.TeamStatus = TeamStatus.Skipped;

@@ -92,7 +92,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         {
                             FunctionName = "ProcessDocumentItem",
                             ItemID = ItemContextObj.SourceItem?.ItemID,
-                            WorkLoadType = WorkLoadType.WorkDocument.ToString(),
+                            WorkLoadType = WorkLoadType.Document.ToString(),
                             Message = "Document read failed "
                         },
                         OADPExceptionObj, HandlerLogger);
@@ -137,7 +137,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
                 // Only one write per workload runs at a time. The previous task must finish first,
                 // and its error, if any, is returned instead of starting a new write.
-                if (WriteDocumentTask != null && WaitForAsyncTask(Context, WorkLoadType.WorkDocument, WriteDocumentTask, out ResultErrorObj))
+                if (WriteDocumentTask != null && WaitForAsyncTask(Context, WorkLoadType.Document, WriteDocumentTask, out ResultErrorObj))
                 {
                     return ResultErrorObj;
                 }
@@ -279,7 +279,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         {
                             FunctionName = "ProcessDocumentItem",
                             ItemID = DestinationDocumentItem?.ItemID,
-                            WorkLoadType = WorkLoadType.WorkDocument.ToString(),
+                            WorkLoadType = WorkLoadType.Document.ToString(),
                             Message = "Email read failed "
                         },
                         ex, HandlerLogger);
@@ -303,7 +303,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessDocumentItem",
                         ItemID = ItemContextObj.SourceItem?.ItemID,
-                        WorkLoadType = WorkLoadType.WorkDocument.ToString(),
+                        WorkLoadType = WorkLoadType.Document.ToString(),
                         Message = "Document read failed "
                     },
                     ex, HandlerLogger);
@@ -371,7 +371,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "UploadEMLToDrive",
                         ItemID = DestinationDocumentItem?.ItemID,
-                        WorkLoadType = WorkLoadType.WorkEmail.ToString(),
+                        WorkLoadType = WorkLoadType.Email.ToString(),
                         Message = "Upload EML To Drive failed "
                     },
                     OADPExceptionObj, HandlerLogger);
@@ -445,7 +445,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "UploadEMLToDrive",
                     ItemID = DestinationDocumentItem?.ItemID,
-                    WorkLoadType = WorkLoadType.WorkEmail.ToString(),
+                    WorkLoadType = WorkLoadType.Email.ToString(),
                     Message = "Email read failed "
                 },
                 ex, HandlerLogger);
@@ -501,7 +501,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessContactItem",
                         ItemID = ItemContextObj.SourceItem?.ItemID,
-                        WorkLoadType = WorkLoadType.WorkContact.ToString(),
+                        WorkLoadType = WorkLoadType.Contact.ToString(),
                         Message = "Contact read failed "
                     },
                     OADPExceptionObj, HandlerLogger);
@@ -510,7 +510,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
                 // Waits for the previous contact write. If it failed, that error is returned and
                 // this item is not queued.
-                if (writetask != null && WaitForAsyncTask(Context, WorkLoadType.WorkContact, writetask, out ResultErrorObj))
+                if (writetask != null && WaitForAsyncTask(Context, WorkLoadType.Contact, writetask, out ResultErrorObj))
                 {
                     return ResultErrorObj;
                 }
@@ -539,7 +539,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessContactItem",
                     ItemID = ItemContextObj.SourceItem?.ItemID,
-                    WorkLoadType = WorkLoadType.WorkContact.ToString(),
+                    WorkLoadType = WorkLoadType.Contact.ToString(),
                     Message = "Contact read failed "
                 },
                 ex, HandlerLogger);
@@ -594,7 +594,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessCategoryItem",
                         ItemID = ItemContextObj.SourceItem?.ItemID,
-                        WorkLoadType = WorkLoadType.WorkCategory.ToString(),
+                        WorkLoadType = WorkLoadType.Category.ToString(),
                         Message = "Category read failed "
                     },
                     OADPExceptionObj, HandlerLogger);
@@ -603,7 +603,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
                 // Only one category write is in flight. The previous write's error is returned
                 // before a new one is queued.
-                if (WriteCategoryTask != null && WaitForAsyncTask(Context, WorkLoadType.WorkCategory, WriteCategoryTask, out ResultErrorObj))
+                if (WriteCategoryTask != null && WaitForAsyncTask(Context, WorkLoadType.Category, WriteCategoryTask, out ResultErrorObj))
                 {
                     return ResultErrorObj;
                 }
@@ -631,7 +631,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessCategoryItem",
                     ItemID = ItemContextObj.SourceItem?.ItemID,
-                    WorkLoadType = WorkLoadType.WorkCategory.ToString(),
+                    WorkLoadType = WorkLoadType.Category.ToString(),
                     Message = "Category read failed "
                 },
                 ex, HandlerLogger);
@@ -686,7 +686,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessTaskItem",
                         ItemID = ItemContextObj.SourceItem?.ItemID,
-                        WorkLoadType = WorkLoadType.WorkTask.ToString(),
+                        WorkLoadType = WorkLoadType.Task.ToString(),
                         Message = "Email task failed "
                     },
                     OADPExceptionObj, HandlerLogger);
@@ -695,7 +695,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
                 // Only one task write is in flight. The previous write's error is returned before
                 // a new one is queued.
-                if (WriteTasks != null && WaitForAsyncTask(Context, WorkLoadType.WorkTask, WriteTasks, out ResultErrorObj))
+                if (WriteTasks != null && WaitForAsyncTask(Context, WorkLoadType.Task, WriteTasks, out ResultErrorObj))
                 {
                     return ResultErrorObj;
                 }
@@ -725,7 +725,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessTaskItem",
                     ItemID = SourceTaskItem?.ItemID,
-                    WorkLoadType = WorkLoadType.WorkTask.ToString(),
+                    WorkLoadType = WorkLoadType.Task.ToString(),
                     Message = "Email task failed "
                 },
                 ex, HandlerLogger);

@@ -81,7 +81,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         switch (WorkLoadJob.WorkLoadType)
                         {
                             case WorkLoadType.AssosiatedVideosForSites:
-                            case WorkLoadType.FilesForTeams:
+                            case WorkLoadType.TeamChannelFile:
                             case WorkLoadType.OneDrive:
                             case WorkLoadType.OneDriveForBusiness:
                             case WorkLoadType.SitesPages:
@@ -162,8 +162,8 @@ namespace PrinoVex.Web.ExecutionHandler
                 if (Project.ProjectMode == ProjectMode.SharePointToTeam && Project.SourceType == ProviderType.SharePointOnlineProvider && Project.DestinationType == ProviderType.TeamProvider)
                 {
                     ProcessedFolders = new List<Folder>();
-                    ProcessedFolders.AddRange(Context.ResourceContext.GetFolderItems(WorkLoadType.Users));
-                    ProcessedFolders.AddRange(Context.ResourceContext.GetFolderItems(WorkLoadType.Calendars));
+                    ProcessedFolders.AddRange(Context.ResourceContext.GetFolderItems(WorkLoadType.Email));
+                    ProcessedFolders.AddRange(Context.ResourceContext.GetFolderItems(WorkLoadType.Calendar));
                 }
                 else
                 {
@@ -214,19 +214,19 @@ namespace PrinoVex.Web.ExecutionHandler
                                         var FolderType = default(FolderType);
                                         switch (WorkLoadJob.WorkLoadType)
                                         {
-                                            case WorkLoadType.Files:
+                                            case WorkLoadType.Document:
                                                 FolderType = FolderType.Files;
                                                 break;
-                                            case WorkLoadType.Calendars:
+                                            case WorkLoadType.Calendar:
                                                 FolderType = FolderType.Calendar;
                                                 break;
-                                            case WorkLoadType.Contacts:
+                                            case WorkLoadType.Contact:
                                                 FolderType = FolderType.Contact;
                                                 break;
-                                            case WorkLoadType.Users:
+                                            case WorkLoadType.Email:
                                                 FolderType = FolderType.Users;
                                                 break;
-                                            case WorkLoadType.Tasks:
+                                            case WorkLoadType.Task:
                                                 FolderType = FolderType.Task;
                                             break;
                                         }
@@ -250,11 +250,11 @@ namespace PrinoVex.Web.ExecutionHandler
                                 {
                                     if (Reader is MicrosoftResourceService || Reader is PSTResourceService)
                                     {
-                                        if (WorkLoadJob.WorkLoadType != WorkLoadType.Calendars &&
-                                    WorkLoadJob.WorkLoadType != WorkLoadType.Users &&
-                                    WorkLoadJob.WorkLoadType != WorkLoadType.Tasks)
+                                        if (WorkLoadJob.WorkLoadType != WorkLoadType.Calendar &&
+                                    WorkLoadJob.WorkLoadType != WorkLoadType.Email &&
+                                    WorkLoadJob.WorkLoadType != WorkLoadType.Task)
                                         {
-                                            if (WorkLoadJob.WorkLoadType == WorkLoadType.SiteContents &&
+                                            if (WorkLoadJob.WorkLoadType == WorkLoadType.SiteDocumentLibrary &&
                                                 Context.ResourceContext.Resource.ResourceMetaData != null)
                                             {
                                                 // The resource metadata is read as dynamic JSON, and
@@ -319,7 +319,7 @@ namespace PrinoVex.Web.ExecutionHandler
                                 // A folder that already has a record is skipped unless its status
                                 // is Failed, so a rerun retries only the failed folders and never
                                 // writes the completed ones twice.
-                                if (Folder == null || (Folder != null && Folder.Status == ExecutionStatus.Failed))
+                                if (Folder == null || (Folder != null && Folder.Status == ExecutionStatus.Error))
                                 {
                                     var Select = new ProviderSelect(SourcefolderItem.ItemID)
                                     {
@@ -329,7 +329,7 @@ namespace PrinoVex.Web.ExecutionHandler
                                     {
                                         switch (WorkLoadJob.WorkLoadType)
                                         {
-                                            case WorkLoadType.Users:
+                                            case WorkLoadType.Email:
                                                 // Only items marked as partial data are read again
                                                 // in full. Other work load types are used as they
                                                 // come from the page.
@@ -338,26 +338,26 @@ namespace PrinoVex.Web.ExecutionHandler
                                                     SourcefolderItem = Reader.ReadEmailFolder(Select);
                                                 }
                                                 break;
-                                            case WorkLoadType.Calendars:
+                                            case WorkLoadType.Calendar:
                                                 if (SourcefolderItem.IsPartialData)
                                                 {
                                                     SourcefolderItem = Reader.ReadCalendarFolder(Select);
                                                 }
                                                 break;
-                                            case WorkLoadType.Contacts:
+                                            case WorkLoadType.Contact:
                                                 if (SourcefolderItem.IsPartialData)
                                                 {
                                                     SourcefolderItem = Reader.ReadContactFolder(Select);
                                                 }
                                                 break;
-                                            case WorkLoadType.Tasks:
+                                            case WorkLoadType.Task:
                                                 if (SourcefolderItem.IsPartialData)
                                                 {
                                                     SourcefolderItem = Reader.ReadTaskFolder(Select);
                                                 }
                                                 break;
-                                            case WorkLoadType.Files:
-                                            case WorkLoadType.SiteContents:
+                                            case WorkLoadType.Document:
+                                            case WorkLoadType.SiteDocumentLibrary:
                                             case WorkLoadType.Cases:
                                                 if (SourcefolderItem.IsPartialData)
                                                 {
@@ -455,7 +455,7 @@ namespace PrinoVex.Web.ExecutionHandler
                                     // often null, so the record may carry no error detail.
                                     if (DestinationFolder == null)
                                     {
-                                        Folder.Status = ExecutionStatus.Failed;
+                                        Folder.Status = ExecutionStatus.Error;
                                         Folder.Error = ConverterError;
                                     } else
                                     {

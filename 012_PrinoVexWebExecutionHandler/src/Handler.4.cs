@@ -162,7 +162,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         WorkLoadItemProcessing = ProcessTeamChannelItem;
                         break;
                     }
-                case DM.WorkLoadType.ChannelMessage:
+                case DM.WorkLoadType.TeamChannelMessage:
                     {
                         WorkLoadMainProcessing = ProcessWorkLoadMain;
                         WorkLoadItemProcessing = ProcessTeamChannelMessageItem;

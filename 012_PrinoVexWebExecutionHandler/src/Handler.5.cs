@@ -52,7 +52,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessDocumentItem",
                         ItemID = ItemContextObj.SourceItem?.ItemID,
-                        WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.DOCUMENT.ToString(),
+                        WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Document.ToString(),
                         Message = "Document Conversion failed "
                     }, ex1, HandlerLogger);
                     return ResultErrorObj;
@@ -98,7 +98,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         {
                             FunctionName = "ProcessDocumentItem",
                             ItemID = ItemContextObj.SourceItem?.ItemID,
-                            WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.DOCUMENT.ToString(),
+                            WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Document.ToString(),
                             Message = "Document write failed "
                         }, ex2, HandlerLogger);
                         return ResultErrorObj;
@@ -129,7 +129,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessDocumentItem",
                     ItemID = ItemContextObj.SourceItem?.ItemID,
-                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.DOCUMENT.ToString(),
+                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Document.ToString(),
                     Message = "Document write failed "
                 }, ex, HandlerLogger);
                 return ResultErrorObj;
@@ -192,7 +192,7 @@ namespace PrinoVex.Web.ExecutionHandler
                             {
                                 FunctionName = "ProcessDocumentChunks",
                                 ItemID = ItemContextObj.SourceItem?.ItemID,
-                                WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.DOCUMENT.ToString(),
+                                WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Document.ToString(),
                                 Message = "Error processing document chunks"
                             }, ResultError.Exception, HandlerLogger);
                             return ResultError;
@@ -246,7 +246,7 @@ namespace PrinoVex.Web.ExecutionHandler
                                 {
                                     FunctionName = "ProcessDocumentChunks",
                                     ItemID = SourceDocumentItem?.ItemID,
-                                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.DOCUMENT.ToString(),
+                                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Document.ToString(),
                                     Message = "Error processing chuncks"
                                 }, ex, HandlerLogger);
                                 return ResultErrorObj;
@@ -364,7 +364,7 @@ namespace PrinoVex.Web.ExecutionHandler
                             {
                                 FunctionName = "ProcessDocumentChunks",
                                 ItemID = ItemContextObj.SourceItem?.ItemID,
-                                WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.DOCUMENT.ToString(),
+                                WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Document.ToString(),
                                 Message = "Error processing document chunks"
                             }, ex, HandlerLogger);
                         }
@@ -441,7 +441,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessDocumentChunks",
                     ItemID = ItemContextObj.SourceItem?.ItemID,
-                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.DOCUMENT.ToString(),
+                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Document.ToString(),
                     Message = "Error processing chuncks"
                 }, ex, HandlerLogger);
             }
@@ -512,7 +512,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessCalendarItem",
                         ItemID = SourceCalendarItem?.ItemID,
-                        WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.CALENDAR_ITEM.ToString(),
+                        WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Calendar.ToString(),
                         Message = "Calendar Conversion failed "
                     }, ex1, HandlerLogger);
                     return ResultErrorObj;
@@ -538,7 +538,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessCalendarItem",
                         ItemID = SourceCalendarItem?.ItemID,
-                        WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.CALENDAR_ITEM.ToString(),
+                        WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Calendar.ToString(),
                         Message = "Calendar write failed "
                     }, ex2, HandlerLogger);
                     return ResultErrorObj;
@@ -552,7 +552,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessCalendarItem",
                     ItemID = SourceCalendarItem?.ItemID,
-                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.CALENDAR_ITEM.ToString(),
+                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Calendar.ToString(),
                     Message = "Calendar write failed "
                 }, ex, HandlerLogger);
                 return ResultErrorObj;
@@ -587,7 +587,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessContactItem",
                     ItemID = ItemContextObj.SourceItem?.ItemID,
-                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.CONTACT.ToString(),
+                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Contact.ToString(),
                     Message = "Contact Conversion failed "
                 }, ex1, HandlerLogger);
                 return ResultErrorObj;
@@ -617,7 +617,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessContactItem",
                     ItemID = ItemContextObj.SourceItem?.ItemID,
-                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.CONTACT.ToString(),
+                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Contact.ToString(),
                     Message = "Contact write failed "
                 }, ex2, HandlerLogger);
                 return ResultErrorObj;
@@ -653,7 +653,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessCategoryItem",
                     ItemID = ItemContextObj.SourceItem?.ItemID,
-                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.CATEGORY.ToString(),
+                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Category.ToString(),
                     Message = "Category Conversion failed "
                 }, ex1, HandlerLogger);
                 return ResultErrorObj;
@@ -673,7 +673,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessCategoryItem",
                     ItemID = ItemContextObj.SourceItem?.ItemID,
-                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.CATEGORY.ToString(),
+                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Category.ToString(),
                     Message = "Category write failed "
                 }, ex2, HandlerLogger);
                 return ResultErrorObj;
@@ -718,7 +718,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessTaskItem",
                         ItemID = ItemContextObj.SourceItem?.ItemID,
-                        WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.TASK_ITEM.ToString(),
+                        WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Task.ToString(),
                         Message = "Task Conversion failed "
                     }, ex1, HandlerLogger);
                     return ResultErrorObj;
@@ -744,7 +744,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessTaskItem",
                         ItemID = SourceTaskItem?.ItemID,
-                        WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.TASK_ITEM.ToString(),
+                        WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Task.ToString(),
                         Message = "Task write failed "
                     }, ex2, HandlerLogger);
                 }
@@ -755,7 +755,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessTaskItem",
                     ItemID = ItemContextObj.SourceItem?.ItemID,
-                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.TASK_ITEM.ToString(),
+                    WorkLoadType = PrinoVex.Web.DataProvider.Model.WorkLoadType.Task.ToString(),
                     Message = "Task write failed "
                 }, ex, HandlerLogger);
                 // Unexpected errors pass true to UpdateWorkLoadItemState, the same flag used for

@@ -150,7 +150,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 // changed.
                 var resFolders = context.ResourceContext.ProcessedItems.FindFolders(
                     new SearchCondition(FolderSearchProperties.SourceParentID, "ROOT",
-                        SearchConditionOperator.Equal), new SearchCondition(FolderSearchProperties.Status, (int)ExecutionStatus.Processed,
+                        SearchConditionOperator.Equal), new SearchCondition(FolderSearchProperties.Status, (int)ExecutionStatus.Completed,
                         SearchConditionOperator.Equal)
                     , new SearchCondition(FolderSearchProperties.DestinationID, null,
                         SearchConditionOperator.Null));

@@ -43,7 +43,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessTeamChannelItem",
                         ItemID = ItemContextObj.SourceItem?.ItemID,
-                        WorkLoadType = WorkLoadType.TeamChannels.ToString(),
+                        WorkLoadType = WorkLoadType.TeamChannel.ToString(),
                         Message = "Team Channel Conversion failed "
                     }, ex, HandlerLogger);
                 return ResultErrorObj;
@@ -77,7 +77,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessTeamChannelItem",
                         ItemID = ItemContextObj.SourceItem?.ItemID,
-                        WorkLoadType = WorkLoadType.TeamChannels.ToString(),
+                        WorkLoadType = WorkLoadType.TeamChannel.ToString(),
                         Message = "Channel write failed "
                     }, ex, HandlerLogger);
                 return ResultErrorObj;
@@ -107,7 +107,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     new LogInformation() {
                         FunctionName = nameof(ProcessTeamChannelMessageItem) , 
                         ItemID = ItemContextObj.SourceItem?.ItemID ,
-                        WorkLoadType = WorkLoadType.TeamChannelsMessages.ToString(),
+                        WorkLoadType = WorkLoadType.TeamChannelMessage.ToString(),
                         Message = "Team Channel Message Conversion failed "
                     } , ex , HandlerLogger);
                 return ResultErrorObj;
@@ -146,7 +146,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = nameof(ProcessTeamChannelMessageItem),
                         ItemID = ItemContextObj.SourceItem?.ItemID,
-                        WorkLoadType = WorkLoadType.TeamChannelsMessages.ToString(),
+                        WorkLoadType = WorkLoadType.TeamChannelMessage.ToString(),
                         Message = "Channel message write failed "
                     }, ex, HandlerLogger);
                 return ResultErrorObj;

@@ -292,13 +292,13 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     ResultErrorObj = new Error(ErrorCode.FilteringFailedInProvider, pex);
                     Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, ResultErrorObj);
-                    Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessChannelItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.Channel.ToString(), Message = $@"Team Channel read failed " }, pex, HandlerLogger);
+                    Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessChannelItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.TeamChannel.ToString(), Message = $@"Team Channel read failed " }, pex, HandlerLogger);
                     return ResultErrorObj;
                 }
 
                 if (WriteChannelTask != null)
                 {
-                    if (WaitForAsyncTask(Context, WorkLoadType.Channel, WriteChannelTask, out ResultErrorObj))
+                    if (WaitForAsyncTask(Context, WorkLoadType.TeamChannel, WriteChannelTask, out ResultErrorObj))
                         return ResultErrorObj;
                 }
 
@@ -309,7 +309,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         ItemContextObj.SourceItem = SourceTeamChannelItem;
                         Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, TaskErrorObj);
-                        Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.Channel.ToString(), Message = $@"Team channel postprocessing failed " }, new Exception(TaskErrorObj.Message), HandlerLogger);
+                        Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.TeamChannel.ToString(), Message = $@"Team channel postprocessing failed " }, new Exception(TaskErrorObj.Message), HandlerLogger);
                         return TaskErrorObj;
                     }
 
@@ -323,7 +323,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         }
                         catch (Exception ex)
                         {
-                            Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.Channel.ToString(), Message = "UpdateChildResourceWorkloadDestinationID failed " }, ex, HandlerLogger);
+                            Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.TeamChannel.ToString(), Message = "UpdateChildResourceWorkloadDestinationID failed " }, ex, HandlerLogger);
                         }
                     }
 
@@ -354,7 +354,7 @@ namespace PrinoVex.Web.ExecutionHandler
             {
                 ResultErrorObj = new Error(ErrorCode.FilteringFailedInProvider, ex);
                 Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, ResultErrorObj);
-                Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.Channel.ToString(), Message = $@"Channel read failed " }, ex, HandlerLogger);
+                Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.TeamChannel.ToString(), Message = $@"Channel read failed " }, ex, HandlerLogger);
                 return ResultErrorObj;
             }
             return ResultErrorObj;
@@ -392,7 +392,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         if (SourceTeamChannelMessageItem.IsReplyMessage)
                         {
                             Context.ResourceContext.UpdateResourceJobSummary();
-                            ParentMessageItem = Context.ResourceContext.GetProcessedItem(ItemContextObj.ProcessedItemRecord.SourceParentID, WorkLoadType.ChannelMessage);
+                            ParentMessageItem = Context.ResourceContext.GetProcessedItem(ItemContextObj.ProcessedItemRecord.SourceParentID, WorkLoadType.TeamChannelMessage);
                         }
                     }
 
@@ -405,12 +405,12 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     ResultErrorObj = new Error(ErrorCode.FilteringFailedInProvider, pex);
                     Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, ResultErrorObj);
-                    Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessChannelMessageItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.ChannelMessage.ToString(), Message = $@"Team Channel Message read failed " }, pex, HandlerLogger);
+                    Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessChannelMessageItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.TeamChannelMessage.ToString(), Message = $@"Team Channel Message read failed " }, pex, HandlerLogger);
                     return ResultErrorObj;
                 }
                 if (WriteChannelMessageTask != null)
                 {
-                    if (WaitForAsyncTask(Context, WorkLoadType.ChannelMessage, WriteChannelMessageTask, out ResultErrorObj))
+                    if (WaitForAsyncTask(Context, WorkLoadType.TeamChannelMessage, WriteChannelMessageTask, out ResultErrorObj))
                         return ResultErrorObj;
                 }
 
@@ -430,7 +430,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     }
                     catch(Exception ex)
                     {
-                        Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelMessageItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.ChannelMessage.ToString(), Message = "item resource postprocessing failed" }, ex, HandlerLogger);
+                        Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelMessageItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.TeamChannelMessage.ToString(), Message = "item resource postprocessing failed" }, ex, HandlerLogger);
                     }
                         
                     var TaskErrorObj = ItemPostProcessing(Context, ref SourceTeamChannelMessageItem, ProviderItemType.ChannelMessage);
@@ -630,7 +630,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         ResultErrorObj = new Error(ErrorCode.FilteringFailedInProvider, pex);
                         Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, ResultErrorObj);
-                        Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelMessageItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.ChannelMessage.ToString(), Message = $@"Team Channel Message write failed " }, pex, HandlerLogger);
+                        Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelMessageItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.TeamChannelMessage.ToString(), Message = $@"Team Channel Message write failed " }, pex, HandlerLogger);
                         return ResultErrorObj;
                     }
                     return TaskErrorObj;
@@ -641,7 +641,7 @@ namespace PrinoVex.Web.ExecutionHandler
             {
                 ResultErrorObj = new Error(ErrorCode.FilteringFailedInProvider, ex);
                 Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, ResultErrorObj);
-                Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelMessageItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.ChannelMessage.ToString(), Message = $@"ChannelMessage read failed " }, ex, HandlerLogger);
+                Context.ResourceContext.LogError(new LogInformation { FunctionName = "ProcessTeamChannelMessageItem", ItemID = ItemContextObj.SourceItem?.ItemID, WorkLoadType = WorkLoadType.TeamChannelMessage.ToString(), Message = $@"ChannelMessage read failed " }, ex, HandlerLogger);
                 return ResultErrorObj;
             }
             return ResultErrorObj;

@@ -88,7 +88,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         FunctionName = "ProcessEmailItem",
                         ItemID = ItemContextObj.SourceItem?.ItemID,
-                        WorkLoadType = WorkLoadType.Mail.ToString(),
+                        WorkLoadType = WorkLoadType.Email.ToString(),
                         Message = "Email read failed "
                     }, PEx, HandlerLogger);
                     return ResultErrorObj;
@@ -115,7 +115,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 // lost.
                 if (WriteEmailTask != null)
                 {
-                    if (WaitForAsyncTask(Context, WorkLoadType.Mail, WriteEmailTask, out ResultErrorObj))
+                    if (WaitForAsyncTask(Context, WorkLoadType.Email, WriteEmailTask, out ResultErrorObj))
                         return ResultErrorObj;
                 }
                 // The write runs in the background so the caller can read the next email while
@@ -138,7 +138,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessEmailItem",
                     ItemID = SourceEmailItem?.ItemID,
-                    WorkLoadType = WorkLoadType.Mail.ToString(),
+                    WorkLoadType = WorkLoadType.Email.ToString(),
                     Message = "Email read failed "
                 }, ex, HandlerLogger);
                 return ResultErrorObj;
@@ -238,7 +238,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     ItmConCollabratedAttachmentDoc = new ItemContext(AttachmentItem.ItemID, null, WorkLoadJob, HandlerHelper.GetModuleWorkLoadOptions(WorkLoadJob.WorkLoadType, ModuleSettings))
                     {
                         SourceItem = AttachmentItem,
-                        ConverterParam = new ConverterParam(Context.Destination.ResourceID, WorkLoadType.Doc, ModuleSettings)
+                        ConverterParam = new ConverterParam(Context.Destination.ResourceID, WorkLoadType.Document, ModuleSettings)
                         {
                             Folders = ConvertParamObj.Folders
                         },
@@ -258,8 +258,8 @@ namespace PrinoVex.Web.ExecutionHandler
                     // An attachment already migrated successfully is not uploaded again. Its
                     // destination document is read back and reused. If that read fails, the
                     // attachment is skipped unless the error rules say to stop.
-                    ProcessedItem PItem = Context.ResourceContext.GetProcessedItem(AttachmentItem.ItemID, WorkLoadType.Doc);
-                    if (PItem != null && PItem.Status == ExecutionStatus.Success)
+                    ProcessedItem PItem = Context.ResourceContext.GetProcessedItem(AttachmentItem.ItemID, WorkLoadType.Document);
+                    if (PItem != null && PItem.Status == ExecutionStatus.Completed)
                     {
                         try
                         {
@@ -283,13 +283,13 @@ namespace PrinoVex.Web.ExecutionHandler
                         catch (ProviderException PEx)
                         {
                             Error ERR = new Error(ErrorCode.GeneralException, PEx);
-                            if (ValidateErrorToDisContinue(Context, WorkLoadType.Doc, ERR, out ResultErrorObj))
+                            if (ValidateErrorToDisContinue(Context, WorkLoadType.Document, ERR, out ResultErrorObj))
                                 break;
                             continue;
                         }
                     }
                     TUploadFileResult = ProcessDocumentItem(ItmConCollabratedAttachmentDoc, Context, ref TUploadFile);
-                    if (ValidateErrorToDisContinue(Context, WorkLoadType.Doc, TUploadFileResult, out ResultErrorObj))
+                    if (ValidateErrorToDisContinue(Context, WorkLoadType.Document, TUploadFileResult, out ResultErrorObj))
                         break;
                     // The upload must be finished before DestinationItem is read. Otherwise the
                     // attachment would be missing from the new list.
@@ -418,7 +418,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         {
                             FunctionName = "ProcessDocumentChunks",
                             ItemID = SourceDocumentItem?.ItemID,
-                            WorkLoadType = WorkLoadType.Doc.ToString(),
+                            WorkLoadType = WorkLoadType.Document.ToString(),
                             Message = "Error processing chuncks"
                         }, PEx, HandlerLogger);
                         return ResultErrorObj;
@@ -427,7 +427,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     // returned error stops the document as well as a wait failure does.
                     if (WriteChunkTask != null)
                     {
-                        if (WaitForAsyncTask(Context, WorkLoadType.Doc, WriteChunkTask, out ResultErrorObj))
+                        if (WaitForAsyncTask(Context, WorkLoadType.Document, WriteChunkTask, out ResultErrorObj))
                         {
                             IsSucess = false;
                             return ResultErrorObj;
@@ -457,7 +457,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 // before the document counts as done.
                 if (WriteChunkTask != null)
                 {
-                    if (WaitForAsyncTask(Context, WorkLoadType.Doc, WriteChunkTask, out ResultErrorObj))
+                    if (WaitForAsyncTask(Context, WorkLoadType.Document, WriteChunkTask, out ResultErrorObj))
                     {
                         IsSucess = false;
                         return ResultErrorObj;
@@ -488,7 +488,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     FunctionName = "ProcessDocumentChunks",
                     ItemID = ItemContextObj.SourceItem?.ItemID,
-                    WorkLoadType = WorkLoadType.Doc.ToString(),
+                    WorkLoadType = WorkLoadType.Document.ToString(),
                     Message = "Error processing chuncks"
                 }, ex, HandlerLogger);
                 return ResultErrorObj;

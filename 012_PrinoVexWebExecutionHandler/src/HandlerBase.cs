@@ -277,7 +277,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         FunctionName = nameof(Start),
                         Message = "Number of Entries in ResourceList = " + ResourceListToProcess.Count()
                     }, false);
-                    ProjectJob.Status = ExecutionStatus.InProcess;
+                    ProjectJob.Status = ExecutionStatus.Inprogress;
                     Repository.MasterRepo.ProjectJobRepo.Update(ProjectJob);
                     ProcessResourceList(ResourceListToProcess);
 
@@ -292,7 +292,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     }
                     if (CancellationToken.IsCancellationRequested)
                     {
-                        ProjectJob.Status = ExecutionStatus.Cancelled;
+                        ProjectJob.Status = ExecutionStatus.Stopped;
 
                     }
                     else if (!HandlerStartParams.IsNestedResource)
@@ -361,7 +361,7 @@ namespace PrinoVex.Web.ExecutionHandler
         /// </summary>
         public void MarkResourceAndWorkloadStatus(TResource Resource)
         {
-            Resource.OverallStatus = ExecutionStatus.RunScheduled;
+            Resource.OverallStatus = ExecutionStatus.Pending;
             Resource.MarkedForExecution = true;
             foreach (var workload in this.StartParams.FailedItemsRetry ? StartParams.FailedItemsWorkLoadOrder : ModuleSettings.WorkLoadOrder)
             {
@@ -371,7 +371,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 var Summary = HandlerHelper.GetResourceSummay<TResource>(type, Resource);
                 if (P_Option.MarkedForExecution && ModuleOption.IsApplicable)
                 {
-                    Summary.Status = ExecutionStatus.RunScheduled;
+                    Summary.Status = ExecutionStatus.Pending;
                 }
             }
         }
@@ -417,7 +417,7 @@ namespace PrinoVex.Web.ExecutionHandler
                             Message = ResourceName + " validation failed"
                         });
 
-                        LocResource.OverallStatus = ExecutionStatus.ActivationFailed;
+                        LocResource.OverallStatus = ExecutionStatus.Error;
                         LocResource.Error = new Error(ErrorCode.NoLicense, new Exception("A license could not be assigned to the user."));
                         ResourceRepo.Update(LocResource);
                         RaiseProgressEvent(new ProgressEventData()
@@ -458,11 +458,11 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         // This result is discarded; only the count decides the job type.
                         ResourceJobs.Max(userJob => userJob.To);
-                        ResourceJobType = ExecutionType.DeltaJob;
+                        ResourceJobType = ExecutionType.Delta;
                     }
                     else
                     {
-                        ResourceJobType = ExecutionType.NewJob;
+                        ResourceJobType = ExecutionType.Full;
                     }
                     ResourceJob = new TResourceJob
                     {
@@ -470,7 +470,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         ProjectJobID = ProjectJob.ID,
                         From = ProjectJob.From,
                         To = ProjectJob.To,
-                        OverallStatus = ExecutionStatus.RunScheduled,
+                        OverallStatus = ExecutionStatus.Pending,
                         JobType = ResourceJobType,
                         ResourceID = LocResource.ID
                     };
@@ -621,10 +621,10 @@ namespace PrinoVex.Web.ExecutionHandler
                 // only logs it.
                 var resourceObj = ResourceRepo.GetBySourceID(ResourceContextObj.Resource.SourceEmailID);
                 ResourceContextObj.Resource.ExecutionMetaData = resourceObj.ExecutionMetaData;
-                ResourceContextObj.Resource.OverallStatus = ExecutionStatus.InProcess;
+                ResourceContextObj.Resource.OverallStatus = ExecutionStatus.Inprogress;
                 ResourceContextObj.UpdateResource();
 
-                ResourceContextObj.ResourceJob.OverallStatus = ExecutionStatus.InProcess;
+                ResourceContextObj.ResourceJob.OverallStatus = ExecutionStatus.Inprogress;
                 ResourceContextObj.ResourceJob.ProcessStartedOn = DateTime.Now;
                 ResourceContextObj.UpdateResourceJob();
 
@@ -705,12 +705,12 @@ namespace PrinoVex.Web.ExecutionHandler
                 }
                 // Cancellation wins over completion. Otherwise the job is Completed only when
                 // every workload's job items are completed.
-                ResourceContextObj.ResourceJob.OverallStatus = CancellationToken.IsCancellationRequested ? ExecutionStatus.Cancelled
+                ResourceContextObj.ResourceJob.OverallStatus = CancellationToken.IsCancellationRequested ? ExecutionStatus.Stopped
                 : ResourceContextObj.IsAllResourceJobItemCompleted(WorkLoads) ? ExecutionStatus.Completed : ExecutionStatus.CompletedWithError;
                 ResourceContextObj.ResourceJob.ProcessCompletedOn = DateTime.Now;
                 ResourceContextObj.UpdateResourceJob();
 
-                ResourceContextObj.Resource.OverallStatus = CancellationToken.IsCancellationRequested ? ExecutionStatus.Cancelled :
+                ResourceContextObj.Resource.OverallStatus = CancellationToken.IsCancellationRequested ? ExecutionStatus.Stopped :
                         ResourceContextObj.IsAllItemCompleted(WorkLoads) ? 
                         ExecutionStatus.Completed : ExecutionStatus.CompletedWithError;
                 ResourceContextObj.UpdateResource();
@@ -874,10 +874,10 @@ namespace PrinoVex.Web.ExecutionHandler
                     ProducerConsumer = WorkLoadBatchExecutionProcessor
                 };
 
-                if (WorkLoadJob.Status < ExecutionStatus.InProcess)
+                if (WorkLoadJob.Status < ExecutionStatus.Inprogress)
                 {
                     WorkLoadJob.ProcessStartedOn = DateTime.Now;
-                    WorkLoadJob.Status = ExecutionStatus.InProcess;
+                    WorkLoadJob.Status = ExecutionStatus.Inprogress;
                 }
                 // RunCount grows on every attempt, including resumed ones.
                 WorkLoadJob.RunCount++;
@@ -929,28 +929,28 @@ namespace PrinoVex.Web.ExecutionHandler
                             ProcessWorkLoadInBatchs<TeamChannelItem>(Context);
                         }
                         break;
-                    case WorkLoadType.TeamChannelMessages:
+                    case WorkLoadType.TeamChannelMessage:
                         {
                             ProcessWorkLoadInBatchs<TeamChannelMessagesItem>(Context);
                         }
                         break;
 
                     case WorkLoadType.Document:
-                    case WorkLoadType.DocumentLibraryFile:
+                    case WorkLoadType.SiteDocumentLibraryFile:
                     case WorkLoadType.MyFilesDocument:
                         {
                             ProcessWorkLoadInBatchs<DocumentItem>(Context);
                         }
                         break;
 
-                    case WorkLoadType.SiteList:
+                    case WorkLoadType.SiteGenericList:
                     case WorkLoadType.SiteDocumentLibrary:
                         {
                             ProcessWorkLoadInBatchs<SiteListItem>(Context);
                         }
                         break;
 
-                    case WorkLoadType.SiteListItem:
+                    case WorkLoadType.SiteGenericListItem:
                         {
                             ProcessWorkLoadInBatchs<SiteListItemItem>(Context);
                         }
@@ -987,7 +987,7 @@ namespace PrinoVex.Web.ExecutionHandler
                                         ProcessWorkLoadJobMainEx);
                 Context.ProducerConsumer.StartConsumer();
                 Context.WorkLoadJob.ProcessStartedOn = DateTime.Now;
-                Context.WorkLoadJob.Status = ExecutionStatus.InProcess;
+                Context.WorkLoadJob.Status = ExecutionStatus.Inprogress;
                 Context.WorkLoadJob.RunCount++;
                 Context.ResourceContext.UpdateWorkLoadJob(Context.WorkLoadJob);
 
@@ -1003,7 +1003,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 }
 
                 Context.WorkLoadJob.Error = Error;
-                Context.WorkLoadJob.Status = Error == null ? ExecutionStatus.Completed : ExecutionStatus.ActivationFailed;
+                Context.WorkLoadJob.Status = Error == null ? ExecutionStatus.Completed : ExecutionStatus.Error;
                 Context.ResourceContext.UpdateWorkLoadJob(Context.WorkLoadJob);
             }
 
@@ -1028,13 +1028,13 @@ namespace PrinoVex.Web.ExecutionHandler
             try
             {
                 Context.WorkLoadJob.ProcessStartedOn = DateTime.Now;
-                Context.WorkLoadJob.Status = ExecutionStatus.InProcess;
+                Context.WorkLoadJob.Status = ExecutionStatus.Inprogress;
                 Context.WorkLoadJob.RunCount++;
                 Context.ResourceContext.UpdateWorkLoadJob(Context.WorkLoadJob);
                 Error Error = ProcessWorkLoadFolders(Context);
                 Context.WorkLoadJob.ProcessCompletedOn = DateTime.Now;
                 Context.WorkLoadJob.Error = Error;
-                Context.WorkLoadJob.Status = Error == null ? ExecutionStatus.Completed : ExecutionStatus.ActivationFailed;
+                Context.WorkLoadJob.Status = Error == null ? ExecutionStatus.Completed : ExecutionStatus.Error;
                 Context.ResourceContext.UpdateWorkLoadJob(Context.WorkLoadJob);
             }
             catch (Exception ExceptionObj)
@@ -1207,7 +1207,7 @@ namespace PrinoVex.Web.ExecutionHandler
             {
                 var Notification = new Notification()
                 {
-                    Status = ExecutionStatus.RunScheduled,
+                    Status = ExecutionStatus.Pending,
                     NotificationTemplateId = NotificationID,
                     Recipient = Resource.SourceEmailID
 

@@ -562,287 +562,287 @@ namespace PrinoVex.Web.ExecutionHandler
             {
                 ProviderItemConveter = null;
                 ModuleSettings = null;
-                if (Source == ProviderType.GoogleDrive && Destination == ProviderType.GoogleDrive)
+                if (Source == ProviderType.Google_GSuite && Destination == ProviderType.Google_GSuite)
                 {
                     ProviderItemConveter = new GoogleToGoogle();
                     ModuleSettings = Settings.GoogleToGoogle;
                 }
-                else if (Source == ProviderType.AzureBlobStrorage && Destination == ProviderType.AzureBlobStrorage)
+                else if (Source == ProviderType.Microsoft_Office365_Archive && Destination == ProviderType.Microsoft_Office365_Archive)
                 {
                     ProviderItemConveter = new MicrosoftToMicrosoft();
                     ModuleSettings = Settings.MicrosoftArchiveToMicrosoftArchive;
                 }
-                else if (Source == ProviderType.Pst && Destination == ProviderType.Microsoft)
+                else if (Source == ProviderType.PST && Destination == ProviderType.Microsoft_Office365)
                 {
                     ProviderItemConveter = new PSTToMicrosoft();
                     ModuleSettings = Settings.PSTToMicrosoft;
                 }
-                else if (Source == ProviderType.Pst && Destination == ProviderType.GoogleDrive)
+                else if (Source == ProviderType.PST && Destination == ProviderType.Google_GSuite)
                 {
                     ProviderItemConveter = new PSTToGoogle();
                     ModuleSettings = Settings.PSTToGoogle;
                 }
-                else if (Source == ProviderType.GoogleDrive && Destination == ProviderType.Microsoft)
+                else if (Source == ProviderType.Google_GSuite && Destination == ProviderType.Microsoft_Office365)
                 {
                     ProviderItemConveter = new GoogleToMicrosoft();
                     ModuleSettings = Settings.GoogleToMicrosoft;
                 }
-                else if (Source == ProviderType.Microsoft && Destination == ProviderType.GoogleDrive)
+                else if (Source == ProviderType.Microsoft_Office365 && Destination == ProviderType.Google_GSuite)
                 {
                     ProviderItemConveter = new MicrosoftToGoogle();
                     ModuleSettings = Settings.MicrosoftToGoogle;
                 }
-                else if (Source == ProviderType.Ews && Destination == ProviderType.Microsoft)
+                else if (Source == ProviderType.Microsoft_Exchange && Destination == ProviderType.Microsoft_Office365)
                 {
                     ProviderItemConveter = new ExchangeToO365();
                     ModuleSettings = Settings.ExchageToO365;
                 }
-                else if (Source == ProviderType.GoogleVault && (Destination == ProviderType.Pst || Destination == ProviderType.MailBox))
+                else if (Source == ProviderType.Google_GVault && (Destination == ProviderType.PST || Destination == ProviderType.MBOX))
                 {
                     ProviderItemConveter = new GoogleVaultConverter(); //GoogleVaultConverter
                     ModuleSettings = Settings.GoogleVaultToPSTMBox;
                 }
-                else if (Source == ProviderType.GoogleDrive && Destination == ProviderType.Pst)
+                else if (Source == ProviderType.Google_GSuite && Destination == ProviderType.PST)
                 {
                     ProviderItemConveter = new GoogleToPST();
                     ModuleSettings = Settings.GoogleToPST;
                 }
-                else if (Source == ProviderType.Microsoft && Destination == ProviderType.Pst)
+                else if (Source == ProviderType.Microsoft_Office365 && Destination == ProviderType.PST)
                 {
                     ProviderItemConveter = new MicrosoftToPST();
                     ModuleSettings = Settings.MicrosoftToPST;
                 }
-                else if (Source == ProviderType.GoogleVault && Destination == ProviderType.Microsoft)
+                else if (Source == ProviderType.Google_GVault && Destination == ProviderType.Microsoft_Office365)
                 {
                     ProviderItemConveter = new GoogleVaultToO365();
                     ModuleSettings = Settings.GoogleVaultToOffice365;
                 }
-                else if (Source == ProviderType.GoogleVault && Destination == ProviderType.AzureBlobStrorage)
+                else if (Source == ProviderType.Google_GVault && Destination == ProviderType.Microsoft_Office365_Archive)
                 {
                     ProviderItemConveter = new GoogleVaultToO365();
                     ModuleSettings = Settings.GoogleVaultToOffice365Archive;
                 }
-                else if (Source == ProviderType.Microsoft && Destination == ProviderType.FileSystem)
+                else if (Source == ProviderType.Microsoft_Office365 && Destination == ProviderType.FileSystem)
                 {
                     ProviderItemConveter = new MicrosoftToFileSystem();
                     ModuleSettings = Settings.MicrosoftToFileSystem;
                 }
 
-                else if (Source == ProviderType.GoogleDrive && Destination == ProviderType.FileSystem)
+                else if (Source == ProviderType.Google_GSuite && Destination == ProviderType.FileSystem)
                 {
                     ProviderItemConveter = new GoogleToFileSystem();
                     ModuleSettings = Settings.GoogleToFileSystem;
                 }
-                else if (Source == ProviderType.LotusNotes && Destination == ProviderType.Microsoft)
+                else if (Source == ProviderType.IBM_LotusNotes && Destination == ProviderType.Microsoft_Office365)
                 {
                     ProviderItemConveter = new LotusNotesToMicrosoft();
                     ModuleSettings = Settings.LotusNotesToMicrosoft;
                 }
-                else if (Source == ProviderType.LotusNotes && Destination == ProviderType.AzureBlobStrorage)
+                else if (Source == ProviderType.IBM_LotusNotes && Destination == ProviderType.Microsoft_Office365_Archive)
                 {
                     ProviderItemConveter = new LotusNotesToMicrosoft();
                     ModuleSettings = Settings.LotusNotesToMicrosoftArchive;
                 }
-                else if (Source == ProviderType.LotusNotes && Destination == ProviderType.GoogleDrive)
+                else if (Source == ProviderType.IBM_LotusNotes && Destination == ProviderType.Google_GSuite)
                 {
                     ProviderItemConveter = new LotusNotesToGoogle();
                     ModuleSettings = Settings.LotusNotesToGoogle;
                 }
-                else if (Source == ProviderType.Imap && Destination == ProviderType.GoogleDrive)
+                else if (Source == ProviderType.IMAP && Destination == ProviderType.Google_GSuite)
                 {
                     ProviderItemConveter = new ImapToGoogle();
                     ModuleSettings = Settings.ImapToGoogle;
                 }
-                else if (Source == ProviderType.Imap && Destination == ProviderType.Microsoft)
+                else if (Source == ProviderType.IMAP && Destination == ProviderType.Microsoft_Office365)
                 {
                     ProviderItemConveter = new ImapToOffice365();
                     ModuleSettings = Settings.ImapToOffice365;
                 }
-                else if (Source == ProviderType.Imap && Destination == ProviderType.Imap)
+                else if (Source == ProviderType.IMAP && Destination == ProviderType.IMAP)
                 {
                     ProviderItemConveter = new ImapToImap();
                     ModuleSettings = Settings.ImapToImap;
                 }
-                else if ((Source == ProviderType.Microsoft || Source == ProviderType.Ews) && Destination == ProviderType.ElasticSearch)
+                else if ((Source == ProviderType.Microsoft_Office365 || Source == ProviderType.Microsoft_Exchange) && Destination == ProviderType.Elasticsearch)
                 {
                     ProviderItemConveter = new MicrosoftToElasticSearch();
                     ModuleSettings = Settings.MicrosoftToElasticSearch;
                 }
-                else if (Source == ProviderType.Ews && Destination == ProviderType.FileSystem)
+                else if (Source == ProviderType.Microsoft_Exchange && Destination == ProviderType.FileSystem)
                 {
                     ProviderItemConveter = new MicrosoftToFileSystem();
                     ModuleSettings = Settings.ExchangeToEML;
                 }
-                else if (Source == ProviderType.Ews && Destination == ProviderType.Msg)
+                else if (Source == ProviderType.Microsoft_Exchange && Destination == ProviderType.MSG)
                 {
                     ProviderItemConveter = new MicrosoftToEML();
                     ModuleSettings = Settings.ExchangeToMSG;
                 }
-                else if (Source == ProviderType.Ews && Destination == ProviderType.Mbox)
+                else if (Source == ProviderType.Microsoft_Exchange && Destination == ProviderType.MBOX)
                 {
                     ProviderItemConveter = new MicrosoftToEML();
                     ModuleSettings = Settings.ExchangeToMBOX;
                 }
-                else if (Source == ProviderType.GoogleDrive && Destination == ProviderType.ElasticSearch)
+                else if (Source == ProviderType.Google_GSuite && Destination == ProviderType.Elasticsearch)
                 {
                     ProviderItemConveter = new GoogleToElasticSearch();
                     ModuleSettings = Settings.GoogleToElasticSearch;
                 }
-                else if (Source == ProviderType.Imap && Destination == ProviderType.ElasticSearch)
+                else if (Source == ProviderType.IMAP && Destination == ProviderType.Elasticsearch)
                 {
                     ProviderItemConveter = new IMAPToElasticSearch();
                     ModuleSettings = Settings.ImapToElasticSearch;
                 }
-                else if (Source == ProviderType.LotusNotes && Destination == ProviderType.ElasticSearch)
+                else if (Source == ProviderType.IBM_LotusNotes && Destination == ProviderType.Elasticsearch)
                 {
                     ProviderItemConveter = new LotusNotesToElasticSearch();
                     ModuleSettings = Settings.LotusNotesToElasticSearch;
                 }
-                else if (Source == ProviderType.Microsoft && Destination == ProviderType.Msg)
+                else if (Source == ProviderType.Microsoft_Office365 && Destination == ProviderType.MSG)
                 {
                     ProviderItemConveter = new MicrosoftToEML();
                     ModuleSettings = Settings.MicrosoftToMSG;
                 }
-                else if (Source == ProviderType.Ews && Destination == ProviderType.Pst)
+                else if (Source == ProviderType.Microsoft_Exchange && Destination == ProviderType.PST)
                 {
                     ProviderItemConveter = new ExchangeToPST();
                     ModuleSettings = Settings.ExchangeToPST;
                 }
-                else if (Source == ProviderType.GoogleDrive && Destination == ProviderType.Msg)
+                else if (Source == ProviderType.Google_GSuite && Destination == ProviderType.MSG)
                 {
                     ProviderItemConveter = new GoogleToEML();
                     ModuleSettings = Settings.GoogleToMSG;
                 }
-                else if (Source == ProviderType.GoogleDrive && Destination == ProviderType.Mbox)
+                else if (Source == ProviderType.Google_GSuite && Destination == ProviderType.MBOX)
                 {
                     ProviderItemConveter = new GoogleToEML();
                     ModuleSettings = Settings.GoogleToMbox;
                 }
-                else if (Source == ProviderType.Microsoft && Destination == ProviderType.Mbox)
+                else if (Source == ProviderType.Microsoft_Office365 && Destination == ProviderType.MBOX)
                 {
                     ProviderItemConveter = new MicrosoftToEML();
                     ModuleSettings = Settings.MicrosoftToMBOX;
                 }
 
-                else if (Source == ProviderType.Ews && Destination == ProviderType.Pdf)
+                else if (Source == ProviderType.Microsoft_Exchange && Destination == ProviderType.PDF)
                 {
                     ProviderItemConveter = new MicrosoftToEML();
                     ModuleSettings = Settings.ExchangeToPDF;
                 }
-                else if (Source == ProviderType.AzureBlobStrorage && Destination == ProviderType.Pst)
+                else if (Source == ProviderType.Microsoft_Office365_Archive && Destination == ProviderType.PST)
                 {
                     ProviderItemConveter = new MicrosoftToPST();
                     ModuleSettings = Settings.MicrosoftArchiveToPST;
                 }
-                else if (Source == ProviderType.Pst && Destination == ProviderType.AzureBlobStrorage)
+                else if (Source == ProviderType.PST && Destination == ProviderType.Microsoft_Office365_Archive)
                 {
                     ProviderItemConveter = new PSTToMicrosoft();
                     ModuleSettings = Settings.PSTToMicrosoftArchive;
                 }
-                else if (Source == ProviderType.FileSystem && Destination == ProviderType.GoogleDrive)
+                else if (Source == ProviderType.FileSystem && Destination == ProviderType.Google_GSuite)
                 {
                     ProviderItemConveter = new FilesystemToGoolge();
                     ModuleSettings = Settings.FileSystemToGoogle;
                 }
-                else if (Source == ProviderType.ElasticSearch && Destination == ProviderType.GoogleDrive)
+                else if (Source == ProviderType.Elasticsearch && Destination == ProviderType.Google_GSuite)
                 {
                     ProviderItemConveter = new ElasticSerachToGoogle();
                     ModuleSettings = Settings.ElasticSearchToGoogle;
                 }
-                else if (Source == ProviderType.AzureBlobStrorage && Destination == ProviderType.FileSystem)
+                else if (Source == ProviderType.Microsoft_Office365_Archive && Destination == ProviderType.FileSystem)
                 {
                     ProviderItemConveter = new MicrosoftToFileSystem();
                     ModuleSettings = Settings.MicrosoftArchiveToEML;
                 }
-                else if (Source == ProviderType.AzureBlobStrorage && Destination == ProviderType.Msg)
+                else if (Source == ProviderType.Microsoft_Office365_Archive && Destination == ProviderType.MSG)
                 {
                     ProviderItemConveter = new MicrosoftToEML();
                     ModuleSettings = Settings.MicrosoftArchiveToMSG;
                 }
-                else if (Source == ProviderType.AzureBlobStrorage && Destination == ProviderType.Mbox)
+                else if (Source == ProviderType.Microsoft_Office365_Archive && Destination == ProviderType.MBOX)
                 {
                     ProviderItemConveter = new MicrosoftToEML();
                     ModuleSettings = Settings.MicrosoftArchiveToMBOX;
                 }
 
-                else if (Source == ProviderType.Mbox && Destination == ProviderType.GoogleDrive)
+                else if (Source == ProviderType.MBOX && Destination == ProviderType.Google_GSuite)
                 {
                     ProviderItemConveter = new FilesystemToGoolge();
                     ModuleSettings = Settings.MBOXToGoogle;
                 }
-                else if (Source == ProviderType.Msg && Destination == ProviderType.GoogleDrive)
+                else if (Source == ProviderType.MSG && Destination == ProviderType.Google_GSuite)
                 {
                     ProviderItemConveter = new FilesystemToGoolge();
                     ModuleSettings = Settings.MSGToGoogle;
                 }
-                else if (Source == ProviderType.Msg && Destination == ProviderType.Microsoft)
+                else if (Source == ProviderType.MSG && Destination == ProviderType.Microsoft_Office365)
                 {
                     ProviderItemConveter = new FilesystemToMicrosoft();
                     ModuleSettings = Settings.MSGToMicrosoft;
                 }
-                else if (Source == ProviderType.Mbox && Destination == ProviderType.Microsoft)
+                else if (Source == ProviderType.MBOX && Destination == ProviderType.Microsoft_Office365)
                 {
                     ProviderItemConveter = new MBOXToMicrosoft();
                     ModuleSettings = Settings.MBOXToMicrosoft;
                 }
-                else if (Source == ProviderType.FileSystem && Destination == ProviderType.Microsoft)
+                else if (Source == ProviderType.FileSystem && Destination == ProviderType.Microsoft_Office365)
                 {
                     ProviderItemConveter = new FilesystemToMicrosoft();
                     ModuleSettings = Settings.FileSystemToMicrosoft;
                 }
 
-                else if (Source == ProviderType.Msg && Destination == ProviderType.AzureBlobStrorage)
+                else if (Source == ProviderType.MSG && Destination == ProviderType.Microsoft_Office365_Archive)
                 {
                     ProviderItemConveter = new FilesystemToMicrosoft();
                     ModuleSettings = Settings.MSGToMicrosoftArchive;
                 }
-                else if (Source == ProviderType.MailBox && Destination == ProviderType.AzureBlobStrorage)
+                else if (Source == ProviderType.MBOX && Destination == ProviderType.Microsoft_Office365_Archive)
                 {
                     ProviderItemConveter = new MBOXToMicrosoft();
                     ModuleSettings = Settings.MBOXToMicrosoftArchive;
                 }
 
-                else if (Source == ProviderType.FileSystem && Destination == ProviderType.AzureBlobStrorage)
+                else if (Source == ProviderType.FileSystem && Destination == ProviderType.Microsoft_Office365_Archive)
                 {
                     ProviderItemConveter = new FilesystemToMicrosoft();
                     ModuleSettings = Settings.EMLToMicrosoftArchive;
                 }
-                else if (Source == ProviderType.Pst && Destination == ProviderType.Ews)
+                else if (Source == ProviderType.PST && Destination == ProviderType.Microsoft_Exchange)
                 {
                     ProviderItemConveter = new PSTToExchange();
                     ModuleSettings = Settings.PSTToExchange;
                 }
-                else if (Source == ProviderType.GoogleDrive && Destination == ProviderType.Pdf)
+                else if (Source == ProviderType.Google_GSuite && Destination == ProviderType.PDF)
                 {
                     ProviderItemConveter = new GoogleToEML();
                     ModuleSettings = Settings.GoogleToPDF;
                 }
-                else if (Source == ProviderType.FileSystem && Destination == ProviderType.GoogleDrive)
+                else if (Source == ProviderType.FileSystem && Destination == ProviderType.Google_GSuite)
                 {
                     ProviderItemConveter = new FilesystemToGoolge();
                     ModuleSettings = Settings.FileSystemToGoogle;
                 }
-                else if (Source == ProviderType.Microsoft && Destination == ProviderType.Pdf)
+                else if (Source == ProviderType.Microsoft_Office365 && Destination == ProviderType.PDF)
                 {
                     ProviderItemConveter = new MicrosoftToEML();
                     ModuleSettings = Settings.MicrosoftToPDF;
                 }
-                else if (Source == ProviderType.Mbox && Destination == ProviderType.Ews)
+                else if (Source == ProviderType.MBOX && Destination == ProviderType.Microsoft_Exchange)
                 {
                     ProviderItemConveter = new MBOXToMicrosoft();
                     ModuleSettings = Settings.MBOXToExchange;
                 }
-                else if (Source == ProviderType.AzureBlobStrorage && Destination == ProviderType.Pdf)
+                else if (Source == ProviderType.Microsoft_Office365_Archive && Destination == ProviderType.PDF)
                 {
                     ProviderItemConveter = new MicrosoftToEML();
                     ModuleSettings = Settings.MicrosoftArchiveToPDF;
                 }
-                else if (Source == ProviderType.FileSystem && Destination == ProviderType.Ews)
+                else if (Source == ProviderType.FileSystem && Destination == ProviderType.Microsoft_Exchange)
                 {
                     ProviderItemConveter = new FilesystemToMicrosoft();
                     ModuleSettings = Settings.FileSystemToExchange;
                 }
-                else if (Source == ProviderType.Msg && Destination == ProviderType.Ews)
+                else if (Source == ProviderType.MSG && Destination == ProviderType.Microsoft_Exchange)
                 {
                     ProviderItemConveter = new FilesystemToMicrosoft();
                     ModuleSettings = Settings.MSGToExchange;
@@ -852,7 +852,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 // provider pair alone, so it cannot sit in the chain with the others. The
                 // LicenseRequired flag is written onto the shared Settings object each time, so
                 // the last call decides its value for every later reader of that same object.
-                if (ModuleSettings == null && Source == ProviderType.Microsoft && Destination == ProviderType.Microsoft)
+                if (ModuleSettings == null && Source == ProviderType.Microsoft_Office365 && Destination == ProviderType.Microsoft_Office365)
                 {
                     ProviderItemConveter = new MicrosoftToMicrosoft();
                     switch (ResourceDBParam.ResourceName)
@@ -892,7 +892,7 @@ namespace PrinoVex.Web.ExecutionHandler
                             break;
                     }
                 }
-                else if (Destination == ProviderType.ElasticSearch || Source == ProviderType.ElasticSearch)
+                else if (Destination == ProviderType.Elasticsearch || Source == ProviderType.Elasticsearch)
                 {
                     ModuleSettings.LicenseRequired = false;
                 }

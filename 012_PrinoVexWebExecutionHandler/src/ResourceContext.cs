@@ -323,7 +323,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         ResourceJobID = this.ResourceJobID,
                         From = From,
                         To = To,
-                        Status = ExecutionStatus.JobInQueue
+                        Status = ExecutionStatus.Pending
                     };
 
                     WorkLoadJobList.Add(WorkLoadJob);
@@ -365,7 +365,7 @@ namespace PrinoVex.Web.ExecutionHandler
                             ResourceJobID = this.ResourceJobID,
                             From = new DateTime(FromBack.Ticks),
                             To = new DateTime(ToBack.Ticks),
-                            Status = ExecutionStatus.JobInQueue
+                            Status = ExecutionStatus.Pending
                         };
 
                         WorkLoadJobList.Add(WorkLoadJob);
@@ -392,7 +392,7 @@ namespace PrinoVex.Web.ExecutionHandler
                             To = To,
                             ParentID = FolderItem.ID,
                             Name = FolderItem.SourceName,
-                            Status = ExecutionStatus.JobInQueue
+                            Status = ExecutionStatus.Pending
                         };
 
                         WorkLoadJobList.Add(WorkLoadJob);
@@ -446,7 +446,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     if (FolderRecord != null)
                     {
-                        var ProcessItem = ResourceContextRepo.WorkLoadJobRepo.Search(WorkLoadType, CJD => CJD.Status >= ExecutionStatus.JobCompleted && CJD.ExcludeFromJob == false && CJD.ParentID == FolderRecord.ID).ToList();
+                        var ProcessItem = ResourceContextRepo.WorkLoadJobRepo.Search(WorkLoadType, CJD => CJD.Status >= ExecutionStatus.Completed && CJD.ExcludeFromJob == false && CJD.ParentID == FolderRecord.ID).ToList();
                         if (ProcessItem != null && ProcessItem.Count > 0)
                         {
                             // For calendar, work resumes from the latest ProcessStartedOn among
@@ -464,11 +464,11 @@ namespace PrinoVex.Web.ExecutionHandler
                         {
                             // Other workloads resume from the newest ItemDateTime of a completed
                             // item, limited to the folder when one is given.
-                            ProcessedItem = ResourceContextRepo.ProcessedItemRepo.Search(WorkLoadType, PItem => PItem.Status == ExecutionStatus.JobCompleted).OrderByDescending(PItem => PItem.ItemDateTime).FirstOrDefault();
+                            ProcessedItem = ResourceContextRepo.ProcessedItemRepo.Search(WorkLoadType, PItem => PItem.Status == ExecutionStatus.Completed).OrderByDescending(PItem => PItem.ItemDateTime).FirstOrDefault();
                         }
                         else
                         {
-                            ProcessedItem = ResourceContextRepo.ProcessedItemRepo.Search(WorkLoadType, PItem => PItem.Status == ExecutionStatus.JobCompleted && PItem.SourceParentID == FolderRecord.SourceID).OrderByDescending(PItem => PItem.ItemDateTime).FirstOrDefault();
+                            ProcessedItem = ResourceContextRepo.ProcessedItemRepo.Search(WorkLoadType, PItem => PItem.Status == ExecutionStatus.Completed && PItem.SourceParentID == FolderRecord.SourceID).OrderByDescending(PItem => PItem.ItemDateTime).FirstOrDefault();
                         }
                         ProcessedItemBack = ProcessedItem;
                     }
@@ -497,7 +497,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 ResourceJobID = this.ResourceJobID,
                 From = Project.From,
                 To = DateTime.Now,
-                Status = ExecutionStatus.JobInQueue,
+                Status = ExecutionStatus.Pending,
                 ExcludeFromJob = true,
                 Name = "Retry Failed Items - " + WorkLoadType.ToString()
             };
@@ -522,7 +522,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 ResourceJobID = this.ResourceJobID,
                 From = Project.From,
                 To = DateTime.Now,
-                Status = ExecutionStatus.JobInQueue,
+                Status = ExecutionStatus.Pending,
                 ExcludeFromJob = true,
                 Name = "Process Folder - " + WorkLoadType.ToString()
             };
@@ -874,9 +874,9 @@ namespace PrinoVex.Web.ExecutionHandler
             {
                 WorkLoadSummary.WorkLoadType = WorkLoadType;
                 WorkLoadSummary.ReadCount = RsrcItemCount;
-                WorkLoadSummary.FailedCount = ResourceContextRepo.ProcessedItemRepo.GetCount(WorkLoadType, PItem => PItem.Status == ExecutionStatus.ReadFailed);
-                WorkLoadSummary.ProcessedCount = ResourceContextRepo.ProcessedItemRepo.GetCount(WorkLoadType, PItem => PItem.Status == ExecutionStatus.JobCompleted);
-                WorkLoadSummary.TotalItemsProcessedSize = ResourceContextRepo.ProcessedItemRepo.Search(WorkLoadType, PItem => PItem.Status == ExecutionStatus.JobCompleted).Sum(PItem => PItem.Size);
+                WorkLoadSummary.FailedCount = ResourceContextRepo.ProcessedItemRepo.GetCount(WorkLoadType, PItem => PItem.Status == ExecutionStatus.Error);
+                WorkLoadSummary.ProcessedCount = ResourceContextRepo.ProcessedItemRepo.GetCount(WorkLoadType, PItem => PItem.Status == ExecutionStatus.Completed);
+                WorkLoadSummary.TotalItemsProcessedSize = ResourceContextRepo.ProcessedItemRepo.Search(WorkLoadType, PItem => PItem.Status == ExecutionStatus.Completed).Sum(PItem => PItem.Size);
                 // Each GetAll call reads the workload's items again, four full reads in total.
                 WorkLoadSummary.From = new DateTime(ResourceContextRepo.ProcessedItemRepo.GetAll(WorkLoadType).Min(PItem => PItem.ItemDateTime).Ticks);
                 WorkLoadSummary.To = new DateTime(ResourceContextRepo.ProcessedItemRepo.GetAll(WorkLoadType).Max(PItem => PItem.ItemDateTime).Ticks);
@@ -902,7 +902,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 // item. Otherwise the record is not queued.
                 if (Error != null || ItemContextObj.SourceItem == null)
                 {
-                    MarkProcessedItemSuccess(ItemContextObj, ExecutionStatus.ReadFailed);
+                    MarkProcessedItemSuccess(ItemContextObj, ExecutionStatus.Error);
                 }
             }
             else
@@ -911,12 +911,12 @@ namespace PrinoVex.Web.ExecutionHandler
                 // the chunk's counters. Any other outcome is ReadFailed.
                 if (Error == null && ItemContextObj.DestinationItem != null)
                 {
-                    MarkProcessedItemSuccess(ItemContextObj, ExecutionStatus.JobCompleted);
+                    MarkProcessedItemSuccess(ItemContextObj, ExecutionStatus.Completed);
                     UpdateWorkLoadJobProcessCount(ItemContextObj.WorkLoadJob, ItemContextObj.SourceItem.ItemDateTime, ItemContextObj.SourceItem.SizeEstimate);
                 }
                 else
                 {
-                    MarkProcessedItemSuccess(ItemContextObj, ExecutionStatus.ReadFailed);
+                    MarkProcessedItemSuccess(ItemContextObj, ExecutionStatus.Error);
                 }
             }
             // A flush is started after each item, but the interval check keeps the summary write
@@ -929,11 +929,11 @@ namespace PrinoVex.Web.ExecutionHandler
             List<ProcessedItem> ProcessedItems = null;
             if (AllResourceJob)
             {
-                ProcessedItems = ResourceContextRepo.ProcessedItemRepo.Search(WorkLoadType, f => f.Status == ExecutionStatus.ReadFailed || f.Status == ExecutionStatus.JobInQueue).OrderBy(f => f.WorkLoadJobID).ToList();
+                ProcessedItems = ResourceContextRepo.ProcessedItemRepo.Search(WorkLoadType, f => f.Status == ExecutionStatus.Error || f.Status == ExecutionStatus.Pending).OrderBy(f => f.WorkLoadJobID).ToList();
             }
             else
             {
-                ProcessedItems = ResourceContextRepo.ProcessedItemRepo.Search(WorkLoadType, f => (f.Status == ExecutionStatus.ReadFailed || f.Status == ExecutionStatus.JobInQueue) && f.ResourceJobID == this.ResourceJobID).OrderBy(f => f.WorkLoadJobID).ToList();
+                ProcessedItems = ResourceContextRepo.ProcessedItemRepo.Search(WorkLoadType, f => (f.Status == ExecutionStatus.Error || f.Status == ExecutionStatus.Pending) && f.ResourceJobID == this.ResourceJobID).OrderBy(f => f.WorkLoadJobID).ToList();
             }
             return ProcessedItems;
         }
@@ -1006,7 +1006,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
         public bool IsAllResourceJobItemCompleted(WorkLoadType WorkLoadType)
         {
-            return !ResourceContextRepo.ProcessedItemRepo.GetExists(WorkLoadType, PItem => PItem.Status != ExecutionStatus.JobCompleted && PItem.ResourceJobID == ResourceJob.ID);
+            return !ResourceContextRepo.ProcessedItemRepo.GetExists(WorkLoadType, PItem => PItem.Status != ExecutionStatus.Completed && PItem.ResourceJobID == ResourceJob.ID);
         }
 
         public bool IsAllResourceJobItemCompleted(string[] WorkLoadOrder)
@@ -1024,7 +1024,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         // The variable is true when some marked item of this job is still
                         // unfinished. The loop stops at the first workload that has such an item,
                         // and the method returns the inverse.
-                        IsNoItemRemainingToProcess = ResourceContextRepo.ProcessedItemRepo.GetExists(WorkLoadType, PItem => PItem.IsMakedForExecution && PItem.Status != ExecutionStatus.JobCompleted && PItem.ResourceJobID == this.ResourceJob.ID);
+                        IsNoItemRemainingToProcess = ResourceContextRepo.ProcessedItemRepo.GetExists(WorkLoadType, PItem => PItem.IsMakedForExecution && PItem.Status != ExecutionStatus.Completed && PItem.ResourceJobID == this.ResourceJob.ID);
                     }
                 }
                 if (IsNoItemRemainingToProcess)
@@ -1049,7 +1049,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         // This works the same way as the job-scoped overload, but checks items of
                         // every resource job.
-                        IsNoItemRemainingToProcess = ResourceContextRepo.ProcessedItemRepo.GetExists(WorkLoadType, PItem => PItem.IsMakedForExecution && PItem.Status != ExecutionStatus.JobCompleted);
+                        IsNoItemRemainingToProcess = ResourceContextRepo.ProcessedItemRepo.GetExists(WorkLoadType, PItem => PItem.IsMakedForExecution && PItem.Status != ExecutionStatus.Completed);
                     }
                 }
                 if (IsNoItemRemainingToProcess)
@@ -1067,11 +1067,11 @@ namespace PrinoVex.Web.ExecutionHandler
             {
                 // Nested resources only count items marked for execution. Other resources count
                 // every processed item.
-                return !ResourceContextRepo.ProcessedItemRepo.GetExists(WorkLoadType, PItem => PItem.IsMakedForExecution && PItem.Status != ExecutionStatus.JobCompleted);
+                return !ResourceContextRepo.ProcessedItemRepo.GetExists(WorkLoadType, PItem => PItem.IsMakedForExecution && PItem.Status != ExecutionStatus.Completed);
             }
             else
             {
-                return !ResourceContextRepo.ProcessedItemRepo.GetExists(WorkLoadType, PItem => PItem.Status != ExecutionStatus.JobCompleted);
+                return !ResourceContextRepo.ProcessedItemRepo.GetExists(WorkLoadType, PItem => PItem.Status != ExecutionStatus.Completed);
             }
         }
 
@@ -1121,8 +1121,8 @@ namespace PrinoVex.Web.ExecutionHandler
             var ResourceJobWorkLoadSummary = HandlerHelper.GetResourceJobSummay<TResourceJob>(WorkLoadType, ResourceJob);
             // When stopping, the status becomes JobCompleted only if no item is unfinished.
             // Otherwise it becomes JobQueued, so the work is picked up again.
-            ResourceWorkLoadSummary.Status = MarkInProgress ? ExecutionStatus.InProgress : (IsAllItemCompleted(WorkLoadType) ? ExecutionStatus.JobCompleted : ExecutionStatus.JobQueued);
-            ResourceJobWorkLoadSummary.Status = MarkInProgress ? ExecutionStatus.InProgress : (IsAllResourceJobItemCompleted(WorkLoadType) ? ExecutionStatus.JobCompleted : ExecutionStatus.JobQueued);
+            ResourceWorkLoadSummary.Status = MarkInProgress ? ExecutionStatus.Inprogress : (IsAllItemCompleted(WorkLoadType) ? ExecutionStatus.Completed : ExecutionStatus.Pending);
+            ResourceJobWorkLoadSummary.Status = MarkInProgress ? ExecutionStatus.Inprogress : (IsAllResourceJobItemCompleted(WorkLoadType) ? ExecutionStatus.Completed : ExecutionStatus.Pending);
             UpdateResource();
             UpdateResourceJob();
         }
@@ -1134,7 +1134,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
         public List<Folder> GetFolderItemsForExecution(WorkLoadType WorkLoadType)
         {
-            return ResourceContextRepo.FolderRepo.Search(WorkLoadType, folder => folder.IsMakedForExecution == true && folder.Status == ExecutionStatus.JobCompleted).ToList();
+            return ResourceContextRepo.FolderRepo.Search(WorkLoadType, folder => folder.IsMakedForExecution == true && folder.Status == ExecutionStatus.Completed).ToList();
         }
 
         public void AddUpdateFolderItem(Folder Folder)
@@ -1200,9 +1200,9 @@ namespace PrinoVex.Web.ExecutionHandler
                     case WorkLoadType.GroupMember: return ProgressEventName.GroupMembers_Migrated;
                     case WorkLoadType.TeamMember: return ProgressEventName.TeamMembers_Migrated;
                     case WorkLoadType.TeamChannel: return ProgressEventName.TeamChannels_Migrated;
-                    case WorkLoadType.TeamChatMessage: return ProgressEventName.TeamChannelMessage_Migrated;
-                    case WorkLoadType.SiteDocument: return ProgressEventName.SiteDocumentLibrary_Migrated;
-                    case WorkLoadType.GenericList: return ProgressEventName.SiteGenericList_Migrated;
+                    case WorkLoadType.TeamChannelMessage: return ProgressEventName.TeamChannelMessage_Migrated;
+                    case WorkLoadType.SiteDocumentLibrary: return ProgressEventName.SiteDocumentLibrary_Migrated;
+                    case WorkLoadType.SiteGenericList: return ProgressEventName.SiteGenericList_Migrated;
                 }
             }
             return ProgressEventName.ResourceJob_StatusChanged;

@@ -15,7 +15,7 @@ namespace PrinoVex.Web.LotusNotes
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override PrinoVex.Web.ScannerDataProvider.Model.WorkLoadType GetLotusDocumentType()
         {
-            return PrinoVex.Web.ScannerDataProvider.Model.WorkLoadType.LotusContact;
+            return PrinoVex.Web.ScannerDataProvider.Model.WorkLoadType.Contact;
         }
         /// <summary>
         ///This API reads a Contact from  Lotus Notes.

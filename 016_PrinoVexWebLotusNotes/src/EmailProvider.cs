@@ -13,7 +13,7 @@ namespace PrinoVex.Web.LotusNotes
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override PrinoVex.Web.ScannerDataProvider.Model.WorkLoadType GetLotusDocumentType()
         {
-            return PrinoVex.Web.ScannerDataProvider.Model.WorkLoadType.LotusEmail;
+            return PrinoVex.Web.ScannerDataProvider.Model.WorkLoadType.Email;
         }
         /// <summary>
         ///This API reads a email from  Lotus Notes.

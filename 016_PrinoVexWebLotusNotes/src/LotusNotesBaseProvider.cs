@@ -254,7 +254,7 @@ namespace PrinoVex.Web.LotusNotes
                                                                                                                                                        UserEmailID,
                                                                                                                                                        "NSF"
                                                                                                                                                      ),
-                                                                                                ResourceDBType.SQLLite
+                                                                                                ResourceDBType.FileWorkLoad
                                                                                                )
                                                                        );
             }
@@ -290,14 +290,14 @@ namespace PrinoVex.Web.LotusNotes
                     this.LogError(new LogInformation() { Message = $" Reset Scan Status initiated..." }, new Exception(), this.UserEmailID);
                     // Reset sets the user and every file back to STARTING so that the next verify
                     // scans all files again.
-                    user.ScanStatus = ExecutionStatus.STARTING;
+                    user.ScanStatus = ExecutionStatus.Pending;
                     this.LotusNotesRepository.UserRepo.Update(user);
 
                     List<ScannerDataProvider.Model.Resource.File> userFilesToBeUpdated = this.LotusNotesRepository.FileRepo.GetAll().ToList();
 
                     foreach (var nsfFile in userFilesToBeUpdated)
                     {
-                        nsfFile.ScanStatus = ExecutionStatus.STARTING;
+                        nsfFile.ScanStatus = ExecutionStatus.Pending;
                     }
                     this.LotusNotesRepository.FileRepo.Update(userFilesToBeUpdated);
                     this.LogError(new LogInformation() { Message = $" Reset Scan Status completed successfully..." }, new Exception(), this.UserEmailID);
@@ -334,7 +334,7 @@ namespace PrinoVex.Web.LotusNotes
                 this.ProviderResourceContext.RaiseOnProviderProgressEvent(this, new ProviderProgressEventData(ProviderWorloadType.Scanning, this.UserEmailID, ProviderEvent.Started, null));
 
                 // mark the user status to initiated...
-                LotusNotesRepository.UserRepo.MarkExecutionStatus(ExecutionStatus.INITIATED);
+                LotusNotesRepository.UserRepo.MarkExecutionStatus(ExecutionStatus.Initiated);
                 try
                 {
                     // Any failure from the scan is rethrown as a connect-failed provider error,
@@ -351,7 +351,7 @@ namespace PrinoVex.Web.LotusNotes
                     // The scan counts as complete only when no file row is left outside COMPLETED;
                     // with no file rows at all the count is zero, so an empty workload is reported
                     // as completed.
-                    bool IsScanCompleted = LotusNotesRepository.FileRepo.GetCount(nsffile => nsffile.ScanStatus != ExecutionStatus.COMPLETED, null) == 0;
+                    bool IsScanCompleted = LotusNotesRepository.FileRepo.GetCount(nsffile => nsffile.ScanStatus != ExecutionStatus.Completed, null) == 0;
 
                     UpdateUserStatus(IsScanCompleted);
 
@@ -377,7 +377,7 @@ namespace PrinoVex.Web.LotusNotes
             {
                 if (Result)
                 {
-                    user.ScanStatus = ExecutionStatus.COMPLETED;
+                    user.ScanStatus = ExecutionStatus.Completed;
                 }
                 else
                 {
@@ -389,21 +389,21 @@ namespace PrinoVex.Web.LotusNotes
                     {
                         // Checks run in priority order: any file still INITIATED keeps the user
                         // INITIATED even if others failed or completed.
-                        if (countOfStatuses.Any(File => File == ExecutionStatus.INITIATED))
+                        if (countOfStatuses.Any(File => File == ExecutionStatus.Initiated))
                         {
-                            user.ScanStatus = ExecutionStatus.INITIATED;
+                            user.ScanStatus = ExecutionStatus.Initiated;
                         }
-                        else if (countOfStatuses.Count(File => File == ExecutionStatus.FAILED) == countOfStatuses.Count)
+                        else if (countOfStatuses.Count(File => File == ExecutionStatus.Error) == countOfStatuses.Count)
                         {
-                            user.ScanStatus = ExecutionStatus.FAILED;
+                            user.ScanStatus = ExecutionStatus.Error;
                         }
-                        else if (countOfStatuses.Count(File => File == ExecutionStatus.COMPLETED) == countOfStatuses.Count)
+                        else if (countOfStatuses.Count(File => File == ExecutionStatus.Completed) == countOfStatuses.Count)
                         {
-                            user.ScanStatus = ExecutionStatus.COMPLETED;
+                            user.ScanStatus = ExecutionStatus.Completed;
                         }
-                        else if (countOfStatuses.Any(File => File == ExecutionStatus.COMPLETED || File == ExecutionStatus.PAUSED))
+                        else if (countOfStatuses.Any(File => File == ExecutionStatus.Completed || File == ExecutionStatus.Paused))
                         {
-                            user.ScanStatus = ExecutionStatus.PAUSED;
+                            user.ScanStatus = ExecutionStatus.Paused;
                         }
                     }
                 }
@@ -425,13 +425,13 @@ namespace PrinoVex.Web.LotusNotes
             {
                 // The two conditions together match every file row, so a live mailbox rescans all
                 // files, including those already completed.
-                FileIDs = LotusNotesRepository.FileRepo.Search(nsffile => nsffile.ScanStatus != ExecutionStatus.COMPLETED || nsffile.ScanStatus == ExecutionStatus.COMPLETED).Select(File => File.ID).ToList();
+                FileIDs = LotusNotesRepository.FileRepo.Search(nsffile => nsffile.ScanStatus != ExecutionStatus.Completed || nsffile.ScanStatus == ExecutionStatus.Completed).Select(File => File.ID).ToList();
             }
             else
             {
                 // Archive workloads resume only the files that have not reached COMPLETED, so a
                 // rerun after a pause skips finished files.
-                FileIDs = LotusNotesRepository.FileRepo.Search(nsffile => nsffile.ScanStatus != ExecutionStatus.COMPLETED).Select(File => File.ID).ToList();
+                FileIDs = LotusNotesRepository.FileRepo.Search(nsffile => nsffile.ScanStatus != ExecutionStatus.Completed).Select(File => File.ID).ToList();
             }
 
 
@@ -521,7 +521,7 @@ namespace PrinoVex.Web.LotusNotes
                     user = new User()
                     {
                         SourceEmailID = user.SourceEmailID,
-                        ScanStatus = ExecutionStatus.STARTING
+                        ScanStatus = ExecutionStatus.Pending
                     };
                     this.LotusNotesRepository.UserRepo.Insert(user);
                 }
@@ -552,12 +552,12 @@ namespace PrinoVex.Web.LotusNotes
                         {
                             FilePath = NSFFile,
                             UserID = user.ID,
-                            ScanStatus = ExecutionStatus.STARTING
+                            ScanStatus = ExecutionStatus.Pending
                         };
 
                         // Finding any new file puts the user back to STARTING, so a completed user
                         // is scanned again when files are added.
-                        user.ScanStatus = ExecutionStatus.STARTING;
+                        user.ScanStatus = ExecutionStatus.Pending;
                         this.LotusNotesRepository.FileRepo.Insert(DBFile);
 
                         // The file ID is read after the insert, which relies on the insert
@@ -594,15 +594,15 @@ namespace PrinoVex.Web.LotusNotes
                 var Folder = this.ConvertToProviderItem<FolderItem>(Item, IsPartialData, EmbeddedItem);
                 switch (this.GetLotusDocumentType())
                 {
-                    case WorkLoadType.MIGRATION_EMAIL:
+                    case WorkLoadType.Email:
                         Folder.FolderType = FolderType.Email;
                         break;
 
-                    case WorkLoadType.MIGRATION_CALENDAR:
+                    case WorkLoadType.Calendar:
                         Folder.FolderType = FolderType.Calendar;
                         break;
 
-                    case WorkLoadType.MIGRATION_CONTACTS:
+                    case WorkLoadType.Contact:
                         Folder.FolderType = FolderType.Contact;
                         break;
                 }

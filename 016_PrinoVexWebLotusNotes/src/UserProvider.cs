@@ -155,7 +155,7 @@ namespace PrinoVex.Web.LotusNotes
                         new RepositoryContext(
                             DataProviderHelper.GetResourceWorkLoadDatabasePath(
                                 "Users", "Migration_Default", UserItem.UserEmailID, "NSF"),
-                                ResourceDBType.Sqlite));
+                                ResourceDBType.FileWorkLoad));
 
                     UpdateFiles(UserResourceEntity, path);
                 }

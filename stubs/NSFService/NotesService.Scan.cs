@@ -1,11 +1,11 @@
 // Stand-in for the NSF service: the scan. It lists the folders and documents of an NSF file's
 // database (NotesStore) into the user's workload database, the SQLite file that the Lotus Notes
 // providers open (GetResourceWorkLoadDatabasePath("Users", "Migration_Default", <user>, "NSF")) and
-// page through, with the project's own repositories, and marks the file's scan COMPLETED, or
-// FAILED. Rows already listed (same SourceID) are kept, so a scan run again adds only what is new.
+// page through, with the project's own repositories, and marks the file's scan Completed, or
+// Error. Rows already listed (same SourceID) are kept, so a scan run again adds only what is new.
 //
-// Rows: a WorkloadFolder per mail folder (LotusEmail; Path "Inbox/Projects"), "Calendar"
-// (Calendar) and "Contacts" (LotusContact) when the database has them; a WorkLoadFile per document
+// Rows: a WorkloadFolder per mail folder (Email; Path "Inbox/Projects"), "Calendar"
+// (Calendar) and "Contacts" (Contact) when the database has them; a WorkLoadFile per document
 // under its folder (ParentID), named by its subject or the contact's name, CreatedOn its creation
 // date, Size its bytes. SourceID is the document id that the read requests carry; FilePath is the
 // NSF file's.
@@ -30,7 +30,7 @@ namespace NSFService
         {
             var Repository = new ScannerFileWorkLoadRepository(new RepositoryContext(
                 DataProviderHelper.GetResourceWorkLoadDatabasePath("Users", "Migration_Default", Request.UserEmailID, "NSF"),
-                ResourceDBType.SQLLite));
+                ResourceDBType.FileWorkLoad));
             var NSFFile = Repository.FileRepo.GetByID(Request.NSFFileID);
             if (NSFFile == null)
             {
@@ -45,12 +45,12 @@ namespace NSFService
                 foreach (var Folder in NotesStore.MailFolders(Database))
                 {
                     Folders.TryGetValue(Path.GetDirectoryName(Folder), out var Parent);
-                    var Row = AddFolder(Repository, NSFFile.FilePath, Database, Folder, Path.GetRelativePath(MailRoot, Folder), Parent, WorkLoadType.LotusEmail);
+                    var Row = AddFolder(Repository, NSFFile.FilePath, Database, Folder, Path.GetRelativePath(MailRoot, Folder), Parent, WorkLoadType.Email);
                     Folders[Folder] = Row;
                     foreach (var Message in NotesStore.Messages(Folder))
                     {
                         var Email = NotesStore.ReadEmail(Message);
-                        AddDocument(Repository, NSFFile.FilePath, Database, Message, Row, WorkLoadType.LotusEmail, Email.Subject, Email.Created, Email.LastModified, Email.SizeEstimate);
+                        AddDocument(Repository, NSFFile.FilePath, Database, Message, Row, WorkLoadType.Email, Email.Subject, Email.Created, Email.LastModified, Email.SizeEstimate);
                     }
                 }
 
@@ -68,20 +68,20 @@ namespace NSFService
                 var Contacts = NotesStore.Entries(Database, NotesStore.ContactsFolder).ToList();
                 if (Contacts.Count > 0)
                 {
-                    var Row = AddFolder(Repository, NSFFile.FilePath, Database, Path.Combine(Database, NotesStore.ContactsFolder), "Contacts", null, WorkLoadType.LotusContact);
+                    var Row = AddFolder(Repository, NSFFile.FilePath, Database, Path.Combine(Database, NotesStore.ContactsFolder), "Contacts", null, WorkLoadType.Contact);
                     foreach (var Entry in Contacts)
                     {
                         var Contact = NotesStore.ReadContact(Entry);
-                        AddDocument(Repository, NSFFile.FilePath, Database, Entry, Row, WorkLoadType.LotusContact, NotesStore.ContactName(Contact, Entry), Contact.Created, Contact.LastModified, Size(Entry, Contact.AttachmentList));
+                        AddDocument(Repository, NSFFile.FilePath, Database, Entry, Row, WorkLoadType.Contact, NotesStore.ContactName(Contact, Entry), Contact.Created, Contact.LastModified, Size(Entry, Contact.AttachmentList));
                     }
                 }
 
-                Repository.FileRepo.MarkExecutionStatus(NSFFile.ID, ExecutionStatus.COMPLETED);
+                Repository.FileRepo.MarkExecutionStatus(NSFFile.ID, ExecutionStatus.Completed);
                 Response.Result = true;
             }
             catch (Exception ex)
             {
-                Repository.FileRepo.MarkExecutionStatus(NSFFile.ID, ExecutionStatus.FAILED);
+                Repository.FileRepo.MarkExecutionStatus(NSFFile.ID, ExecutionStatus.Error);
                 Response.ErrorInfoList.Add(Error(ErrorCode.LotusNotesServiceError, nameof(ScanAsync), NSFFile.FilePath, ex.Message, ex.StackTrace));
             }
         }

@@ -30,7 +30,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
         [HttpGet("detailedexecutionreport/{ResourceName}")]
         public IActionResult GetDetailedReport(ResourceName ResourceName)
         {
-            var standardJob = repository.MasterRepo.StandardJobRepo.GetbyName(StandardJobName.DetailedExecutionReport, ResourceName);
+            var standardJob = repository.MasterRepo.StandardJobRepo.GetbyName(StandardJobName.GenerateDetailedReport, ResourceName);
             if (standardJob == null)
             {
                 return BadRequest(new ApiError(HttpStatusCode.BadRequest, ErrorCode.JobNotFound) { Message = "No job found" });

@@ -154,7 +154,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                         ResourceUtil.ValidateUser(user_validation_context, _logger);
 
                         // Do not FORCE Start the User if user failed validation                                                
-                        bool markedForExecute = user.ResourceValidationStatus == ResourceValidationStatus.Passed;
+                        bool markedForExecute = user.ResourceValidationStatus == ResourceValidationStatus.Successfull;
                         // A user that fails validation is written back with the flag cleared but
                         // still set Active, so a failed check never leaves an earlier mark in
                         // place.
@@ -176,7 +176,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                                 // validation. A batch where every user fails starts no job.
                                 if (!IsInitiatedSchedulerService)
                                 {
-                                    _StandardJobsController.CreateStandardJob(StandardJobName.ResourceExecutionJob, ResourceName.Everyone);
+                                    _StandardJobsController.CreateStandardJob(StandardJobName.StartExecution, ResourceName.Everyone);
                                     // The pause comes after the job is created and before the
                                     // first user is queued. The lock is held during the pause, so
                                     // other requests waiting on the same static lock are delayed

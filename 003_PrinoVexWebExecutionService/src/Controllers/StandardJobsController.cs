@@ -136,7 +136,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             }
 
             // Polling is reported to the caller and does not stop the command from being queued.
-            if (standardJob.Status == JobStatus.Polling)
+            if (standardJob.Status == JobStatus.Running)
             {
                 isPolling = true;
             }
@@ -205,7 +205,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                 });
             }
 
-            if (standardJob.Status == JobStatus.Polling)
+            if (standardJob.Status == JobStatus.Running)
             {
                 isPolling = true;
             }

@@ -47,17 +47,17 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                 switch (templateName)
                 {
                     case TemplateName.UserMapping:
-                        if (project.ProjectMode == ProjectMode.BackupMigration)
+                        if (project.ProjectMode == ProjectMode.Backup)
                         {
                             filePath = Helper.GetAppDataFolderPath() + _appSettings.Template.BackupUserMappingTemplate;
                             exportFileName = "user_mapping.xlsx";
                         }
-                        else if (project.ProjectMode == ProjectMode.ExportOnly)
+                        else if (project.ProjectMode == ProjectMode.Export)
                         {
                             filePath = Helper.GetAppDataFolderPath() + _appSettings.Template.ExportUserMappingTemplate;
                             exportFileName = "user_mapping.xlsx";
                         }
-                        else if (project.ProjectMode == ProjectMode.FromGvaultServer)
+                        else if (project.ProjectMode == ProjectMode.GVaultDownloader)
                         {
                             filePath = Helper.GetAppDataFolderPath() + _appSettings.Template.GvaultUserMappingTemplate;
                             exportFileName = "user_mapping.xlsx";

@@ -324,7 +324,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             {
                 return NotFound("User Not Found with Specified Source Id - " + UserEmailID);
             }
-            if (User.OverallStatus < ExecutionStatus.RunningState)
+            if (User.OverallStatus < ExecutionStatus.Inprogress)
             {
                 return BadRequest("User Execution in Progress - Cannot Clear Data");
             }

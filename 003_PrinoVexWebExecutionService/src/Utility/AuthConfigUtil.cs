@@ -42,8 +42,8 @@ namespace PrinoVex.Web.ExecutionService.Utility
 				ServiceAccount sa = null;
 				switch (providerType)
 				{
-					case ProviderType.Google:
-					case ProviderType.Microsoft:
+					case ProviderType.Google_GSuite:
+					case ProviderType.Microsoft_Office365:
 						sa = new ServiceAccount()
 						{
 							CertificateFile = new CertificateFile()
@@ -91,7 +91,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
 					authConfig.SetServerUrl("InternalIDPClient");
 					authConfig.SetIsAdminUser(true);
 					break;
-				case ProviderType.Exchange:
+				case ProviderType.Microsoft_Exchange:
 					// For Exchange, the login user becomes the admin email when one is set. This
 					// happens before trimming, so the user ID keeps any surrounding spaces while
 					// the admin ID is trimmed.
@@ -100,8 +100,8 @@ namespace PrinoVex.Web.ExecutionService.Utility
 						authConfig.SetUserID(authConfig.AdminEmailID);
 					}
 					break;
-				case ProviderType.Google:
-				case ProviderType.Microsoft:
+				case ProviderType.Google_GSuite:
+				case ProviderType.Microsoft_Office365:
 					if (IsSourceAuthConfigs)
 					{
 						authConfig.SetAuthenticationMode(AuthenticationMode.SourceAuth);
@@ -136,7 +136,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
 					authConfig.SetSelectedWorkloads(ar);
 					break;
 
-				case ProviderType.File:
+				case ProviderType.FileSystem:
 				case ProviderType.Monitored:
 				case ProviderType.AmazonS3:
 				case ProviderType.OpenText:

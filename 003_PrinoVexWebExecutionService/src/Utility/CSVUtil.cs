@@ -428,7 +428,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
                                 {
                                     foreach (var item in resourceWorkLoadDetailsPagedList.Items)
                                     {
-                                        if (item.WorkLoadType == WorkLoadType.SPO_SiteLists || item.WorkLoadType == WorkLoadType.SPO_SiteMetadata)
+                                        if (item.WorkLoadType == WorkLoadType.SiteGenericList || item.WorkLoadType == WorkLoadType.Site)
                                         {
                                             var URL = "";
                                             // The SPO list and metadata workloads assume the
@@ -443,7 +443,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
                                         }
 
                                         // Hack to resolve the issue of child resource null name display
-                                        if (item.WorkLoadType == WorkLoadType.SPO_SiteListItems)
+                                        if (item.WorkLoadType == WorkLoadType.SiteGenericListItem)
                                         {
                                             item.SourcePath = item.DestinationPath = resource.Name;
                                         }

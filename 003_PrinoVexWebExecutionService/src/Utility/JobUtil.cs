@@ -17,7 +17,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
             {
                 if (standardJob.Status != JobStatus.Running)
                 {
-                    standardJob.Status = JobStatus.InQueue;
+                    standardJob.Status = JobStatus.Pending;
                     standardJob.Error = null;
                     standardJob.StartedOn = standardJob.LastUpdatedOn = DateTime.Now;
                     standardJob.CompletedWork = standardJob.TotalWork = 0;
@@ -32,7 +32,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
                 {
                     Name = standardJobName,
                     ResourceName = ResourceName,
-                    Status = JobStatus.InQueue,
+                    Status = JobStatus.Pending,
                     StartedOn = DateTime.Now,
                 };
                 standardJob.JobConfiguration = string.IsNullOrEmpty(jobConfiguration) ? null : jobConfiguration;

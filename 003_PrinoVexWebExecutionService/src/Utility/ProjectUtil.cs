@@ -50,7 +50,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
             string ReportName = "";
             switch (Project.ProjectUIMode)
             {
-                case ProjectUIMode.ProjectMode:
+                case ProjectUIMode.Default:
                     {
                         ReportName = "Project Performance Report";
                         break;

@@ -81,17 +81,17 @@ namespace PrinoVex.Web.ExecutionService.Utility
         {
             switch (providerType)
             {
-                case ProviderType.Google:
+                case ProviderType.Google_GSuite:
                     return new Google.Authenticator();
-                case ProviderType.MicrosoftExchange:
+                case ProviderType.Microsoft_Exchange:
                     return new MicrosoftExchange.Authenticator();
-                case ProviderType.Microsoft:
+                case ProviderType.Microsoft_Office365:
                     return new Authenticator_Microsoft();
-                case ProviderType.GoogleVault:
+                case ProviderType.Google_GVault:
                     return new GoogleVault.Authenticator();
                 case ProviderType.PST:
                     return new PST.Authenticator();
-                case ProviderType.LotusNotes:
+                case ProviderType.IBM_LotusNotes:
                     return new LotusNotes.Authenticator();
                 case ProviderType.FileSystem:
                     return new FileSystem.Authenticator();
@@ -99,13 +99,13 @@ namespace PrinoVex.Web.ExecutionService.Utility
                     return new Authenticator_Microsoft();
                 case ProviderType.GoogleDrive:
                     return new FileSystem.Authenticator();
-                case ProviderType.Imap:
+                case ProviderType.IMAP:
                     return new IMAP.Authenticator();
                 case ProviderType.VeritasSourceServer:
                     return new FileSystem.Authenticator();
                 case ProviderType.EnCaseSourceServer:
                     return new FileSystem.Authenticator();
-                case ProviderType.ElasticSearchIndex:
+                case ProviderType.Elasticsearch:
                     return new ElasticSearch.Authenticator();
                 case ProviderType.EDiscoverySharePoint:
                     return new FileSystem.Authenticator();
@@ -125,17 +125,17 @@ namespace PrinoVex.Web.ExecutionService.Utility
         {
             switch (providerType)
             {
-                case ProviderType.Google:
+                case ProviderType.Google_GSuite:
                     return new GoogleFacade();
-                case ProviderType.MicrosoftExchange:
+                case ProviderType.Microsoft_Exchange:
                     return new MicrosoftExchangeFacade();
-                case ProviderType.Microsoft:
+                case ProviderType.Microsoft_Office365:
                     return new MicrosoftFacade();
-                case ProviderType.GoogleVault:
+                case ProviderType.Google_GVault:
                     return new GoogleVaultFacade();
                 case ProviderType.PST:
                     return new PSTFacade();
-                case ProviderType.LotusNotes:
+                case ProviderType.IBM_LotusNotes:
                     return new LotusNotesFacade();
                 case ProviderType.FileSystem:
                     return new FileSystemFacade();
@@ -143,13 +143,13 @@ namespace PrinoVex.Web.ExecutionService.Utility
                     return new MicrosoftFacade();
                 case ProviderType.GoogleDrive:
                     return new FileSystemFacade();
-                case ProviderType.Imap:
+                case ProviderType.IMAP:
                     return new ImapFacade();
                 case ProviderType.VeritasSourceServer:
                     return new FileSystemFacade();
                 case ProviderType.EnCaseSourceServer:
                     return new FileSystemFacade();
-                case ProviderType.ElasticSearchIndex:
+                case ProviderType.Elasticsearch:
                     return new ElasticSearchFacade();
                 case ProviderType.EDiscoverySharePoint:
                     return new FileSystemFacade();

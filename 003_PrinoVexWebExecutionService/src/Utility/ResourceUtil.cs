@@ -156,7 +156,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
                             if (!ResourceWorkLoadOption.SourcePermission.IsValidationDone
                                 || !ResourceWorkLoadOption.SourcePermission.Value)
                             {
-                                return ResourceValidationStatus.Invalid;
+                                return ResourceValidationStatus.Failed;
                             }
                         }
 
@@ -165,7 +165,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
                             if (!ResourceWorkLoadOption.DestinationPermission.IsValidationDone
                                 || !ResourceWorkLoadOption.DestinationPermission.Value)
                             {
-                                return ResourceValidationStatus.Invalid;
+                                return ResourceValidationStatus.Failed;
                             }
                         }
 
@@ -173,7 +173,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
                 }
             }
 
-            return ResourceValidationStatus.Valid;
+            return ResourceValidationStatus.Successfull;
         }
 
         /// <summary>

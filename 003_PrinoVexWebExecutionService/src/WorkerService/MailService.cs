@@ -60,7 +60,7 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                         // Only notifications in Released status for this event's template are
                         // picked up; each one is moved to JobStarted before sending, so a
                         // notification already taken by an earlier pass is not selected again.
-                        var notificationList = repository.MasterRepo.NotificationRepo.Search(x => (int)x.Status == (int)ExecutionStatus.Released && (int)x.NotificationTemplateId == (int)migrationEvent.NotificationID).ToList();
+                        var notificationList = repository.MasterRepo.NotificationRepo.Search(x => (int)x.Status == (int)ExecutionStatus.Pending && (int)x.NotificationTemplateId == (int)migrationEvent.NotificationID).ToList();
                         // No released notifications for this template means there is nothing to
                         // send for this event.
                         if (notificationList.Count == 0)
@@ -79,20 +79,20 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                         var notificationItem = GetNotificationItem(project,migrationEvent.NotificationID);
                         var _serialProducerConsumer = new ProducerConsumer<NotificationMailItem>("Mail", 5, (NotificationContext) =>
                         {
-                            var dbResponse = ExecutionStatus.JobStarted;
+                            var dbResponse = ExecutionStatus.Inprogress;
                             Error outputError=null;
                             try
                             {
                                 // The status is written before the user lookup and the send, so a
                                 // notification interrupted at this point stays in JobStarted
                                 // instead of Released.
-                                NotificationContext.Notification.Status = ExecutionStatus.JobStarted;
+                                NotificationContext.Notification.Status = ExecutionStatus.Inprogress;
                                 NotificationContext.Repository.MasterRepo.NotificationRepo.Update(NotificationContext.Notification);
                                 var User = NotificationContext.Repository.MasterRepo.UserRepo.Get(x => x.SourceEmailID == NotificationContext.Notification.Recipient);
                                 if(User == null)
                                 {
                                     _logger.LogError("### Unable To Find User with email : " + NotificationContext.Notification.Recipient);
-                                    dbResponse = ExecutionStatus.MailFailure;
+                                    dbResponse = ExecutionStatus.Error;
                                     outputError = new Error(ErrorCode.MailAddressNotFound, new Exception("User Not Found"));
                                     return;
                                 }
@@ -106,13 +106,13 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                                 // "Ann Lee".
                                 _smtpMessage.Body = (NotificationContext.NotificationItem.Body).Replace("{{###UserName###}}",User.FirstName + " " + User.LastName);
                                 SMTPHelper.SendMail(NotificationContext.Project.ProjectSettings.SMTPConfig, _smtpMessage);
-                                dbResponse = ExecutionStatus.MailSuccess;
+                                dbResponse = ExecutionStatus.Completed;
                                 return;
                             }
                             catch (Exception e)
                             {
                                 _logger.LogError($"### Unable to send mail to '{NotificationContext.Notification.Recipient}' with exception : {e}");
-                                dbResponse = ExecutionStatus.MailFailure;
+                                dbResponse = ExecutionStatus.Error;
                                 outputError = new Error(ErrorCode.ExceptionOccoured, e);
                             }
                             finally

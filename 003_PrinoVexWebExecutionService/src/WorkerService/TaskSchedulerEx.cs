@@ -178,10 +178,10 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
         {
             switch (Schedule.JobType)
             {
-                case ScheduleJobType.StandardJob:
+                case ScheduleJobType.ScheduleExecution:
                     StandardJob(Project, Schedule, Workspace);
                     break;
-                case ScheduleJobType.CleanUpOldTaskExecutions:
+                case ScheduleJobType.CleanupTemporaryFiles:
                     RegisterCleanupOldTaskExecutions(Schedule);
                     break;
                 case ScheduleJobType.RerunCrashedJobs:
@@ -302,18 +302,18 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
         {
             switch (scheduleInterval.IntervalType)
             {
-                case ScheduleIntervalType.FixedDaily:
+                case ScheduleIntervalType.Daily:
                     // Hour and Minutes are read with .Value, so a daily or weekly interval missing
                     // either one throws InvalidOperationException.
                     return CronScheduleBuilder.DailyAtHourAndMinute(scheduleInterval.Hour.Value, scheduleInterval.Minutes.Value);
-                case ScheduleIntervalType.FixedWeekly:
+                case ScheduleIntervalType.Weekly:
                     // A weekly schedule with several days uses the multi-day builder; with exactly
                     // one day it uses the single-day form, and an empty DaysOfWeek array throws in
                     // First().
                     if (scheduleInterval.DaysOfWeek.Length > 1)
                         return CronScheduleBuilder.AtHourAndMinuteOnGivenDaysOfWeek(scheduleInterval.Hour.Value, scheduleInterval.Minutes.Value, scheduleInterval.DaysOfWeek);
                     return CronScheduleBuilder.WeeklyOnDayAndHourAndMinute(scheduleInterval.DaysOfWeek.First(), scheduleInterval.Hour.Value, scheduleInterval.Minutes.Value);
-                case ScheduleIntervalType.CronString:
+                case ScheduleIntervalType.Custom:
                     return CronScheduleBuilder.CronSchedule(scheduleInterval.CronString);
                 default:
                     // An unknown interval type throws here, and the exception reaches whoever

@@ -17,6 +17,9 @@ namespace PrinoVex.Web.DataProvider.Model
 
         Completed = 3,
 
-        Failed = 4
+        Failed = 4,
+
+        // Named as the execution service and handler name them; no member above means these.
+        JobAwaitingCompletion = 5
     }
 }

@@ -4,7 +4,7 @@ using PrinoVex.Web.Common;
 namespace PrinoVex.Web.DataProvider.Model
 {
     /// <summary>
-    /// The values run from 1 to 15, so 0 is not a provider, and combining them with | gives another
+    /// The values run from 1 to 34, so 0 is not a provider, and combining them with | gives another
     /// member's value.
     /// </summary>
     [System.Flags]
@@ -39,6 +39,45 @@ namespace PrinoVex.Web.DataProvider.Model
         [EnumString("PDF")]
         PDF = 14,
         [EnumString("DownloadMBOX")]
-        Download_MBOX = 15
+        Download_MBOX = 15,
+        // Named as the execution service and handler name them; no member above means these.
+        [EnumString("OneDrive")]
+        OneDrive = 16,
+        [EnumString("GoogleDrive")]
+        GoogleDrive = 17,
+        [EnumString("VeritasSourceServer")]
+        VeritasSourceServer = 18,
+        [EnumString("EnCaseSourceServer")]
+        EnCaseSourceServer = 19,
+        [EnumString("EDiscoverySharePoint")]
+        EDiscoverySharePoint = 20,
+        [EnumString("PublicFolder")]
+        PublicFolder = 21,
+        [EnumString("LotusNotesShell")]
+        LotusNotesShell = 22,
+        [EnumString("Monitored")]
+        Monitored = 23,
+        [EnumString("AmazonS3")]
+        AmazonS3 = 24,
+        [EnumString("OpenText")]
+        OpenText = 25,
+        [EnumString("OneDirve_GCCH")]
+        OneDirve_GCCH = 26,
+        [EnumString("Dropbox")]
+        Dropbox = 27,
+        [EnumString("GenericS3")]
+        GenericS3 = 28,
+        [EnumString("Box")]
+        Box = 29,
+        [EnumString("ExchangeAdminAPI")]
+        ExchangeAdminAPI = 30,
+        [EnumString("PROJWebDated")]
+        PROJWebDated = 31,
+        [EnumString("ImageStreamRegistry")]
+        ImageStreamRegistry = 32,
+        [EnumString("SharePointOnlineProvider")]
+        SharePointOnlineProvider = 33,
+        [EnumString("TeamProvider")]
+        TeamProvider = 34
     }
 }

@@ -29,7 +29,32 @@ namespace PrinoVex.Web.DataProvider.Model
         InMigrationMode,
 
         [EnumString("Migration Mode Completed")]
-        MigrationCompleted
+        MigrationCompleted,
+
+        // Named as the execution service and handler name them; no member above means these.
+        [EnumString("Created With Channels")]
+        ExecutedTeamWithChannel,
+
+        [EnumString("Updated")]
+        Updated,
+
+        [EnumString("Provisioning")]
+        Provision,
+
+        [EnumString("Skipped")]
+        Skipped,
+
+        [EnumString("Skipped And Hidden")]
+        SkippedAndHide,
+
+        [EnumString("Migrating")]
+        Migrating,
+
+        [EnumString("Not Migrated")]
+        Unmigrated,
+
+        [EnumString("Team Member")]
+        TeamMember
     }
 
     /// <summary>

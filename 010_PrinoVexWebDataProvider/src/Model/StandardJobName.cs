@@ -25,6 +25,17 @@ namespace PrinoVex.Web.DataProvider.Model
         [EnumString("creates resource")]
         CreateResources = 6,
         [EnumString("completes the open resource")]
-        MarkMigrationCompleted = 7
+        MarkMigrationCompleted = 7,
+        // Named as the execution service and handler name them; no member above means these.
+        [EnumString("discover user data space")]
+        DiscoverUserDataSpace = 8,
+        [EnumString("validate migration")]
+        ValidateMigration = 9,
+        [EnumString("delete partial sharepoint sites")]
+        DeleteSharePointPartialSites = 10,
+        [EnumString("back up dirty items")]
+        BackupDirtyItems = 11,
+        [EnumString("delete dirty items")]
+        DeleteDirtyItems = 12
     }
 }

@@ -13,6 +13,11 @@ namespace PrinoVex.Web.DataProvider.Model
 
         InMigration = 1 << 0,
 
-        MigrationCompleted = 1 << 1
+        MigrationCompleted = 1 << 1,
+
+        // Named as the execution service and handler name them; no member above means these.
+        Skipped = 1 << 2,
+
+        SkippedAndHide = 1 << 3
     }
 }

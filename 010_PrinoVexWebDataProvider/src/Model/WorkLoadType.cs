@@ -27,5 +27,20 @@ namespace PrinoVex.Web.DataProvider.Model
         SiteDocumentLibraryFile = 17,
         SiteGenericList = 18,
         SiteGenericListItem = 19, 
+        // Named as the execution service and handler name them; no member above means these.
+        Gmail = 20,
+        Office365Email = 21,
+        Drive = 22,
+        OneDrive = 23,
+        OneDriveForBusiness = 24,
+        MyFilesDocument = 25,
+        AssosiatedVideosForSites = 26,
+        SitesPages = 27,
+        SubSites = 28,
+        MailboxPersonalArchive = 29,
+        Cases = 30,
+        DestinationUserMailBoxMigration = 31,
+        DestinationSiteContentMigration = 32,
+        DestinationGroupSettingMigration = 33,
     }
 }

@@ -88,7 +88,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     folderItem.FolderType = PrinoVex.Web.Common.FolderType.Calendar;
                     // Duplicates are counted among folders of the Calender workload, with the enum
                     // member spelled as it stands.
-                    num = ConverterParam.Folders.Where<Folder>((Func<Folder, bool>)(f => f.SourceName == folderName && f.WorkLoadType == WorkLoadType.Calender)).Count<Folder>();
+                    num = ConverterParam.Folders.Where<Folder>((Func<Folder, bool>)(f => f.SourceName == folderName && f.WorkLoadType == WorkLoadType.Calendar)).Count<Folder>();
                     if (num > 0)
                     {
                         folderName = Helper.PrepareFileFolderNameWithCounter(folderName, num);
