@@ -33,8 +33,8 @@ namespace PrinoVex.Web.MicrosoftExchange
                 // the date, read and category fields come with it.
                 var propertySet = new PropertySet() { ItemSchema.DateTimeReceived, ItemSchema.DateTimeSent, ItemSchema.DateTimeCreated, ItemSchema.MimeContent, ItemSchema.ParentFolderId, EmailMessageSchema.IsRead, ItemSchema.Categories, ItemSchema.IsDraft, ItemSchema.Importance, ItemSchema.Size, ItemSchema.Subject };
                 // The Flag property is requested only when the configured server version is
-                // Exchange2010_SP2 or later.
-                if (Authenticator.AuthenticationConfig.ExchangeServer.ExchangeServerVersion >= ExchangeVersion.Exchange2010_SP2)
+                // Exchange2010_SP2 or later: Exchange 2013 and on (2010 is taken without SP2).
+                if (Authenticator.AuthenticationConfig.ExchangeServer.ExchangeServerVersion >= ExchangeServerVersion.EXCHANGE2013)
                 {
                     propertySet.Add(ItemSchema.Flag);
                 }

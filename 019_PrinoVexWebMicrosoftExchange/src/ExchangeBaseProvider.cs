@@ -16,10 +16,26 @@ namespace PrinoVex.Web.MicrosoftExchange
         private string O365AccessToken { get; set; }
         public Authenticator ExchangeServiceAuthenticator { get; set; }
 
-        public PrinoVex.Web.SysMicrosoft.Authenticator MicrosoftServiceAuthenticator { get; set; }
+        // The Microsoft 365 module builds on this class (its TasksProvider is one of these
+        // providers, see GetExchangeService), so this assembly cannot reference it: its
+        // authenticator, PrinoVex.Web.SysMicrosoft.Authenticator, is named and loaded at run time.
+        public PrinoVex.Web.Common.IAuthenticator MicrosoftServiceAuthenticator { get; set; }
         #endregion
 
         Microsoft.Exchange.WebServices.Data.ExchangeService m_UserServiceEWS;
+
+        /// <summary>
+        /// An item is written only into the mailbox of the user it was read for; another user's
+        /// item is refused with DestinationUserAccountObjectMismatch.
+        /// </summary>
+        public bool ValidateWriteItem(T Item)
+        {
+            if (UserEmailID != Item.UserEmailID)
+            {
+                throw new PrinoVex.Web.Common.ProviderException("Object is not intended for target user", new PrinoVex.Web.Common.Error(PrinoVex.Web.Common.ErrorCode.DestinationUserAccountObjectMismatch, new Exception(" Invalid Destination Account " + Item.UserEmailID)));
+            }
+            return true;
+        }
 
         /// <summary>
         /// Returns the cached service. In Office 365 mode it is rebuilt whenever the
@@ -135,13 +151,13 @@ namespace PrinoVex.Web.MicrosoftExchange
         {
             if (MicrosoftServiceAuthenticator == null)
             {
-                MicrosoftServiceAuthenticator = new PrinoVex.Web.SysMicrosoft.Authenticator();
+                MicrosoftServiceAuthenticator = (PrinoVex.Web.Common.IAuthenticator)Activator.CreateInstance(Type.GetType("PrinoVex.Web.SysMicrosoft.Authenticator, PrinoVex.Web.SysMicrosoft", true));
                 PrinoVex.Web.Common.AuthenticationConfig authenticationConfig = PrinoVex.Web.Common.AuthenticationConfig.DeserializeFromJSonString(Authenticator.AuthenticationConfig.SerializeToJSonString());
                 authenticationConfig = authenticationConfig.SetUserID(UserEmailID);
                 {
                     // The requested scope depends on the concrete provider type. Any other
                     // provider gets no scope set here.
-                    if (this is PrinoVex.Web.SysMicrosoft.TasksProvider)
+                    if (GetType().FullName == "PrinoVex.Web.SysMicrosoft.TasksProvider")
                     {
                         authenticationConfig.SetScope(new string[] { "Tasks.ReadWrite" });
                     }

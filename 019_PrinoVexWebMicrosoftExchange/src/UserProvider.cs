@@ -6,7 +6,6 @@ namespace PrinoVex.Web.MicrosoftExchange
     using System.Runtime.CompilerServices;
     using System.Text;
     using System.DirectoryServices;
-    using PrinoVex.Web.Microsoft;
     using PrinoVex.Web.Common;
     using log4net;
 

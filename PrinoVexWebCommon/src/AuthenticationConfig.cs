@@ -207,6 +207,7 @@ namespace PrinoVex.Web.Common
     {
         public string ServerIP { get; set; }
         public string ActiveDirectoryIP { get; set; }
+        public bool IncludeSubDomain { get; set; }
         [JsonConverter(typeof(StringEnumConverter))]
         public ExchangeServerVersion ExchangeServerVersion { get; set; }
     }

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Linq;
+using PrinoVex.Web.Common;
+using PrinoVex.Web.MicrosoftExchange;
+using Xunit;
+
+namespace PrinoVex.Tests.MailProviders
+{
+    [Collection(StandinRoot.Name)]
+    public class ExchangeProviderTests : IDisposable
+    {
+        private const string User = "ann@example.com";
+        private readonly StandinRoot Root = new StandinRoot();
+
+        private static string Mail(string subject) =>
+            "From: bob@example.com\r\nTo: ann@example.com\r\nSubject: " + subject +
+            "\r\nDate: Mon, 1 Jan 2024 10:00:00 +0000\r\nMessage-ID: <" + Guid.NewGuid() + "@x>\r\n\r\nbody of " + subject + "\r\n";
+
+        private static Authenticator SignIn(string user)
+        {
+            var config = new AuthenticationConfig(AuthenticationType.ServiceAccountBased)
+                .SetUserID(user).SetAdminID("admin@example.com").SetPassword("secret");
+            config.ExchangeServer = new ExchangeServerConfig { ServerIP = "127.0.0.1", ExchangeServerVersion = ExchangeServerVersion.EXCHANGE2016 };
+            var authenticator = new Authenticator();
+            authenticator.Initialize(config);
+            return authenticator;
+        }
+
+        // An export of an Exchange mailbox: sign in as the admin acting for the user, list the mail
+        // folders (deleted ones left out), page the messages of one, read one whole and write it
+        // into another folder of the mailbox.
+        [Fact]
+        public void ListsFoldersAndMessagesAndWritesOneBack()
+        {
+            Root.Lay("ews/" + User + "/Inbox/first.eml", Mail("first"));
+            Root.Lay("ews/" + User + "/Inbox/second.eml", Mail("second"));
+            Root.Lay("ews/" + User + "/Inbox/Projects/third.eml", Mail("third"));
+            Root.Lay("ews/" + User + "/Deleted Items/Old/gone.eml", Mail("gone"));
+
+            var authenticator = SignIn(User);
+            Assert.True(authenticator.Authenticate());
+            var provider = new EmailProvider();
+            provider.SetAuthenticator(authenticator);
+            provider.Initialize();
+
+            var folders = provider.ReadFolder(new ProviderQuery { PageSize = 10 }).GetPageData();
+            Assert.Equal(new[] { "\\Inbox", "\\Inbox\\Projects" }, folders.Select(f => f.Path).OrderBy(p => p));
+            var inbox = folders.Single(f => f.ItemName == "Inbox");
+            var projects = folders.Single(f => f.ItemName == "Projects");
+            Assert.Equal(inbox.ItemID, projects.ParentItemID);
+
+            var pages = provider.Read(new ProviderQuery { PageSize = 1, ParentID = inbox.ItemID });
+            var messages = pages.GetPageData();
+            Assert.True(pages.HasNextPage());
+            messages.AddRange(pages.GetPageData());
+            Assert.Equal(new[] { "first", "second" }, messages.Select(m => m.ItemName).OrderBy(s => s));
+
+            var whole = provider.Read(new ProviderSelect(messages.First(m => m.ItemName == "first").ItemID));
+            Assert.Equal(inbox.ItemID, whole.ParentItemID);
+            whole.ParentItemID = projects.ItemID;
+            var written = provider.Write(whole);
+
+            Assert.NotNull(written.ItemID);
+            var projectsFolder = Path.Combine(Root.Path, "ews", User, "Inbox", "Projects");
+            Assert.Equal(2, Directory.GetFiles(projectsFolder, "*.eml").Length);
+            Assert.Contains(Directory.GetFiles(projectsFolder, "*.eml"), f => File.ReadAllText(f).Contains("body of first"));
+        }
+
+        public void Dispose() => Root.Dispose();
+    }
+}
