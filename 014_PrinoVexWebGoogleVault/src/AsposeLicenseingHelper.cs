@@ -13,9 +13,8 @@ namespace PrinoVex.Web.GoogleVault
         internal void ValidateAsposeLicense ( ) {
             var assemblyPath = Assembly.GetExecutingAssembly ( ).Location;
             var licPath = "unis000.dat";
-            // The licence file is looked up beside the executing assembly. Cutting at the last
-            // backslash keeps the trailing separator, so the file name can be appended directly.
-            licPath = assemblyPath.Substring ( 0 , assemblyPath.LastIndexOf ( "\\" ) + 1 ) + licPath;
+            // The licence file is looked up beside the executing assembly.
+            licPath = Path.Combine ( Path.GetDirectoryName ( assemblyPath ) , licPath );
             var encLic = File.ReadAllBytes ( licPath );
             var licBytes = EncryptDecryptLicense ( encLic , AsposeEncryptionKEY );
             MemoryStream ms = new MemoryStream ( licBytes );

@@ -36,6 +36,22 @@ namespace PrinoVex.Web.GoogleVault
 
         #endregion
 
+        // No document item is ever listed, so there is no chunk to read; Vault takes no writes.
+        bool IDocumentProvider<DocumentItem>.ReadChunk(DocumentItem DocumentItem, ref ChunkData ChunkData)
+        {
+            throw new NotSupportedException("Google Vault documents are not read in chunks");
+        }
+
+        bool IDocumentProvider<DocumentItem>.WriteChunk(DocumentItem DocumentItem, ref ChunkData ChunkData)
+        {
+            throw new NotSupportedException("Google Vault does not write documents");
+        }
+
+        List<FolderItem> IDocumentProvider<DocumentItem>.GetDriveList()
+        {
+            throw new NotSupportedException("Google Vault lists no drives");
+        }
+
 
         public class DocumentIterator : BasePageIterator<DocumentItem>
         {
@@ -87,6 +103,13 @@ namespace PrinoVex.Web.GoogleVault
                 // Always succeeds without touching the export; the folder iterator carries no
                 // query state.
                 return true;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public override List<FolderItem> GetPageData()
+            {
+                // Like the document pages, always empty.
+                return new List<FolderItem>();
             }
         }
     }

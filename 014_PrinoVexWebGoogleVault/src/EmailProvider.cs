@@ -5,7 +5,6 @@ using Google.Apis.Vault.v1;
 using Google.Apis.Vault.v1.Data;
 using Microsoft.Exchange.WebServices.Data;
 using PrinoVex.Web.Common;
-using PrinoVex.Web.Common.Attributes;
 using System;
 using System.Collections.Generic;
 using System.IO;

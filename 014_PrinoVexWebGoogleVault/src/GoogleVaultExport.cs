@@ -128,12 +128,12 @@ namespace PrinoVex.Web.GoogleVault
             DownloadMount = PrinoVex.Web.GoogleVault.Authenticator.FolderPath;
             VaultServiceInstance = new VaultService(new Google.Apis.Services.BaseClientService.Initializer()
             {
-                HttpClientInitializer = Authenticator.Credential,
+                HttpClientInitializer = (Google.Apis.Http.IConfigurableHttpClientInitializer)Authenticator.Credential,
                 ApplicationName = Authenticator.AuthenticationConfig.ApplicationName
             });
             StorageServiceInstance = new StorageService(new Google.Apis.Services.BaseClientService.Initializer()
             {
-                HttpClientInitializer = Authenticator.Credential,
+                HttpClientInitializer = (Google.Apis.Http.IConfigurableHttpClientInitializer)Authenticator.Credential,
                 ApplicationName = Authenticator.AuthenticationConfig.ApplicationName
             });
             this.UserEmailID = UserEmailID;

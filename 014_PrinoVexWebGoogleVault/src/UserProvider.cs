@@ -55,7 +55,7 @@ namespace PrinoVex.Web.GoogleVault
 
                 this.DirectoryServiceObj = new DirectoryService(new Google.Apis.Services.BaseClientService.Initializer
                 {
-                    HttpClientInitializer = this.Authenticator.Credential,
+                    HttpClientInitializer = (Google.Apis.Http.IConfigurableHttpClientInitializer)this.Authenticator.Credential,
                     ApplicationName = base.Authenticator.AuthenticationConfig.ApplicationName
                 });
 

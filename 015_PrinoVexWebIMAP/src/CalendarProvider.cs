@@ -1,0 +1,12 @@
+using PrinoVex.Web.Common;
+
+namespace PrinoVex.Web.IMAP
+{
+    /// <summary>
+    /// An IMAP mailbox holds no calendars. The facade sets this provider up for each resource
+    /// beside the mail provider; it lists nothing (BaseProvider's reads refuse).
+    /// </summary>
+    public class CalendarProvider : BaseProvider<CalendarItem>, ICalendarProvider<CalendarItem>
+    {
+    }
+}
