@@ -5,7 +5,8 @@ namespace PrinoVex.Web.MicrosoftExchange
     using System.Linq;
     using System.Runtime.CompilerServices;
     using System.Text;
-    using System.DirectoryServices;
+    using System.DirectoryServices.Protocols;
+    using System.Net;
     using PrinoVex.Web.Common;
     using log4net;
 
@@ -32,27 +33,25 @@ namespace PrinoVex.Web.MicrosoftExchange
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override UserItem Read(ProviderSelect ProviderSelect)
         {
-            DirectoryEntry Site = new DirectoryEntry();
             string email = null;
             try
             {
-                Site.Username = this.Authenticator.AuthenticationConfig.AdminEmailID;
-                Site.Password = this.Authenticator.AuthenticationConfig.Password;
-                Site.Path = ExchangeConstant.Protocol
-                                + this.Authenticator.AuthenticationConfig.ExchangeServer.ActiveDirectoryIP;
+                string SearchBase;
+                LdapConnection Site = OpenDirectory(ExchangeConstant.Protocol
+                                + this.Authenticator.AuthenticationConfig.ExchangeServer.ActiveDirectoryIP,
+                                this.Authenticator.AuthenticationConfig.AdminEmailID, this.Authenticator.AuthenticationConfig.Password, out SearchBase);
                 // The address is matched against proxyaddresses with an upper-case SMTP: prefix,
                 // which marks the primary address. ItemID is escaped first so that '*', '(' or ')'
                 // in it cannot widen or reshape the filter.
-                DirectorySearcher directorySearcher = new DirectorySearcher(Site, "(&(objectClass=user)(proxyaddresses=SMTP:" + EscapeLdapFilterValue(ProviderSelect.ItemID) + "))");
-                InvokeApi<DirectoryEntry> invokeApi = () =>
+                SearchRequest directorySearcher = new SearchRequest(SearchBase, "(&(objectClass=user)(proxyaddresses=SMTP:" + EscapeLdapFilterValue(ProviderSelect.ItemID) + "))", SearchScope.Subtree);
+                InvokeApi<SearchResultEntry> invokeApi = () =>
                 {
-                    // FindOne returns null when nothing matches. GetDirectoryEntry then throws,
-                    // and the catch below reports that as a ProviderException rather than an empty
-                    // result.
-                    return directorySearcher.FindOne().GetDirectoryEntry();
+                    // With nothing matched there is no first entry: that throws, and the catch
+                    // below reports it as a ProviderException rather than an empty result.
+                    return ((SearchResponse)Site.SendRequest(directorySearcher)).Entries[0];
                 };
                 var ADsPath = ExchangeHelper.InvokeApiCall(invokeApi, this);
-                foreach (string email1 in ADsPath.Properties[ExchangeConstant.EmailAddress])
+                foreach (string email1 in Values(ADsPath, ExchangeConstant.EmailAddress))
                 {
                     // The check is case-sensitive, so lower-case smtp: secondary addresses are
                     // skipped and the first upper-case entry wins. If there is none, email stays
@@ -72,6 +71,38 @@ namespace PrinoVex.Web.MicrosoftExchange
                 // original exception attached.
                 throw new ProviderException("Error reading user", new Error(ErrorCode.InternalError, exception));
             }
+        }
+
+        /// <summary>
+        /// Binds to the directory that a path names, "LDAP://host[:port]" or, for the global
+        /// catalog, "GC://host[:port]" (port 3268), as the given account (simple bind), and finds
+        /// the naming context a search starts from: the server's default one, else its first.
+        /// </summary>
+        internal static LdapConnection OpenDirectory(string Path, string UserName, string Password, out string SearchBase)
+        {
+            bool GlobalCatalog = Path.StartsWith(ExchangeConstant.ProtocolIncludeSubDomain);
+            string Server = Path.Substring(GlobalCatalog ? ExchangeConstant.ProtocolIncludeSubDomain.Length : ExchangeConstant.Protocol.Length);
+            int Port = GlobalCatalog ? 3268 : 389;
+            int Colon = Server.LastIndexOf(':');
+            if (Colon > 0 && Server.IndexOf(']') < Colon)
+            {
+                Port = int.Parse(Server.Substring(Colon + 1));
+                Server = Server.Substring(0, Colon);
+            }
+            LdapConnection Connection = new LdapConnection(new LdapDirectoryIdentifier(Server, Port), new NetworkCredential(UserName, Password), AuthType.Basic);
+            Connection.SessionOptions.ProtocolVersion = 3;
+            Connection.Bind();
+            SearchResultEntry RootDSE = ((SearchResponse)Connection.SendRequest(new SearchRequest(null, "(objectClass=*)", SearchScope.Base, "defaultNamingContext", "namingContexts"))).Entries[0];
+            SearchBase = Values(RootDSE, "defaultNamingContext").Concat(Values(RootDSE, "namingContexts")).First();
+            return Connection;
+        }
+
+        /// <summary>
+        /// The values of an entry's attribute as text; none when the entry lacks it.
+        /// </summary>
+        internal static string[] Values(SearchResultEntry Entry, string Name)
+        {
+            return Entry.Attributes.Contains(Name) ? (string[])Entry.Attributes[Name].GetValues(typeof(string)) : new string[0];
         }
 
         /// <summary>
@@ -248,7 +279,9 @@ namespace PrinoVex.Web.MicrosoftExchange
             #region Data
 
             private readonly UserProvider Context;
-            private DirectorySearcher UserDirectorySearcherObj;
+            private LdapConnection Directory;
+            private SearchRequest UserDirectorySearcherObj;
+            private int PageSize;
 
             #endregion Data
 
@@ -279,21 +312,34 @@ namespace PrinoVex.Web.MicrosoftExchange
             [MethodImpl(MethodImplOptions.NoInlining)]
             public override List<UserItem> GetPageData()
             {
-                // Paging is set on the searcher in Initialize, so enumerating FindAll pulls every
-                // server page in turn. One call returns all matching users, which is why
-                // HasNextPage always answers false. Each call runs the whole search again.
-                InvokeApi<SearchResultCollection> dr = () =>
+                // The page size set in Initialize pages the search, and every server page is
+                // pulled in turn. One call returns all matching users, which is why HasNextPage
+                // always answers false. Each call runs the whole search again.
+                InvokeApi<List<SearchResultEntry>> dr = () =>
                 {
-                    return this.UserDirectorySearcherObj.FindAll();
+                    List<SearchResultEntry> Found = new List<SearchResultEntry>();
+                    PageResultRequestControl Paging = new PageResultRequestControl(PageSize);
+                    this.UserDirectorySearcherObj.Controls.Clear();
+                    if (PageSize > 0)
+                    {
+                        this.UserDirectorySearcherObj.Controls.Add(Paging);
+                    }
+                    do
+                    {
+                        SearchResponse Response = (SearchResponse)Directory.SendRequest(this.UserDirectorySearcherObj);
+                        Found.AddRange(Response.Entries.Cast<SearchResultEntry>());
+                        Paging.Cookie = Response.Controls.OfType<PageResultResponseControl>().FirstOrDefault()?.Cookie;
+                    } while (PageSize > 0 && Paging.Cookie != null && Paging.Cookie.Length > 0);
+                    return Found;
                 };
                 List<UserItem> UserItems = new List<UserItem>();
                 try
                 {
                     foreach (var item in ExchangeHelper.InvokeApiCall(dr, Context))
                     {
-                        var directoryEntry = ((SearchResult)item).GetDirectoryEntry();
-                        var mails = directoryEntry.Properties[ExchangeConstant.EmailAddress];
-                        for (int i = 0; i < mails.Count; i++)
+                        var directoryEntry = item;
+                        var mails = Values(directoryEntry, ExchangeConstant.EmailAddress);
+                        for (int i = 0; i < mails.Length; i++)
                         {
                             // Only case-sensitive "SMTP:" values count. An entry with several such
                             // values yields one UserItem per value, all sharing the same directory
@@ -307,8 +353,8 @@ namespace PrinoVex.Web.MicrosoftExchange
                                                                                               directoryEntry);
                                 // Value is null when the attribute is absent, so the names are
                                 // then null rather than empty.
-                                userItem.FirstName = directoryEntry.Properties[ExchangeConstant.GivenName].Value?.ToString();
-                                userItem.LastName = directoryEntry.Properties[ExchangeConstant.LastName].Value?.ToString();
+                                userItem.FirstName = Values(directoryEntry, ExchangeConstant.GivenName).FirstOrDefault();
+                                userItem.LastName = Values(directoryEntry, ExchangeConstant.LastName).FirstOrDefault();
                                 UserItems.Add(userItem);
                             }
                         }
@@ -346,41 +392,38 @@ namespace PrinoVex.Web.MicrosoftExchange
             {
                 try
                 {
-                    DirectoryEntry PropertyValueCollection = new DirectoryEntry();
-                    PropertyValueCollection.Username = this.Authenticator.AuthenticationConfig.AdminEmailID;
-                    PropertyValueCollection.Password = this.Authenticator.AuthenticationConfig.Password;
+                    string PropertyValueCollection;
                     // IncludeSubDomain only chooses a different protocol prefix for the same
                     // ActiveDirectoryIP.
                     if (Authenticator.AuthenticationConfig.ExchangeServer.IncludeSubDomain)
                     {
-                        PropertyValueCollection.Path = ExchangeConstant.ProtocolIncludeSubDomain
+                        PropertyValueCollection = ExchangeConstant.ProtocolIncludeSubDomain
                         + this.Authenticator.AuthenticationConfig.ExchangeServer.ActiveDirectoryIP;
                     }
                     else
                     {
-                        PropertyValueCollection.Path = ExchangeConstant.Protocol
+                        PropertyValueCollection = ExchangeConstant.Protocol
                                                   + this.Authenticator.AuthenticationConfig.ExchangeServer.ActiveDirectoryIP;
                     }
+                    // The connection is bound with the admin credentials, so the search runs as the
+                    // admin account.
+                    string SearchBase;
+                    this.Directory = OpenDirectory(PropertyValueCollection, this.Authenticator.AuthenticationConfig.AdminEmailID, this.Authenticator.AuthenticationConfig.Password, out SearchBase);
                     // objectCategory=* requires the attribute to be present, in addition to
                     // objectClass=user.
-                    this.UserDirectorySearcherObj = new DirectorySearcher("(&(objectCategory=*)(objectClass=user))");
-                    // The search root carries the admin credentials, so the search runs as the
-                    // admin account.
-                    this.UserDirectorySearcherObj.SearchRoot = PropertyValueCollection;
-                    this.UserDirectorySearcherObj.SearchScope = System.DirectoryServices.SearchScope.Subtree;
+                    this.UserDirectorySearcherObj = new SearchRequest(SearchBase, "(&(objectCategory=*)(objectClass=user))", SearchScope.Subtree);
                     // Referrals are not followed, so objects held in other naming contexts do not
                     // appear in the results.
-                    this.UserDirectorySearcherObj.ReferralChasing = System.DirectoryServices.ReferralChasingOption.None;
-                    // Only these attributes are fetched in the search results. GetPageData,
-                    // however, reads them through GetDirectoryEntry, which binds to each object
-                    // separately.
-                    this.UserDirectorySearcherObj.PropertiesToLoad.Add(ExchangeConstant.GivenName);
-                    this.UserDirectorySearcherObj.PropertiesToLoad.Add(ExchangeConstant.SamAccountName);
-                    this.UserDirectorySearcherObj.PropertiesToLoad.Add(ExchangeConstant.LastName);
-                    this.UserDirectorySearcherObj.PropertiesToLoad.Add(ExchangeConstant.EmailAddress);
+                    this.Directory.SessionOptions.ReferralChasing = ReferralChasingOptions.None;
+                    // Only these attributes are fetched in the search results, and GetPageData
+                    // reads them from there.
+                    this.UserDirectorySearcherObj.Attributes.Add(ExchangeConstant.GivenName);
+                    this.UserDirectorySearcherObj.Attributes.Add(ExchangeConstant.SamAccountName);
+                    this.UserDirectorySearcherObj.Attributes.Add(ExchangeConstant.LastName);
+                    this.UserDirectorySearcherObj.Attributes.Add(ExchangeConstant.EmailAddress);
                     // A PageSize of zero turns paging off, and the server's size limit then caps
                     // the result count.
-                    this.UserDirectorySearcherObj.PageSize = ProviderQuery.PageSize;
+                    this.PageSize = ProviderQuery.PageSize;
                     return true;
                 }
                 catch (Exception exception)

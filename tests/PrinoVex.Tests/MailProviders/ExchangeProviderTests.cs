@@ -8,19 +8,25 @@ using Xunit;
 namespace PrinoVex.Tests.MailProviders
 {
     [Collection(StandinRoot.Name)]
-    public class ExchangeProviderTests : IDisposable
+    public class ExchangeProviderTests : IDisposable, IClassFixture<ExchangeProviderTests.UsersDirectory>
     {
         private const string User = "ann@example.com";
         private readonly StandinRoot Root = new StandinRoot();
+        private readonly DirectoryServer Server;
+
+        public ExchangeProviderTests(UsersDirectory Server)
+        {
+            this.Server = Server;
+        }
 
         private static string Mail(string subject) =>
             "From: bob@example.com\r\nTo: ann@example.com\r\nSubject: " + subject +
             "\r\nDate: Mon, 1 Jan 2024 10:00:00 +0000\r\nMessage-ID: <" + Guid.NewGuid() + "@x>\r\n\r\nbody of " + subject + "\r\n";
 
-        private static Authenticator SignIn(string user)
+        private static Authenticator SignIn(string user, string admin = "admin@example.com")
         {
             var config = new AuthenticationConfig(AuthenticationType.ServiceAccountBased)
-                .SetUserID(user).SetAdminID("admin@example.com").SetPassword("secret");
+                .SetUserID(user).SetAdminID(admin).SetPassword("secret");
             config.ExchangeServer = new ExchangeServerConfig { ServerIP = "127.0.0.1", ExchangeServerVersion = ExchangeServerVersion.EXCHANGE2016 };
             var authenticator = new Authenticator();
             authenticator.Initialize(config);
@@ -65,6 +71,63 @@ namespace PrinoVex.Tests.MailProviders
             var projectsFolder = Path.Combine(Root.Path, "ews", User, "Inbox", "Projects");
             Assert.Equal(2, Directory.GetFiles(projectsFolder, "*.eml").Length);
             Assert.Contains(Directory.GetFiles(projectsFolder, "*.eml"), f => File.ReadAllText(f).Contains("body of first"));
+        }
+
+        private const string Users =
+            "dn: cn=Ann Lee,dc=example,dc=com\nobjectClass: user\ncn: Ann Lee\ngivenName: Ann\nsn: Lee\n" +
+            "objectCategory: cn=Person,dc=example,dc=com\nproxyAddresses: smtp:ann.lee@example.com\nproxyAddresses: SMTP:ann@example.com\n\n" +
+            "dn: cn=Bob Roe,dc=example,dc=com\nobjectClass: user\ncn: Bob Roe\nsn: Roe\n" +
+            "objectCategory: cn=Person,dc=example,dc=com\nproxyAddresses: SMTP:bob@example.com\n\n" +
+            "dn: cn=Room,dc=example,dc=com\nobjectClass: user\ncn: Room\nsn: Room\nproxyAddresses: SMTP:room@example.com\n\n" +
+            "dn: cn=Carl Poe,dc=example,dc=com\nobjectClass: person\ncn: Carl Poe\nsn: Poe\n";
+
+        public class UsersDirectory : DirectoryServer
+        {
+            public UsersDirectory() : base(Users)
+            {
+            }
+        }
+
+        private UserProvider UsersOf()
+        {
+            var authenticator = SignIn(User, "cn=admin,dc=example,dc=com");
+            authenticator.AuthenticationConfig.ExchangeServer.ActiveDirectoryIP = Server.Address;
+            var provider = new UserProvider();
+            provider.SetAuthenticator(authenticator);
+            provider.Initialize();
+            return provider;
+        }
+
+        // Users come from the Exchange server's directory: each user object with a category,
+        // under its primary (upper-case SMTP:) address, with its names; other objects are not
+        // users. Paging by one still gives them all in one call.
+        [Fact]
+        public void ListsTheDirectoryUsersByTheirPrimaryAddress()
+        {
+            var users = UsersOf().Read(new ProviderQuery { PageSize = 1 });
+            var page = users.GetPageData();
+            Assert.False(users.HasNextPage());
+            Assert.Equal(new[] { "ann@example.com Ann Lee", "bob@example.com  Roe" },
+                page.Select(u => u.UserEmailID + " " + u.FirstName + " " + u.LastName).OrderBy(u => u));
+        }
+
+        // A user is found by any of its addresses and named by its primary one; the address is
+        // matched as text, so a wildcard in it finds nobody.
+        [Theory]
+        [InlineData("ann@example.com", "ann@example.com")]
+        [InlineData("ANN.LEE@example.com", "ann@example.com")]
+        [InlineData("*", null)]
+        [InlineData("carl@example.com", null)]
+        public void ReadsOneUserByAddress(string address, string expected)
+        {
+            var provider = UsersOf();
+            if (expected == null)
+            {
+                var refused = Assert.Throws<ProviderException>(() => provider.Read(new ProviderSelect(address)));
+                Assert.IsType<ArgumentOutOfRangeException>(refused.InnerException?.InnerException);
+            }
+            else
+                Assert.Equal(expected, provider.Read(new ProviderSelect(address)).UserEmailID);
         }
 
         public void Dispose() => Root.Dispose();
