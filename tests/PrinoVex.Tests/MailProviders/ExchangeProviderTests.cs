@@ -23,6 +23,17 @@ namespace PrinoVex.Tests.MailProviders
             "From: bob@example.com\r\nTo: ann@example.com\r\nSubject: " + subject +
             "\r\nDate: Mon, 1 Jan 2024 10:00:00 +0000\r\nMessage-ID: <" + Guid.NewGuid() + "@x>\r\n\r\nbody of " + subject + "\r\n";
 
+        private static string MailAt(string subject, string sent, string received) =>
+            "Received: from mx.example.com; " + received + "\r\n" + Mail(subject).Replace("Mon, 1 Jan 2024 10:00:00 +0000", sent);
+
+        private EmailProvider Mailbox(string user)
+        {
+            var provider = new EmailProvider();
+            provider.SetAuthenticator(SignIn(user));
+            provider.Initialize();
+            return provider;
+        }
+
         private static Authenticator SignIn(string user, string admin = "admin@example.com")
         {
             var config = new AuthenticationConfig(AuthenticationType.ServiceAccountBased)
@@ -71,6 +82,44 @@ namespace PrinoVex.Tests.MailProviders
             var projectsFolder = Path.Combine(Root.Path, "ews", User, "Inbox", "Projects");
             Assert.Equal(2, Directory.GetFiles(projectsFolder, "*.eml").Length);
             Assert.Contains(Directory.GetFiles(projectsFolder, "*.eml"), f => File.ReadAllText(f).Contains("body of first"));
+        }
+
+        // The messages of a folder are paged by the date that the query's filter names (created,
+        // the default, is when received), both bounds inclusive; with one bound only, all pass.
+        [Theory]
+        [InlineData("DateTimeSent", "2024-01-01", true, "early")]
+        [InlineData("DateTimeReceived", "2024-01-01", true, "")]
+        [InlineData("DateTimeReceived", "2024-02-01", true, "early")]
+        [InlineData("Other", "2024-02-01", true, "early")]
+        [InlineData("DateTimeSent", "2024-01-01", false, "early,late")]
+        public void PagesTheMessagesWithinTheDates(string filter, string day, bool bounded, string expected)
+        {
+            Root.Lay("ews/" + User + "/Inbox/early.eml", MailAt("early", "Mon, 1 Jan 2024 10:00:00 +0000", "Thu, 1 Feb 2024 10:00:00 +0000"));
+            Root.Lay("ews/" + User + "/Inbox/late.eml", MailAt("late", "Fri, 1 Mar 2024 10:00:00 +0000", "Fri, 1 Mar 2024 10:00:00 +0000"));
+            var at = DateTime.SpecifyKind(DateTime.Parse(day), DateTimeKind.Utc);
+            var query = new ProviderQuery { PageSize = 10, ParentID = "/Inbox", From = at.AddHours(-1), To = bounded ? at.AddDays(1) : null, Filter = new Filter { Value = filter } };
+
+            var messages = Mailbox(User).Read(query).GetPageData();
+
+            Assert.Equal(expected, string.Join(",", messages.Select(m => m.ItemName).OrderBy(n => n)));
+        }
+
+        // A message read for one user is not written into another user's mailbox: the write
+        // refuses with the code that stops the resource, and the mailbox stays as it was.
+        [Fact]
+        public void RefusesToWriteAnotherUsersMessage()
+        {
+            Root.Lay("ews/bob@example.com/Inbox/his.eml", Mail("his"));
+            Root.Lay("ews/" + User + "/Inbox/mine.eml", Mail("mine"));
+            var bobs = Mailbox("bob@example.com");
+            var his = bobs.Read(new ProviderSelect(bobs.Read(new ProviderQuery { PageSize = 10, ParentID = "/Inbox" }).GetPageData().Single().ItemID));
+            his.ParentItemID = "/Inbox";
+
+            var refused = Assert.Throws<ProviderException>(() => Mailbox(User).Write(his));
+
+            var cause = Assert.IsType<ProviderException>(refused.InnerException);
+            Assert.Equal(ErrorCode.DestinationUserAccountObjectMismatch, cause.Error.ErrorCode);
+            Assert.Single(Directory.GetFiles(Path.Combine(Root.Path, "ews", User, "Inbox")));
         }
 
         private const string Users =
