@@ -1,5 +1,6 @@
 // Stand-in for Google.Apis.Admin.Directory.directory_v1, which is not served here. Written from the
-// callers in PrinoVex.Web.GoogleVault (users get and list). Google's servers cannot be reached, so
+// callers in PrinoVex.Web.GoogleVault and PrinoVex.Web.Google (users get, list and insert). Google's
+// servers cannot be reached, so
 // the directory is a local folder: each user is a folder
 //   <PRINOVEX_STANDIN_ROOT>/google/<domain>/users/<local part>/
 // holding, if wanted, a user.json in the Directory API's JSON form (primaryEmail, name.givenName,
@@ -54,6 +55,11 @@ namespace Google.Apis.Admin.Directory.directory_v1
             return new ListRequest();
         }
 
+        public virtual InsertRequest Insert(User body)
+        {
+            return new InsertRequest(body);
+        }
+
         /// <summary>Reads the user of a user folder; fields that user.json lacks stay unset.</summary>
         private static User ReadUser(string domain, string folder)
         {
@@ -89,14 +95,47 @@ namespace Google.Apis.Admin.Directory.directory_v1
         }
 
         /// <summary>
-        /// Lists the users of every domain under the root (the one customer of this machine),
-        /// ordered by primary email, one page of MaxResults (default 100) at a time. PageToken is
-        /// the position of the page's first user. Fields is taken but not applied: the users come
-        /// whole.
+        /// Adds a user: its folder, and a user.json with its name (the password is not kept). The
+        /// domain must be one under the root, the address new.
+        /// </summary>
+        public class InsertRequest
+        {
+            private readonly User m_Body;
+
+            public InsertRequest(User body)
+            {
+                m_Body = body;
+            }
+
+            public virtual User Execute()
+            {
+                string email = m_Body?.PrimaryEmail;
+                int at = email?.LastIndexOf('@') ?? -1;
+                if (at <= 0 || email.IndexOfAny(new[] { '/', '\\' }) >= 0 || string.IsNullOrEmpty(m_Body.Name?.GivenName) || string.IsNullOrEmpty(m_Body.Name?.FamilyName) || string.IsNullOrEmpty(m_Body.Password))
+                    throw DirectoryService.Error(HttpStatusCode.BadRequest, "Invalid Input: a user needs a primary email, a given and family name and a password");
+                string domain = Path.Combine(DirectoryService.GoogleRoot, email.Substring(at + 1).ToLowerInvariant());
+                if (!System.IO.Directory.Exists(Path.Combine(domain, "users")))
+                    throw DirectoryService.Error(HttpStatusCode.BadRequest, "Domain not found.");
+                string folder = Path.Combine(domain, "users", email.Substring(0, at).ToLowerInvariant());
+                if (System.IO.Directory.Exists(folder))
+                    throw DirectoryService.Error(HttpStatusCode.Conflict, "Entity already exists.");
+                var user = new User { PrimaryEmail = email, Name = m_Body.Name, IsAdmin = false, Suspended = m_Body.Suspended ?? false };
+                System.IO.Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "user.json"), JsonConvert.SerializeObject(user, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
+                return user;
+            }
+        }
+
+        /// <summary>
+        /// Lists the users of the Domain, else of every domain under the root (the one customer of
+        /// this machine), ordered by primary email, one page of MaxResults (default 100) at a time.
+        /// PageToken is the position of the page's first user. Fields is taken but not applied:
+        /// the users come whole.
         /// </summary>
         public class ListRequest
         {
             public virtual string Customer { get; set; }
+            public virtual string Domain { get; set; }
             public virtual string Fields { get; set; }
             public virtual int? MaxResults { get; set; }
             public virtual string PageToken { get; set; }
@@ -115,6 +154,8 @@ namespace Google.Apis.Admin.Directory.directory_v1
                 {
                     foreach (var domainFolder in System.IO.Directory.GetDirectories(DirectoryService.GoogleRoot))
                     {
+                        if (!string.IsNullOrEmpty(Domain) && !string.Equals(Path.GetFileName(domainFolder), Domain, StringComparison.OrdinalIgnoreCase))
+                            continue;
                         string usersFolder = Path.Combine(domainFolder, "users");
                         if (System.IO.Directory.Exists(usersFolder))
                             users.AddRange(System.IO.Directory.GetDirectories(usersFolder).Select(f => ReadUser(Path.GetFileName(domainFolder), f)));
@@ -151,6 +192,9 @@ namespace Google.Apis.Admin.Directory.directory_v1.Data
 
         [JsonProperty("name")]
         public virtual UserName Name { get; set; }
+
+        [JsonProperty("password")]
+        public virtual string Password { get; set; }
 
         [JsonProperty("isAdmin")]
         public virtual bool? IsAdmin { get; set; }

@@ -1,9 +1,11 @@
 // Stand-in for Google.Apis.Calendar.v3, which is not served here. Written from the callers in
-// PrinoVex.Web.ExecutionHandler: the event and calendar data classes they read and fill, as plain
-// property bags. The Calendar calls themselves belong to the Google Workspace provider.
+// PrinoVex.Web.ExecutionHandler and the Google Workspace provider: the event and calendar data
+// classes they read and fill, as plain property bags, kept on disk in the Calendar API's JSON form.
+// CalendarService.cs holds the Calendar calls the provider makes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Newtonsoft.Json;
 
 namespace Google.Apis.Calendar.v3.Data
 {
@@ -28,6 +30,7 @@ namespace Google.Apis.Calendar.v3.Data
         public virtual string HangoutLink { get; set; }
         public virtual string HtmlLink { get; set; }
         public virtual string ICalUID { get; set; }
+        public virtual string Id { get; set; }
         public virtual string Location { get; set; }
         public virtual OrganizerData Organizer { get; set; }
         /// <summary>RRULE, EXRULE, RDATE and EXDATE lines of a recurring event.</summary>
@@ -79,7 +82,9 @@ namespace Google.Apis.Calendar.v3.Data
     public class EventDateTime
     {
         public virtual string Date { get; set; }
+        [JsonProperty("dateTime")]
         public virtual string DateTimeRaw { get; set; }
+        [JsonIgnore]
         public virtual DateTime? DateTime
         {
             get { return DateTimeRaw == null ? (DateTime?)null : System.DateTime.Parse(DateTimeRaw, CultureInfo.InvariantCulture); }
@@ -107,5 +112,27 @@ namespace Google.Apis.Calendar.v3.Data
     public class ConferenceSolutionKey
     {
         public virtual string Type { get; set; }
+    }
+
+    /// <summary>A calendar of the user.</summary>
+    public class Calendar
+    {
+        public virtual string Id { get; set; }
+        public virtual string Summary { get; set; }
+        public virtual string TimeZone { get; set; }
+    }
+
+    /// <summary>One page of the user's calendar list.</summary>
+    public class CalendarList
+    {
+        public virtual IList<CalendarListEntry> Items { get; set; }
+        public virtual string NextPageToken { get; set; }
+    }
+
+    /// <summary>One page of a calendar's events.</summary>
+    public class Events
+    {
+        public virtual IList<Event> Items { get; set; }
+        public virtual string NextPageToken { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Google.Apis.PeopleService.v1, which is not served here. Written from the callers in
-// PrinoVex.Web.ExecutionHandler: the contact data classes they read and fill, as plain property
-// bags. The People calls themselves belong to the Google Workspace provider.
+// PrinoVex.Web.ExecutionHandler and the Google Workspace provider: the contact data classes they
+// read and fill, as plain property bags. PeopleServiceService.cs holds the People calls the
+// provider makes.
 using System.Collections.Generic;
 
 namespace Google.Apis.PeopleService.v1.Data
@@ -21,6 +22,8 @@ namespace Google.Apis.PeopleService.v1.Data
         public virtual IList<Organization> Organizations { get; set; }
         public virtual IList<PhoneNumber> PhoneNumbers { get; set; }
         public virtual IList<Relation> Relations { get; set; }
+        /// <summary>"people/" and the contact's id.</summary>
+        public virtual string ResourceName { get; set; }
         public virtual IList<SipAddress> SipAddresses { get; set; }
         public virtual IList<Url> Urls { get; set; }
         public virtual IList<UserDefined> UserDefined { get; set; }
@@ -55,7 +58,31 @@ namespace Google.Apis.PeopleService.v1.Data
     /// <summary>A contact group (label).</summary>
     public class ContactGroup
     {
+        /// <summary>The display name of a system group ("My Contacts"); a user group's is its Name.</summary>
+        public virtual string FormattedName { get; set; }
+        /// <summary>SYSTEM_CONTACT_GROUP or USER_CONTACT_GROUP.</summary>
+        public virtual string GroupType { get; set; }
         public virtual string Name { get; set; }
+        /// <summary>"contactGroups/" and the group's id.</summary>
+        public virtual string ResourceName { get; set; }
+    }
+
+    public class CreateContactGroupRequest
+    {
+        public virtual ContactGroup ContactGroup { get; set; }
+    }
+
+    public class ListConnectionsResponse
+    {
+        public virtual IList<Person> Connections { get; set; }
+        public virtual string NextPageToken { get; set; }
+        public virtual int? TotalPeople { get; set; }
+    }
+
+    public class ListContactGroupsResponse
+    {
+        public virtual IList<ContactGroup> ContactGroups { get; set; }
+        public virtual string NextPageToken { get; set; }
     }
 
     public class ContactGroupMembership
