@@ -1,5 +1,5 @@
 // Stand-in for Google.Apis.Gmail.v1, which is not served here: the calls the Google Workspace
-// provider makes (labels: list, get, create; messages: list, get, insert). A mailbox is a folder:
+// provider makes (labels: list, create; messages: list, get, insert). A mailbox is a folder:
 //   <user folder>/gmail/<label name>/<id>.eml   a message filed under that label, as MIME; label
 //                                               names with "/" are nested folders
 //   <user folder>/gmail/<id>.eml                a message under no label (archived)
@@ -54,7 +54,6 @@ namespace Google.Apis.Gmail.v1
             }
 
             public virtual ListRequest List(string userId) => new ListRequest(m_Initializer, userId);
-            public virtual GetRequest Get(string userId, string id) => new GetRequest(m_Initializer, userId, id);
             public virtual CreateRequest Create(Label body, string userId) => new CreateRequest(m_Initializer, body, userId);
 
             public class ListRequest
@@ -71,24 +70,6 @@ namespace Google.Apis.Gmail.v1
                 public virtual ListLabelsResponse Execute()
                 {
                     return new ListLabelsResponse { Labels = Mailbox.Open(m_Initializer, m_UserId).Labels() };
-                }
-            }
-
-            public class GetRequest
-            {
-                private readonly BaseClientService.Initializer m_Initializer;
-                private readonly string m_UserId, m_Id;
-
-                public GetRequest(BaseClientService.Initializer initializer, string userId, string id)
-                {
-                    m_Initializer = initializer;
-                    m_UserId = userId;
-                    m_Id = id;
-                }
-
-                public virtual Label Execute()
-                {
-                    return Mailbox.Open(m_Initializer, m_UserId).Label(m_Id);
                 }
             }
 
@@ -334,12 +315,6 @@ namespace Google.Apis.Gmail.v1
                     .Select(name => new Label { Id = name, Name = name, Type = "user" }));
             }
             return labels;
-        }
-
-        public Label Label(string id)
-        {
-            return Labels().FirstOrDefault(l => l.Id == id)
-                ?? throw LocalAccount.Error(Service, HttpStatusCode.NotFound, "Requested entity was not found.");
         }
 
         public string MessageFile(string id)
