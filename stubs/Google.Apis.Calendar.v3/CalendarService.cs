@@ -199,12 +199,13 @@ namespace Google.Apis.Calendar.v3
                     throw LocalAccount.Error(LocalCalendars.Service, HttpStatusCode.BadRequest, "Missing end time.");
                 LocalCalendars.Utc(m_Body.Start);
                 LocalCalendars.Utc(m_Body.End);
-                m_Body.Id = LocalAccount.NewId();
-                m_Body.ICalUID = m_Body.ICalUID ?? m_Body.Id + "@google.com";
-                m_Body.Created = m_Body.Updated = DateTime.UtcNow;
-                m_Body.Status = m_Body.Status ?? "confirmed";
-                LocalAccount.Write(Path.Combine(folder, m_Body.Id + ".json"), m_Body);
-                return m_Body;
+                var added = LocalAccount.Copy(m_Body);
+                added.Id = LocalAccount.NewId();
+                added.ICalUID = added.ICalUID ?? added.Id + "@google.com";
+                added.Created = added.Updated = DateTime.UtcNow;
+                added.Status = added.Status ?? "confirmed";
+                LocalAccount.Write(Path.Combine(folder, added.Id + ".json"), added);
+                return added;
             }
         }
     }

@@ -70,6 +70,12 @@ namespace Google.Apis
             return JsonConvert.DeserializeObject<T>(File.ReadAllText(file), Settings);
         }
 
+        /// <summary>A copy of a request body, so that what is kept is not the caller's object.</summary>
+        public static T Copy<T>(T value)
+        {
+            return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(value, Settings), Settings);
+        }
+
         public static void Write(string file, object value)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(file));

@@ -132,9 +132,10 @@ namespace Google.Apis.PeopleService.v1
                     if (!groups.Contains(group))
                         throw LocalAccount.Error(LocalContacts.Service, HttpStatusCode.BadRequest, "Invalid contact group " + group + ".");
                 }
-                m_Body.ResourceName = "people/c" + LocalAccount.NewId();
-                LocalAccount.Write(contacts.File(m_Body.ResourceName, "people/", ""), m_Body);
-                return m_Body;
+                var person = LocalAccount.Copy(m_Body);
+                person.ResourceName = "people/c" + LocalAccount.NewId();
+                LocalAccount.Write(contacts.File(person.ResourceName, "people/", ""), person);
+                return person;
             }
         }
     }
