@@ -21,18 +21,24 @@ namespace Microsoft.Graph
 
     public class BaseItem : Entity
     {
+        public DateTimeOffset? CreatedDateTime { get; set; }
         public string Description { get; set; }
+        public DateTimeOffset? LastModifiedDateTime { get; set; }
         public string Name { get; set; }
+        public ItemReference ParentReference { get; set; }
+        public string WebUrl { get; set; }
     }
 
     public class DriveItem : BaseItem
     {
         public File File { get; set; }
+        public Folder Folder { get; set; }
         public long? Size { get; set; }
     }
 
     public class File
     {
+        public string MimeType { get; set; }
     }
 
     public class Calendar : Entity
@@ -49,12 +55,15 @@ namespace Microsoft.Graph
     public class ContactFolder : Entity
     {
         public string DisplayName { get; set; }
+        public string ParentFolderId { get; set; }
     }
 
     public class Attachment : Entity
     {
+        public string ContentType { get; set; }
         public bool? IsInline { get; set; }
         public string Name { get; set; }
+        public int? Size { get; set; }
     }
 
     public class FileAttachment : Attachment
