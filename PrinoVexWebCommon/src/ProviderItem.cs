@@ -181,6 +181,9 @@ namespace PrinoVex.Web.Common
     {
         public string DriveID { get; set; }
         public string ChannelFolderID { get; set; }
+        public bool IsPrivateChannel { get; set; }
+        public string WikiTabUrl { get; set; }
+        public string FilesTabUrl { get; set; }
 
         public TeamChannelItem(string UserEmailID, object Item) : base(UserEmailID, Item) { }
     }

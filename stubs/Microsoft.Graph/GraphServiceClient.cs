@@ -104,10 +104,12 @@ namespace Microsoft.Graph
             return user;
         }
 
+        /// <summary>By id (the group's directory name) or mail address.</summary>
         private string GroupDirectory(string id)
         {
-            var directory = Store.PathOf("groups", OneSegment(id));
-            return Directory.Exists(directory) ? directory : throw new ServiceException(HttpStatusCode.NotFound, "Request_ResourceNotFound", $"Resource '{id}' does not exist.");
+            var groups = TenantStore.Directories(Store.PathOf("groups")).ToList();
+            return groups.FirstOrDefault(d => Same(Path.GetFileName(d), id)) ?? groups.FirstOrDefault(d => Same(LoadGroup(d).Mail, id))
+                ?? throw new ServiceException(HttpStatusCode.NotFound, "Request_ResourceNotFound", $"Resource '{id}' does not exist.");
         }
 
         private static Group LoadGroup(string directory)
@@ -131,8 +133,8 @@ namespace Microsoft.Graph
 
         public Team GetTeam(string groupId)
         {
-            var directory = GroupDirectory(groupId);
-            var team = TenantStore.ReadJson<Team>(Path.Combine(directory, "team.json")) ?? throw TenantStore.NotFound("team", groupId);
+            var directory = TeamDirectory(groupId);
+            var team = TenantStore.ReadJson<Team>(Path.Combine(directory, "team.json"));
             team.Id = Path.GetFileName(directory);
             team.DisplayName ??= LoadGroup(directory).DisplayName;
             return team;
@@ -154,29 +156,25 @@ namespace Microsoft.Graph
             if (team.TeamCreationMode != "migration")
                 throw new ServiceException(HttpStatusCode.BadRequest, "BadRequest", $"Team '{teamId}' is not in migration mode.");
             team.TeamCreationMode = null;
-            TenantStore.WriteJson(Store.PathOf("groups", teamId, "team.json"), team);
+            TenantStore.WriteJson(Path.Combine(TeamDirectory(teamId), "team.json"), team);
         }
 
         public List<Channel> ListChannels(string teamId)
         {
-            GetTeam(teamId);
-            return TenantStore.Directories(Store.PathOf("groups", teamId, "channels")).Select(LoadChannel).ToList();
+            return TenantStore.Directories(Path.Combine(TeamDirectory(teamId), "channels")).Select(LoadChannel).ToList();
         }
 
         public Channel GetChannel(string teamId, string channelId)
         {
-            GetTeam(teamId);
-            var directory = Store.PathOf("groups", teamId, "channels", OneSegment(channelId));
-            return Directory.Exists(directory) ? LoadChannel(directory) : throw TenantStore.NotFound("channel", channelId);
+            return LoadChannel(ChannelDirectory(teamId, channelId));
         }
 
         public Channel CreateChannel(string teamId, Channel channel)
         {
-            GetTeam(teamId);
             if (ListChannels(teamId).Any(c => Same(c.DisplayName, channel.DisplayName)))
                 throw new ServiceException(HttpStatusCode.Conflict, "NameAlreadyExists", $"Channel name '{channel.DisplayName}' already exists.");
             channel.CreatedDateTime ??= DateTimeOffset.UtcNow;
-            var directory = Store.PathOf("groups", teamId, "channels", TenantStore.NewName());
+            var directory = Path.Combine(TeamDirectory(teamId), "channels", TenantStore.NewName());
             TenantStore.WriteJson(Path.Combine(directory, "channel.json"), channel);
             return LoadChannel(directory);
         }
@@ -185,7 +183,7 @@ namespace Microsoft.Graph
         public DriveItem GetChannelFilesFolder(string teamId, string channelId)
         {
             var channel = GetChannel(teamId, channelId);
-            var driveId = "groups/" + teamId;
+            var driveId = "groups/" + Path.GetFileName(TeamDirectory(teamId));
             Directory.CreateDirectory(Path.Combine(DriveDirectory(driveId), OneSegment(channel.DisplayName)));
             return GetDriveItem(driveId, channel.DisplayName);
         }
@@ -193,17 +191,15 @@ namespace Microsoft.Graph
         /// <summary>Top-level messages and replies, oldest first.</summary>
         public CollectionPage<ChatMessage> ListChannelMessages(string teamId, string channelId, int top, string skipToken)
         {
-            GetChannel(teamId, channelId);
-            var messages = TenantStore.Files(Store.PathOf("groups", teamId, "channels", channelId, "messages"), ".json")
-                .Select(f => LoadChatMessage(teamId, channelId, f)).OrderBy(m => m.CreatedDateTime).ToList();
+            var directory = ChannelDirectory(teamId, channelId);
+            var messages = TenantStore.Files(Path.Combine(directory, "messages"), ".json").Select(LoadChatMessage).OrderBy(m => m.CreatedDateTime).ToList();
             return TenantStore.Page(messages, top, skipToken);
         }
 
         public ChatMessage GetChannelMessage(string teamId, string channelId, string messageId)
         {
-            GetChannel(teamId, channelId);
-            var file = Store.PathOf("groups", teamId, "channels", channelId, "messages", OneSegment(messageId) + ".json");
-            return System.IO.File.Exists(file) ? LoadChatMessage(teamId, channelId, file) : throw TenantStore.NotFound("message", messageId);
+            var file = Path.Combine(ChannelDirectory(teamId, channelId), "messages", OneSegment(messageId) + ".json");
+            return System.IO.File.Exists(file) ? LoadChatMessage(file) : throw TenantStore.NotFound("message", messageId);
         }
 
         /// <summary>A reply names its message in ReplyToId. Outside migration mode the message is dated now.</summary>
@@ -212,13 +208,13 @@ namespace Microsoft.Graph
             var team = GetTeam(teamId);
             if (message.ReplyToId != null)
                 GetChannelMessage(teamId, channelId, message.ReplyToId);
-            else
-                GetChannel(teamId, channelId);
             if (team.TeamCreationMode != "migration" || message.CreatedDateTime == null)
                 message.CreatedDateTime = DateTimeOffset.UtcNow;
-            var file = Store.PathOf("groups", teamId, "channels", channelId, "messages", TenantStore.NewName() + ".json");
+            message.Id = null;
+            message.ChannelIdentity = null;
+            var file = Path.Combine(ChannelDirectory(teamId, channelId), "messages", TenantStore.NewName() + ".json");
             TenantStore.WriteJson(file, message);
-            return LoadChatMessage(teamId, channelId, file);
+            return LoadChatMessage(file);
         }
 
         public CollectionPage<AadUserConversationMember> ListTeamMembers(string teamId, int top, string skipToken)
@@ -238,8 +234,9 @@ namespace Microsoft.Graph
         public AadUserConversationMember AddTeamMember(string teamId, AadUserConversationMember member)
         {
             GetTeam(teamId);
-            AddGroupMember(teamId, member.UserId ?? member.Email);
-            return ListTeamMembers(teamId, int.MaxValue, null).First(m => Same(m.UserId, member.UserId) || Same(m.Email, member.Email));
+            var id = GetUser(member.UserId ?? member.Email).Id;
+            AddGroupMember(teamId, id);
+            return ListTeamMembers(teamId, int.MaxValue, null).First(m => m.UserId == id);
         }
 
         private static Channel LoadChannel(string directory)
@@ -251,12 +248,26 @@ namespace Microsoft.Graph
             return channel;
         }
 
-        private static ChatMessage LoadChatMessage(string teamId, string channelId, string file)
+        private string TeamDirectory(string teamId)
+        {
+            var directory = GroupDirectory(teamId);
+            return System.IO.File.Exists(Path.Combine(directory, "team.json")) ? directory : throw TenantStore.NotFound("team", teamId);
+        }
+
+        private string ChannelDirectory(string teamId, string channelId)
+        {
+            var directory = Path.Combine(TeamDirectory(teamId), "channels", OneSegment(channelId));
+            return Directory.Exists(directory) ? directory : throw TenantStore.NotFound("channel", channelId);
+        }
+
+        /// <summary>A message file lies in groups/&lt;team&gt;/channels/&lt;channel&gt;/messages.</summary>
+        private static ChatMessage LoadChatMessage(string file)
         {
             var message = TenantStore.ReadJson<ChatMessage>(file);
+            var channel = Path.GetDirectoryName(Path.GetDirectoryName(file));
             message.Id = Path.GetFileNameWithoutExtension(file);
             message.CreatedDateTime ??= System.IO.File.GetCreationTimeUtc(file);
-            message.ChannelIdentity = new ChannelIdentity { TeamId = teamId, ChannelId = channelId };
+            message.ChannelIdentity = new ChannelIdentity { TeamId = Path.GetFileName(Path.GetDirectoryName(Path.GetDirectoryName(channel))), ChannelId = Path.GetFileName(channel) };
             return message;
         }
 
