@@ -2,7 +2,7 @@
 // be had here, so each tenant is a folder on this machine:
 //
 //   <PRINOVEX_STANDIN_ROOT>/graph/<tenant>/            a tenant, named by its domain (matched ignoring case)
-//     users/<upn>/user.json                            a user (Graph JSON; optional, id and upn default to <upn>)
+//     users/<upn>/user.json                            a user (Graph JSON, optional); found by <upn>, upn or mail
 //     users/<upn>/mail/<folder>/.../                   mail folders as nested directories; id = path, e.g. "Inbox/Projects"
 //     users/<upn>/mail/<folder>/.folder.json           optional {"displayName": ...}
 //     users/<upn>/mail/<folder>/<name>.eml             a message (MIME); id = "<folder id>/<name>"
@@ -14,17 +14,18 @@
 //     users/<upn>/todo/<list>/<name>.json              a To Do task; the list's id is <list>, the task's <name>
 //     users/<upn>/{calendars,contacts,todo}/<x>/.folder.json   optional: the calendar's {"name"}, the folder's or list's {"displayName"}
 //     users/<upn>/drive/...                            the user's OneDrive: folders and files as they are
-//     groups/<id>/group.json                           a group (optional); members.json: array of user ids
+//     groups/<id>/group.json                           a group (optional; found by <id> or mail); members.json: user ids
 //     groups/<id>/team.json                            present when the group has a team
 //     groups/<id>/channels/<id>/channel.json           a channel (optional); messages/<id>.json its messages
 //     groups/<id>/drive/...                            the group's files; a channel's files are in <channel name>/
 //     sites/<id>/site.json                             a site (optional); drive/... its default library
 //     sites/<id>/lists/<id>/list.json                  a list ({"displayName", "list": {"template"}}); items/<id>.json
 //     sites/<id>/lists/<id>/drive/...                  a document library's files
+//     .uploads/<session>.json, .part                   a file being uploaded, until its last chunk
 //
-// Ids are the names of the files and directories (a user's is its upn); a missing display name
-// comes from the name, a missing date from the file's times. Drive ids
-// name the drive's owner ("users/<upn>", "groups/<id>", "sites/<id>", "sites/<id>/lists/<id>"),
+// Ids are the names of the files and directories (a user's is its folder's name); a missing
+// display name comes from the name, a missing date from the file's times. Drive ids name the
+// drive's owner ("users/<upn>", "groups/<id>", "sites/<id>", "sites/<id>/lists/<id>"),
 // drive item ids are paths inside the drive ("" is its root). Items made through the client get a
 // GUID name. PRINOVEX_STANDIN_ROOT defaults to <system temp>/prinovex-standin.
 using System;

@@ -1,7 +1,7 @@
 // Stand-in for the Microsoft identity platform's token endpoint and the Graph client's errors and
 // result pages. No tenant can be reached here: the sign-in service issues, without a browser, an
 // access token for a tenant that exists under <PRINOVEX_STANDIN_ROOT>/graph (see TenantStore.cs).
-// No credential is checked beyond the tenant, the client and the scopes the caller names. The
+// No credential is checked: the tenant must exist, the client and scopes are taken as given. The
 // token carries them, base64url-encoded JSON behind the prefix "standin.", and lasts one hour.
 using System;
 using System.Collections.Generic;
