@@ -16,10 +16,7 @@ namespace PrinoVex.Web.MicrosoftExchange
         private string O365AccessToken { get; set; }
         public Authenticator ExchangeServiceAuthenticator { get; set; }
 
-        // The Microsoft 365 module builds on this class (its TasksProvider is one of these
-        // providers, see GetExchangeService), so this assembly cannot reference it: its
-        // authenticator, PrinoVex.Web.SysMicrosoft.Authenticator, is named and loaded at run time.
-        public PrinoVex.Web.Common.IAuthenticator MicrosoftServiceAuthenticator { get; set; }
+        public PrinoVex.Web.SysMicrosoft.Authenticator MicrosoftServiceAuthenticator { get; set; }
         #endregion
 
         Microsoft.Exchange.WebServices.Data.ExchangeService m_UserServiceEWS;
@@ -151,13 +148,13 @@ namespace PrinoVex.Web.MicrosoftExchange
         {
             if (MicrosoftServiceAuthenticator == null)
             {
-                MicrosoftServiceAuthenticator = (PrinoVex.Web.Common.IAuthenticator)Activator.CreateInstance(Type.GetType("PrinoVex.Web.SysMicrosoft.Authenticator, PrinoVex.Web.SysMicrosoft", true));
+                MicrosoftServiceAuthenticator = new PrinoVex.Web.SysMicrosoft.Authenticator();
                 PrinoVex.Web.Common.AuthenticationConfig authenticationConfig = PrinoVex.Web.Common.AuthenticationConfig.DeserializeFromJSonString(Authenticator.AuthenticationConfig.SerializeToJSonString());
                 authenticationConfig = authenticationConfig.SetUserID(UserEmailID);
                 {
                     // The requested scope depends on the concrete provider type. Any other
                     // provider gets no scope set here.
-                    if (GetType().FullName == "PrinoVex.Web.SysMicrosoft.TasksProvider")
+                    if (this is PrinoVex.Web.SysMicrosoft.TasksProvider)
                     {
                         authenticationConfig.SetScope(new string[] { "Tasks.ReadWrite" });
                     }

@@ -120,7 +120,7 @@ namespace PrinoVex.Tests.Google
         }
     }
 
-    [Collection(PrinoVex.Tests.MailProviders.StandinRoot.Name)]
+    [Collection(StandinRoot.Name)]
     public class GoogleWorkspaceTests : IClassFixture<GoogleDomain>
     {
         private readonly GoogleDomain Google;

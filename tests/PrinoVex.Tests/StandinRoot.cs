@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-namespace PrinoVex.Tests.MailProviders
+namespace PrinoVex.Tests
 {
     // The stand-ins read PRINOVEX_STANDIN_ROOT from the process's environment, so the tests that
     // lay data there run one at a time, each in a fresh folder.
