@@ -336,10 +336,12 @@ namespace PrinoVex.Web.Common
 
         /// <summary>
         /// Ends every process of this name (without ".exe"); one that has already ended is
-        /// skipped.
+        /// skipped. No name names no process (on Linux, GetProcessesByName("") lists them all).
         /// </summary>
         public static void KillProcess(string ProcessName)
         {
+            if (string.IsNullOrEmpty(ProcessName))
+                return;
             foreach (Process Process in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(ProcessName)))
             {
                 try
