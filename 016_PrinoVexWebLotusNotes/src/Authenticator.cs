@@ -114,7 +114,7 @@ namespace PrinoVex.Web.LotusNotes
             {
                 throw new AuthenticatorException("Failed to authenticate", new Error(ErrorCode.AuthenticationFailed));
             }
-            else if (!AuthenticationConfig.IsLiveMailbox && !File.Exists(AuthenticationConfig.FileSystem.FolderPath + @"\NSFUserMapping.csv"))
+            else if (!AuthenticationConfig.IsLiveMailbox && !File.Exists(AuthenticationConfig.FileSystem.FolderPath + "/NSFUserMapping.csv"))
             {
                 throw new AuthenticatorException("NSFUserMapping.csv file is not present ", new Error(ErrorCode.AuthenticationFailed));
             }

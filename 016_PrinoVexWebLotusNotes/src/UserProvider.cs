@@ -279,9 +279,9 @@ namespace PrinoVex.Web.LotusNotes
                     {
                         // The mapping file sits in the configured folder; without it Initialize
                         // returns false and the iterator stays empty.
-                        var MappingFile = Authenticator.AuthenticationConfig.FileSystem.FolderPath + "\\NSFUserMapping.csv";
+                        var MappingFile = Authenticator.AuthenticationConfig.FileSystem.FolderPath + "/NSFUserMapping.csv";
 
-                        if (!File.Exists(MappingFile)) return false;
+                        if (!System.IO.File.Exists(MappingFile)) return false;
 
                         using (StreamReader sr = new StreamReader(MappingFile))
                         {
