@@ -22,16 +22,9 @@ namespace PrinoVex.Web.ProviderFacade
             ResourceServiceContext ResourceServiceContext)
         {
             //Autheticate user since we need to create the requested resource agent
-            IAuthenticator auth = new Authenticator();
-            // The config is rebuilt from JSON, so the per-account user ID and admin flag are set
-            // on that new object.
-            var authConfig = AuthenticationConfig.DeserializeFromJSonString(
-                ResourceServiceContext.ProjectAuthConfig.AuthConfig.SerializeToJSonString());
-            // Authentication runs as the resource ID, non-admin, before the service is created.
-            auth.Initialize(authConfig.SetUserID(ResourceServiceContext.ResourceID).SetIsAdminUser(false)).Authenticate();
-
             var resourceService = new GoogleVaultResourceService();
-            // The authenticator handed to the service comes from GetCurrentUserAuthenticator.
+            // GetCurrentUserAuthenticator signs in once per resource ID, as the resource ID and
+            // non-admin, on its own copy of the project's config.
             resourceService.Initialize(GetCurrentUserAuthenticator(ResourceServiceContext, new GoogleVault.Authenticator()), ResourceServiceContext.ProviderResourceContext);
             return resourceService;
         }

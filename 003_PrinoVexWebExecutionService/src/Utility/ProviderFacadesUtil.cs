@@ -72,8 +72,9 @@ namespace PrinoVex.Web.ExecutionService.Utility
         }
 
         /// <summary>
-        /// Several provider types share one authenticator: OneDrive uses the Microsoft one, and
-        /// Google Drive, the two source servers and eDiscovery SharePoint use the file system one.
+        /// Several provider types share one authenticator: OneDrive and the Office 365 archive use
+        /// the Microsoft one, and Google Drive, the two source servers, eDiscovery SharePoint and
+        /// the MSG and PDF folders use the file system one.
         /// Unlisted types return null.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -111,6 +112,12 @@ namespace PrinoVex.Web.ExecutionService.Utility
                     return new FileSystem.Authenticator();
                 case ProviderType.MBOX:
                     return new MBOX.Authenticator();
+                case ProviderType.Microsoft_Office365_Archive:
+                    return new Authenticator_Microsoft();
+                case ProviderType.MSG:
+                    return new FileSystem.Authenticator();
+                case ProviderType.PDF:
+                    return new FileSystem.Authenticator();
                 default:
                     return null;
             }
@@ -155,6 +162,12 @@ namespace PrinoVex.Web.ExecutionService.Utility
                     return new FileSystemFacade();
                 case ProviderType.MBOX:
                     return new MBoxFacade();
+                case ProviderType.Microsoft_Office365_Archive:
+                    return new MicrosoftFacade();
+                case ProviderType.MSG:
+                    return new FileSystemFacade();
+                case ProviderType.PDF:
+                    return new FileSystemFacade();
                 default:
                     return null;
             }
