@@ -77,21 +77,21 @@ namespace PrinoVex.Web.ExecutionService
 
                     // Only a newly built handler is initialised and stored under pathKey; the
                     // reuse branch skips both.
-                    processPackageInfo.BackgroundTaskInstance();
+                    processPackageInfo.Initialize();
                     ciI5dtSSL.Add(pathKey, processPackageInfo);
                 }
                 else
                 {
-                    // A reused handler is unloaded before being given a new context and started
-                    // again.
-                    processPackageInfo.Unload();
+                    // A reused handler reloads its project settings before it is given a new
+                    // context and started again.
+                    processPackageInfo.ReloadSettings();
                 }
 
                     if (commandParameters.Context != null)
                     {
                         // Without a context, the handler keeps whatever running context it already
                         // holds.
-                        processPackageInfo.SetRunningContext(commandParameters.Context);
+                        processPackageInfo.SetHandlerContext(commandParameters.Context);
                     }
 
                     // Read before any ProjectJob is inserted or updated below, so it reflects the

@@ -127,6 +127,16 @@ namespace PrinoVex.Web.ExecutionHandler
         public ConverterParam ConverterParam;
         public ProcessedItem ProcessedItemRecord;
         public bool IsAttachment;
+        /// <summary>
+        /// The lock this item holds while its devices security group is assigned.
+        /// </summary>
+        public LockDetails CurrLockDetails;
+        /// <summary>
+        /// The file that keeps the item's extracted text when it does not fit its body.
+        /// </summary>
+        public string ExtractedTextSaveLocation;
+
+        public DataProvider.Model.WorkLoadType WorkLoadType => WorkLoadJob.WorkLoadType;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ItemContext(string SourceID, Folder Folder, WorkLoadJob WorkLoadJob, ModuleWorkLoadOptions ModuleWorkLoadOptions)

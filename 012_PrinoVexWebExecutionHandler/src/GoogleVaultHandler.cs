@@ -8,10 +8,8 @@ using System.Timers;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
-using PrinoVex.Web.DataProvider.Model.GWorkSpace;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.ProviderFacade;
-using PrinoVex.Web.ProviderService;
 
 
 namespace PrinoVex.Web.ExecutionHandler
@@ -147,6 +145,39 @@ namespace PrinoVex.Web.ExecutionHandler
 
             return err;
         }
+
+        /// <summary>
+        /// The export queues no batches, so a batch only reports that it is done.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override Error ProcessWorkLoadMain(BatchExecutionContext<TResource, TResourceJob> Context)
+        {
+            Context.RaiseOnCompletedEvent();
+            return null;
+        }
+
+        /// <summary>
+        /// The export keeps no item records, so no failed item is left to run again.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override Error ProcessWorkLoadRetryInBatchs(WorkLoadJobExecutionContext<TResource, TResourceJob> Context)
+        {
+            return null;
+        }
+
+        // The export reads whole workloads in ProcessWorkLoadInBatchs; there is no step per item.
+        protected override Error ProcessDocumentItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
+        protected override Error ProcessEmailItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
+        protected override Error ProcessContactItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
+        protected override Error ProcessCalendarItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
+        protected override Error ProcessCategoryItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
+        protected override Error ProcessTaskItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
+        protected override Error ProcessGroupMemberItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
+        protected override Error ProcessTeamMemberItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
+        protected override Error ProcessTeamChannelItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
+        protected override Error ProcessTeamChannelMessageItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
+        protected override Error ProcessSiteListItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
+        protected override Error ProcessSiteGenericListItem(ItemContext ItemContextObj, ExecutionContext<TResource, TResourceJob> Context, ref System.Threading.Tasks.Task<Error> WriteTask) => null;
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -4,12 +4,8 @@ using PrinoVex.Web.Common;
 using PrinoVex.Web.Common.Resources;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using PrinoVex.Web.DataProvider.Model.Master;
-using PrinoVex.Web.DataProvider.Services;
-using PrinoVex.Web.Common.MemoryOveride;
-using PrinoVex.Web.DataProvider.Helper;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.ProviderFacade;
-using PrinoVex.Web.DataProvider.Model.Resource.Types;
 using System.Runtime.CompilerServices;
 using PrinoVex.Web.ExecutionHandler.Converter;
 
@@ -515,12 +511,12 @@ namespace PrinoVex.Web.ExecutionHandler
                     return ResultErrorObj;
                 }
 
-                // The task writes ItemContextObj.SourceItem as it stands when the task runs.
+                // The task converts and writes the item as it stands when the task runs.
                 writetask = new Task<Error>(() =>
                 {
                     try
                     {
-                        Context.Destination.Write(ItemContextObj.SourceItem);
+                        return ProcessContactItem(Context, ItemContextObj);
                     }
                     catch (Exception ex)
                     {
@@ -612,7 +608,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     try
                     {
-                        Context.Destination.Write(ItemContextObj.SourceItem);
+                        return ProcessCategoryItem(Context, ItemContextObj);
                     }
                     catch (Exception ex)
                     {
@@ -704,7 +700,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     try
                     {
-                        Context.Destination.Write(ItemContextObj.SourceItem);
+                        return ProcessTaskItem(Context, ItemContextObj);
                     }
                     catch (Exception ex)
                     {

@@ -1,18 +1,8 @@
-using SysMessagingItems.FileSystem;
-using SysMessagingItems.IM;
-using SysMessagingItems.Mail;
-using SysMessagingItems.NoteStore;
-using SysMessagingItems.Process;
-using SysMessagingItems.Task;
 using PrinoVex.Web.Common;
-using PrinoVex.Web.Common.RetryHelper;
 using PrinoVex.Web.DataProvider.Model;
-using PrinoVex.Web.DataProvider.Model.DataBase;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.DataProvider.Model.Resource;
-using PrinoVex.Web.DataProviderContract;
 using PrinoVex.Web.ExecutionHandler.Converter;
-using PrinoVex.Web.ExecutionHandler.Converter.Mail;
 using PrinoVex.Web.ProviderFacade;
 using System;
 using System.Collections.Generic;
@@ -232,7 +222,7 @@ namespace PrinoVex.Web.ExecutionHandler
                                         }
                                         // The synthetic root is put first so it is written before
                                         // any child that refers to it as parent.
-                                        SourceItems.Insert(0, new FolderItem(Context.Source.ResourceID)
+                                        SourceItems.Insert(0, new FolderItem(Context.Source.ResourceID, null)
                                         {
                                             ItemName = Context.ResourceContext.Resource.SourceEmailID,
                                             ItemID = "ROOT",

@@ -1,7 +1,6 @@
 namespace PrinoVex.Web.ExecutionHandler
 {
     #region USING_DIRECTIVES
-    using Helper;
     using PrinoVex.Web.Common;
     using System;
     using System.Collections.Generic;
@@ -11,10 +10,9 @@ namespace PrinoVex.Web.ExecutionHandler
     using System.Threading;
     using System.Threading.Tasks;
     using DM = DataProvider.Model;
-    using R = Repository;
     #endregion USING_DIRECTIVES
 
-    public class Handler<TResource, TResourceJob> : HandlerBase<TResource, TResourceJob>
+    public partial class Handler<TResource, TResourceJob> : HandlerBase<TResource, TResourceJob>
         where TResource : DM.Master.Resource
         where TResourceJob : DM.Master.ResourceJob, new()
     {
@@ -105,10 +103,10 @@ namespace PrinoVex.Web.ExecutionHandler
             WorkLoadItemProcessing = null;
             switch (WorkLoadType)
             {
-                // Document, application data and link items share one document routine.
+                // Document, site library file and my-files items share one document routine.
                 case DM.WorkLoadType.Document:
-                case DM.WorkLoadType.ApplicationData:
-                case DM.WorkLoadType.Link:
+                case DM.WorkLoadType.SiteDocumentLibraryFile:
+                case DM.WorkLoadType.MyFilesDocument:
                     {
                         WorkLoadMainProcessing = ProcessWorkLoadMain;
                         WorkLoadItemProcessing = ProcessDocumentItem;
@@ -138,7 +136,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         WorkLoadItemProcessing = ProcessTaskItem;
                         break;
                     }
-                case DM.WorkLoadType.Categories:
+                case DM.WorkLoadType.Category:
                     {
                         WorkLoadMainProcessing = ProcessWorkLoadMain;
                         WorkLoadItemProcessing = ProcessCategoryItem;
@@ -168,15 +166,15 @@ namespace PrinoVex.Web.ExecutionHandler
                         WorkLoadItemProcessing = ProcessTeamChannelMessageItem;
                         break;
                     }
-                // File data and modern pages both go through the site list item routine.
-                case DM.WorkLoadType.FileData:
-                case DM.WorkLoadType.ModernPage:
+                // Document libraries and generic lists both go through the site list item routine.
+                case DM.WorkLoadType.SiteDocumentLibrary:
+                case DM.WorkLoadType.SiteGenericList:
                     {
                         WorkLoadMainProcessing = ProcessWorkLoadMain;
                         WorkLoadItemProcessing = ProcessSiteListItem;
                         break;
                     }
-                case DM.WorkLoadType.SiteGenericList:
+                case DM.WorkLoadType.SiteGenericListItem:
                     {
                         WorkLoadMainProcessing = ProcessWorkLoadMain;
                         WorkLoadItemProcessing = ProcessSiteGenericListItem;
@@ -280,8 +278,8 @@ namespace PrinoVex.Web.ExecutionHandler
 
             // GetBySourceID's result is dereferenced directly, so a child with no stored record
             // throws here; the caller's catch then records it as a read failure.
-            return R.MasterRepo.GetResourceRepo<DM.Master.Resource>(ResourceParamObj: ResourceDBParamObj)
-                .GetBySourceID(SourceItemID: SourceItemID)
+            return Repository.MasterRepo.GetResourceRepo<DM.Master.Resource>(ResourceDBParamObj)
+                .GetBySourceID(SourceItemID)
                 .MarkedForExecution;
         }
 
@@ -311,12 +309,12 @@ namespace PrinoVex.Web.ExecutionHandler
                     }
 
                     ItemContextObj.SourceItem = SourceGroupMemberItem;
-                    Context.ResourceContext.LogWarningInfo(ItemObject: ItemContextObj.SourceItem, Parent: null, Info: "Group Member Read", Handler<TResource, TResourceJob>.HandlerLogger);
+                    Context.ResourceContext.LogWarningInfo(ItemContextObj.SourceItem, null, "Group Member Read", Handler<TResource, TResourceJob>.HandlerLogger);
                 }
                 catch (ProviderException outlookProviderException)
                 {
                     ResultErrorObj = new Error(ErrorCode.ERROR_CODE_ITEM_READ_FAILED, outlookProviderException);
-                    Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj: ItemContextObj, ForceItemProcess: true, StateError: ResultErrorObj);
+                    Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, ResultErrorObj);
                     Context.ResourceContext.LogError(
                             new LogInformation()
                             {
@@ -325,8 +323,8 @@ namespace PrinoVex.Web.ExecutionHandler
                                 WorkLoadType = DM.WorkLoadType.GroupMember.ToString(),
                                 Message = $"GroupMember read failed "
                             },
-                            ex: outlookProviderException,
-                            Logger: Handler<TResource, TResourceJob>.HandlerLogger
+                            outlookProviderException,
+                            Handler<TResource, TResourceJob>.HandlerLogger
                             );
 
                     return ResultErrorObj;
@@ -355,14 +353,14 @@ namespace PrinoVex.Web.ExecutionHandler
                 // write uses this item even though the caller reads the next one meanwhile.
                 WriteGroupMemberTask = new Task<Error>(() =>
                 {
-                    return Context.ResourceContext.WriteGroupMemberItem(GroupMemberItemObj: SourceGroupMemberItem, ItemContextObj: ItemContextObj);
+                    return ProcessGroupMemberItem(Context, ItemContextObj, SourceGroupMemberItem);
                 });
                 WriteGroupMemberTask.Start();
             }
             catch (Exception ex)
             {
                 ResultErrorObj = new Error(ErrorCode.ERROR_CODE_ITEM_READ_FAILED, ex);
-                Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj: ItemContextObj, ForceItemProcess: true, StateError: ResultErrorObj);
+                Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, ResultErrorObj);
                 Context.ResourceContext.LogError(
                     new LogInformation()
                     {
@@ -371,8 +369,8 @@ namespace PrinoVex.Web.ExecutionHandler
                         WorkLoadType = DM.WorkLoadType.GroupMember.ToString(),
                         Message = $"Group Member read failed "
                     },
-                    ex: ex,
-                    Logger: Handler<TResource, TResourceJob>.HandlerLogger
+                    ex,
+                    Handler<TResource, TResourceJob>.HandlerLogger
                     );
                 return ResultErrorObj;
             }
@@ -394,12 +392,12 @@ namespace PrinoVex.Web.ExecutionHandler
                 // record is flagged and saved, and null is returned so the caller sees no error.
                 if (IsChildResourceMarkedForExecution(
                             ResourceParent: Context.ResourceContext.Resource.SourceEmailID,
-                            SourceItemID: ItemContextObj.SourceID,
+                            ItemContextObj.SourceID,
                             ModuleWorkLoadOptions: ItemContextObj.ModuleWorkLoadOptions
                         ) == false)
                 {
                     ItemContextObj.ProcessedItemRecord.IsMakedForExecution = false;
-                    Context.ResourceContext.UpdateProcessedItem(ProcessItem: ItemContextObj.ProcessedItemRecord);
+                    Context.ResourceContext.UpdateProcessedItem(ItemContextObj.ProcessedItemRecord);
                     return null;
                 }
 
@@ -419,12 +417,12 @@ namespace PrinoVex.Web.ExecutionHandler
                     }
 
                     ItemContextObj.SourceItem = SourceSiteListItem;
-                    Context.ResourceContext.LogWarningInfo(ItemObject: ItemContextObj.SourceItem, Parent: null, Info: "SiteList Read", Handler<TResource, TResourceJob>.HandlerLogger);
+                    Context.ResourceContext.LogWarningInfo(ItemContextObj.SourceItem, null, "SiteList Read", Handler<TResource, TResourceJob>.HandlerLogger);
                 }
                 catch (ProviderException siteListItemProviderException)
                 {
                     ResultErrorObj = new Error(ErrorCode.ERROR_CODE_ITEM_READ_FAILED, siteListItemProviderException);
-                    Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj: ItemContextObj, ForceItemProcess: true, StateError: ResultErrorObj);
+                    Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, ResultErrorObj);
                     Context.ResourceContext.LogError(
                             new LogInformation()
                             {
@@ -433,8 +431,8 @@ namespace PrinoVex.Web.ExecutionHandler
                                 WorkLoadType = ItemContextObj.WorkLoadJob.WorkLoadType.ToString(),
                                 Message = $"SiteListItem read failed "
                             },
-                            ex: siteListItemProviderException,
-                            Logger: Handler<TResource, TResourceJob>.HandlerLogger
+                            siteListItemProviderException,
+                            Handler<TResource, TResourceJob>.HandlerLogger
                             );
 
                     return ResultErrorObj;
@@ -455,14 +453,14 @@ namespace PrinoVex.Web.ExecutionHandler
 
                 WriteSiteListItemTask = new Task<Error>(() =>
                 {
-                    return Context.ResourceContext.WriteSiteListItem(SiteListItemObj: SourceSiteListItem, ItemContextObj: ItemContextObj);
+                    return ProcessSiteListItem(Context, ItemContextObj, SourceSiteListItem);
                 });
                 WriteSiteListItemTask.Start();
             }
             catch (Exception ex)
             {
                 ResultErrorObj = new Error(ErrorCode.ERROR_CODE_ITEM_READ_FAILED, ex);
-                Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj: ItemContextObj, ForceItemProcess: true, StateError: ResultErrorObj);
+                Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, ResultErrorObj);
                 Context.ResourceContext.LogError(
                     new LogInformation()
                     {
@@ -471,8 +469,8 @@ namespace PrinoVex.Web.ExecutionHandler
                         WorkLoadType = ItemContextObj.WorkLoadJob.WorkLoadType.ToString(),
                         Message = $"Site Item read failed "
                     },
-                    ex: ex,
-                    Logger: Handler<TResource, TResourceJob>.HandlerLogger
+                    ex,
+                    Handler<TResource, TResourceJob>.HandlerLogger
                     );
                 return ResultErrorObj;
             }
@@ -518,12 +516,12 @@ namespace PrinoVex.Web.ExecutionHandler
                     }
 
                     ItemContextObj.SourceItem = SourceSiteGenericListItem;
-                    Context.ResourceContext.LogWarningInfo(ItemObject: ItemContextObj.SourceItem, Parent: null, Info: "SiteGenericList Item Read", Handler<TResource, TResourceJob>.HandlerLogger);
+                    Context.ResourceContext.LogWarningInfo(ItemContextObj.SourceItem, null, "SiteGenericList Item Read", Handler<TResource, TResourceJob>.HandlerLogger);
                 }
                 catch (ProviderException outlookProviderException)
                 {
                     ResultErrorObj = new Error(ErrorCode.ERROR_CODE_ITEM_READ_FAILED, outlookProviderException);
-                    Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj: ItemContextObj, ForceItemProcess: true, StateError: ResultErrorObj);
+                    Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, ResultErrorObj);
                     Context.ResourceContext.LogError(
                             new LogInformation()
                             {
@@ -532,8 +530,8 @@ namespace PrinoVex.Web.ExecutionHandler
                                 WorkLoadType = ItemContextObj.WorkLoadJob.WorkLoadType.ToString(),
                                 Message = $"SiteGenericList Item read failed "
                             },
-                            ex: outlookProviderException,
-                            Logger: Handler<TResource, TResourceJob>.HandlerLogger
+                            outlookProviderException,
+                            Handler<TResource, TResourceJob>.HandlerLogger
                             );
 
                     return ResultErrorObj;
@@ -554,14 +552,14 @@ namespace PrinoVex.Web.ExecutionHandler
 
                 WriteSiteGenericListItemTask = new Task<Error>(() =>
                 {
-                    return Context.ResourceContext.WriteSiteGenericListItem(source: SourceSiteGenericListItem, ItemContextObj: ItemContextObj);
+                    return ProcessSiteGenericListItem(Context, ItemContextObj, SourceSiteGenericListItem);
                 });
                 WriteSiteGenericListItemTask.Start();
             }
             catch (Exception ex)
             {
                 ResultErrorObj = new Error(ErrorCode.ERROR_CODE_ITEM_READ_FAILED, ex);
-                Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj: ItemContextObj, ForceItemProcess: true, StateError: ResultErrorObj);
+                Context.ResourceContext.UpdateWorkLoadItemState(ItemContextObj, true, ResultErrorObj);
                 Context.ResourceContext.LogError(
                     new LogInformation()
                     {
@@ -570,8 +568,8 @@ namespace PrinoVex.Web.ExecutionHandler
                         WorkLoadType = ItemContextObj.WorkLoadJob.WorkLoadType.ToString(),
                         Message = $"SiteGenericList Item read failed "
                     },
-                    ex: ex,
-                    Logger: Handler<TResource, TResourceJob>.HandlerLogger
+                    ex,
+                    Handler<TResource, TResourceJob>.HandlerLogger
                     );
                 return ResultErrorObj;
             }

@@ -4,10 +4,7 @@ using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using PrinoVex.Web.ExecutionHandler.Converter;
-using PrinoVex.Web.ExecutionHandler.DataProvider.Impl;
 using PrinoVex.Web.ProviderFacade;
-using PrinoVex.Web.DataProvider.Query;
-using PrinoVex.Web.Common.Model;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -383,7 +380,7 @@ namespace PrinoVex.Web.ExecutionHandler
                             }
                             else
                             {
-                                Context.ResourceContext.LogWarningInfo(string.Empty, "Write Chunk Fails", DestinationDocument.SourceID, HandlerLogger);
+                                Context.ResourceContext.LogWarningInfo(DestinationDocument, DestinationDocument.SourceID, "Write Chunk Fails", HandlerLogger);
                                 ChunkDataObj.FileData = null;
                             }
                         }

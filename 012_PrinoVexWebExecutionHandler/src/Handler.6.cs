@@ -17,6 +17,7 @@ namespace PrinoVex.Web.ExecutionHandler
         where TResource : Resource
         where TResourceJob : ResourceJob, new()
     {
+#if OTHER_VERSION_FOLDER_DISCOVERY // Another version's work load completion and folder discovery callbacks, written over a model this tree does not have (work load stages and parent work loads, handler item objects, resource instructions, a searchable store of processed folders); nothing calls them, and they stay out of the build (README).
         /// <summary>
         /// Marks the job complete first and then its parent. If the parent update throws, the job's
         /// own state has already been written. The exception is logged and not rethrown.
@@ -218,6 +219,7 @@ namespace PrinoVex.Web.ExecutionHandler
         }
 
         #endregion
+#endif
 
         #region Batch Item Processing
 
@@ -279,6 +281,7 @@ namespace PrinoVex.Web.ExecutionHandler
         }
         #endregion
 
+#if OTHER_VERSION_FOLDER_DISCOVERY // Another version's parent folder lookup over a store of processed folders this tree does not have; nothing calls it, and it stays out of the build (README).
         #region Parent Folder Caching
 
         /// <summary>
@@ -335,6 +338,7 @@ namespace PrinoVex.Web.ExecutionHandler
         }
 
         #endregion
+#endif
 
         #region Item Processing
 
@@ -353,7 +357,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
             try
             {
-                DestinationGroupMemberItem = ProviderItemConveter.Convert<GroupMemberItem, GroupMemberItem>(SourceGroupMemberItem, ItemContextObj.ConverterParam);
+                DestinationGroupMemberItem = ProviderItemConveter.Convert(SourceGroupMemberItem, ItemContextObj.ConverterParam);
 
                 Context.ResourceContext.LogWarningInfo(DestinationGroupMemberItem, SourceGroupMemberItem.ItemID, "Group Member Convert", HandlerLogger);
             }
@@ -411,7 +415,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
             try
             {
-                DestinationSiteListItem = ProviderItemConveter.Convert<SiteListItem, SiteListItem>(SourceSiteListItem, ItemContextObj.ConverterParam);
+                DestinationSiteListItem = ProviderItemConveter.Convert(SourceSiteListItem, ItemContextObj.ConverterParam);
 
                 Context.ResourceContext.LogWarningInfo(DestinationSiteListItem, SourceSiteListItem.ItemID, "SiteList Item Convert", HandlerLogger);
             }
@@ -476,7 +480,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
             try
             {
-                DestinationSiteGenericListItem = ProviderItemConveter.Convert<SiteListItemItem, SiteListItemItem>(SourceSiteGenericListItem, ItemContextObj.ConverterParam);
+                DestinationSiteGenericListItem = ProviderItemConveter.Convert(SourceSiteGenericListItem, ItemContextObj.ConverterParam);
 
                 Context.ResourceContext.LogWarningInfo(DestinationSiteGenericListItem, SourceSiteGenericListItem.ItemID, "SiteGenericList Item Convert", HandlerLogger);
             }
@@ -529,7 +533,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
             try
             {
-                DestinationTeamMemberItem = ProviderItemConveter.Convert<TeamMemberItem, TeamMemberItem>(SourceTeamMemberItem, ItemContextObj.ConverterParam);
+                DestinationTeamMemberItem = ProviderItemConveter.Convert(SourceTeamMemberItem, ItemContextObj.ConverterParam);
 
                 Context.ResourceContext.LogWarningInfo(DestinationTeamMemberItem, SourceTeamMemberItem.ItemID, "Team Member Convert", HandlerLogger);
             }
@@ -582,7 +586,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
             try
             {
-                DestinationTeamChannelItem = ProviderItemConveter.Convert<TeamChannelItem, TeamChannelItem>(SourceTeamChannelItem, ItemContextObj.ConverterParam);
+                DestinationTeamChannelItem = ProviderItemConveter.Convert(SourceTeamChannelItem, ItemContextObj.ConverterParam);
 
                 Context.ResourceContext.LogWarningInfo(DestinationTeamChannelItem, SourceTeamChannelItem.ItemID, "Team Channel Convert", HandlerLogger);
             }

@@ -1,7 +1,5 @@
 using PrinoVex.Forensic.IndexerItems;
 using Newtonsoft.Json;
-using SysMessagingItems;
-using PrinoVex.MailBoxAPI;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
@@ -21,11 +19,9 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
-using PrinoVex.Web.ExecutionHandler.ProjectExecution;
-using PrinoVex.Web.Common.ProjectExecution;
-using PrinoVex.Web.DataProvider.Model.Resource.ProjectExecution;
 using Aspose.Email.Mime;
 using Image = System.Drawing.Image;
+using CalendarItem = PrinoVex.Web.Common.CalendarItem;
 
 namespace PrinoVex.Web.ExecutionHandler
 {
@@ -134,7 +130,7 @@ namespace PrinoVex.Web.ExecutionHandler
                             // Recording the parent path is best effort; a failure is logged and
                             // does not stop the item.
                             if(TaskErrorObj==null && SourceTeamMemberItem!=null)
-                                ItemContextObj.ProcessedItemRecord.SourceParentPath = SourceTeamMemberItem.Properties.OemEmailAddress;
+                                ItemContextObj.ProcessedItemRecord.SourcePath = SourceTeamMemberItem.Properties.OemEmailAddress;
                         }
                         catch (Exception ex)
                         {
@@ -447,12 +443,12 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         string emailText = SourceTeamChannelMessageItem.BodyContent;
                         Context.ResourceContext.UpdateResourceJobSummary();
-                        var parentProcessedItem = Context.ResourceContext.GetProcessedItem(ItemContextObj.ProcessedItemRecord.ProcessedItemGuID);
+                        var parentProcessedItem = Context.ResourceContext.GetProcessedItem(ItemContextObj.ProcessedItemRecord.SourceID, WorkLoadType.TeamChannelMessage);
 
                         // When the processed record belongs to a different message, the body is
                         // taken from the message whose ID matches that record's name.
                         if (parentProcessedItem != null && SourceTeamChannelMessageItem != null
-                            && parentProcessedItem.Name != SourceTeamChannelMessageItem.MessageID)
+                            && parentProcessedItem.SourceName != SourceTeamChannelMessageItem.MessageID)
                         {
                             LookupState lookupState = new LookupState();
                             lookupState.LookupData = GetMessageIdHavingEmailText(
@@ -460,7 +456,7 @@ namespace PrinoVex.Web.ExecutionHandler
                                 SourceTeamChannelMessageItem.ForestId,
                                 SourceTeamChannelMessageItem.TeamID,
                                 SourceTeamChannelMessageItem.ChannelID,
-                                parentProcessedItem.Name);
+                                parentProcessedItem.SourceName);
 
                             if (lookupState.LookupData != null)
                                 SourceTeamChannelMessageItem.BodyContent = lookupState.LookupData.Body;
@@ -481,8 +477,8 @@ namespace PrinoVex.Web.ExecutionHandler
                                 ProcessTabExecutionContext.Source = Context.Source;
                                 ProcessTabExecutionContext.Destination = Context.Destination;
                                 ProcessTabExecutionContext.ThreadCount = ServiceConfigurationSettings.ThreadCount;
-                                ProcessTabExecutionContext.ProducerConsumer = Context.ProducerConsumer;
-                                ProcessTabExecutionContext.SessionInformation = Context.Source.Session;
+                                ProcessTabExecutionContext.ProducerConsumer = (Context as WorkLoadJobExecutionContext<TResource, TResourceJob>)?.ProducerConsumer;
+                                ProcessTabExecutionContext.SessionInformation = Context.Source.Authenticator;
                                 ProcessTabExecutionContext.ResourceWorkLoadOptions = ItemContextObj.ModuleWorkLoadOptions;
                                 ProcessTabExecutionContext.KeepDeleted = false;
                                 ProcessTabExecutionContext.SpecificCombination = false;
@@ -497,7 +493,7 @@ namespace PrinoVex.Web.ExecutionHandler
                                         Directory.Delete(attachmentFolder, true);
                                     IDocumentReader reader = masterProcessingOptions.GetBodyTextExtractionDocumentReader(attachmentFolder);
                                     if (reader == null)
-                                        Context.ResourceContext.LogError(new LogInformation { FunctionName = "Exchange Load Document Reader", Message = $@"Unable to load the Document Reader" }, HandlerLogger);
+                                        Context.ResourceContext.LogError(new LogInformation { FunctionName = "Exchange Load Document Reader", Message = $@"Unable to load the Document Reader" }, null, HandlerLogger);
                                     else
                                     {
                                         TextExtractedData = GetTextContentFromMailItem(ProcessTabExecutionContext, out Error errorObj, SourceTeamChannelMessageItem, attachmentFolder, reader);
@@ -587,14 +583,14 @@ namespace PrinoVex.Web.ExecutionHandler
                     }
                     try
                     {
-                        ItemContextObj.DestinationItem = Context.Destination.WriteTeamChannelMessage(SourceTeamChannelMessageItem, ItemContextObj.ConverterParam);
+                        ItemContextObj.DestinationItem = Context.Destination.WriteTeamChannelMessage(SourceTeamChannelMessageItem);
                         if (ParentMessageItem != null)
                         {
                             // For a reply, the parent's destination subfolder may not exist yet;
                             // it is polled up to 9 more times, 5 seconds apart, about 45 seconds
                             // at most.
                             int retryCount = 1;
-                            var destinationFunction = Context.Destination.GetFunctionDestinationMapping(ParentMessageItem.DestinationParentPath, Context.Destination.ResourceType);
+                            var destinationFunction = Context.Destination.GetFunctionDestinationMapping(ParentMessageItem.DestinationPath, Context.Destination.ResourceType);
                             while (string.IsNullOrEmpty(destinationFunction.DestinationProcessedItemSubPath))
                             {
                                 retryCount += 1;
@@ -602,7 +598,7 @@ namespace PrinoVex.Web.ExecutionHandler
                                     break;
                                 //wait for 5 seconds to create the subfolder
                                 System.Threading.Thread.Sleep(5000);
-                                destinationFunction = Context.Destination.GetFunctionDestinationMapping(ParentMessageItem.DestinationParentPath, Context.Destination.ResourceType);
+                                destinationFunction = Context.Destination.GetFunctionDestinationMapping(ParentMessageItem.DestinationPath, Context.Destination.ResourceType);
                             }
                             // Once the subfolder exists, read permission is granted and the
                             // message written again so it lands with that access.
@@ -610,10 +606,10 @@ namespace PrinoVex.Web.ExecutionHandler
                             {
                                 destinationFunction.GrantReadPermission = true;
                                 var ResultErrorObj2 = Context.Destination.AddPermissions(destinationFunction);
-                                ItemContextObj.DestinationItem = Context.Destination.WriteTeamChannelMessage(SourceTeamChannelMessageItem, ItemContextObj.ConverterParam);
+                                ItemContextObj.DestinationItem = Context.Destination.WriteTeamChannelMessage(SourceTeamChannelMessageItem);
                             }
                             else
-                                Context.ResourceContext.LogInfo(new LogInformation { FunctionName = "ReplyWrite", Message = $@"No Permission is granted for the Parent Folder {ParentMessageItem.DestinationParentPath}" }, HandlerLogger);
+                                Context.ResourceContext.LogInfo(new LogInformation { FunctionName = "ReplyWrite", Message = $@"No Permission is granted for the Parent Folder {ParentMessageItem.DestinationPath}" }, HandlerLogger);
                         }
                         // Names fall back to the destination item name, and the destination name
                         // to the source name, so the record never keeps both empty.

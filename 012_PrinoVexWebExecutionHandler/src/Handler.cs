@@ -5,8 +5,6 @@ using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using PrinoVex.Web.ExecutionHandler.Converter;
-using PrinoVex.Web.ExecutionHandler.Model;
-using PrinoVex.Web.ExecutionHandler.Rules;
 using PrinoVex.Web.FileSystem;
 using PrinoVex.Web.ProviderFacade;
 using System;
@@ -124,7 +122,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 // flight per caller.
                 WriteEmailTask = new Task<Error>(() =>
                 {
-                    return WriteEmail(ItemContextObj, objThread, Context);
+                    return new EmailWriteState { Owner = this, SourceEmailItem = SourceEmailItem, ItemContextObj = ItemContextObj, Context = Context, objThread = (DataProvider.Model.Resource.Thread)objThread }.WriteEmail();
                 });
                 WriteEmailTask.Start();
 
@@ -196,7 +194,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 // write, and the previous write is awaited first.
                 WriteTask = new Task<Error>(() =>
                 {
-                    return WriteCalendar(ItemContextObj, Context);
+                    return ProcessCalendarItem(Context, ItemContextObj);
                 });
                 WriteTask.Start();
                 return ResultErrorObj;
@@ -345,6 +343,7 @@ namespace PrinoVex.Web.ExecutionHandler
             return ResultErrorObj;
         }
 
+#if DUPLICATE_OF_HANDLER_5 // Duplicate: Handler.5.cs holds the ProcessDocumentChunks that is built; this copy stays out.
         /// <summary>
         /// Reads a document chunk by chunk and writes each chunk in the background while the next
         /// one is read. IsSucess is true only after the last write has finished without error and
@@ -495,6 +494,7 @@ namespace PrinoVex.Web.ExecutionHandler
             }
 
         }
+#endif
 
         #endregion
         #endregion

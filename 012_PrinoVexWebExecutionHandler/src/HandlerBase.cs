@@ -7,12 +7,9 @@ using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using PrinoVex.Web.DataProvider.Repositories;
-using PrinoVex.Web.DataProvider.Scope;
 using PrinoVex.Web.ExecutionHandler.Converter;
 using PrinoVex.Web.ExecutionHandler.Events;
-using PrinoVex.Web.ExecutionHandler.Resource;
 using PrinoVex.Web.ProviderFacade;
-using PrinoVex.Web.ProviderFacade.EmailFacade;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -20,6 +17,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using CalendarItem = PrinoVex.Web.Common.CalendarItem;
+using Thread = System.Threading.Thread;
 
 namespace PrinoVex.Web.ExecutionHandler
 {
@@ -64,7 +63,7 @@ namespace PrinoVex.Web.ExecutionHandler
         public ModuleSettings ModuleSettings { get; private set; }
         public ManualResetEvent ManualResetEventObj { get; private set; }
         public event ProgressUpdate OnProgressUpdate;
-        public CancellationTokenSource CancellationTokenSource { get; private set; }
+        public CancellationTokenSource CancellationTokenSource { get; internal set; }
         public CancellationToken CancellationToken { get; private set; }
         public IEventBus MailNotificationEventBus { get; private set; }
         public IEventBus HandlerEventBus { get; private set; }
@@ -79,8 +78,6 @@ namespace PrinoVex.Web.ExecutionHandler
             this.ProjectID = ProjectID;
             this.Source = Source;
             this.Destination = Destination;
-
-            this.ProviderItemConveter = ProviderItemConveter;
 
             this.Repository = Repository;
 

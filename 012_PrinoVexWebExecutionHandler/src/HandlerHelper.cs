@@ -1,13 +1,9 @@
 using PrinoVex.Web.Common;
-using PrinoVex.Web.Common.Resource;
-using PrinoVex.Web.Common.Resource.Email;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
-using PrinoVex.Web.DataProvider.Model.Master.Project;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using PrinoVex.Web.ExecutionHandler.Converter;
-using PrinoVex.Web.FileSystem.FileSystemContract;
 using PrinoVex.Web.LotusNotes.NSFServiceContract;
 using PrinoVex.Web.ProviderFacade;
 using System;
@@ -891,6 +887,10 @@ namespace PrinoVex.Web.ExecutionHandler
                             ModuleSettings.LicenseRequired = true;
                             break;
                     }
+                }
+                else if (ModuleSettings == null)
+                {
+                    throw new NotSupportedException($"No converter and module settings for the route {Source} to {Destination}");
                 }
                 else if (Destination == ProviderType.Elasticsearch || Source == ProviderType.Elasticsearch)
                 {

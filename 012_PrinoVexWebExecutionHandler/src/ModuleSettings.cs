@@ -75,7 +75,22 @@ namespace PrinoVex.Web.ExecutionHandler
         [JsonProperty]
         public ModuleWorkLoadOptions SiteGenericListItem { get; private set; } = new ModuleWorkLoadOptions();
 
+        /// <summary>
+        /// How document content is uploaded chunk by chunk.
+        /// </summary>
+        [JsonProperty]
+        public ModuleChunkOptions Chunk { get; private set; } = new ModuleChunkOptions();
 
+
+    }
+
+    public class ModuleChunkOptions
+    {
+        /// <summary>
+        /// Read the next chunk while the one before is written; off, chunks go one at a time.
+        /// </summary>
+        [JsonProperty]
+        public bool UseAsyncChunk { get; private set; } = false;
     }
 
     /// <summary>
@@ -247,6 +262,52 @@ namespace PrinoVex.Web.ExecutionHandler
         /// </summary>
         [JsonProperty]
         public Common.Filter QueryFilter { get; private set; }
+
+        /// <summary>
+        /// Body text of a message is extracted (HTML tags and entities taken out), and with it
+        /// the text of its attachments.
+        /// </summary>
+        [JsonProperty]
+        public bool TextExtraction { get; private set; } = false;
+        [JsonProperty]
+        public bool TextExtractionWithAttachment { get; private set; } = false;
+
+        /// <summary>
+        /// How members' permissions are written on the destination.
+        /// </summary>
+        [JsonProperty]
+        public PermissionConfigurations permissionConfigurations { get; private set; } = new PermissionConfigurations();
+
+        /// <summary>
+        /// The destination's security group for devices of team and group members; none unless
+        /// the JSON names one.
+        /// </summary>
+        [JsonProperty]
+        public DestinationMailboxAttributes destinationMailboxAttributes { get; private set; }
+
+        /// <summary>
+        /// The source master list whose alias is set on written members; none unless the JSON
+        /// names one.
+        /// </summary>
+        [JsonProperty]
+        public SourceMasterSetting SourceMaster { get; private set; }
+    }
+
+    public class PermissionConfigurations
+    {
+        /// <summary>
+        /// Create each member's group on the destination before its permissions are written.
+        /// </summary>
+        [JsonProperty]
+        public bool WritePermissionUsingSourceMaster { get; private set; } = false;
+    }
+
+    public class DestinationMailboxAttributes
+    {
+        [JsonProperty]
+        public bool IsDevicesSecurityGroupAssigned { get; private set; } = false;
+        [JsonProperty]
+        public string SecurityGroupUniqueName { get; private set; }
     }
 
 }

@@ -316,6 +316,7 @@ namespace PrinoVex.Web.ExecutionHandler
             DateTime FromBack, ToBack;
             switch (WorkLoadOptions.SplitType)
             {
+                case JobSplitType.Count:
                 case JobSplitType.None:
                     WorkLoadJob = new WorkLoadJob
                     {
@@ -891,7 +892,7 @@ namespace PrinoVex.Web.ExecutionHandler
         /// <param name="ItemContextObj">Object Contains SourceItem, DestinationItem, WorkLoadJob, Current ProcessedItem</param>
         /// <param name="IsReadError">Is Error while ReadingItem</param>
         /// <param name="Error">Error while Processing Item</param>
-        public void UpdateWorkLoadItemState(ItemContext ItemContextObj, bool IsReadError, Error Error)
+        public void UpdateWorkLoadItemState(ItemContext ItemContextObj, bool IsReadError, Error Error = null)
         {
             ItemContextObj.ProcessedItemRecord.IsReadError = IsReadError;
             ItemContextObj.ProcessedItemRecord.Error = Error;

@@ -704,7 +704,7 @@ namespace PrinoVex.Web.ExecutionHandler
             [JsonProperty] public ModuleSettings ImapToElasticSearch { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; } = new ModuleSettings();
             #endregion
             #region LotusNotesToElasticSearch
-            public ModuleSettings LotusNotesToElasticSearch { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; } = new ModuleSettings();
+            [JsonProperty] public ModuleSettings LotusNotesToElasticSearch { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; } = new ModuleSettings();
             #endregion
 
             /// <summary>
@@ -746,7 +746,7 @@ namespace PrinoVex.Web.ExecutionHandler
             #endregion
 
             #region File System To Google
-            public ModuleSettings MSGToGoogle { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; } = new ModuleSettings();
+            [JsonProperty] public ModuleSettings MSGToGoogle { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; } = new ModuleSettings();
 
             #endregion
             /// <summary>

@@ -25,12 +25,22 @@ namespace PrinoVex.Web.Common
         /// Problems met with this item that did not stop it.
         /// </summary>
         public List<Error> WarningErrors { get; set; } = new List<Error>();
+        /// <summary>
+        /// Named properties of the item as its provider last saw them (e.g. a version or change
+        /// key), against which a later copy is compared.
+        /// </summary>
+        public ItemProperties ItemProperties { get; set; } = new ItemProperties();
 
         public ProviderItem(string UserEmailID, object Item)
         {
             this.UserEmailID = UserEmailID;
             this.Item = Item;
         }
+    }
+
+    public class ItemProperties
+    {
+        public Dictionary<string, string> ItemProperty { get; set; } = new Dictionary<string, string>();
     }
 
     public class FolderItem : ProviderItem
@@ -178,7 +188,17 @@ namespace PrinoVex.Web.Common
         public SiteItem(string UserEmailID, object Item) : base(UserEmailID, Item) { }
     }
 
-    public class TeamChannelItem : ProviderItem
+    /// <summary>
+    /// An item of a team whose members make up a group on the destination.
+    /// </summary>
+    public class TeamItemBase : ProviderItem
+    {
+        public string MemberGroupUniqueName { get; set; }
+
+        public TeamItemBase(string UserEmailID, object Item) : base(UserEmailID, Item) { }
+    }
+
+    public class TeamChannelItem : TeamItemBase
     {
         public string DriveID { get; set; }
         public string ChannelFolderID { get; set; }
