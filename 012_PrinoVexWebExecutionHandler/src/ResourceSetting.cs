@@ -7,7 +7,6 @@ namespace PrinoVex.Web.ExecutionHandler {
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using static PrinoVex.Web.ExecutionHandler.Events.ProjectActionEvents;
 
     public class ResourceSettings {
         public String ResourceName { get; set; }

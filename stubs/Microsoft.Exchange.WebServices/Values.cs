@@ -63,6 +63,11 @@ namespace Microsoft.Exchange.WebServices.Data
         public string Name { get; set; }
 
         public string Address { get; set; }
+
+        public static implicit operator EmailAddress(string smtpAddress)
+        {
+            return new EmailAddress(smtpAddress);
+        }
     }
 
     public sealed class Attendee : EmailAddress

@@ -1,12 +1,12 @@
 namespace PrinoVex.Web.ExecutionHandler.Converter {
     using PrinoVex.Web.Common;
     using PrinoVex.Web.DataProvider.Model;
-    using PrinoVex.Web.DataProvider.Model.Audit;
     using PrinoVex.Web.DataProvider.Model.Master;
     using PrinoVex.Web.DataProvider.Model.Resource;
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Runtime.InteropServices;
 
     /// <summary>
     /// Base for provider converters: every Convert overload returns null unless a subclass
@@ -156,6 +156,30 @@ namespace PrinoVex.Web.ExecutionHandler.Converter {
                 return TeamCollection.FirstOrDefault(lbl => lbl.SourceInternalID == SourceInternalID);
             }
             return null;
+        }
+        /// <summary>
+        /// The converter in Field (made at first use) that this one hands items on to, seeing this
+        /// one's user, group and team collections.
+        /// </summary>
+        protected TConverter Sharing<TConverter>(ref TConverter Field) where TConverter : BaseConverter, new() {
+            Field = Field ?? new TConverter();
+            Field.UserCollection = UserCollection;
+            Field.GroupCollection = GroupCollection;
+            Field.TeamCollection = TeamCollection;
+            return Field;
+        }
+        /// <summary>
+        /// The item converted by First and its result by Second; the item between keeps the source
+        /// parent, as each converter finds the destination parent in the folder map itself. Null
+        /// when First gives nothing.
+        /// </summary>
+        protected static T ConvertThrough<T>(T SourceItem, Func<T, T> First, Func<T, T> Second) where T : ProviderItem {
+            T Between = First(SourceItem);
+            if (Between == null) {
+                return null;
+            }
+            Between.ParentItemID = SourceItem.ParentItemID;
+            return Second(Between);
         }
         /// <summary>
         /// The platform is captured once per converter instance.

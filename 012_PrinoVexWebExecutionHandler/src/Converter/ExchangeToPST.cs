@@ -21,7 +21,6 @@ using Aspose.Email.Tools.AddressBookServices;
 using Newtonsoft.Json;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using Newtonsoft.Json.Linq;
-using PrinoVex.Web.DataProvider.Config;
 using System.Web;
 using PrinoVex.Web.ExecutionHandler.Converter;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using PrinoVex.Web.Common;
-using PrinoVex.Web.DataProvider.DbEntity;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using Folder = PrinoVex.Web.DataProvider.Model.Resource.Folder;
 using Error = PrinoVex.Web.Common.Error;
@@ -91,7 +90,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             {
                 // Every failure, including a null source or parameter, is wrapped in a
                 // ConvertException.
-                throw new ConvertException("Error convert folder item", new Error((int)ErrorCode.EXCEPTION, ex));
+                throw new ConvertException("Error convert folder item", new Error(ErrorCode.EXCEPTION, ex));
             }
 
             return FolderItem;

@@ -22,6 +22,9 @@ using PrinoVex.Web.ExecutionHandler.Converter;
 using File = System.IO.File;
 using Error = PrinoVex.Web.Common.Error;
 using Folder = PrinoVex.Web.DataProvider.Model.Resource.Folder;
+using FolderItem = PrinoVex.Web.Common.FolderItem;
+using CalendarItem = PrinoVex.Web.Common.CalendarItem;
+using FolderType = PrinoVex.Web.Common.FolderType;
 
 namespace PrinoVex.Web.ExecutionHandler.Converter
 {
@@ -629,8 +632,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 MailMsg.AddAlternateView(AltView);
                 MailMsg.Save(MemStream, Aspose.Email.SaveOptions.DefaultMsgUnicode);
 
-                // The stream is read back from its current position right after Save, without
-                // being rewound.
+                // The stream is rewound after Save and read back from its start.
+                MemStream.Position = 0;
                 OMapiCalendar = Aspose.Email.Mapi.MapiMessage.FromStream(MemStream).ToMapiMessageItem() as Aspose.Email.Mapi.MapiCalendar;
                 DestinationEvent.Subject = OMapiCalendar.Subject;
 

@@ -59,7 +59,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             string ReadMime = null;
             try
             {
-                Google.Apis.Gmail.v1.Data.Message Message = (Google.Apis.Gmail.v1.Data.Message)SourceEmailItem.Item;
+                global::Google.Apis.Gmail.v1.Data.Message Message = (global::Google.Apis.Gmail.v1.Data.Message)SourceEmailItem.Item;
                 ReadMime = Helper.GetMimeFromEmailRaw(Message.Raw);
                 Helper.GetMimeFromEmailRaw(Message.Raw);
 
@@ -120,7 +120,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             CalendarItem DestinationCalendarItem = null;
             try
             {
-                Google.Apis.Calendar.v3.Data.Event SourcEvent = (Google.Apis.Calendar.v3.Data.Event)SourceCalendarItem.Item;
+                global::Google.Apis.Calendar.v3.Data.Event SourcEvent = (global::Google.Apis.Calendar.v3.Data.Event)SourceCalendarItem.Item;
                 CalendarEvent DestinationEvent = new CalendarEvent();
 
                 DestinationEvent.Summary = SourcEvent.Summary;
@@ -164,7 +164,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 else
                     DestinationEvent.IsAllDay = false;
 
-                Google.Apis.Calendar.v3.Data.Event.RemindersData Reminder = SourcEvent.Reminders;
+                global::Google.Apis.Calendar.v3.Data.Event.RemindersData Reminder = SourcEvent.Reminders;
                 if (Reminder != null && Reminder.Overrides != null)
                 {
                     // Each override with minutes overwrites the previous one, so only the last
@@ -289,18 +289,18 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     if (SourcEvent.Transparency.ToString().Equals(Transparency.OPAQUE.ToString().ToLower()))
                     {
                         DestinationEvent.Transp = Transparency.OPAQUE;
-                        DestinationEvent.CalendarBusyStatus = CalendarBusyStatus.BUSY;
+                        DestinationEvent.CalendarBusyStatus = CalendarBusyStatus.Busy;
                     }
                     else
                     {
                         DestinationEvent.Transp = Transparency.TRANSPARENT;
-                        DestinationEvent.CalendarBusyStatus = CalendarBusyStatus.FREE;
+                        DestinationEvent.CalendarBusyStatus = CalendarBusyStatus.Free;
                     }
                 }
                 else
                 {
                     DestinationEvent.Transp = Transparency.TRANSPARENT;
-                    DestinationEvent.CalendarBusyStatus = CalendarBusyStatus.FREE;
+                    DestinationEvent.CalendarBusyStatus = CalendarBusyStatus.Free;
                 }
 
                 if (SourcEvent.Start.TimeZone != null)
@@ -475,7 +475,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             ContactItem DestinationContactItem = null;
             try
             {
-                Google.Apis.PeopleService.v1.Data.Person SourceContact = (Google.Apis.PeopleService.v1.Data.Person)ContactItem.Item;
+                global::Google.Apis.PeopleService.v1.Data.Person SourceContact = (global::Google.Apis.PeopleService.v1.Data.Person)ContactItem.Item;
                 VCard DestinationVcard = new VCard(VCardVersion.V2_1);
                 StringBuilder PropertySetInBody = new StringBuilder();
                 if (SourceContact.Organizations?.Count() > 0)
@@ -917,7 +917,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Address SetAddress(Google.Apis.PeopleService.v1.Data.Address SourceAddress, AddressType type)
+        public Address SetAddress(global::Google.Apis.PeopleService.v1.Data.Address SourceAddress, AddressType type)
         {
             // The street line joins the street and the extended address with a space, so it has a
             // trailing space when the extended part is empty.
@@ -933,7 +933,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public StringBuilder SetAddressInBody(StringBuilder PropertySetInBody, Google.Apis.PeopleService.v1.Data.Address Addresses)
+        public StringBuilder SetAddressInBody(StringBuilder PropertySetInBody, global::Google.Apis.PeopleService.v1.Data.Address Addresses)
         {
             // The note body is changed in place and also returned. Callers assign the result back,
             // and that assignment is the same instance.

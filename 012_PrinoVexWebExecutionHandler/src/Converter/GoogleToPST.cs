@@ -4,10 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
-using PrinoVex.Web.DataProvider.FileSystem;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using PrinoVex.Web.Common;
-using PrinoVex.Web.DataProvider.Comparer;
 using Google.Apis.Gmail.v1.Data;
 using Aspose.Email.Mapi;
 using Aspose.Email.Mime;
@@ -22,7 +20,6 @@ using System.Web;
 using Aspose.Email;
 using PrinoVex.Web.LotusNotes.NSFServiceContract;
 using System.ComponentModel.Design;
-using PrinoVex.Web.DataProvider.Model.WorkFlow;
 
 namespace PrinoVex.Web.ExecutionHandler.Converter
 {

@@ -2,7 +2,7 @@ using PrinoVex.Forensic.IndexerItems;
 using PrinoVex.Web.Common;
 using System;
 using System.Text;
-using static Constants.ConstObjectType;
+using FolderItem = PrinoVex.Web.Common.FolderItem;
 
 namespace PrinoVex.Web.ExecutionHandler.Converter
 {

@@ -8,7 +8,6 @@ using Google.Apis.Drive.v3.Data;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model.Resource;
-using static Constants.ConstObjectType;
 
 namespace PrinoVex.Web.ExecutionHandler.Converter
 {
@@ -56,7 +55,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             try
             {
                 char[] charsToTrim = new char[] { '=' };
-                var DestinationData = new Google.Apis.Gmail.v1.Data.Message
+                var DestinationData = new global::Google.Apis.Gmail.v1.Data.Message
                 {
                     LabelIds = new List<string>()
                 };
@@ -116,7 +115,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 FolderItem TargetFolder = null;
                 if (SourceFolderItem.FolderType == FolderType.Drive)
                 {
-                    var NewDriveFile = new Google.Apis.Drive.v3.Data.File
+                    var NewDriveFile = new global::Google.Apis.Drive.v3.Data.File
                     {
                         Name = SourceFolderItem.ItemName,
                         MimeType = "application/vnd.google-apps.folder",
@@ -151,13 +150,13 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             }
         }
 
-        private FolderItem OperateEmailFolder(PrinoVex.Web.Common.FolderItem SourceFolderItem, PrinoVex.Web.Common.ConverterParam converterParam)
+        private FolderItem OperateEmailFolder(PrinoVex.Web.Common.FolderItem SourceFolderItem, ConverterParam converterParam)
         {
             StringBuilder destinationfolderid = new StringBuilder(1024);
             string labeltype = null;
             string sourceFolderName = null;
 
-            Google.Apis.Gmail.v1.Data.Label destinationLabel = new Google.Apis.Gmail.v1.Data.Label();
+            global::Google.Apis.Gmail.v1.Data.Label destinationLabel = new global::Google.Apis.Gmail.v1.Data.Label();
             PrinoVex.Web.DataProvider.Model.Resource.Folder rearrangedParentfolder = null;
             PrinoVex.Web.Common.FolderItem TargetFolder = null;
             try
@@ -232,7 +231,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 // The label name comes from the source path and not from the adjusted folder name,
                 // so the trimming and "_" prefix above only decide the system label Id. A user
                 // label always ends with a null Id.
-                destinationLabel = new Google.Apis.Gmail.v1.Data.Label
+                destinationLabel = new global::Google.Apis.Gmail.v1.Data.Label
                 {
                     Name = SourceFolderItem.Path,
                     Type = labeltype,
@@ -274,7 +273,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 rawContent = System.Convert.FromBase64String(EmailRaw.Replace('-', '+').Replace('_', '/').ToString());
                 var parentId = converterParam.Folders.FirstOrDefault(f => f.SourceID == "Document_EmailFolder")?.DestinationID;
 
-                Google.Apis.Drive.v3.Data.File EmlObject = new Google.Apis.Drive.v3.Data.File()
+                global::Google.Apis.Drive.v3.Data.File EmlObject = new global::Google.Apis.Drive.v3.Data.File()
                 {
                     MimeType = "message/rfc822",
                     Name = SourceEmailItem.ItemName + ".eml",

@@ -552,7 +552,7 @@ void SetRecurrenceData(
                     }
                     else
                     {
-                        GetDayOfMonth(notesCalendarResponse.RepeatAdjust);
+                        YearlyPattern.DayOfMonth = GetDayOfMonth(notesCalendarResponse.RepeatAdjust);
                         // Yearly-by-day rules take their month from the converted start time, not
                         // from RepeatAdjust.
                         YearlyPattern.MonthOfYearEnum = (Months)DestinatinCalendarItem.Start.Month;

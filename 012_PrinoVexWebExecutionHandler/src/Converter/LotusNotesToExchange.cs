@@ -2,7 +2,6 @@ using Chilkat;
 
 using Microsoft.Exchange.WebServices.Data;
 
-using SysMessagingItems.Enumerators;
 using PrinoVex.Forensic.IndexerItems;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider.Model.Resource;
@@ -19,6 +18,9 @@ using System.Threading.Tasks;
 
 using ChoiceType = Microsoft.Exchange.WebServices.Data.ChoiceType;
 using Folder = PrinoVex.Web.DataProvider.Model.Resource.Folder;
+using FolderItem = PrinoVex.Web.Common.FolderItem;
+using CalendarItem = PrinoVex.Web.Common.CalendarItem;
+using FolderType = PrinoVex.Web.Common.FolderType;
 using Importance = Microsoft.Exchange.WebServices.Data.Importance;
 using StringList = Microsoft.Exchange.WebServices.Data.StringList;
 using Task = System.Threading.Tasks.Task;

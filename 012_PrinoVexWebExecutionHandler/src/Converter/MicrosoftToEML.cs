@@ -2,7 +2,6 @@
 using Microsoft.Exchange.WebServices.Data;
 using EwsImpersonatedUserId = Microsoft.Exchange.WebServices.Data.ImpersonatedUserId;
 using EwsConnectingIdType = Microsoft.Exchange.WebServices.Data.ConnectingIdType;
-using CustomExceptions = PrinoVex.Web.DataProvider.CustomExceptions;
 using EmailItem = PrinoVex.Web.Common.EmailItem;
 namespace PrinoVex.Web.ExecutionHandler.Converter
 {

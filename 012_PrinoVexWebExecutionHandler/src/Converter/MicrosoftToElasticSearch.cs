@@ -12,7 +12,6 @@ using System.Security.Cryptography.X509Certificates;
 using Microsoft.Exchange.WebServices.Data;
 using EwsImpersonatedUserId = Microsoft.Exchange.WebServices.Data.ImpersonatedUserId;
 using EwsConnectingIdType = Microsoft.Exchange.WebServices.Data.ConnectingIdType;
-using PrinoVex.Web.DataProvider.Model.Resource.Microsoft;
 using EmailItem = PrinoVex.Web.Common.EmailItem;
 using CalendarItem = PrinoVex.Web.Common.CalendarItem;
 using Recurrence = TORTEZA.SysMessagingItems.Recurrence;

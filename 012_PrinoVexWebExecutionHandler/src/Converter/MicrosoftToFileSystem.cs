@@ -10,7 +10,6 @@ using Microsoft.Graph;
 using PrinoVex.Web.DataProvider.Model.Resource;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.FileSystem.Documents.ICalendar;
-using PrinoVex.Web.FileSystem.Documents.Messaging;
 using PrinoVex.Web.FileSystem.Documents.VCards;
 using TimeZoneConverter;
 using DayOfWeek = Microsoft.Graph.DayOfWeek;
@@ -162,7 +161,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                             destinationCalendarEvent.CalendarBusyStatus = CalendarBusyStatus.OOF;
                             break;
                         case "busy":
-                            destinationCalendarEvent.CalendarBusyStatus = CalendarBusyStatus.Confirmed;
+                            destinationCalendarEvent.CalendarBusyStatus = CalendarBusyStatus.Busy;
                             break;
                     }
                 }
@@ -298,13 +297,13 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                         switch (sourceCalendarEvent.Sensitivity)
                         {
                             case Microsoft.Graph.Sensitivity.Private:
-                                destinationCalendarEvent.Visibility = Visibility.Private;
+                                destinationCalendarEvent.Visibility = Visibility.PRIVATE;
                                 break;
                             case Microsoft.Graph.Sensitivity.Normal:
-                                destinationCalendarEvent.Visibility = Visibility.Public;
+                                destinationCalendarEvent.Visibility = Visibility.PUBLIC;
                                 break;
                             case Microsoft.Graph.Sensitivity.Confidential:
-                                destinationCalendarEvent.Visibility = Visibility.Confidential;
+                                destinationCalendarEvent.Visibility = Visibility.CONFIDENTIAL;
                                 break;
                         }
                     }
@@ -415,7 +414,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
 
         /// <summary>
         /// A null response and any unlisted response, such as None or Organizer, both yield
-        /// NEEDS_ACTION.
+        /// NONE (no status); accepted and declined give CONFIRMED and CANCELLED.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private EventStatus GetResponseStatus(ResponseType? Response)
@@ -425,14 +424,14 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 switch(Response)
                 {
                     case ResponseType.Accepted:
-                        return EventStatus.ACCEPTED;
+                        return EventStatus.CONFIRMED;
                     case ResponseType.TentativelyAccepted:
                         return EventStatus.TENTATIVE;
                     case ResponseType.Declined:
-                        return EventStatus.DECLINED;
+                        return EventStatus.CANCELLED;
                 }
             }
-            return EventStatus.NEEDS_ACTION;
+            return EventStatus.NONE;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -768,7 +767,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 Microsoft.Graph.Contact sourceContact = (Microsoft.Graph.Contact)SourceContactItem.Item;
                 // vCard 2.1 fields hold one work and one home number. Extra numbers, the chat IDs,
                 // the yomi names, the other address and the spouse are added to the notes instead.
-                PrinoVex.Web.FileSystem.Documents.VCards.VCard destinationCard = new PrinoVex.Web.FileSystem.Documents.VCards.VCard(VCardVersion.v2);
+                PrinoVex.Web.FileSystem.Documents.VCards.VCard destinationCard = new PrinoVex.Web.FileSystem.Documents.VCards.VCard(VCardVersion.V2_1);
                 StringBuilder notesBuilder = new StringBuilder();
                 destinationCard.Department = sourceContact.Department;
                 destinationCard.Organization = sourceContact.CompanyName;

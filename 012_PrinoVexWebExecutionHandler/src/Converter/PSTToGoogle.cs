@@ -187,7 +187,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     }
                 }
 
-                List<Google.Apis.PeopleService.v1.Data.Name> names = new List<Name>();
+                List<global::Google.Apis.PeopleService.v1.Data.Name> names = new List<Name>();
                 names.Add(new Name()
                 {
                     MiddleName = SourceItem.MiddleName,
@@ -505,7 +505,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 {
                     var sourceItem = (Microsoft.Graph.Event)soucrecalendatItem.Item;
 
-                    var googleCal = new Google.Apis.Calendar.v3.Data.Event();
+                    var googleCal = new global::Google.Apis.Calendar.v3.Data.Event();
 
                     if (sourceItem.Recurrence != null)
                     {
@@ -592,7 +592,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     if (sourceItem.IsReminderOn.HasValue && sourceItem.IsReminderOn.Value == true && sourceItem.ReminderMinutesBeforeStart.HasValue)
                     {
                         if (googleCal.Reminders == null)
-                            googleCal.Reminders = new Google.Apis.Calendar.v3.Data.Event.RemindersData();
+                            googleCal.Reminders = new global::Google.Apis.Calendar.v3.Data.Event.RemindersData();
                         if (googleCal.Reminders.Overrides == null)
                             googleCal.Reminders.Overrides = new List<EventReminder>();
 
@@ -641,7 +641,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                             googleCal.Location += " " + sourceItem.Location.DisplayName;
                     }
 
-                    googleCal.Start = new Google.Apis.Calendar.v3.Data.EventDateTime
+                    googleCal.Start = new global::Google.Apis.Calendar.v3.Data.EventDateTime
                     {
                         DateTimeRaw = sourceItem.Start.DateTime,
                         TimeZone = sourceItem.OriginalStartTimeZone.Contains("/")
@@ -670,7 +670,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                         TimeZoneInfo standardTimeZone = TimeZoneInfo.FindSystemTimeZoneById(GetTimeZone(sourceItem.OriginalEndTimeZone));
                         var GMTDATETIME = TimeZoneInfo.ConvertTime(sourceUTC, standardTimeZone);
                         var originalEndTimeZone = !string.IsNullOrEmpty(sourceItem.OriginalEndTimeZone) ? sourceItem.OriginalEndTimeZone : sourceItem.OriginalStartTimeZone;
-                        googleCal.End = new Google.Apis.Calendar.v3.Data.EventDateTime
+                        googleCal.End = new global::Google.Apis.Calendar.v3.Data.EventDateTime
                         {
                             DateTimeRaw = GMTDATETIME.ToString("yyyy-MM-ddTHH:mm:ss"),
                             TimeZone = sourceItem.OriginalEndTimeZone.Contains("/")
@@ -684,11 +684,11 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     // googleCal.End is null here.
                     if (sourceItem.IsAllDay.HasValue && sourceItem.IsAllDay.Value)
                     {
-                        googleCal.Start = new Google.Apis.Calendar.v3.Data.EventDateTime
+                        googleCal.Start = new global::Google.Apis.Calendar.v3.Data.EventDateTime
                         {
                             Date = googleCal.Start.DateTime.Value.ToString("yyyy-MM-dd")
                         };
-                        googleCal.End = new Google.Apis.Calendar.v3.Data.EventDateTime
+                        googleCal.End = new global::Google.Apis.Calendar.v3.Data.EventDateTime
                         {
                             Date = googleCal.End.DateTime.Value.ToString("yyyy-MM-dd")
                         };
@@ -697,7 +697,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     if (sourceItem.Organizer != null && sourceItem.Organizer.EmailAddress != null)
                     {
                         if (googleCal.Organizer == null)
-                            googleCal.Organizer = new Google.Apis.Calendar.v3.Data.Event.OrganizerData();
+                            googleCal.Organizer = new global::Google.Apis.Calendar.v3.Data.Event.OrganizerData();
 
                         // The organizer email is the mapped destination of the event's calendar
                         // folder, not the source organizer. It also becomes the result's
@@ -745,12 +745,12 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
 
                 //Events limited to a number of occurrences need the COUNT rule to sync : Start
                 if (((Microsoft.Graph.Event)soucrecalendatItem.Item).Recurrence?.Range.Type == RecurrenceRangeType.Numbered &&
-                    ((Google.Apis.Calendar.v3.Data.Event)destinationCalendarItem.Item).Recurrence[0].Contains("COUNT") == false)
+                    ((global::Google.Apis.Calendar.v3.Data.Event)destinationCalendarItem.Item).Recurrence[0].Contains("COUNT") == false)
                 {
-                    StringBuilder destinationrecurrence = new StringBuilder($"{((Google.Apis.Calendar.v3.Data.Event)destinationCalendarItem.Item).Recurrence[0]}");
+                    StringBuilder destinationrecurrence = new StringBuilder($"{((global::Google.Apis.Calendar.v3.Data.Event)destinationCalendarItem.Item).Recurrence[0]}");
                     destinationrecurrence.Append($";COUNT={(((Microsoft.Graph.Event)soucrecalendatItem.Item).Recurrence.Range.NumberOfOccurrences)}");
-                    ((Google.Apis.Calendar.v3.Data.Event)destinationCalendarItem.Item).Recurrence.Clear();
-                    ((Google.Apis.Calendar.v3.Data.Event)destinationCalendarItem.Item).Recurrence.Add(destinationrecurrence.ToString());
+                    ((global::Google.Apis.Calendar.v3.Data.Event)destinationCalendarItem.Item).Recurrence.Clear();
+                    ((global::Google.Apis.Calendar.v3.Data.Event)destinationCalendarItem.Item).Recurrence.Add(destinationrecurrence.ToString());
                 }
                 //Events limited to a number of occurrences need the COUNT rule to sync : End
             }
@@ -785,7 +785,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 {
                     SourceEmail = (Microsoft.Exchange.WebServices.Data.EmailMessage)SourceEmailItem.Item;
                 }
-                var message = new Google.Apis.Gmail.v1.Data.Message { LabelIds = new List<string>() };
+                var message = new global::Google.Apis.Gmail.v1.Data.Message { LabelIds = new List<string>() };
                 // The message's first label is its mapped folder. If the folder has no mapping,
                 // the method returns null and the message is not converted.
                 var DestinationLabelID = converterParam.Folders.FirstOrDefault(f => f.SourceID == SourceEmailItem.ParentItemID)?.DestinationID;

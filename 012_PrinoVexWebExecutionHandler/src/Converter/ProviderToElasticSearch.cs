@@ -10,6 +10,8 @@ using PrinoVex.Forensic.IndexerItems;
 using FI = PrinoVex.Forensic.IndexerItems;
 using FolderItem = PrinoVex.Web.Common.FolderItem;
 using FolderType = PrinoVex.Web.Common.FolderType;
+using Importance = Microsoft.Exchange.WebServices.Data.Importance;
+using CalendarItem = PrinoVex.Forensic.IndexerItems.CalendarItem;
 using Folder = PrinoVex.Web.DataProvider.Model.Resource.Folder;
 
 namespace PrinoVex.Web.ExecutionHandler.Converter
@@ -58,9 +60,9 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             // With no parent, the path is "\" plus the item name, and normalizing then prefixes
             // the mailbox.
             DestinationItem.FolderPath = NormalizeFolderPath(FolderDestinationPath ?? ("\\" + FolderItem.ItemName), ConverterParam.DestinationEmailID);
-            // Only a null destination yields the literal "ROOT" parent and the Root folder type.
+            // Only a null destination yields the literal "ROOT" parent and the top-level folder type.
             DestinationItem.ParentFolderID = FolderDestination == null ? "ROOT" : FolderDestination.DestinationID;
-            DestinationItem.FolderType = FolderDestination == null ? FI.FolderType.Root : FI.FolderType.Folder;
+            DestinationItem.FolderType = FolderDestination == null ? FI.FolderType.TopLevelContainer : FI.FolderType.NormalFolder;
 
             return new FolderItem(ConverterParam.DestinationEmailID, DestinationItem)
             {

@@ -362,7 +362,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             string htmlbody = null;
             try
             {
-                var gevent = (Google.Apis.Calendar.v3.Data.Event)SourceCalendarItem.Item;
+                var gevent = (global::Google.Apis.Calendar.v3.Data.Event)SourceCalendarItem.Item;
                 string CalName = !string.IsNullOrEmpty(SourceCalendarItem.ItemName) ? SourceCalendarItem.ItemName : "(No Name)";
                 Folder ParentFolderName = GetParentFolder(SourceCalendarItem, ConverterParam, ref CalName);
                 DestinationCalendarItem = new CalendarItem(ConverterParam.DestinationEmailID, null);
@@ -385,7 +385,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
         {
             string HtmlString = null;
             StringBuilder StrBuilder = null;
-            Google.Apis.Calendar.v3.Data.Event SourceCalendarItem_Event = (Google.Apis.Calendar.v3.Data.Event)SourceCalendarItem.Item;
+            global::Google.Apis.Calendar.v3.Data.Event SourceCalendarItem_Event = (global::Google.Apis.Calendar.v3.Data.Event)SourceCalendarItem.Item;
             string DestinationStartTimezone = null;
             string DestinationEndTimezone = null;
             DateTime StartdateTime = DateTime.MinValue;
@@ -486,12 +486,12 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 if (SourceCalendarItem_Event.Status != null)
                 {
 
-                    if (SourceCalendarItem_Event?.Status == FileSystem.Documents.ICalendar.EventStatus.Tentative.ToString().ToLower())
-                        StrBuilder.Append(MaptohtmlTable("Status:", FileSystem.Documents.ICalendar.EventStatus.Tentative.ToString()));
-                    else if (SourceCalendarItem_Event.Status == FileSystem.Documents.ICalendar.EventStatus.Cancelled.ToString().ToLower())
-                        StrBuilder.Append(MaptohtmlTable("Status:", FileSystem.Documents.ICalendar.EventStatus.Cancelled.ToString()));
-                    else if (SourceCalendarItem_Event.Status == FileSystem.Documents.ICalendar.EventStatus.Confirmed.ToString().ToLower())
-                        StrBuilder.Append(MaptohtmlTable("Status:", FileSystem.Documents.ICalendar.EventStatus.Confirmed.ToString()));
+                    if (SourceCalendarItem_Event?.Status == FileSystem.Documents.ICalendar.EventStatus.TENTATIVE.ToString().ToLower())
+                        StrBuilder.Append(MaptohtmlTable("Status:", FileSystem.Documents.ICalendar.EventStatus.TENTATIVE.ToString()));
+                    else if (SourceCalendarItem_Event.Status == FileSystem.Documents.ICalendar.EventStatus.CANCELLED.ToString().ToLower())
+                        StrBuilder.Append(MaptohtmlTable("Status:", FileSystem.Documents.ICalendar.EventStatus.CANCELLED.ToString()));
+                    else if (SourceCalendarItem_Event.Status == FileSystem.Documents.ICalendar.EventStatus.CONFIRMED.ToString().ToLower())
+                        StrBuilder.Append(MaptohtmlTable("Status:", FileSystem.Documents.ICalendar.EventStatus.CONFIRMED.ToString()));
                 }
                 else
                     StrBuilder.Append(MaptohtmlTable("Status:", null));
@@ -837,7 +837,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private ContactItem ContactConversion(ContactItem SourceContactItem, ConverterParam ConverterParam)
         {
-            Google.Apis.PeopleService.v1.Data.Person SourceContactPerson = (Google.Apis.PeopleService.v1.Data.Person)SourceContactItem.Item;
+            global::Google.Apis.PeopleService.v1.Data.Person SourceContactPerson = (global::Google.Apis.PeopleService.v1.Data.Person)SourceContactItem.Item;
             ContactItem DestinationContactItem = null;
             string htmlbody = null;
             try
@@ -866,7 +866,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public StringBuilder SetAddressInBody(StringBuilder PropertySetInBody, Google.Apis.PeopleService.v1.Data.Address Addresses)
+        public StringBuilder SetAddressInBody(StringBuilder PropertySetInBody, global::Google.Apis.PeopleService.v1.Data.Address Addresses)
         {
             PropertySetInBody.AppendLine(" ---------Address---------- ");
 
@@ -884,7 +884,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
         public string GenerateHtmlForContact(ContactItem SourceContactItem)
         {
             string HtmlString = null;
-            Google.Apis.PeopleService.v1.Data.Person SourceContactItem_Person = (Google.Apis.PeopleService.v1.Data.Person)SourceContactItem.Item;
+            global::Google.Apis.PeopleService.v1.Data.Person SourceContactItem_Person = (global::Google.Apis.PeopleService.v1.Data.Person)SourceContactItem.Item;
             StringBuilder stringbuilder1 = new StringBuilder(1024);
             StringBuilder StrBuilder = null;
             try

@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider.Model.Resource;
-using BusinessEntities;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.ExecutionHandler.Converter;
 using System.Runtime.CompilerServices;
@@ -37,7 +36,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 Folder EmailDestinationParentFolder = null;
                 // Email folders resolve their parent through HandlerHelper; every other workload
                 // looks it up by the source ParentItemID.
-                if (ConverterParam.WorkLoadType == ((WorkLoadType)PrinoVex.Web.DataProvider.Model.Enum.WorkLoadType.Email))
+                if (ConverterParam.WorkLoadType == WorkLoadType.Email)
                 {
                     EmailDestinationParentFolder = HandlerHelper.GetEmailDestinationParentFolder(SourceFolderItem, ConverterParam);
                 }
