@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using PrinoVex.Web.Common;
+using PrinoVex.Web.DataProvider.Model;
+using PrinoVex.Web.DataProvider.Model.Master;
+using PrinoVex.Web.ExecutionHandler;
+using PrinoVex.Web.ExecutionHandler.Converter;
+using Xunit;
+using Folder = PrinoVex.Web.DataProvider.Model.Resource.Folder;
+using CalendarData = Google.Apis.Calendar.v3.Data;
+using GoogleEvent = Google.Apis.Calendar.v3.Data.Event;
+using Label = Google.Apis.Gmail.v1.Data.Label;
+using GraphEvent = Microsoft.Graph.Event;
+
+namespace PrinoVex.Tests.Converters
+{
+    /// <summary>
+    /// The rules the converters of the execution handler rest on: where a folder goes and what it
+    /// is called, which address an attendee gets at the destination, and when a path too long for
+    /// the destination sends a folder to its root.
+    /// </summary>
+    public class ConverterRulesTests
+    {
+        const string Destination = "jane@dest.example";
+
+        static BaseConverter Make(string Name) =>
+            (BaseConverter)Activator.CreateInstance(typeof(BaseConverter).Assembly.GetType("PrinoVex.Web.ExecutionHandler.Converter." + Name));
+
+        static ConverterParam Param(WorkLoadType WorkLoadType, string Settings, params Folder[] Folders) =>
+            new ConverterParam(Destination, WorkLoadType, JsonConvert.DeserializeObject<ModuleSettings>(Settings)) { Folders = Folders.ToList() };
+
+        static Folder Mapped(string SourceID, string DestinationID, WorkLoadType WorkLoadType, string DestinationPath = null) =>
+            new Folder { SourceID = SourceID, DestinationID = DestinationID, WorkLoadType = WorkLoadType, SourceName = SourceID, DestinationName = DestinationID, SourcePath = DestinationPath, DestinationPath = DestinationPath };
+
+        /// <summary>
+        /// The folder's destination name, parent and kind; the folder map holds the source
+        /// parent "src-parent" (at "dst-parent", path "Work") and the destination's ROOT
+        /// ("dst-root").
+        /// </summary>
+        [Theory]
+        [InlineData("MicrosoftToMicrosoft", WorkLoadType.Email, "f1", "Projects", "src-parent", "Projects", "dst-parent", "MailFolder:Projects")]
+        [InlineData("MicrosoftToMicrosoft", WorkLoadType.Contact, "f1", "Family", "unknown", "Family", "dst-root", "ContactFolder:Family")]
+        [InlineData("PSTToMicrosoft", WorkLoadType.Calendar, "f1", "Birthdays", "src-parent", "Birthdays", "dst-parent", "Calendar:Birthdays")]
+        [InlineData("GoogleToMicrosoft", WorkLoadType.Email, "INBOX", "INBOX", null, "Inbox", "dst-root", "MailFolder:Inbox")]
+        [InlineData("GoogleToMicrosoft", WorkLoadType.Email, "Label_7", "Work/2024", "src-parent", "2024", "dst-parent", "MailFolder:2024")]
+        [InlineData("MBOXToMicrosoft", WorkLoadType.Email, "f1", "SENT", "src-parent", "Sent Items", "dst-parent", "MailFolder:SENT")]
+        [InlineData("GoogleToGoogle", WorkLoadType.Email, "Label_7", "Work/2024", "src-parent", "Work/2024", "dst-parent", "Label:Work/2024")]
+        [InlineData("MicrosoftToGoogle", WorkLoadType.Email, "f1", "Sub", "src-parent", "Sub", "dst-parent", "Label:Work/Sub")]
+        [InlineData("MicrosoftToGoogle", WorkLoadType.Email, "f1", "Sub", "unknown", "Sub", null, "Label:Sub")]
+        [InlineData("MicrosoftToPST", WorkLoadType.Email, "f1", "Sub/1", "src-parent", "Sub_1", "src-parent", "MailFolder:")]
+        public void FolderGoesUnderTheDestinationOfItsParent(string Converter, WorkLoadType WorkLoadType, string SourceID, string SourceName, string SourceParent,
+            string ExpectedName, string ExpectedParent, string ExpectedFolder)
+        {
+            ConverterParam ConverterParam = Param(WorkLoadType, "{}", Mapped("src-parent", "dst-parent", WorkLoadType, "Work"), Mapped("ROOT", "dst-root", WorkLoadType));
+            FolderItem Source = new FolderItem("jane@src.example", new Microsoft.Graph.MailFolder { DisplayName = "" })
+            {
+                ItemID = SourceID,
+                ItemName = SourceName,
+                ParentItemID = SourceParent,
+                Path = SourceName,
+                FolderType = FolderType.Email,
+            };
+
+            FolderItem Converted = Make(Converter).Convert(Source, ConverterParam);
+
+            Assert.Equal(ExpectedName, Converted.ItemName);
+            Assert.Equal(ExpectedParent, Converted.ParentItemID);
+            string Name = Converted.Item switch
+            {
+                Microsoft.Graph.MailFolder f => f.DisplayName,
+                Microsoft.Graph.ContactFolder f => f.DisplayName,
+                Microsoft.Graph.Calendar f => f.Name,
+                Label l => l.Name,
+                _ => null,
+            };
+            Assert.Equal(ExpectedFolder, Converted.Item.GetType().Name + ":" + Name);
+        }
+
+        /// <summary>
+        /// User mappings come before group mappings; groups count only where the caller allows
+        /// them; an address that maps to nothing gives null.
+        /// </summary>
+        [Theory]
+        [InlineData("ann@src.example", true, "ann@dst.example")]
+        [InlineData("team@src.example", true, "team@dst.example")]
+        [InlineData("team@src.example", false, null)]
+        [InlineData("both@src.example", true, "both-user@dst.example")]
+        [InlineData("stranger@elsewhere.example", true, null)]
+        public void AddressMapsThroughUsersThenGroups(string Source, bool UseGroupMapping, string Expected)
+        {
+            BaseConverter Converter = Mapping(Make("GoogleToGoogle"));
+
+            Assert.Equal(Expected, Converter.GetMappingResourceEmail(Source, UseGroupMapping));
+        }
+
+        static BaseConverter Mapping(BaseConverter Converter)
+        {
+            Converter.UserCollection = new List<User>
+            {
+                new User { SourceEmailID = "ann@src.example", DestinationEmailID = "ann@dst.example" },
+                new User { SourceEmailID = "both@src.example", DestinationEmailID = "both-user@dst.example" },
+            };
+            Converter.GroupCollection = new List<Group>
+            {
+                new Group { SourceEmailID = "team@src.example", DestinationEmailID = "team@dst.example" },
+                new Group { SourceEmailID = "both@src.example", DestinationEmailID = "both-group@dst.example" },
+            };
+            return Converter;
+        }
+
+        /// <summary>
+        /// An event's organizer and attendees reach the destination at their mapped addresses
+        /// (groups as the calendar settings allow); an unmapped address stays as it was.
+        /// </summary>
+        [Theory]
+        [InlineData("MicrosoftToMicrosoft", true, "team@dst.example")]
+        [InlineData("MicrosoftToMicrosoft", false, "team@src.example")]
+        [InlineData("GoogleToMicrosoft", true, "team@dst.example")]
+        [InlineData("GoogleToGoogle", true, "team@dst.example")]
+        public void EventAddressesAreMapped(string Converter, bool UseGroupMapping, string ExpectedGroup)
+        {
+            string[] Attendees = { "ann@src.example", "team@src.example", "stranger@elsewhere.example" };
+            object Event = Converter == "MicrosoftToMicrosoft"
+                ? new GraphEvent
+                {
+                    Organizer = new Microsoft.Graph.Recipient { EmailAddress = new Microsoft.Graph.EmailAddress { Address = "ann@src.example" } },
+                    Attendees = Attendees.Select(a => new Microsoft.Graph.Attendee { EmailAddress = new Microsoft.Graph.EmailAddress { Address = a } }).ToList(),
+                }
+                : new GoogleEvent
+                {
+                    Summary = "Review",
+                    Start = new CalendarData.EventDateTime { DateTimeRaw = "2024-03-04T09:00:00+01:00", TimeZone = "Europe/Berlin" },
+                    End = new CalendarData.EventDateTime { DateTimeRaw = "2024-03-04T10:00:00+01:00", TimeZone = "Europe/Berlin" },
+                    Organizer = new GoogleEvent.OrganizerData { Email = "ann@src.example" },
+                    Attendees = Attendees.Select(a => new CalendarData.EventAttendee { Email = a }).ToList(),
+                };
+            CalendarItem Source = new CalendarItem("ann@src.example", Event) { ItemID = "e1", ParentItemID = "cal" };
+
+            CalendarItem Converted = Mapping(Make(Converter)).Convert(Source,
+                Param(WorkLoadType.Calendar, "{\"Calendar\":{\"UseGroupMapping\":" + UseGroupMapping.ToString().ToLower() + "}}", Mapped("cal", "dst-cal", WorkLoadType.Calendar)));
+
+            (string Organizer, string[] Addresses) = Converted.Item is GraphEvent Graph
+                ? (Graph.Organizer.EmailAddress.Address, Graph.Attendees.Select(a => a.EmailAddress.Address).ToArray())
+                : (((GoogleEvent)Converted.Item).Organizer.Email, ((GoogleEvent)Converted.Item).Attendees.Select(a => a.Email).ToArray());
+            Assert.Equal("ann@dst.example", Organizer);
+            Assert.Equal(new[] { "ann@dst.example", ExpectedGroup, "stranger@elsewhere.example" }, Addresses);
+            Assert.Equal("dst-cal", Converted.ParentItemID);
+        }
+
+        /// <summary>
+        /// A folder whose destination path (its parent's, "\Inbox\Deep", 11 characters, a
+        /// backslash and its name "Name") would pass the document MaxPathLength goes under the
+        /// destination's root; at the limit it stays under its parent.
+        /// </summary>
+        [Theory]
+        [InlineData("MicrosoftToMicrosoft", 16, "dst-parent")]
+        [InlineData("MicrosoftToMicrosoft", 15, "dst-root")]
+        [InlineData("MicrosoftToFileSystem", 16, "dst-parent")]
+        [InlineData("MicrosoftToFileSystem", 15, "dst-root")]
+        [InlineData("FilesystemToMicrosoft", 15, "dst-root")]
+        [InlineData("MicrosoftToGoogle", 15, null)]
+        [InlineData("MicrosoftToPST", 15, null)]
+        public void LongPathGoesToRoot(string Converter, int MaxPathLength, string ExpectedParent)
+        {
+            string ParentDirectory = Path.Combine(Path.GetTempPath(), "Deep");
+            ConverterParam ConverterParam = Param(WorkLoadType.Email, "{\"Document\":{\"MaxPathLength\":" + MaxPathLength + "}}",
+                Mapped("src-parent", "dst-parent", WorkLoadType.Email, "\\Inbox\\Deep"), Mapped(ParentDirectory, "dst-parent", WorkLoadType.Email, "\\Inbox\\Deep"),
+                Mapped("ROOT", "dst-root", WorkLoadType.Email));
+            FolderItem Source = new FolderItem("jane@src.example", new DirectoryInfo(Path.Combine(ParentDirectory, "Name")))
+            {
+                ItemID = "f1",
+                ItemName = "Name",
+                ParentItemID = "src-parent",
+                Path = "Inbox/Deep/Name",
+                FolderType = Converter == "FilesystemToMicrosoft" ? FolderType.MAIL : FolderType.User,
+            };
+
+            FolderItem Converted = Make(Converter).Convert(Source, ConverterParam);
+
+            Assert.Equal(ExpectedParent, Converted.ParentItemID);
+        }
+    }
+}
