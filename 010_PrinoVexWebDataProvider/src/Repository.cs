@@ -1,3 +1,6 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.DataProvider.Model.Resource;
@@ -11,6 +14,15 @@ namespace PrinoVex.Web.DataProvider
     /// </summary>
     public class Repository: IRepository
     {
+        /// <summary>
+        /// The repository last opened for each domain, until RemoveLoaded lets it go.
+        /// </summary>
+        private static readonly ConcurrentDictionary<string, IRepository> LoadedRepositories = new ConcurrentDictionary<string, IRepository>();
+
+        public static List<IRepository> GetAllLoadedRepositories() => LoadedRepositories.Values.ToList();
+
+        public static void RemoveLoaded(string DomainName) => LoadedRepositories.TryRemove(DomainName, out _);
+
         public IMasterRepository MasterRepo { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
 
         public string DomainName { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
@@ -20,6 +32,7 @@ namespace PrinoVex.Web.DataProvider
         {
             this.DomainName = DomainName;
             this.MasterRepo = new MasterRepository(DomainName);
+            LoadedRepositories[DomainName] = this;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -5,8 +5,8 @@ using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
-using PrinoVex.Web.DataProvider.Model.Settings;
 using PrinoVex.Web.ExecutionService.Model;
+using ErrorCode = PrinoVex.Web.ExecutionService.Model.ErrorCode;
 using PrinoVex.Web.ExecutionService.Services;
 using PrinoVex.Web.ExecutionService.Utility;
 using System.IO;
@@ -43,7 +43,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
 
             dynamic jobConfiguration = JObject.Parse(standardJob.JobConfiguration);
 
-            string localDirectory = jobConfiguration.LocalDirectory;
+            string localDirectory = jobConfiguration.reportPath;
 
             if (!System.IO.File.Exists(localDirectory))
             {

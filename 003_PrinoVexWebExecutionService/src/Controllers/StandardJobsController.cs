@@ -8,6 +8,7 @@ using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.ExecutionService.Model;
+using ErrorCode = PrinoVex.Web.ExecutionService.Model.ErrorCode;
 using PrinoVex.Web.ExecutionService.Utility;
 using Project = PrinoVex.Web.DataProvider.Model.Master.Project;
 

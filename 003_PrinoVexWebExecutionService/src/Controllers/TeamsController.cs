@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.DataProvider.Paging;
-using PrinoVex.Web.DataProvider.Utility;
 using PrinoVex.Web.ExecutionService.Services;
 using PrinoVex.Web.ExecutionService.Utility;
 using System;

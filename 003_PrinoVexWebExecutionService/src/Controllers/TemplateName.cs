@@ -2,11 +2,9 @@ using Microsoft.AspNetCore.Cors;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
-using PrinoVex.Web.Common.Logging;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.ExecutionService.Model;
 using PrinoVex.Web.ExecutionService.Services;
-using PrinoVex.Web.StandardJob;
 
 namespace PrinoVex.Web.ExecutionService.Controllers
 {

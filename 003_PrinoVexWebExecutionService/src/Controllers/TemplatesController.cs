@@ -16,7 +16,6 @@ using PrinoVex.Web.ExecutionService.Utility;
 using System;
 using System.IO;
 using PrinoVex.Web.DataProvider.Paging;
-using PrinoVex.Web.DataProvider.Utility;
 
 namespace PrinoVex.Web.ExecutionService.Controllers
 {

@@ -106,10 +106,10 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
             foreach (var rep in repos)
             {
                 // Loaded repositories that are not IRepository are skipped, because only
-                // IRepository exposes RepositoryDomainName for removal.
+                // IRepository exposes DomainName for removal.
                 var remRep = rep as IRepository;
                 if (remRep == null) continue;
-                PrinoVex.Web.DataProvider.Repository.RemoveLoaded(remRep.RepositoryDomainName);
+                PrinoVex.Web.DataProvider.Repository.RemoveLoaded(remRep.DomainName);
             }
             #endregion
             Logger.LogInformation("Worker is stopping");
