@@ -38,7 +38,7 @@ namespace PrinoVex.Web.ExecutionService
         {
             var param = PrinoVex.Web.DataProvider.DataProviderHelper.PrepareResourceDBParam<TResource>();
             var repo = dataService.MasterRepo.GetResourceRepo<TResource>(param);
-            using (var str = FileSupport.GetCSVFileStream(standardJob.Name))
+            using (var str = OpenStandardJobFile(standardJob.Name))
             {
 
                 string line = string.Empty;

@@ -180,9 +180,10 @@ namespace PrinoVex.Web.ExecutionService
         [MethodImpl(MethodImplOptions.NoInlining)]
         private StreamReader OpenStandardJobFile(DataProvider.Model.StandardJobName c)
         {
-            // File name comes from the job name enum, e.g. a job named ImportSites reads
-            // "<AppData>\ImportSites.csv". Read as ASCII, so non-ASCII bytes do not survive.
-            var path = Common.Helper.GetAppDataFolderPath() + "\\" + c.ToString() + ".csv";
+            // File name comes from the job name enum, e.g. a job named ImportResourceMappings
+            // reads "<AppData>/CSVImports/ImportResourceMappings.csv", where the CSV import of
+            // StandardJobsController writes it. Read as ASCII, so non-ASCII bytes do not survive.
+            var path = Path.Combine(Common.Helper.GetAppDataFolderPath(), "CSVImports", c.ToString() + ".csv");
             var fs = File.OpenRead(path);
             return new StreamReader(fs, System.Text.Encoding.ASCII);
         }
@@ -215,7 +216,7 @@ namespace PrinoVex.Web.ExecutionService
                     // contain them.
                     name = name.Replace(':', '_');
 
-                    var path = Helper.GetAppDataFolderPath() + "\\" + name;
+                    var path = Path.Combine(Helper.GetAppDataFolderPath(), name);
 
                     // Resource types not listed produce no file, yet reportPath is still recorded
                     // below.

@@ -3,21 +3,14 @@ using Microsoft.Extensions.Logging;
 using Quartz;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
-using PrinoVex.Web.DataProvider.Filters;
 using PrinoVex.Web.DataProvider.Model;
-using PrinoVex.Web.DataProvider.Model.Common;
 using PrinoVex.Web.DataProvider.Model.Master;
-using PrinoVex.Web.DataProvider.Model.Users;
 using PrinoVex.Web.DataProvider.Repositories;
 using PrinoVex.Web.ExecutionHandler;
-using PrinoVex.Web.ExecutionService.StorageProvider;
 using PrinoVex.Web.ExecutionService.Utility;
 
-using PrinoVex.Web.ProviderFacade.Generators;
 using PrinoVex.Web.ProviderFacade;
-using PrinoVex.Web.SysGoogle;
 using PrinoVex.Web.SysMicrosoft;
-using PrinoVex.Web.SysMicrosoftExchange;
 
 using System;
 using System.Collections.Concurrent;

@@ -21,7 +21,6 @@ using System.Security.Principal;
 using PrinoVex.Web.ProviderFacade;
 using System.Security.AccessControl;
 using System.Security.Cryptography;
-using PrinoVex.Web.DataProvider.Exceptions;
 using System.Timers;
 using Microsoft.AspNetCore.Mvc;
 using Quartz;

@@ -20,7 +20,6 @@ using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.DataProvider.Repositories;
 using PrinoVex.Web.ExecutionHandler.Utility;
 using PrinoVex.Web.ProviderFacade;
-using PrinoVex.Web.Microsoft;
 using PrinoVex.Web.Google;
 using PrinoVex.Web.MicrosoftExchange;
 using PrinoVex.Web.Common.Messages;
@@ -28,6 +27,7 @@ using PrinoVex.Web.Common;
 using PrinoVex.Web.ExecutionService.Helpers;
 using PrinoVex.Web.ExecutionService.Utility;
 using System.Runtime.Loader;
+using User = PrinoVex.Web.DataProvider.Model.Master.User;
 
 namespace PrinoVex.Web.ExecutionService
 {
@@ -70,13 +70,13 @@ namespace PrinoVex.Web.ExecutionService
                     // OperationCanceledException out of the task and ends ExecuteAsync.
                     cancellationToken.ThrowIfCancellationRequested();
                     var handlerCommand = _handlerCommandQueue.getTopElement();
-                    // Commands whose operation type is not Standard are taken off the queue and
-                    // dropped without any action.
-                    if (handlerCommand.CommadParameters.OperationType.Equals(OperationType.Standard))
+                    // Commands other than ExecuteStandardJob are taken off the queue and dropped
+                    // without any action.
+                    if (handlerCommand.Command.Equals(Commands.ExecuteStandardJob))
                     {
                         // The returned task is not awaited, so several standard jobs can run at
                         // the same time and the loop goes straight on to the next command.
-                        ProcessStandardJob(handlerCommand.CommadParameters);
+                        ProcessStandardJob(handlerCommand.Parameters);
                     }
                 }
             });
@@ -196,7 +196,7 @@ namespace PrinoVex.Web.ExecutionService
         /// Picks the source or destination provider from the project settings, then runs the shared
         /// paging and save routine with that provider.
         /// </summary>
-        private void ProcessResourceRecordComman<TResource, TProviderItem>(bool AsSource, HandlerCommandParams CommandParameters, IRepository Repository, StandardJob job, ProcessResourceRecord<TResource, TProviderItem> ProcessResourceRecord, ResourceName ResourceName)
+        private void ProcessResourceRecordComman<TResource, TProviderItem>(bool AsSource, HandlerCommandParams CommandParameters, IRepository Repository, StandardJob job, ResourceFactory<TResource, TProviderItem> ProcessResourceRecord, ResourceName ResourceName)
             where TResource : Resource, new()
             where TProviderItem : ProviderItem
         {
@@ -216,7 +216,7 @@ namespace PrinoVex.Web.ExecutionService
         /// ProcessResourceRecord and then updated or saved. Failed writes are logged as warnings
         /// and do not stop the run.
         /// </summary>
-        private void ProcessResourceRecordComman<TResource, TProviderItem>(bool AsSource, IProviderFacade providerFacade, IRepository Repository, StandardJob job, ProcessResourceRecord<TResource, TProviderItem> ProcessResourceRecord, HandlerCommandParams CommandParameters, ResourceName ResourceName)
+        private void ProcessResourceRecordComman<TResource, TProviderItem>(bool AsSource, IProviderFacade providerFacade, IRepository Repository, StandardJob job, ResourceFactory<TResource, TProviderItem> ProcessResourceRecord, HandlerCommandParams CommandParameters, ResourceName ResourceName)
             where TResource : Resource, new()
             where TProviderItem : ProviderItem
         {
@@ -279,9 +279,9 @@ namespace PrinoVex.Web.ExecutionService
                                 // Update or save is decided by whether the Id already exists in
                                 // the repository. A resource newly built by one of the Get methods
                                 // goes through Save.
-                                if (ResourceRepo.Exists(Resource.Id))
+                                if (ResourceRepo.GetExists(R => R.ID == Resource.ID))
                                 {
-                                    if (ResourceRepo.Update(Resource) != null)
+                                    if (Saved(() => ResourceRepo.Update(Resource)))
                                     {
                                     }
                                     else
@@ -292,7 +292,7 @@ namespace PrinoVex.Web.ExecutionService
                                 }
                                 else
                                 {
-                                    if (ResourceRepo.Save(Resource) != null)
+                                    if (Saved(() => ResourceRepo.Insert(Resource)))
                                     {
                                     }
                                     else
@@ -304,9 +304,9 @@ namespace PrinoVex.Web.ExecutionService
                             }
                             else
                             {
-                                if (ResourceRepo.Exists(Resource.Id))
+                                if (ResourceRepo.GetExists(R => R.ID == Resource.ID))
                                 {
-                                    if (ResourceRepo.Update(Resource) != null)
+                                    if (Saved(() => ResourceRepo.Update(Resource)))
                                     {
                                     }
                                     else
@@ -317,7 +317,7 @@ namespace PrinoVex.Web.ExecutionService
                                 }
                                 else
                                 {
-                                    if (ResourceRepo.Save(Resource) != null)
+                                    if (Saved(() => ResourceRepo.Insert(Resource)))
                                     {
                                     }
                                     else
@@ -343,6 +343,15 @@ namespace PrinoVex.Web.ExecutionService
         }
         #endregion
 
+
+        /// <summary>
+        /// Runs one repository write; false when the write throws, which is how it fails.
+        /// </summary>
+        private static bool Saved(Action Write)
+        {
+            try { Write(); return true; }
+            catch { return false; }
+        }
 
         /// <summary>
         /// Passes the stored destination password to the provider item and copies the item's

@@ -11,8 +11,6 @@ using System.Security.Cryptography.X509Certificates;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.ProviderFacade;
 using PrinoVex.Web.DataProvider.Model.Master;
-using PrinoVex.Web.DataProvider.Model.Transaction;
-using PrinoVex.Web.DataProvider.Enum;
 
 namespace PrinoVex.Web.ExecutionService
 {

@@ -3,13 +3,23 @@ using System.Text;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.IdentityModel.Tokens;
+using PrinoVex.Web.DataProvider;
+using PrinoVex.Web.ExecutionService.Controllers;
+using PrinoVex.Web.ExecutionService.Exceptions;
 using PrinoVex.Web.ExecutionService.Extensions;
 using PrinoVex.Web.ExecutionService.Helpers;
+using PrinoVex.Web.ExecutionService.Scheduler;
+using PrinoVex.Web.ExecutionService.Scheduler.Jobs;
 using PrinoVex.Web.ExecutionService.Services;
+using PrinoVex.Web.ExecutionService.WorkerService;
+using Quartz;
+using Quartz.Impl;
+using Quartz.Spi;
 
 namespace PrinoVex.Web.ExecutionService
 {
@@ -31,6 +41,12 @@ namespace PrinoVex.Web.ExecutionService
     /// </summary>
     public class StartupInitializer
     {
+        /// <summary>
+        /// The request header that names the workspace (AppData/Workspaces/&lt;name&gt;) whose
+        /// databases a request reads and writes.
+        /// </summary>
+        public const string WorkspaceHeader = "WorkspaceName";
+
         public static JobProcessingSetting JobProcessingSetting { get; private set; }
 
         public IConfiguration Configuration { get; }
@@ -48,6 +64,26 @@ namespace PrinoVex.Web.ExecutionService
             services.AddCors();
             services.AddControllers().AddNewtonsoftJson();
             services.AddScoped<ICSVService, CSVService>();
+            services.AddSingleton<HandlerCommandQueue<HandlerCommand>>();
+            services.AddHttpContextAccessor();
+            services.AddScoped<IRepository>(provider => new Repository(GetWorkspaceName(provider.GetRequiredService<IHttpContextAccessor>().HttpContext)));
+            services.AddTransient<StandardJobsController>();
+
+            // Quartz: TaskSchedulerEx starts the scheduler and gives it this job factory, which
+            // resolves each job in its own scope.
+            services.AddSingleton<IScheduler>(provider => new StdSchedulerFactory().GetScheduler().Result);
+            services.AddSingleton<IJobFactory, SchedulerJobFactory>();
+            services.AddTransient<StartExecutionJob>();
+            services.AddTransient<RerunCrashedExecutionJobs>();
+            services.AddTransient<CleanTemporaryStorageJob>();
+
+            // TaskScheduler re-queues the same unfinished jobs as RerunCrashedExecutionJobs and
+            // clears the same temporary storage as CleanTemporaryStorageJob, on fixed timers; the
+            // Quartz jobs do it on the schedules of the master database, so TaskScheduler is left
+            // out.
+            services.AddHostedService<ExecutionHandlerService>();
+            services.AddHostedService<TaskSchedulerEx>();
+            services.AddHostedService<MailService>();
 
             var auth = ConfigurationUtility.Configuration.Auth;
             services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
@@ -61,6 +97,16 @@ namespace PrinoVex.Web.ExecutionService
                         ValidAudiences = ConfigurationUtility.Configuration.Users.Select(user => user.GetAudience())
                     };
                 });
+        }
+
+        private static string GetWorkspaceName(HttpContext context)
+        {
+            string name = context?.Request.Headers[WorkspaceHeader];
+            if (string.IsNullOrEmpty(name))
+            {
+                throw new MissingHttpHeadersException($"The request has no {WorkspaceHeader} header.");
+            }
+            return name;
         }
 
         public void Configure(IApplicationBuilder app, IWebHostEnvironment env)

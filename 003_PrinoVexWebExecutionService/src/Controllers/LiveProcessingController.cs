@@ -12,7 +12,6 @@ using PrinoVex.Web.ExecutionHandler;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model.Master;
-using PrinoVex.Web.DataProvider.Model.Identity;
 
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Cors;
@@ -32,8 +31,6 @@ using PrinoVex.Web.MicrosoftExchange;
 
 using PrinoVex.Web.ExecutionService.Controllers;
 using System.Linq.Expressions;
-using PrinoVex.Web.DataProvider.Model.Identity.Repositories;
-using PrinoVex.Web.DataProvider.Repositories.Authentication;
 using DateTime = System.DateTime;
 using Array = System.Array;
 using DateTimeOffset = System.DateTimeOffset;
@@ -41,7 +38,6 @@ using DateTimeOffset = System.DateTimeOffset;
 using PrinoVex.Web.ExecutionService.Utility;
 
 using PrinoVex.Web.ProviderFacade;
-using PrinoVex.Web.MicrosoftExchange.ExchangeOnPremise;
 
 namespace PrinoVex.Web.ExecutionService.Controllers
 {

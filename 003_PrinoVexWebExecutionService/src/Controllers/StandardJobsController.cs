@@ -144,7 +144,8 @@ namespace PrinoVex.Web.ExecutionService.Controllers
 
             // The file name comes only from the job name, so a later import for the same job
             // reuses this path whatever the resource.
-            var filePath = Helper.GetAppDataFolderPath() + $@"CSVImports\{standardJobName.ToString()}.csv";
+            var filePath = System.IO.Path.Combine(Helper.GetAppDataFolderPath(), "CSVImports", $"{standardJobName.ToString()}.csv");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(filePath));
 
             //Rename the existing CSV File
             if (System.IO.File.Exists(filePath))

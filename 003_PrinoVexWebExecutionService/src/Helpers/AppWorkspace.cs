@@ -40,11 +40,10 @@ namespace PrinoVex.Web.ExecutionService.Helpers
 
 
                 var tempWorkspaces = new List<Workspace>();
-                // Entries whose folder under AppData Workspaces is gone are dropped; the folder
-                // path joins the name with a backslash.
+                // Entries whose folder under AppData Workspaces is gone are dropped.
                 foreach (var item in Workspaces.WorkspaceList)
                 {
-                    if (Directory.Exists(Common.Helper.GetAppDataFolderPath() + @"Workspaces\" + item.Name))
+                    if (Directory.Exists(Common.Helper.GetAppDataDomainPath(item.Name)))
                     {
                         tempWorkspaces.Add(item);
                     }
