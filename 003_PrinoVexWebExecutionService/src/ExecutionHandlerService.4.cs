@@ -11,7 +11,7 @@ namespace PrinoVex.Web.ExecutionService
         {
             if (standardJob == null)
             {
-                JMes63GNm.LogError($"Standard job null on project launch");
+                _logger.LogError($"Standard job null on project launch");
                 return;
             }
             while (true)
@@ -58,7 +58,7 @@ namespace PrinoVex.Web.ExecutionService
                     // as row 6.
                     if (options.fields.Length != csvFieldCount)
                     {
-                        JMes63GNm.LogError(string.Format($"Column mismatch detected at row {cnt + 1}"));
+                        _logger.LogError(string.Format($"Column mismatch detected at row {cnt + 1}"));
                         continue;
                     }
 

@@ -48,7 +48,7 @@ namespace PrinoVex.Web.ExecutionService
                     // containing commas are split too.
                     if (fields.Length != w)
                     {
-                        JMes63GNm.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
+                        _logger.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
                         continue;
                     }
 
@@ -130,7 +130,7 @@ namespace PrinoVex.Web.ExecutionService
                     ++doneCount;
                     if (fields.Length != w)
                     {
-                        JMes63GNm.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
+                        _logger.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
                         continue;
                     }
 
@@ -198,7 +198,7 @@ namespace PrinoVex.Web.ExecutionService
                 List<long> ids = config.ids.FromObject<List<long>>();
                 if (ids == null || ids.Count == 0)
                 {
-                    JMes63GNm.LogError("Nothing is selected to execute");
+                    _logger.LogError("Nothing is selected to execute");
                     return;
                 }
 
@@ -323,7 +323,7 @@ namespace PrinoVex.Web.ExecutionService
             try
             {
                 User user = c.Resource;
-                ResourceUtil.ValidateUser(c, JMes63GNm);
+                ResourceUtil.ValidateUser(c, _logger);
                 // For live Office 365 mailboxes with an empty internal ID, the source internal ID
                 // is used instead. Only the first source auth config is checked.
                 if (c.Project.SourceType == ProviderType.Microsoft_Office365 && c.Project.SourceAuthConfigs[0].AuthConfig.IsLiveMailbox && user.UserInternalID == "")
@@ -356,7 +356,7 @@ namespace PrinoVex.Web.ExecutionService
             {
                 // Errors are logged per item so one failure does not stop the other consumers; the
                 // failed item is not counted in CompletedWork.
-                JMes63GNm.LogError("Exception is: " + ex);
+                _logger.LogError("Exception is: " + ex);
             }
         }
     }

@@ -18,7 +18,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 
-using static PrinoVex.Web.SysGoogle.GMODEL.GGlobalization;
 
 namespace PrinoVex.Web.ExecutionService
 {
@@ -74,7 +73,7 @@ namespace PrinoVex.Web.ExecutionService
             {
                 var teamChannelsProvider = new TeamChannelProvider();
 
-                var auth = c.Project.GetDefaultSourceAuthConfig().GetInitializedAuthenticator(c.Project.SourceType);
+                var auth = ProviderFacadesUtil.GetInitializedAuthenticator(c.Project.GetDefaultSourceAuthConfig(), c.Project.SourceType);
                 auth.Authenticate();
 
                 teamChannelsProvider.SetAuthenticator(auth);
@@ -108,9 +107,9 @@ namespace PrinoVex.Web.ExecutionService
                 // progress. A channel not yet stored starts as NotValidatedYet with empty IDs.
                 var mapedTeamChannels = teamChannels.Select(channel => new TeamChannel
                 {
-                    AllMembersAdded = channelList.FirstOrDefault(e => e.ItemID.Equals(channel.ItemID))?.AllMembersAdded ?? false,
-                    ResourceValidationStatus = channelList.FirstOrDefault(e => e.ItemID.Equals(channel.ItemID))?.ResourceValidationStatus ?? ResourceValidationStatus.None,
-                    ProjectId = c.Project.Id,
+                    AllMembersAdded = channelList.FirstOrDefault(e => e.SourceInternalID.Equals(channel.ItemID))?.AllMembersAdded ?? false,
+                    ResourceValidationStatus = channelList.FirstOrDefault(e => e.SourceInternalID.Equals(channel.ItemID))?.ResourceValidationStatus ?? ResourceValidationStatus.None,
+                    ProjectID = c.Project.ID,
                     WorkLoadOptions = new ModuleWorkLoadOptions(teamChannelKindWorkLoadOption)
                     {
                         Team = new ModuleWorkLoadOptions(Team.WorkLoadOptions.Team)
@@ -129,7 +128,7 @@ namespace PrinoVex.Web.ExecutionService
                     TeamDestinationInternalId = Team.DestinationInternalID,
                     SourceInternalID = channel.ItemID,
                     DestinationInternalID = channelList.FirstOrDefault(e => e.SourceInternalID.Equals(channel.ItemID))?.DestinationInternalID ?? string.Empty,
-                    AccountInfoIDCSV = channelList.FirstOrDefault(e => e.ItemID.Equals(channel.ItemID))?.AccountInfoIDCSV ?? string.Empty
+                    AccountInfoIDCSV = channelList.FirstOrDefault(e => e.SourceInternalID.Equals(channel.ItemID))?.AccountInfoIDCSV ?? string.Empty
                 }).ToList();
 
                 ((SelreNiaRepository<TeamChannel>)teamChannelsRepo).Update(mapedTeamChannels);
@@ -224,7 +223,7 @@ namespace PrinoVex.Web.ExecutionService
             // above.
             if (Site.WorkLoadOptions.Site.SourcePermission.Value)
             {
-                var auth = c.Project.GetDefaultSourceAuthConfig().GetInitializedAuthenticator(c.Project.SourceType);
+                var auth = ProviderFacadesUtil.GetInitializedAuthenticator(c.Project.GetDefaultSourceAuthConfig(), c.Project.SourceType);
                 auth.Authenticate();
 
                 var siteListProvider = new SiteListItemProvider();
@@ -289,11 +288,11 @@ namespace PrinoVex.Web.ExecutionService
                                         },
                                     },
                                     Name = sl.ItemName,
-                                    ProjectId = c.Project.Id,
+                                    ProjectID = c.Project.ID,
                                     SourceInternalID = sl.ItemID,
 
                                     DestinationInternalID = SiteAllDocList.FirstOrDefault(e => e.SourceInternalID.Equals(sl.ItemID))?.DestinationInternalID ?? string.Empty,
-                                    AccountInfoIDCSV = SiteAllDocList.FirstOrDefault(e => e.ItemID.Equals(sl.ItemID))?.AccountInfoIDCSV ?? string.Empty,
+                                    AccountInfoIDCSV = SiteAllDocList.FirstOrDefault(e => e.SourceInternalID.Equals(sl.ItemID))?.AccountInfoIDCSV ?? string.Empty,
                                 }).ToList();
 
                                 plListRepo.Update(siteLibItems);
@@ -328,11 +327,11 @@ namespace PrinoVex.Web.ExecutionService
                                     },
 
                                     Name = gl.ItemName,
-                                    ProjectId = c.Project.Id,
+                                    ProjectID = c.Project.ID,
                                     SourceInternalID = gl.ItemID,
 
                                     DestinationInternalID = SiteAllLibList.FirstOrDefault(e => e.SourceInternalID.Equals(gl.ItemID))?.DestinationInternalID ?? string.Empty,
-                                    AccountInfoIDCSV = SiteAllLibList.FirstOrDefault(e => e.ItemID.Equals(gl.ItemID))?.AccountInfoIDCSV ?? string.Empty,
+                                    AccountInfoIDCSV = SiteAllLibList.FirstOrDefault(e => e.SourceInternalID.Equals(gl.ItemID))?.AccountInfoIDCSV ?? string.Empty,
                                 }).ToList();
 
                                 glListRepo.Update(siteGenericListItems);

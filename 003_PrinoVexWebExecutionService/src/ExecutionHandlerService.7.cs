@@ -35,7 +35,7 @@ namespace PrinoVex.Web.ExecutionService
 
 		static ExecutionHandlerService()
 		{
-			YtScEdQ2W = new object();
+			_SyncRoot = new object();
 		}
 
 		private void MarkForExecutionGroups(HandlerCommandParams commandParameters, IRepository repository, StandardJob sj)
@@ -74,9 +74,9 @@ namespace PrinoVex.Web.ExecutionService
 			object publicClientApplication = null;
 			// Returns null when the cache is empty or holds no entry for this credential string;
 			// callers must handle null.
-			if (ciI5dtSSL.Count > 0) {
-				if (ciI5dtSSL.ContainsKey(credentialString)) {
-					publicClientApplication = ciI5dtSSL[credentialString];
+			if (_instancesClassHolder.Count > 0) {
+				if (_instancesClassHolder.ContainsKey(credentialString)) {
+					publicClientApplication = _instancesClassHolder[credentialString];
 				}
 				else {
 					publicClientApplication = null;

@@ -81,7 +81,7 @@ namespace PrinoVex.Web.ExecutionService
             // clears the same temporary storage as CleanTemporaryStorageJob, on fixed timers; the
             // Quartz jobs do it on the schedules of the master database, so TaskScheduler is left
             // out.
-            services.AddHostedService<ExecutionHandlerService>();
+            //services.AddHostedService<ExecutionHandlerService>();
             services.AddHostedService<TaskSchedulerEx>();
             services.AddHostedService<MailService>();
 

@@ -179,7 +179,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
         //GET: api/groups/validationstatus
         public IActionResult GetGroupValidationStatus()
         {
-            string[] properties = new string[3] { "Display_Name", "Email", "UserPrincipalName" };
+            string[] properties = PrinoVex.Web.Common.Constants.GroupWorkLoadOptions;
 
             var status = ResourceUtil.ExecuteResourceValidationStatus<Group>(properties, repository);
             return Ok(status);

@@ -127,9 +127,9 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                 if (user != null)
                 {
                     // Already marked users are skipped only while their status value sorts below
-                    // Cancelling. This relies on the numeric order of ResourceOverallStatusCodes,
-                    // so a user at Cancelling or later can be validated and marked again.
-                    if (user.MarkedForExecution && (int)user.OverallStatus < (int)ResourceOverallStatusCodes.Cancelling)
+                    // Stopped. This relies on the numeric order of ExecutionStatus, so a user at
+                    // Stopped or later can be validated and marked again.
+                    if (user.MarkedForExecution && (int)user.OverallStatus < (int)ExecutionStatus.Stopped)
                     {
                         OperationStatus.Add(new
                         {
@@ -140,9 +140,10 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                     else
                     {
                         // The destination provider is opened for writing only in the migration and
-                        // assessment modes checked above.
+                        // assessment modes checked above; in the other modes the destination
+                        // address is the source address.
                         var user_validation_context = new ResourceValidateContext<PrinoVex.Web.DataProvider.Model.Master.User, UserItem>(user, Project,
-                            _repository, null, WriteDestniationProvider);
+                            _repository, null, !WriteDestniationProvider);
                         user_validation_context.SourceFacade = sourceProviderFacade;
                         user_validation_context.DestinationFacade = destinationProviderFacade;
 
@@ -151,11 +152,12 @@ namespace PrinoVex.Web.ExecutionService.Controllers
 
                         // Do not FORCE Start the User if user failed validation                                                
                         bool markedForExecute = user.ResourceValidationStatus == ResourceValidationStatus.Successfull;
-                        // A user that fails validation is written back with the flag cleared but
-                        // still set Active, so a failed check never leaves an earlier mark in
-                        // place.
+                        // A user that fails validation is written back with the flag cleared, so a
+                        // failed check never leaves an earlier mark in place. Its activation is
+                        // cleared too: the licence gate of the execution handler activates it (or
+                        // marks it failed) when it is processed.
                         user.MarkedForExecution = markedForExecute;
-                        user.ActivationState = ActivationStatus.Active;
+                        user.ActivationState = ActivationStatus.None;
 
                         // The user is saved before the queue message is published, so the
                         // processing side reads the marked state.
@@ -172,7 +174,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                                 // validation. A batch where every user fails starts no job.
                                 if (!IsInitiatedSchedulerService)
                                 {
-                                    _StandardJobsController.CreateStandardJob(StandardJobName.StartExecution, ResourceName.Everyone);
+                                    _StandardJobsController.CreateStandardJob(StandardJobName.StartExecution, ResourceName.Everyone, string.Empty);
                                     // The pause comes after the job is created and before the
                                     // first user is queued. The lock is held during the pause, so
                                     // other requests waiting on the same static lock are delayed

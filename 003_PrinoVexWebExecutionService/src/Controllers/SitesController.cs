@@ -11,6 +11,7 @@ using PrinoVex.Web.ExecutionService.Utility;
 using PrinoVex.Web.DataProvider.Paging;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.ExecutionService.Model;
+using ErrorCode = PrinoVex.Web.ExecutionService.Model.ErrorCode;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.JsonPatch;
 

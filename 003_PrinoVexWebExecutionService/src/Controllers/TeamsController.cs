@@ -84,7 +84,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
         [HttpPut("markForExecution")]
         public IActionResult MarkTeamsForExecution([FromBody] JObject requestBody, [FromQuery] FilterParams FilterParams)
         {
-            bool execute = bool.Parse((string)requestBody["execute"]);
+            bool execute = bool.Parse((string)(requestBody["execute"] ?? requestBody["markForExecution"]));
             return Ok(ResourceUtil.SetResourceMarkForExecution<Team>(execute, FilterParams, _repository));
         }
 
@@ -163,7 +163,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
         [HttpGet("validationstatus")]
         public IActionResult GetTeamValidationStatus()
         {
-            string[] paramNames = { "status", "display_message", "processed_rows_count", "total_rows_count" };
+            string[] paramNames = PrinoVex.Web.Common.Constants.TeamWorkLoadOptions;
             object exeStatus = ResourceUtil.ExecuteResourceValidationStatus<Team>(paramNames, _repository);
             return Ok(exeStatus);
         }

@@ -8,6 +8,7 @@ using System.Net;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Paging;
 using PrinoVex.Web.ExecutionService.Model;
+using ErrorCode = PrinoVex.Web.ExecutionService.Model.ErrorCode;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
@@ -257,7 +258,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
         [HttpPut("markForExecution")]
         public IActionResult MarkUsersForExecution([FromBody] JObject requestBody, [FromQuery] FilterParams FilterParams)
         {
-            var MarkForExecution = bool.Parse((string)requestBody["IsMarked"]);
+            var MarkForExecution = bool.Parse((string)(requestBody["IsMarked"] ?? requestBody["markForExecution"]));
             return Ok(ResourceUtil.SetResourceMarkForExecution<User>(MarkForExecution, FilterParams, _repository));
         }
 
@@ -307,7 +308,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
         [HttpGet("validationstatus")]
         public IActionResult GetUserValidationStatus()
         {
-            string[] StatusTypes = new string[] { "Total", "Yes", "No", "Pending", "Failed", "Source", "Destination" };
+            string[] StatusTypes = Constants.UserWorkLoadOptions;
             object StatusReport = ResourceUtil.ExecuteResourceValidationStatus<User>(StatusTypes, _repository);
             return Ok(StatusReport);
         }

@@ -261,12 +261,12 @@ namespace PrinoVex.Web.ExecutionService.Utility
                 FilterParams UpdatedFilterParam = new FilterParams() { FilterQuery = FilterBuilder.ToString() };
 
                 SelectedFilterCount = ResourceRepo.GetCount(XR => XR.MarkedForExecution == true, UpdatedFilterParam);
-                FilterCount = ResourceRepo.GetCount(FilterParams: UpdatedFilterParam);
+                FilterCount = ResourceRepo.GetCount(null, UpdatedFilterParam);
             }
             else
             {
                 SelectedFilterCount = ResourceRepo.GetCount(XR => XR.MarkedForExecution == true, FilterParams);
-                FilterCount = ResourceRepo.GetCount(FilterParams: FilterParams);
+                FilterCount = ResourceRepo.GetCount(null, FilterParams);
             }
 
             return new ResourceCounts()
@@ -296,7 +296,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
 
                 // apply default worload first and bind respective project workload later
                 User.WorkLoadOptions = new WorkLoadOptions().InitaializeUserWorkLoad();
-                User = PermissionUtil.SyncResourceWorkLoadOptionsWithProjectOptions(User, Context.Project);
+                User = PermissionUtil.SyncResourceWorkLoadOptionsWithProjectOptions(User, Context.Project, false, false);
 
                 // Must run before destination validation, which looks up the user by
                 // DestinationEmailID.
@@ -336,7 +336,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
                         User.UserInternalID = User.SourceInternalID;
                     }
 
-                    User = PermissionUtil.SyncUserExecutionOptionPermissions(User, MetaData);
+                    User = PermissionUtil.SyncUserExecutionOptionPermissions(User, MetaData, true);
                 }
                 // Source results are stored before the destination check starts, so a destination
                 // exception still leaves them saved. Destination results and the final status are

@@ -17,6 +17,8 @@ namespace PrinoVex.Web.DataProvider.Model.Master
             // the base sets it.
             Summary = new WorkLoadSummaryDetails().InitializeSiteDocumentLibWorkLoadSummary();
         }
+
+        public string AccountInfoIDCSV { get; set; }
     }
     internal class SiteDocumentLibraryConfiguration : ResourceConfiguration<SiteDocumentLibrary>
     {

@@ -17,6 +17,8 @@ namespace PrinoVex.Web.DataProvider.Model.Master
             // the base sets it.
             Summary = new WorkLoadSummaryDetails().InitializeSiteGenericListWorkLoadSummary();
         }
+
+        public string AccountInfoIDCSV { get; set; }
     }
     internal class SiteGenericListConfiguration : ResourceConfiguration<SiteGenericList>
     {

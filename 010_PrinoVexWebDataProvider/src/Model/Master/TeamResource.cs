@@ -94,6 +94,18 @@ namespace PrinoVex.Web.DataProvider.Model.Master
             // Only the summary is reset; a channel keeps the base WorkLoadOptions.
             Summary = new WorkLoadSummaryDetails().InitializeTeamChannelsWorkloadSummary();
         }
+
+        // What the validation of a team records of each of its channels, beside the channel's
+        // own IDs: the team it belongs to and the channel's kind and tabs.
+        public bool AllMembersAdded { get; set; }
+        public bool IsPrivateChannel { get; set; }
+        public string WikiTabUrl { get; set; }
+        public string FilesTabUrl { get; set; }
+        public string SourceEmail { get; set; }
+        public string DestinationEmail { get; set; }
+        public string TeamSourceInternalId { get; set; }
+        public string TeamDestinationInternalId { get; set; }
+        public string AccountInfoIDCSV { get; set; }
     }
     internal class TeamChannelConfiguration : ResourceConfiguration<TeamChannel>
     {
