@@ -58,7 +58,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             }
 
 
-            return File(fileBytes, "Content-Disposition", fileName);
+            return File(fileBytes, "application/octet-stream", fileName);
         }
 
     }

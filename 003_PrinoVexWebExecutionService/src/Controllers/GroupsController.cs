@@ -78,7 +78,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                 }
 
                 string filename = "GroupList-" + DateTime.Now.ToString() + ".csv";
-                return File(memStream.ToArray(), "Content-Disposition", filename);
+                return File(memStream.ToArray(), "application/octet-stream", filename);
             }
             catch (Exception e)
             {

@@ -1,0 +1,102 @@
+using System;
+using System.IdentityModel.Tokens.Jwt;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Security.Claims;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.IdentityModel.Tokens;
+using PrinoVex.Web.Common;
+using PrinoVex.Web.DataProvider;
+using PrinoVex.Web.DataProvider.Model;
+using PrinoVex.Web.DataProvider.Model.Master;
+using PrinoVex.Web.ExecutionService.Helpers;
+using Xunit;
+
+namespace PrinoVex.Tests.ExecutionService
+{
+    /// <summary>
+    /// Sign-in, the mapping templates and the detailed report download through the running
+    /// program.
+    /// </summary>
+    public class SignInAndFilesTests : IClassFixture<ServiceHost>
+    {
+        private readonly ServiceHost Host;
+
+        public SignInAndFilesTests(ServiceHost Host)
+        {
+            this.Host = Host;
+        }
+
+        private static string InnerToken(string Email, string Secret)
+        {
+            var Handler = new JwtSecurityTokenHandler();
+            return Handler.WriteToken(Handler.CreateToken(new SecurityTokenDescriptor
+            {
+                Subject = new ClaimsIdentity(new[] { new Claim("user_email", Email) }),
+                SigningCredentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.ASCII.GetBytes(Secret)), SecurityAlgorithms.HmacSha256Signature)
+            }));
+        }
+
+        [Fact]
+        public async Task SignInIssuesATokenOnlyToAConfiguredUser()
+        {
+            var Client = Host.Factory.CreateClient();
+            string Secret = ConfigurationUtility.Configuration.Auth.Secret;
+            string Email = ConfigurationUtility.Configuration.Users[0].Email;
+
+            var Response = await Client.PostAsync("api/Authentication", ServiceHost.Json(new { token = InnerToken(Email.ToUpperInvariant(), Secret) }));
+            Assert.Equal(HttpStatusCode.OK, Response.StatusCode);
+            string Token = (string)(await ServiceHost.Read(Response))["jwtToken"];
+            var Request = new HttpRequestMessage(HttpMethod.Get, "api/HealthCheck");
+            Request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", Token);
+            Assert.Equal(HttpStatusCode.OK, (await Client.SendAsync(Request)).StatusCode);
+
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Client.PostAsync("api/Authentication", ServiceHost.Json(new { token = InnerToken("nobody@example.org", Secret) }))).StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, (await Client.PostAsync("api/Authentication", ServiceHost.Json(new { token = InnerToken(Email, Secret + "-other") }))).StatusCode);
+        }
+
+        [Theory]
+        [InlineData(ProjectMode.Migration, "UserMappingTemplate.csv")]
+        [InlineData(ProjectMode.Backup, "BackupUserMappingTemplate.csv")]
+        public async Task TheUserMappingTemplateFollowsTheProjectMode(ProjectMode Mode, string TemplateFile)
+        {
+            var Client = Host.Client(Host.LayWorkspace(Mode));
+            File.WriteAllText(Path.Combine(Helper.GetAppDataFolderPath(), TemplateFile), "template " + TemplateFile);
+
+            var Response = await Client.GetAsync("api/Templates/UserMapping");
+            Assert.Equal(HttpStatusCode.OK, Response.StatusCode);
+            Assert.Equal("template " + TemplateFile, await Response.Content.ReadAsStringAsync());
+            Assert.Equal("user_mapping.xlsx", Response.Content.Headers.ContentDisposition.FileName);
+
+            // A template not laid in the data folder is refused.
+            File.Delete(Path.Combine(Helper.GetAppDataFolderPath(), "SiteMappingTemplate.csv"));
+            Assert.Equal(HttpStatusCode.BadRequest, (await Client.GetAsync("api/Templates/SiteMapping")).StatusCode);
+        }
+
+        [Fact]
+        public async Task TheDetailedReportIsDownloadedFromWhereItsJobWroteIt()
+        {
+            string Workspace = Host.LayWorkspace();
+            var Client = Host.Client(Workspace);
+            Assert.Equal(HttpStatusCode.BadRequest, (await Client.GetAsync("api/File/detailedexecutionreport/Users")).StatusCode);
+
+            string Report = Path.Combine(Helper.GetAppDataFolderPath(), Workspace + "_report.zip");
+            File.WriteAllText(Report, "report");
+            new Repository(Workspace).MasterRepo.StandardJobRepo.Insert(new StandardJob
+            {
+                Name = StandardJobName.GenerateDetailedReport,
+                ResourceName = ResourceName.Users,
+                Status = JobStatus.Completed,
+                JobConfiguration = new Newtonsoft.Json.Linq.JObject { ["ids"] = new Newtonsoft.Json.Linq.JArray(1), ["reportPath"] = Report }.ToString()
+            });
+
+            var Response = await Client.GetAsync("api/File/detailedexecutionreport/Users");
+            Assert.Equal(HttpStatusCode.OK, Response.StatusCode);
+            Assert.Equal("report", await Response.Content.ReadAsStringAsync());
+            File.Delete(Report);
+        }
+    }
+}
