@@ -110,9 +110,9 @@ namespace PrinoVex.Web.ExecutionService
                     AllMembersAdded = channelList.FirstOrDefault(e => e.SourceInternalID.Equals(channel.ItemID))?.AllMembersAdded ?? false,
                     ResourceValidationStatus = channelList.FirstOrDefault(e => e.SourceInternalID.Equals(channel.ItemID))?.ResourceValidationStatus ?? ResourceValidationStatus.None,
                     ProjectID = c.Project.ID,
-                    WorkLoadOptions = new ModuleWorkLoadOptions(teamChannelKindWorkLoadOption)
+                    WorkLoadOptions = new WorkLoadOptions()
                     {
-                        Team = new ModuleWorkLoadOptions(Team.WorkLoadOptions.Team)
+                        Team = new WorkLoadOption()
                         {
                             DestinationPermission = Team.WorkLoadOptions.Team.DestinationPermission,
                             SourcePermission = Team.WorkLoadOptions.Team.SourcePermission,
@@ -273,15 +273,15 @@ namespace PrinoVex.Web.ExecutionService
                                 // the same ID, so earlier mappings survive a new validation run.
                                 var siteLibItems = GenericListItems.Select(sl => new SiteDocumentLibrary
                                 {
-                                    WorkLoadOptions = new ModuleWorkLoadOptions(destinationKindWorkLoadOption)
+                                    WorkLoadOptions = new WorkLoadOptions()
                                     {
-                                        Site = new ModuleWorkLoadOptions(Site.WorkLoadOptions.Site)
+                                        Site = new WorkLoadOption()
                                         {
                                             DestinationPermission = Site.WorkLoadOptions.Site.DestinationPermission,
                                             SourcePermission = Site.WorkLoadOptions.Site.SourcePermission,
                                         },
 
-                                        SiteDocumentLibrary = new ModuleWorkLoadOptions(Site.WorkLoadOptions.SiteDocumentLibrary)
+                                        SiteDocumentLibrary = new WorkLoadOption()
                                         {
                                             DestinationPermission = Site.WorkLoadOptions.SiteDocumentLibrary.DestinationPermission,
                                             SourcePermission = Site.WorkLoadOptions.SiteDocumentLibrary.SourcePermission,
@@ -311,15 +311,15 @@ namespace PrinoVex.Web.ExecutionService
                                 {
 
 
-                                    WorkLoadOptions = new ModuleWorkLoadOptions(destinationKindWorkLoadOption)
+                                    WorkLoadOptions = new WorkLoadOptions()
                                     {
-                                        Site = new ModuleWorkLoadOptions(Site.WorkLoadOptions.Site)
+                                        Site = new WorkLoadOption()
                                         {
                                             DestinationPermission = Site.WorkLoadOptions.Site.DestinationPermission,
                                             SourcePermission = Site.WorkLoadOptions.Site.SourcePermission,
                                         },
 
-                                        SiteGenericList = new ModuleWorkLoadOptions(Site.WorkLoadOptions.SiteGenericList)
+                                        SiteGenericList = new WorkLoadOption()
                                         {
                                             DestinationPermission = Site.WorkLoadOptions.SiteGenericList.DestinationPermission,
                                             SourcePermission = Site.WorkLoadOptions.SiteGenericList.SourcePermission,

@@ -121,7 +121,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
                 HeaderItems.Add(nameof(Site.DestinationUrl));
                 // The header is named CreatedOn, but the rows put the resource's ActivationState
                 // in this column.
-                HeaderItems.Add(nameof(ResourceJob.CreatedOn));
+                HeaderItems.Add("CreatedOn");
             }
             else
             {
@@ -130,7 +130,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
                 {
                     HeaderItems.Add(nameof(Resource.DestinationEmailID));
                 }
-                HeaderItems.Add(nameof(ResourceJob.CreatedOn));
+                HeaderItems.Add("CreatedOn");
             }
 
             if (IsStatusNeeded)
