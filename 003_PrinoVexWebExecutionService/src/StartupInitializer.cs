@@ -71,7 +71,7 @@ namespace PrinoVex.Web.ExecutionService
 
             // Quartz: TaskSchedulerEx starts the scheduler and gives it this job factory, which
             // resolves each job in its own scope.
-            services.AddSingleton<IScheduler>(provider => new StdSchedulerFactory().GetScheduler().Result);
+            services.AddSingleton<IScheduler>(provider => StdSchedulerFactory.GetDefaultScheduler().Result);
             services.AddSingleton<IJobFactory, SchedulerJobFactory>();
             services.AddTransient<StartExecutionJob>();
             services.AddTransient<RerunCrashedExecutionJobs>();
@@ -81,7 +81,7 @@ namespace PrinoVex.Web.ExecutionService
             // clears the same temporary storage as CleanTemporaryStorageJob, on fixed timers; the
             // Quartz jobs do it on the schedules of the master database, so TaskScheduler is left
             // out.
-            //services.AddHostedService<ExecutionHandlerService>();
+            services.AddHostedService<ExecutionHandlerService>();
             services.AddHostedService<TaskSchedulerEx>();
             services.AddHostedService<MailService>();
 

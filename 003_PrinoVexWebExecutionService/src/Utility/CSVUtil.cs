@@ -81,7 +81,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
             where TResourceJob : ResourceJob
         {
             var ResourceDBParam = DataProviderHelper.PrepareResourceDBParam<TResource>();
-            _ = HandlerHelper.GetProviderConverterAndModuleSettings(Project.SourceType, Project.DestinationType, ResourceDBParam, out IProviderItemConveter Converter, out ModuleSettings ProjectSettings);
+            HandlerHelper.GetProviderConverterAndModuleSettings(Project.SourceType, Project.DestinationType, ResourceDBParam, out IProviderItemConveter Converter, out ModuleSettings ProjectSettings);
 
             // Only these three modes count as migration. In migration mode the destination email
             // column is dropped from both the header and the data rows, so both places must use
@@ -295,7 +295,7 @@ namespace PrinoVex.Web.ExecutionService.Utility
         {
             // This method calls itself for nested child resources, passing the child's DB
             // parameters, and all levels write into the same archive.
-            _ = HandlerHelper.GetProviderConverterAndModuleSettings(project.SourceType, project.DestinationType, resourceDBParam, out IProviderItemConveter Converter, out ModuleSettings ProjectSettings);
+            HandlerHelper.GetProviderConverterAndModuleSettings(project.SourceType, project.DestinationType, resourceDBParam, out IProviderItemConveter Converter, out ModuleSettings ProjectSettings);
             var resourceRepo = repository.MasterRepo.GetResourceRepo<TResource>(resourceDBParam);
             // Unlike the other reports, only ProjectMode.Migration counts as migration here, so
             // the two reports can disagree on whether the destination columns appear.
