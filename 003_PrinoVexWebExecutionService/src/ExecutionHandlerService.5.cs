@@ -260,8 +260,8 @@ namespace PrinoVex.Web.ExecutionService
             var sourceUserFilter = (string.IsNullOrEmpty(r.JobConfiguration) || r.JobConfiguration == "{}") ? new FilterParams() : JsonConvert.DeserializeObject<FilterParams>(r.JobConfiguration);
             var sourceFacade = ProviderFacadesUtil.GetInitializedProviderFacade(c.Project.GetDefaultSourceAuthConfig(), c.Project.SourceType);
             var destFacade = ProviderFacadesUtil.GetInitializedProviderFacade(c.Project.GetDefaultDestinationAuthConfig(), c.Project.DestinationType);
-            // Only these project modes compare against a target, so validation checks the
-            // destination only for them.
+            // Only these project modes compare against a target, which has its own addresses; in
+            // the other modes a resource's destination address is its source address.
             if (c.Project.ProjectMode == DataProvider.Model.ProjectMode.Migration || c.Project.ProjectMode == DataProvider.Model.ProjectMode.ScanOnlyTargetComparison || c.Project.ProjectMode == DataProvider.Model.ProjectMode.ExecutiveDashboard)
             {
                 isTargetPresent = true;
@@ -295,7 +295,7 @@ namespace PrinoVex.Web.ExecutionService
                 {
                     foreach (var u in list.Items)
                     {
-                        var validateUser = new ResourceValidateContext<P, L>(u, c.Project, f, r, isTargetPresent);
+                        var validateUser = new ResourceValidateContext<P, L>(u, c.Project, f, r, !isTargetPresent);
                         validateUser.SourceFacade = sourceFacade;
                         validateUser.DestinationFacade = destFacade;
                         validateUser.SourceResourceItems = sourceResources;

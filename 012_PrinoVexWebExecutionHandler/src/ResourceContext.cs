@@ -210,7 +210,9 @@ namespace PrinoVex.Web.ExecutionHandler
 
         public ResourceContext<TResource, TResourceJob> Initialize()
         {
-            this.Repository = new DataProvider.Repository(Project.SourceDomainName);
+            // The workspace's databases are named by the project's name, as everywhere the service
+            // opens them.
+            this.Repository = new DataProvider.Repository(Project.Name);
             this.MasterRepo = Repository.MasterRepo;
             this.ResourceContextRepo = Repository.GetResourceRepository<TResource>(Resource.SourceEmailID, ResourceDBParam);
             this.Resource.DatabaseAddress = Repository.MasterRepo.GetResourceRepo<TResource>(ResourceDBParam).GetBySourceID(Resource.SourceEmailID).DatabaseAddress;
