@@ -47,6 +47,8 @@ namespace PrinoVex.Web.ExecutionService
         /// </summary>
         public const string WorkspaceHeader = "WorkspaceName";
 
+        private static readonly object SchedulerLock = new object();
+
         public static JobProcessingSetting JobProcessingSetting { get; private set; }
 
         public IConfiguration Configuration { get; }
@@ -70,8 +72,13 @@ namespace PrinoVex.Web.ExecutionService
             services.AddTransient<StandardJobsController>();
 
             // Quartz: TaskSchedulerEx starts the scheduler and gives it this job factory, which
-            // resolves each job in its own scope.
-            services.AddSingleton<IScheduler>(provider => StdSchedulerFactory.GetDefaultScheduler().Result);
+            // resolves each job in its own scope. The default scheduler is one a process, and two
+            // hosts of one process must not make it at once.
+            services.AddSingleton<IScheduler>(provider =>
+            {
+                lock (SchedulerLock)
+                    return StdSchedulerFactory.GetDefaultScheduler().Result;
+            });
             services.AddSingleton<IJobFactory, SchedulerJobFactory>();
             services.AddTransient<StartExecutionJob>();
             services.AddTransient<RerunCrashedExecutionJobs>();

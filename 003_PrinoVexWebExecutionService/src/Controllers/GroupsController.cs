@@ -43,7 +43,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             {
                 if (string.IsNullOrEmpty(FilterParams.SortBy))
                 {
-                    FilterParams.SortBy = "Display_Name";
+                    FilterParams.SortBy = nameof(Group.Name);
                 }
                 var groups = repository.MasterRepo.GroupRepo.GetAll(PagingParams, FilterParams);
 

@@ -42,7 +42,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             {
                 if (String.IsNullOrEmpty(FilterParams.SortBy))
                 {
-                    FilterParams.SortBy = "ResourceType";
+                    FilterParams.SortBy = "ID";
                 }
                 var Users = _repository.MasterRepo.UserRepo.GetAll(PagingParams, FilterParams, null);
                 return Ok(new
@@ -275,7 +275,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             {
                 if (String.IsNullOrEmpty(FilterParams.SortBy))
                 {
-                    FilterParams.SortBy = "ResourceType";
+                    FilterParams.SortBy = "ID";
                 }
                 string Password = (string)requestBody["Password"];
                 PagingParams PagingParams = new PagingParams() { PageNumber = 1, PageSize = 1 };

@@ -13,13 +13,13 @@ using Xunit;
 
 namespace PrinoVex.Tests.ExecutionService
 {
-    public class HealthCheckTests : IClassFixture<WebApplicationFactory<StartupInitializer>>
+    public class HealthCheckTests : IClassFixture<ServiceHost>
     {
         private readonly WebApplicationFactory<StartupInitializer> factory;
 
-        public HealthCheckTests(WebApplicationFactory<StartupInitializer> factory)
+        public HealthCheckTests(ServiceHost host)
         {
-            this.factory = factory;
+            this.factory = host.Factory;
         }
 
         // A token as the service issues it: HMAC-SHA256 over the configured secret, with the

@@ -51,7 +51,8 @@ namespace PrinoVex.Tests.ExecutionService
             Lay(new Repository(Workspace), Kind);
             var Client = Host.Client(Workspace);
 
-            var Page = await ServiceHost.Read(await Client.GetAsync($"api/{Kind}?PageNumber=1&PageSize=2&SortBy=Name"));
+            // Each list has its own order when the request names none.
+            var Page = await ServiceHost.Read(await Client.GetAsync($"api/{Kind}?PageNumber=1&PageSize=2"));
             Assert.Equal(new[] { "ann", "bob" }, Page[ListKey].Select(x => (string)x["name"]));
             Assert.Equal(3, (int)Page[PagingKey]["totalItems"]);
             Assert.Equal(1, (int)Page[CountsKey]["selectedResources"]);
