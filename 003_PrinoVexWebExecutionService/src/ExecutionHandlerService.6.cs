@@ -3,21 +3,14 @@ using Microsoft.Extensions.Logging;
 using Quartz;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
-using PrinoVex.Web.DataProvider.Filters;
 using PrinoVex.Web.DataProvider.Model;
-using PrinoVex.Web.DataProvider.Model.Common;
 using PrinoVex.Web.DataProvider.Model.Master;
-using PrinoVex.Web.DataProvider.Model.Users;
 using PrinoVex.Web.DataProvider.Repositories;
 using PrinoVex.Web.ExecutionHandler;
-using PrinoVex.Web.ExecutionService.StorageProvider;
 using PrinoVex.Web.ExecutionService.Utility;
 
-using PrinoVex.Web.ProviderFacade.Generators;
 using PrinoVex.Web.ProviderFacade;
-using PrinoVex.Web.SysGoogle;
 using PrinoVex.Web.SysMicrosoft;
-using PrinoVex.Web.SysMicrosoftExchange;
 
 using System;
 using System.Collections.Concurrent;
@@ -25,7 +18,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 
-using static PrinoVex.Web.SysGoogle.GMODEL.GGlobalization;
 
 namespace PrinoVex.Web.ExecutionService
 {
@@ -81,7 +73,7 @@ namespace PrinoVex.Web.ExecutionService
             {
                 var teamChannelsProvider = new TeamChannelProvider();
 
-                var auth = c.Project.GetDefaultSourceAuthConfig().GetInitializedAuthenticator(c.Project.SourceType);
+                var auth = ProviderFacadesUtil.GetInitializedAuthenticator(c.Project.GetDefaultSourceAuthConfig(), c.Project.SourceType);
                 auth.Authenticate();
 
                 teamChannelsProvider.SetAuthenticator(auth);
@@ -115,12 +107,12 @@ namespace PrinoVex.Web.ExecutionService
                 // progress. A channel not yet stored starts as NotValidatedYet with empty IDs.
                 var mapedTeamChannels = teamChannels.Select(channel => new TeamChannel
                 {
-                    AllMembersAdded = channelList.FirstOrDefault(e => e.ItemID.Equals(channel.ItemID))?.AllMembersAdded ?? false,
-                    ResourceValidationStatus = channelList.FirstOrDefault(e => e.ItemID.Equals(channel.ItemID))?.ResourceValidationStatus ?? ResourceValidationStatus.None,
-                    ProjectId = c.Project.Id,
-                    WorkLoadOptions = new ModuleWorkLoadOptions(teamChannelKindWorkLoadOption)
+                    AllMembersAdded = channelList.FirstOrDefault(e => e.SourceInternalID.Equals(channel.ItemID))?.AllMembersAdded ?? false,
+                    ResourceValidationStatus = channelList.FirstOrDefault(e => e.SourceInternalID.Equals(channel.ItemID))?.ResourceValidationStatus ?? ResourceValidationStatus.None,
+                    ProjectID = c.Project.ID,
+                    WorkLoadOptions = new WorkLoadOptions()
                     {
-                        Team = new ModuleWorkLoadOptions(Team.WorkLoadOptions.Team)
+                        Team = new WorkLoadOption()
                         {
                             DestinationPermission = Team.WorkLoadOptions.Team.DestinationPermission,
                             SourcePermission = Team.WorkLoadOptions.Team.SourcePermission,
@@ -136,7 +128,7 @@ namespace PrinoVex.Web.ExecutionService
                     TeamDestinationInternalId = Team.DestinationInternalID,
                     SourceInternalID = channel.ItemID,
                     DestinationInternalID = channelList.FirstOrDefault(e => e.SourceInternalID.Equals(channel.ItemID))?.DestinationInternalID ?? string.Empty,
-                    AccountInfoIDCSV = channelList.FirstOrDefault(e => e.ItemID.Equals(channel.ItemID))?.AccountInfoIDCSV ?? string.Empty
+                    AccountInfoIDCSV = channelList.FirstOrDefault(e => e.SourceInternalID.Equals(channel.ItemID))?.AccountInfoIDCSV ?? string.Empty
                 }).ToList();
 
                 ((SelreNiaRepository<TeamChannel>)teamChannelsRepo).Update(mapedTeamChannels);
@@ -231,7 +223,7 @@ namespace PrinoVex.Web.ExecutionService
             // above.
             if (Site.WorkLoadOptions.Site.SourcePermission.Value)
             {
-                var auth = c.Project.GetDefaultSourceAuthConfig().GetInitializedAuthenticator(c.Project.SourceType);
+                var auth = ProviderFacadesUtil.GetInitializedAuthenticator(c.Project.GetDefaultSourceAuthConfig(), c.Project.SourceType);
                 auth.Authenticate();
 
                 var siteListProvider = new SiteListItemProvider();
@@ -281,26 +273,26 @@ namespace PrinoVex.Web.ExecutionService
                                 // the same ID, so earlier mappings survive a new validation run.
                                 var siteLibItems = GenericListItems.Select(sl => new SiteDocumentLibrary
                                 {
-                                    WorkLoadOptions = new ModuleWorkLoadOptions(destinationKindWorkLoadOption)
+                                    WorkLoadOptions = new WorkLoadOptions()
                                     {
-                                        Site = new ModuleWorkLoadOptions(Site.WorkLoadOptions.Site)
+                                        Site = new WorkLoadOption()
                                         {
                                             DestinationPermission = Site.WorkLoadOptions.Site.DestinationPermission,
                                             SourcePermission = Site.WorkLoadOptions.Site.SourcePermission,
                                         },
 
-                                        SiteDocumentLibrary = new ModuleWorkLoadOptions(Site.WorkLoadOptions.SiteDocumentLibrary)
+                                        SiteDocumentLibrary = new WorkLoadOption()
                                         {
                                             DestinationPermission = Site.WorkLoadOptions.SiteDocumentLibrary.DestinationPermission,
                                             SourcePermission = Site.WorkLoadOptions.SiteDocumentLibrary.SourcePermission,
                                         },
                                     },
                                     Name = sl.ItemName,
-                                    ProjectId = c.Project.Id,
+                                    ProjectID = c.Project.ID,
                                     SourceInternalID = sl.ItemID,
 
                                     DestinationInternalID = SiteAllDocList.FirstOrDefault(e => e.SourceInternalID.Equals(sl.ItemID))?.DestinationInternalID ?? string.Empty,
-                                    AccountInfoIDCSV = SiteAllDocList.FirstOrDefault(e => e.ItemID.Equals(sl.ItemID))?.AccountInfoIDCSV ?? string.Empty,
+                                    AccountInfoIDCSV = SiteAllDocList.FirstOrDefault(e => e.SourceInternalID.Equals(sl.ItemID))?.AccountInfoIDCSV ?? string.Empty,
                                 }).ToList();
 
                                 plListRepo.Update(siteLibItems);
@@ -319,15 +311,15 @@ namespace PrinoVex.Web.ExecutionService
                                 {
 
 
-                                    WorkLoadOptions = new ModuleWorkLoadOptions(destinationKindWorkLoadOption)
+                                    WorkLoadOptions = new WorkLoadOptions()
                                     {
-                                        Site = new ModuleWorkLoadOptions(Site.WorkLoadOptions.Site)
+                                        Site = new WorkLoadOption()
                                         {
                                             DestinationPermission = Site.WorkLoadOptions.Site.DestinationPermission,
                                             SourcePermission = Site.WorkLoadOptions.Site.SourcePermission,
                                         },
 
-                                        SiteGenericList = new ModuleWorkLoadOptions(Site.WorkLoadOptions.SiteGenericList)
+                                        SiteGenericList = new WorkLoadOption()
                                         {
                                             DestinationPermission = Site.WorkLoadOptions.SiteGenericList.DestinationPermission,
                                             SourcePermission = Site.WorkLoadOptions.SiteGenericList.SourcePermission,
@@ -335,11 +327,11 @@ namespace PrinoVex.Web.ExecutionService
                                     },
 
                                     Name = gl.ItemName,
-                                    ProjectId = c.Project.Id,
+                                    ProjectID = c.Project.ID,
                                     SourceInternalID = gl.ItemID,
 
                                     DestinationInternalID = SiteAllLibList.FirstOrDefault(e => e.SourceInternalID.Equals(gl.ItemID))?.DestinationInternalID ?? string.Empty,
-                                    AccountInfoIDCSV = SiteAllLibList.FirstOrDefault(e => e.ItemID.Equals(gl.ItemID))?.AccountInfoIDCSV ?? string.Empty,
+                                    AccountInfoIDCSV = SiteAllLibList.FirstOrDefault(e => e.SourceInternalID.Equals(gl.ItemID))?.AccountInfoIDCSV ?? string.Empty,
                                 }).ToList();
 
                                 glListRepo.Update(siteGenericListItems);

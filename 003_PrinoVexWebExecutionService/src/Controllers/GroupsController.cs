@@ -43,7 +43,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             {
                 if (string.IsNullOrEmpty(FilterParams.SortBy))
                 {
-                    FilterParams.SortBy = "Display_Name";
+                    FilterParams.SortBy = nameof(Group.Name);
                 }
                 var groups = repository.MasterRepo.GroupRepo.GetAll(PagingParams, FilterParams);
 
@@ -78,7 +78,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                 }
 
                 string filename = "GroupList-" + DateTime.Now.ToString() + ".csv";
-                return File(memStream.ToArray(), "Content-Disposition", filename);
+                return File(memStream.ToArray(), "application/octet-stream", filename);
             }
             catch (Exception e)
             {
@@ -179,7 +179,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
         //GET: api/groups/validationstatus
         public IActionResult GetGroupValidationStatus()
         {
-            string[] properties = new string[3] { "Display_Name", "Email", "UserPrincipalName" };
+            string[] properties = PrinoVex.Web.Common.Constants.GroupWorkLoadOptions;
 
             var status = ResourceUtil.ExecuteResourceValidationStatus<Group>(properties, repository);
             return Ok(status);

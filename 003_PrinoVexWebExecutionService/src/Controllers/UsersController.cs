@@ -8,6 +8,7 @@ using System.Net;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Paging;
 using PrinoVex.Web.ExecutionService.Model;
+using ErrorCode = PrinoVex.Web.ExecutionService.Model.ErrorCode;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
@@ -41,7 +42,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             {
                 if (String.IsNullOrEmpty(FilterParams.SortBy))
                 {
-                    FilterParams.SortBy = "ResourceType";
+                    FilterParams.SortBy = "ID";
                 }
                 var Users = _repository.MasterRepo.UserRepo.GetAll(PagingParams, FilterParams, null);
                 return Ok(new
@@ -257,7 +258,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
         [HttpPut("markForExecution")]
         public IActionResult MarkUsersForExecution([FromBody] JObject requestBody, [FromQuery] FilterParams FilterParams)
         {
-            var MarkForExecution = bool.Parse((string)requestBody["IsMarked"]);
+            var MarkForExecution = bool.Parse((string)(requestBody["IsMarked"] ?? requestBody["markForExecution"]));
             return Ok(ResourceUtil.SetResourceMarkForExecution<User>(MarkForExecution, FilterParams, _repository));
         }
 
@@ -274,7 +275,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             {
                 if (String.IsNullOrEmpty(FilterParams.SortBy))
                 {
-                    FilterParams.SortBy = "ResourceType";
+                    FilterParams.SortBy = "ID";
                 }
                 string Password = (string)requestBody["Password"];
                 PagingParams PagingParams = new PagingParams() { PageNumber = 1, PageSize = 1 };
@@ -307,7 +308,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
         [HttpGet("validationstatus")]
         public IActionResult GetUserValidationStatus()
         {
-            string[] StatusTypes = new string[] { "Total", "Yes", "No", "Pending", "Failed", "Source", "Destination" };
+            string[] StatusTypes = Constants.UserWorkLoadOptions;
             object StatusReport = ResourceUtil.ExecuteResourceValidationStatus<User>(StatusTypes, _repository);
             return Ok(StatusReport);
         }
