@@ -47,7 +47,11 @@ namespace PrinoVex.Web.Common
     {
         public FolderType FolderType { get; set; }
         public bool IsRootFolder { get; set; }
-        public bool IsMakedForExecution { get; set; }
+        /// <summary>
+        /// A folder read from a source is migrated unless it is taken out (placeholder folders
+        /// say false); no provider sets it.
+        /// </summary>
+        public bool IsMakedForExecution { get; set; } = true;
 
         public FolderItem(string UserEmailID, object Item) : base(UserEmailID, Item) { }
     }

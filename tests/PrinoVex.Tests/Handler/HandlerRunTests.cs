@@ -1,0 +1,181 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
+using PrinoVex.Forensic.Indexer;
+using PrinoVex.Tests.DataProvider;
+using PrinoVex.Web.Common;
+using PrinoVex.Web.DataProvider;
+using PrinoVex.Web.DataProvider.Model;
+using PrinoVex.Web.DataProvider.Model.Master;
+using PrinoVex.Web.ElasticSearch;
+using PrinoVex.Web.ExecutionHandler;
+using PrinoVex.Web.ExecutionService.Utility;
+using Xunit;
+
+namespace PrinoVex.Tests.Handler
+{
+    /// <summary>
+    /// A StartExecution as the execution service runs it: the project and its job laid in the
+    /// workspace's master database, the marked user in its Users database, the facades of the
+    /// project's provider types signed in with its configs, then the handler initialized and
+    /// started for the job.
+    /// </summary>
+    [Collection(StandinRoot.Name)]
+    public class HandlerRunTests : IDisposable
+    {
+        const long CaseID = 11;
+        const string Alice = "alice";
+        readonly StandinRoot Root = new StandinRoot();
+        readonly WebDataFolder Data = new WebDataFolder();
+        readonly string Tenant = "t" + Guid.NewGuid().ToString("N").Substring(0, 12) + ".example.org";
+        WebApplication Search, Cases;
+
+        string AliceAddress => Alice + "@" + Tenant;
+
+        public void Dispose()
+        {
+            Cases?.StopAsync().Wait();
+            Search?.StopAsync().Wait();
+            ForgetIndexClients();
+            Data.Dispose();
+            Root.Dispose();
+        }
+
+        /// <summary>
+        /// The indexer keeps the first client it makes and the case proxy the first sign-in's
+        /// token, for the process; this test's servers are others.
+        /// </summary>
+        static void ForgetIndexClients()
+        {
+            typeof(ESClient).GetProperty("ElasticClient", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(MailXaminerProxy).GetProperty(nameof(MailXaminerProxy.AuthToken)).SetValue(null, null);
+        }
+
+        [Fact]
+        public void MailOfAUserIsMigratedToTheSearchIndex()
+        {
+            Root.Lay($"graph/{Tenant}/users/{AliceAddress}/mail/Inbox/budget.eml",
+                Mime("Quarterly budget", "The budget for the second quarter is attached.", "2021-03-04T05:06:07Z"));
+            Root.Lay($"graph/{Tenant}/users/{AliceAddress}/mail/Inbox/lunch.eml",
+                Mime("Lunch", "Shall we meet at noon?", "2021-03-05T12:00:00Z"));
+            StartServers();
+            var Destination = new AuthenticationConfig().SetUserID(AliceAddress);
+            Destination.MailXaminer = new MailXaminer
+            {
+                MailXaminerServerUrl = Cases.Urls.First() + "/api",
+                DataIngestionUrl = Search.Urls.First(),
+                CaseID = CaseID,
+                AssignedDomain = Tenant
+            };
+            var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Office365, GraphConfig(), ProviderType.Elasticsearch, Destination);
+
+            Run(Repository, Project, Job);
+
+            var User = Repository.MasterRepo.UserRepo.GetBySourceID(AliceAddress);
+            Assert.Equal(ExecutionStatus.Completed, User.OverallStatus);
+            Assert.Equal(2, User.Summary.Email.ProcessedCount);
+            Assert.Equal(0, User.Summary.Email.FailedCount);
+            var Items = Repository.GetResourceRepository<User>(AliceAddress).ProcessedItemRepo.GetAll(WorkLoadType.Email).ToList();
+            Assert.Equal(2, Items.Count);
+            Assert.All(Items, Item => Assert.Equal(ExecutionStatus.Completed, Item.Status));
+            Assert.All(Items, Item => Assert.False(string.IsNullOrEmpty(Item.DestinationID)));
+            Assert.Equal(ExecutionStatus.Completed, Repository.MasterRepo.ProjectJobRepo.GetByID(Job.ID).Status);
+
+            // The case server's data load job of the mailbox has taken both messages.
+            var CaseData = JObject.Parse(File.ReadAllText(Path.Combine(Root.Path, "case", "case-server.json")));
+            Assert.Contains(CaseData["Collections"][$"cases/{CaseID}/dataloadjobs"], LoadJob => (string)LoadJob["Name"] == AliceAddress && (int)LoadJob["ProcessedCount"] == 2);
+        }
+
+        [Fact]
+        public void ALicensedRouteRefusesEveryResourceWhenNoLicenceServerAnswers()
+        {
+            string Folder = Path.Combine(Root.Path, "folders");
+            Root.Lay($"folders/{AliceAddress}/Inbox/note.eml", Mime("Note", "Kept on disk.", "2021-03-04T05:06:07Z"));
+            var Source = new AuthenticationConfig(AuthenticationType.BasicAuth).SetUserID(AliceAddress)
+                .SetAuthenticationMode(AuthenticationMode.FileSystemRead).SetFileSystem(new FileSystemConfig { FolderPath = Folder });
+            var (Repository, Project, Job) = LayProject(ProviderType.FileSystem, Source, ProviderType.Microsoft_Office365, GraphConfig());
+
+            Run(Repository, Project, Job);
+
+            var User = Repository.MasterRepo.UserRepo.GetBySourceID(AliceAddress);
+            Assert.Equal(ActivationStatus.ActivationFailed, User.ActivationState);
+            Assert.Equal(ExecutionStatus.Error, User.OverallStatus);
+            Assert.Equal(ErrorCode.NoLicense, User.Error.ErrorCode);
+            Assert.Empty(Repository.MasterRepo.GetResourceJobRepo<UserJob>(new ResourceDBParam { ResourceName = "Users" }).GetAll());
+            Assert.False(Directory.Exists(Path.Combine(Root.Path, "graph", Tenant, "users", AliceAddress, "mail")));
+        }
+
+        static string Mime(string Subject, string Body, string Date) =>
+            $"From: Alice <alice@example.com>\r\nTo: Bob <bob@example.org>\r\nSubject: {Subject}\r\nDate: {DateTime.Parse(Date).ToUniversalTime():r}\r\n" +
+            $"Message-ID: <{Guid.NewGuid():N}@example.com>\r\nMIME-Version: 1.0\r\nContent-Type: text/plain; charset=utf-8\r\n\r\n{Body}\r\n";
+
+        AuthenticationConfig GraphConfig()
+        {
+            Directory.CreateDirectory(Path.Combine(Root.Path, "graph", Tenant, "users", AliceAddress));
+            return new AuthenticationConfig(AuthenticationType.ServiceAccount).SetAdminID("admin@" + Tenant).SetUserID("admin@" + Tenant).SetDomainName(Tenant);
+        }
+
+        void StartServers()
+        {
+            Root.Lay("case/case-server.json", new JObject
+            {
+                ["Users"] = new JArray(new JObject { ["LoginID"] = "MigratorApi", ["PasswordHash"] = "<API_PASSCODE>" }),
+                ["Collections"] = new JObject
+                {
+                    ["cases"] = new JArray(new JObject { ["ID"] = CaseID, ["Name"] = "Migration" }),
+                    ["master/plugins/dataload"] = new JArray(new JObject { ["ID"] = ElasticConstant.MigratorPluginID, ["Name"] = "Migrator" })
+                }
+            }.ToString());
+            Search = SearchServer.SearchServerHost.Build(new[] { "--Port", "0" });
+            Search.StartAsync().Wait();
+            Cases = CaseServer.CaseServerHost.Build(new[] { "--Port", "0", "--DataFile", Path.Combine(Root.Path, "case", "case-server.json"), "--SearchServerUrl", Search.Urls.First() });
+            Cases.StartAsync().Wait();
+            ForgetIndexClients();
+        }
+
+        /// <summary>
+        /// The project of the route, its configs validated as the validation job leaves them, an
+        /// open project job, and the user marked for execution. The project's domain is the
+        /// workspace, whose databases the handler's resource contexts open.
+        /// </summary>
+        (Repository, Project, ProjectJob) LayProject(ProviderType SourceType, AuthenticationConfig Source, ProviderType DestinationType, AuthenticationConfig Destination)
+        {
+            string Workspace = Data.NewWorkspace();
+            var Repository = new Repository(Workspace);
+            var Project = new Project { Name = Workspace, SourceDomainName = Workspace, SourceType = SourceType, DestinationType = DestinationType };
+            Project.SourceAuthConfigs.Add(Validated(Source));
+            Project.DestinationAuthConfigs.Add(Validated(Destination));
+            Project.Resources.Users.IsSelected = true;
+            Project.WorkLoadOptions.Email.MarkedForExecution = true;
+            Repository.MasterRepo.ProjectRepo.Insert(Project);
+            var Job = new ProjectJob { ProjectID = Project.ID, From = Project.From, To = DateTime.Now, Status = ExecutionStatus.Inprogress, StartedOn = DateTime.Now };
+            Repository.MasterRepo.ProjectJobRepo.Insert(Job);
+            Repository.MasterRepo.UserRepo.Insert(new User { Name = Alice, SourceEmailID = AliceAddress, DestinationEmailID = AliceAddress, MarkedForExecution = true });
+            return (Repository, Project, Job);
+        }
+
+        static ProjectAuthConfig Validated(AuthenticationConfig Config)
+        {
+            var AuthConfig = new ProjectAuthConfig { Name = "default", Enabled = true, AuthConfig = Config };
+            foreach (var Option in new[] { AuthConfig.WorkLoadOptions.User, AuthConfig.WorkLoadOptions.UserCreation, AuthConfig.WorkLoadOptions.Email })
+            {
+                Option.Permission.Value = true;
+                Option.Permission.IsValidationDone = true;
+            }
+            AuthConfig.WorkLoadOptions.Email.MarkedForExecution = true;
+            return AuthConfig;
+        }
+
+        static void Run(Repository Repository, Project Project, ProjectJob Job)
+        {
+            var Source = ProviderFacadesUtil.GetInitializedProviderFacade(Project.GetDefaultSourceAuthConfig(), Project.SourceType);
+            var Destination = ProviderFacadesUtil.GetInitializedProviderFacade(Project.GetDefaultDestinationAuthConfig(), Project.DestinationType);
+            var Handler = new Handler<User, UserJob>(Project.ID, Source, Destination, Repository, null);
+            Handler.Initialize();
+            Handler.Start(new HandlerStartParams { ProjectID = Project.ID, ProjectJobID = Job.ID });
+        }
+    }
+}
