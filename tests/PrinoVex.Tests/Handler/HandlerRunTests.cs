@@ -87,6 +87,15 @@ namespace PrinoVex.Tests.Handler
             // The case server's data load job of the mailbox has taken both messages.
             var CaseData = JObject.Parse(File.ReadAllText(Path.Combine(Root.Path, "case", "case-server.json")));
             Assert.Contains(CaseData["Collections"][$"cases/{CaseID}/dataloadjobs"], LoadJob => (string)LoadJob["Name"] == AliceAddress && (int)LoadJob["ProcessedCount"] == 2);
+
+            // The project's next run writes none of them again: items done are passed over.
+            var Next = new ProjectJob { ProjectID = Project.ID, From = Project.From, To = DateTime.Now, Status = ExecutionStatus.Inprogress, StartedOn = DateTime.Now };
+            Repository.MasterRepo.ProjectJobRepo.Insert(Next);
+            Run(Repository, Project, Next);
+            Assert.Equal(2, Repository.GetResourceRepository<User>(AliceAddress).ProcessedItemRepo.GetAll(WorkLoadType.Email).Count());
+            CaseData = JObject.Parse(File.ReadAllText(Path.Combine(Root.Path, "case", "case-server.json")));
+            Assert.Equal(2, CaseData["Collections"][$"cases/{CaseID}/dataloadjobs"].Sum(LoadJob => (int?)LoadJob["ProcessedCount"] ?? 0));
+            Assert.Equal(ExecutionStatus.Completed, Repository.MasterRepo.UserRepo.GetBySourceID(AliceAddress).OverallStatus);
         }
 
         [Fact]
