@@ -12,7 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Model = PrinoVex.Web.DataProvider.Model;
+using DataModel = PrinoVex.Web.DataProvider.Model;
 
 namespace PrinoVex.Web.ExecutionService
 {
@@ -24,7 +24,7 @@ namespace PrinoVex.Web.ExecutionService
             var project = commandParameters.Project;
             // The busy state is saved before the try block, so every failure after this point
             // resets it through the catch.
-            project.State = Model.ProjectState.ExecutionInprogress;
+            project.State = DataModel.ProjectState.ExecutionInprogress;
             iRepository.MasterRepo.ProjectRepo.Update(project);
             try
             {
@@ -42,7 +42,7 @@ namespace PrinoVex.Web.ExecutionService
                     {
                         // A vault export always uses the user handler, whatever the job's resource
                         // name.
-                        case Model.ProjectMode.GVaultDownloader:
+                        case DataModel.ProjectMode.GVaultDownloader:
                             processPackageInfo = new GoogleVaultHandler<User, UserJob>((int)commandParameters.Project.ID, sourceProviderFacade, destinationProviderFacade, iRepository);
                             break;
                         default:
@@ -51,7 +51,7 @@ namespace PrinoVex.Web.ExecutionService
                                 case Common.ResourceName.User:
                                     // Users in REVIEW mode get the live-processing handler; every
                                     // other user run gets the standard handler.
-                                    if (project.ProjectUIMode == Model.ProjectUIMode.REVIEW)
+                                    if (project.ProjectUIMode == DataModel.ProjectUIMode.REVIEW)
                                     {
                                         processPackageInfo = new LiveProcessingHandler<User, UserJob>((int)commandParameters.Project.ID, sourceProviderFacade, destinationProviderFacade, iRepository);
                                     }
@@ -78,7 +78,7 @@ namespace PrinoVex.Web.ExecutionService
                     // Only a newly built handler is initialised and stored under pathKey; the
                     // reuse branch skips both.
                     processPackageInfo.Initialize();
-                    ciI5dtSSL.Add(pathKey, processPackageInfo);
+                    _instancesClassHolder.Add(pathKey, processPackageInfo);
                 }
                 else
                 {
@@ -100,9 +100,9 @@ namespace PrinoVex.Web.ExecutionService
                     //Update the job to support single process
 
                     var processJob = iRepository.MasterRepo.ProjectJobRepo.Get(item => item.ProjectID == commandParameters.Project.ID
-                        && item.Status != Model.ExecutionStatus.Stopped
-                        && item.Status != Model.ExecutionStatus.Error
-                        && item.Status != Model.ExecutionStatus.Completed);
+                        && item.Status != DataModel.ExecutionStatus.Stopped
+                        && item.Status != DataModel.ExecutionStatus.Error
+                        && item.Status != DataModel.ExecutionStatus.Completed);
                     // Any job that is not stopped, failed or completed is reused, so a project has
                     // at most one open run and a restart keeps its job ID.
                     if (processJob == null)
@@ -112,7 +112,7 @@ namespace PrinoVex.Web.ExecutionService
                             ProjectID = commandParameters.Project.ID,
                             From = commandParameters.Project.From,
                             To = DateTime.Now,
-                            Status = Model.ExecutionStatus.Inprogress,
+                            Status = DataModel.ExecutionStatus.Inprogress,
                             StartedOn = DateTime.Now,
                             HandlerContext = commandParameters.Context
                         };
@@ -139,28 +139,28 @@ namespace PrinoVex.Web.ExecutionService
                         // ResourceIDList, because both are read before the switch, even on the
                         // default branch that ignores the ID list.
                         dynamic jobConfigurationJson = JObject.Parse(job.JobConfiguration);
-                        Model.ExecutionType executionType = jobConfigurationJson.ExecutionType;
+                        DataModel.ExecutionType executionType = jobConfigurationJson.ExecutionType;
                         List<long> resourceProcessID = jobConfigurationJson.ResourceIDList.ToObject<List<long>>();
                         switch (executionType)
                         {
-                            case Model.ExecutionType.ReRunFailed:
+                            case DataModel.ExecutionType.ReRunFailed:
                                 // Retrying failed items works only on the listed resource IDs.
                                 startParams.FailedItemsRetry = true;
                                 startParams.ResourceIDList = resourceProcessID.ToArray();
                                 break;
-                            case Model.ExecutionType.SELECTED_ITEMS_RESTART:
+                            case DataModel.ExecutionType.SELECTED_ITEMS_RESTART:
                                 // Restarting selected items ignores the start-date offset so the
                                 // listed items are processed again from the beginning.
                                 startParams.IgnoreStartDateOffSet = true;
                                 startParams.ResourceIDList = resourceProcessID.ToArray();
                                 break;
-                            case Model.ExecutionType.SELECTED_ITEMS_RUN:
+                            case DataModel.ExecutionType.SELECTED_ITEMS_RUN:
                                 startParams.ResourceIDList = resourceProcessID.ToArray();
                                 break;
                             default:
                                 // A plain run that follows a completed run starts without the
                                 // start-date offset; otherwise the offset applies as usual.
-                                if (lastJob != null && lastJob.Status == Model.ExecutionStatus.Completed)
+                                if (lastJob != null && lastJob.Status == DataModel.ExecutionStatus.Completed)
                                 {
                                     startParams.IgnoreStartDateOffSet = true;
                                 }
@@ -170,7 +170,7 @@ namespace PrinoVex.Web.ExecutionService
                     processPackageInfo.Start(startParams);                    
                     // PROCESSED is saved once Start returns, so this state does not show that the
                     // migration itself has finished.
-                    project.State = Model.ProjectState.ExecutionCompleted;
+                    project.State = DataModel.ProjectState.ExecutionCompleted;
                     iRepository.MasterRepo.ProjectRepo.Update(project);
             }
             catch (Exception)
@@ -179,11 +179,19 @@ namespace PrinoVex.Web.ExecutionService
                 {
                     // A failed start still ends in PROCESSED, so the project is not left marked
                     // busy; the exception is then rethrown to the caller.
-                    project.State = Model.ProjectState.ExecutionCompleted;
+                    project.State = DataModel.ProjectState.ExecutionCompleted;
                     iRepository.MasterRepo.ProjectRepo.Update(project);
                 }
                 throw;
             }
+        }
+
+        /// <summary>
+        /// The handler built earlier for this project, task folder and resource, or null.
+        /// </summary>
+        private object GetProcessHandlerPackageInfoForKey(string pathKey)
+        {
+            return _instancesClassHolder.TryGetValue(pathKey, out var handler) ? handler : null;
         }
     }
 }

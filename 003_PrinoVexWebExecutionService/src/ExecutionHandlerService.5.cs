@@ -48,7 +48,7 @@ namespace PrinoVex.Web.ExecutionService
                     // containing commas are split too.
                     if (fields.Length != w)
                     {
-                        JMes63GNm.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
+                        _logger.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
                         continue;
                     }
 
@@ -130,7 +130,7 @@ namespace PrinoVex.Web.ExecutionService
                     ++doneCount;
                     if (fields.Length != w)
                     {
-                        JMes63GNm.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
+                        _logger.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
                         continue;
                     }
 
@@ -180,9 +180,10 @@ namespace PrinoVex.Web.ExecutionService
         [MethodImpl(MethodImplOptions.NoInlining)]
         private StreamReader OpenStandardJobFile(DataProvider.Model.StandardJobName c)
         {
-            // File name comes from the job name enum, e.g. a job named ImportSites reads
-            // "<AppData>\ImportSites.csv". Read as ASCII, so non-ASCII bytes do not survive.
-            var path = Common.Helper.GetAppDataFolderPath() + "\\" + c.ToString() + ".csv";
+            // File name comes from the job name enum, e.g. a job named ImportResourceMappings
+            // reads "<AppData>/CSVImports/ImportResourceMappings.csv", where the CSV import of
+            // StandardJobsController writes it. Read as ASCII, so non-ASCII bytes do not survive.
+            var path = Path.Combine(Common.Helper.GetAppDataFolderPath(), "CSVImports", c.ToString() + ".csv");
             var fs = File.OpenRead(path);
             return new StreamReader(fs, System.Text.Encoding.ASCII);
         }
@@ -197,7 +198,7 @@ namespace PrinoVex.Web.ExecutionService
                 List<long> ids = config.ids.FromObject<List<long>>();
                 if (ids == null || ids.Count == 0)
                 {
-                    JMes63GNm.LogError("Nothing is selected to execute");
+                    _logger.LogError("Nothing is selected to execute");
                     return;
                 }
 
@@ -215,7 +216,7 @@ namespace PrinoVex.Web.ExecutionService
                     // contain them.
                     name = name.Replace(':', '_');
 
-                    var path = Helper.GetAppDataFolderPath() + "\\" + name;
+                    var path = Path.Combine(Helper.GetAppDataFolderPath(), name);
 
                     // Resource types not listed produce no file, yet reportPath is still recorded
                     // below.
@@ -259,8 +260,8 @@ namespace PrinoVex.Web.ExecutionService
             var sourceUserFilter = (string.IsNullOrEmpty(r.JobConfiguration) || r.JobConfiguration == "{}") ? new FilterParams() : JsonConvert.DeserializeObject<FilterParams>(r.JobConfiguration);
             var sourceFacade = ProviderFacadesUtil.GetInitializedProviderFacade(c.Project.GetDefaultSourceAuthConfig(), c.Project.SourceType);
             var destFacade = ProviderFacadesUtil.GetInitializedProviderFacade(c.Project.GetDefaultDestinationAuthConfig(), c.Project.DestinationType);
-            // Only these project modes compare against a target, so validation checks the
-            // destination only for them.
+            // Only these project modes compare against a target, which has its own addresses; in
+            // the other modes a resource's destination address is its source address.
             if (c.Project.ProjectMode == DataProvider.Model.ProjectMode.Migration || c.Project.ProjectMode == DataProvider.Model.ProjectMode.ScanOnlyTargetComparison || c.Project.ProjectMode == DataProvider.Model.ProjectMode.ExecutiveDashboard)
             {
                 isTargetPresent = true;
@@ -294,7 +295,7 @@ namespace PrinoVex.Web.ExecutionService
                 {
                     foreach (var u in list.Items)
                     {
-                        var validateUser = new ResourceValidateContext<P, L>(u, c.Project, f, r, isTargetPresent);
+                        var validateUser = new ResourceValidateContext<P, L>(u, c.Project, f, r, !isTargetPresent);
                         validateUser.SourceFacade = sourceFacade;
                         validateUser.DestinationFacade = destFacade;
                         validateUser.SourceResourceItems = sourceResources;
@@ -322,7 +323,7 @@ namespace PrinoVex.Web.ExecutionService
             try
             {
                 User user = c.Resource;
-                ResourceUtil.ValidateUser(c, JMes63GNm);
+                ResourceUtil.ValidateUser(c, _logger);
                 // For live Office 365 mailboxes with an empty internal ID, the source internal ID
                 // is used instead. Only the first source auth config is checked.
                 if (c.Project.SourceType == ProviderType.Microsoft_Office365 && c.Project.SourceAuthConfigs[0].AuthConfig.IsLiveMailbox && user.UserInternalID == "")
@@ -355,7 +356,7 @@ namespace PrinoVex.Web.ExecutionService
             {
                 // Errors are logged per item so one failure does not stop the other consumers; the
                 // failed item is not counted in CompletedWork.
-                JMes63GNm.LogError("Exception is: " + ex);
+                _logger.LogError("Exception is: " + ex);
             }
         }
     }
