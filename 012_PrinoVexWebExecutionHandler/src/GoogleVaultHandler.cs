@@ -120,6 +120,8 @@ namespace PrinoVex.Web.ExecutionHandler
                     default:
                         break;
                 }
+                // The export queues no batches: once it has been read, the job has created all it will.
+                Context.WorkLoadJob.BatchsCreationCompleted = true;
 
                 //Reload User
                 var tmpUser = Repository.MasterRepo.UserRepo.GetBySourceID(Context.ResourceContext.Resource.SourceEmailID);
