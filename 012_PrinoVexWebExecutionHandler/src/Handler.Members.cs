@@ -22,22 +22,6 @@ namespace PrinoVex.Web.ExecutionHandler
         where TResource : Resource
         where TResourceJob : ResourceJob, new()
     {
-        /// <summary>
-        /// An attachment already on the destination has changed since it was copied when a
-        /// property the source holds has another value on the destination copy.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool IsIncrementalAttachment(ExecutionContext<TResource, TResourceJob> Context,
-                                             Dictionary<string, string> SourceProperties,
-                                             Dictionary<string, string> DestinationProperties)
-        {
-            if (SourceProperties == null || DestinationProperties == null || DestinationProperties.Count == 0)
-            {
-                return false;
-            }
-            return SourceProperties.Any(Property => DestinationProperties.TryGetValue(Property.Key, out var Value) && Value != Property.Value);
-        }
-
         private static readonly ConcurrentDictionary<string, byte> DevicesSecurityGroupLocks = new ConcurrentDictionary<string, byte>();
 
         /// <summary>

@@ -25,22 +25,12 @@ namespace PrinoVex.Web.Common
         /// Problems met with this item that did not stop it.
         /// </summary>
         public List<Error> WarningErrors { get; set; } = new List<Error>();
-        /// <summary>
-        /// Named properties of the item as its provider last saw them (e.g. a version or change
-        /// key), against which a later copy is compared.
-        /// </summary>
-        public ItemProperties ItemProperties { get; set; } = new ItemProperties();
 
         public ProviderItem(string UserEmailID, object Item)
         {
             this.UserEmailID = UserEmailID;
             this.Item = Item;
         }
-    }
-
-    public class ItemProperties
-    {
-        public Dictionary<string, string> ItemProperty { get; set; } = new Dictionary<string, string>();
     }
 
     public class FolderItem : ProviderItem
