@@ -25,11 +25,6 @@ namespace PrinoVex.Web.Common
         /// Problems met with this item that did not stop it.
         /// </summary>
         public List<Error> WarningErrors { get; set; } = new List<Error>();
-        /// <summary>
-        /// Named properties of the item as its provider last saw them (e.g. a version or change
-        /// key), against which a later copy is compared.
-        /// </summary>
-        public ItemProperties ItemProperties { get; set; } = new ItemProperties();
 
         public ProviderItem(string UserEmailID, object Item)
         {
@@ -38,16 +33,15 @@ namespace PrinoVex.Web.Common
         }
     }
 
-    public class ItemProperties
-    {
-        public Dictionary<string, string> ItemProperty { get; set; } = new Dictionary<string, string>();
-    }
-
     public class FolderItem : ProviderItem
     {
         public FolderType FolderType { get; set; }
         public bool IsRootFolder { get; set; }
-        public bool IsMakedForExecution { get; set; }
+        /// <summary>
+        /// A folder read from a source is migrated unless it is taken out (placeholder folders
+        /// say false); no provider sets it.
+        /// </summary>
+        public bool IsMakedForExecution { get; set; } = true;
 
         public FolderItem(string UserEmailID, object Item) : base(UserEmailID, Item) { }
     }
