@@ -126,7 +126,7 @@ namespace PrinoVex.Web.ExecutionService
 
         private void ProcessGroupSourceTagsCSVForCobra(HandlerCommandParams command, PrinoVex.Web.DataProvider.IRepository dataService, PrinoVex.Web.DataProvider.Model.Master.StandardJob standardJob)
         {
-            ProcessResourceCSVForCobra<PrinoVex.Web.DataProvider.Model.Master.User>(command, dataService, standardJob, 2, (r, fields) =>
+            ProcessResourceCSVForCobra<PrinoVex.Web.DataProvider.Model.Master.Group>(command, dataService, standardJob, 2, (r, fields) =>
             {
                 // Group rows carry no destination column, so the destination is set to the source
                 // address.

@@ -195,7 +195,7 @@ namespace PrinoVex.Web.ExecutionService
                 dynamic config = JObject.Parse(r.JobConfiguration);
                 // JobConfiguration must be JSON with an "ids" array of numeric resource IDs; an
                 // empty or missing selection ends the job without a report.
-                List<long> ids = config.ids.FromObject<List<long>>();
+                List<long> ids = config.ids.ToObject<List<long>>();
                 if (ids == null || ids.Count == 0)
                 {
                     _logger.LogError("Nothing is selected to execute");

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Net.Http;
 using PrinoVex.Web.DataProvider;
-using PrinoVex.Web.DataProvider.Attribute;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.DataProvider.Paging;
@@ -27,6 +26,9 @@ namespace PrinoVex.Web.ExecutionService
 {
     public partial class ExecutionHandlerService : BackgroundService
     {
+#if OTHER_QUEUE_LOOP
+        // Another version of the command loop, kept out of the build: the loop built is the one in
+        // ExecutionHandlerService.cs.
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)
         {
             await ProcessCommands(stoppingToken);
@@ -84,13 +86,14 @@ namespace PrinoVex.Web.ExecutionService
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Handles one page of resources. Each resource is either rejected, matched to an existing
         /// target item, or read, converted and written. All results are then saved in one batch,
         /// and the job's progress is recorded.
         /// </summary>
-        private void Process<TResource, TResourceItem>(PagedList<TResource> ResourceList, List<TResourceItem> DestinationResourceItemList, bool UseInternalID, MethodInfo ReadSingleMethod, IProviderFacade SourceFacade, PreProcessCreateResourceDelegate<TResource, TResourceItem> PreProcessCreateResource, ConverterInfo ConvertorInfo, IProviderItemConveter ProviderItemConveter, MethodInfo ConvertMethod, ModuleSettings ModuleSettings, MethodInfo WriteSingleMethod, IProviderFacade DestinationFacade, IRepository repository, ResourceName ResourceName, StandardJob job, IResourceRepository<TResource> ResourceRepo)
+        private void Process<TResource, TResourceItem>(PagedList<TResource> ResourceList, List<TResourceItem> DestinationResourceItemList, bool UseInternalID, MethodInfo ReadSingleMethod, IProviderFacade SourceFacade, ResourceItemMapper<TResource, TResourceItem> PreProcessCreateResource, ConverterInfo ConvertorInfo, IProviderItemConveter ProviderItemConveter, MethodInfo ConvertMethod, ModuleSettings ModuleSettings, MethodInfo WriteSingleMethod, IProviderFacade DestinationFacade, IRepository repository, ResourceName ResourceName, StandardJob job, IResourceRepository<TResource> ResourceRepo)
             where TResource : Resource
             where TResourceItem : ProviderItem
         {
@@ -184,7 +187,7 @@ namespace PrinoVex.Web.ExecutionService
                         if (typeof(Team).IsAssignableFrom(typeof(TResource)))
                         {
                             SourceResource.ResourceStatus = ResourceStatus.ExecutedTeamWithChannel;
-                            ExecuteStandardJob((Team)Convert.ChangeType(SourceResource, typeof(Team)), repository);
+                            CreateGroupAfterTeamCreation((Team)Convert.ChangeType(SourceResource, typeof(Team)), repository);
                         }
                         else
                         {

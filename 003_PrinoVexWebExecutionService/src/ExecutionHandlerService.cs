@@ -18,7 +18,6 @@ using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.DataProvider.Repositories;
-using PrinoVex.Web.ExecutionHandler.Utility;
 using PrinoVex.Web.ProviderFacade;
 using PrinoVex.Web.Google;
 using PrinoVex.Web.MicrosoftExchange;
@@ -83,20 +82,21 @@ namespace PrinoVex.Web.ExecutionService
         }
 
         /// <summary>
-        /// Starts the standard migration program as a separate process on a new task. The command
-        /// parameters are passed to it as one JSON string.
+        /// Runs the standard job on a new task, in this process. A job still running from an
+        /// earlier command (the scheduled re-run of unfinished jobs queues it again) is not
+        /// started twice: its task is returned.
         /// </summary>
         public Task ProcessStandardJob(HandlerCommandParams commandParameters)
         {
+            var key = commandParameters.Project.Name + "/" + commandParameters.StandardJobName + "/" + commandParameters.ResourceName;
+            if (_runningTasks.TryGetValue(key, out var running) && !running.IsCompleted)
+                return running;
             var t = new Task(() =>
             {
-                var exeFilePath = ExecutionServiceUtil.GetStandardMigrationJobExePath();
-                // A path containing spaces is passed through FixPath before the program is
-                // started.
-                exeFilePath = exeFilePath.Contains(" ") ? exeFilePath.FixPath() : exeFilePath;
-                var serailizeHandlerCommandParam = JsonConvert.SerializeObject(commandParameters);
-                ExecutionServiceUtil.RunExecutionServiceExe(exeFilePath, serailizeHandlerCommandParam);
+                try { RunStandardJob(commandParameters); }
+                finally { _runningTasks.TryRemove(key, out _); }
             });
+            _runningTasks[key] = t;
             t.Start();
             return t;
         }

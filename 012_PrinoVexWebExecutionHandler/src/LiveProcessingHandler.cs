@@ -39,7 +39,7 @@ namespace PrinoVex.Web.ExecutionHandler
 				dynamic ResourceDetails = JsonConvert.DeserializeObject<dynamic>(ResourceEvent.Payload);
 
 				// Requests for other workspaces share this bus and are ignored.
-				if (Project.Name == ResourceDetails.WorkSpaceName.Value)
+				if (Project.Name == ResourceDetails.ProjectName.Value)
 				{
 					ProducerItemCollection.Add(ResourceDetails.ResourceID.Value);
 				}

@@ -184,17 +184,21 @@ namespace PrinoVex.Web.ExecutionService.Utility
             switch (ResourceName)
             {
                 case ResourceName.UserResource:
+                case ResourceName.User:
                     // The cast requires TResourceItem to match the item type the facade returns
                     // for this resource, or it throws.
                     iPageIterator = (IPageIterator<TResourceItem>)providerFacade.ReadUsers(query);
                     break;
                 case ResourceName.WebCollectionResource:
+                case ResourceName.Site:
                     iPageIterator = (IPageIterator<TResourceItem>)providerFacade.ReadSites(query);
                     break;
                 case ResourceName.TeamResource:
+                case ResourceName.Team:
                     iPageIterator = (IPageIterator<TResourceItem>)providerFacade.ReadTeams(query);
                     break;
                 case ResourceName.GroupResource:
+                case ResourceName.Group:
                     iPageIterator = (IPageIterator<TResourceItem>)providerFacade.ReadGroups(query);
                     break;
                 // The ACL resource and any unlisted name leave the iterator null, so the loop

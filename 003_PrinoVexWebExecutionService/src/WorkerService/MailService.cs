@@ -26,7 +26,7 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
         {
             _blockingCollection = new BlockingCollection<MigrationEvent>();
             _logger = Logger;
-            _mailNotificationEventBus = EventBus.GetInstance("MailNotification");
+            _mailNotificationEventBus = EventBus.GetInstance("mailnotification");
         }
 
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)
@@ -73,7 +73,8 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                             _logger.LogError("### Project Not Found : "+ migrationEvent.ProjectName);
                             continue;
                         }
-                        // Only StartEvent maps to a template; any other ID yields null, and
+                        // Only the start event (StartEvent, or EvenBeforeMigrationId as the handler
+                        // stamps it) maps to a template; any other ID yields null, and
                         // dereferencing it inside the consumer lands in its catch, so each
                         // notification is recorded as MailFailure.
                         var notificationItem = GetNotificationItem(project,migrationEvent.NotificationID);
@@ -162,6 +163,7 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
             switch (notificationTemplateId)
             {
                 case NotificationTemplateId.StartEvent:
+                case NotificationTemplateId.EvenBeforeMigrationId:
                     return project.ProjectSettings.NotificationSettings.OnStartEvent;
                 default:
                     return null;

@@ -195,6 +195,31 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
         }
 
         /// <summary>
+        /// A user, group or team to make on the destination: the source's object and names under
+        /// the destination address (a team's address is the one its group gets there).
+        /// </summary>
+        public override UserItem Convert(UserItem SourceUserItem, ConverterParam ConverterParam)
+        {
+            return new UserItem(ConverterParam.DestinationEmailID, SourceUserItem.Item)
+            {
+                ItemName = SourceUserItem.ItemName,
+                FirstName = SourceUserItem.FirstName,
+                LastName = SourceUserItem.LastName,
+                Password = SourceUserItem.Password,
+            };
+        }
+
+        public override GroupItem Convert(GroupItem SourceGroupItem, ConverterParam ConverterParam)
+        {
+            return new GroupItem(ConverterParam.DestinationEmailID, SourceGroupItem.Item) { ItemName = SourceGroupItem.ItemName, IsTeamGroup = SourceGroupItem.IsTeamGroup };
+        }
+
+        public override TeamItem Convert(TeamItem SourceTeamItem, ConverterParam ConverterParam)
+        {
+            return new TeamItem(ConverterParam.DestinationEmailID, SourceTeamItem.Item) { ItemName = SourceTeamItem.ItemName };
+        }
+
+        /// <summary>
         /// The member at its destination address, for the destination group (ParentItemID null:
         /// the resource the handler writes to).
         /// </summary>

@@ -21,7 +21,7 @@ namespace PrinoVex.Web.ExecutionService.Scheduler.Jobs
         }
 
         /// <summary>
-        /// Expects "HandlerCommand", "WorkspaceName" and a long "ScheduleID" in the merged job
+        /// Expects "HandlerCommand", "WorkspaceName" and a long "ScheduleId" in the merged job
         /// data. A ScheduleRun is recorded on every path that reaches a repository, holding any
         /// error.
         /// </summary>
@@ -35,7 +35,7 @@ namespace PrinoVex.Web.ExecutionService.Scheduler.Jobs
                 JobDataMap jobData = context.MergedJobDataMap;
                 var handlerCommand = (HandlerCommand)jobData["HandlerCommand"];
                 var orgName = (string)jobData["WorkspaceName"];
-                var scheduleID = (long)jobData["ScheduleID"]; ;
+                var scheduleID = (long)jobData["ScheduleId"]; ;
                 scheduleRun.ScheduleID = scheduleID;
 
                 // With no workspace name the repository is never created, so the finally block
