@@ -65,7 +65,7 @@ namespace PrinoVex.Web.ExecutionService
                     // An existing record is matched by source address ignoring case, so a repeated
                     // import updates that record instead of adding a new one.
                     var entity = repo.Get(
-                        c => string.Equals(c.SourceEmailID, options.fields[0].Trim(), StringComparison.CurrentCultureIgnoreCase)
+                        c => c.SourceEmailID.ToLower() == options.fields[0].Trim().ToLower()
                         );
 
                     if (entity == null)

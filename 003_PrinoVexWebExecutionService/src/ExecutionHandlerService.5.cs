@@ -52,7 +52,7 @@ namespace PrinoVex.Web.ExecutionService
                         continue;
                     }
 
-                    var site = repo.Get(x => x.SourceUrl.Equals(fields[0].Trim(), StringComparison.CurrentCultureIgnoreCase));
+                    var site = repo.Get(x => x.SourceUrl.ToLower() == fields[0].Trim().ToLower());
                     if (site == null)
                     {
                         site = new Site();
@@ -134,9 +134,9 @@ namespace PrinoVex.Web.ExecutionService
                         continue;
                     }
 
-                    // Teams are matched on SourceEmailID case-insensitively under the current
-                    // culture; same last-row-wins and 100-item batching rules as ImportSites.
-                    var resource = repo.Get(x => x.SourceEmailID.Equals(fields[0].Trim(), StringComparison.CurrentCultureIgnoreCase));
+                    // Teams are matched on SourceEmailID case-insensitively; same last-row-wins and
+                    // 100-item batching rules as ImportSites.
+                    var resource = repo.Get(x => x.SourceEmailID.ToLower() == fields[0].Trim().ToLower());
 
                     if (resource == null)
                     {

@@ -63,8 +63,9 @@ namespace PrinoVex.Web.ExecutionService
 			repository.MasterRepo.TeamRepo.Update(teamsList);
 			// Only teams whose migration mode closed in this run count, so a group is marked
 			// finished only when its matching team succeeded; matching is by source email.
+			var completedTeams = teamsList.Where(x => x.ResourceStatus == ResourceStatus.MigrationCompleted).Select(x => x.SourceEmailID).ToList();
 			var groupList =
-				repository.MasterRepo.GroupRepo.Search(p => teamsList.Where(x => x.ResourceStatus == ResourceStatus.MigrationCompleted).Select(x => x.SourceEmailID).Contains(p.SourceEmailID)).ToList();
+				repository.MasterRepo.GroupRepo.Search(p => completedTeams.Contains(p.SourceEmailID)).ToList();
 			groupList.ForEach(group => group.TeamStatus = TeamStatus.MigrationCompleted);
 			repository.MasterRepo.GroupRepo.Update(groupList);
 		}

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Text;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
@@ -47,8 +49,6 @@ namespace PrinoVex.Web.ExecutionService
         /// </summary>
         public const string WorkspaceHeader = "WorkspaceName";
 
-        private static readonly object SchedulerLock = new object();
-
         public static JobProcessingSetting JobProcessingSetting { get; private set; }
 
         public IConfiguration Configuration { get; }
@@ -72,13 +72,12 @@ namespace PrinoVex.Web.ExecutionService
             services.AddTransient<StandardJobsController>();
 
             // Quartz: TaskSchedulerEx starts the scheduler and gives it this job factory, which
-            // resolves each job in its own scope. The default scheduler is one a process, and two
-            // hosts of one process must not make it at once.
-            services.AddSingleton<IScheduler>(provider =>
+            // resolves each job in its own scope. Each host has a scheduler of its own (named
+            // apart), as the job factory is this host's; it is shut down when the host stops.
+            services.AddSingleton<IScheduler>(provider => new StdSchedulerFactory(new NameValueCollection
             {
-                lock (SchedulerLock)
-                    return StdSchedulerFactory.GetDefaultScheduler().Result;
-            });
+                ["quartz.scheduler.instanceName"] = "PrinoVex-" + Guid.NewGuid().ToString("N")
+            }).GetScheduler().Result);
             services.AddSingleton<IJobFactory, SchedulerJobFactory>();
             services.AddTransient<StartExecutionJob>();
             services.AddTransient<RerunCrashedExecutionJobs>();
@@ -116,8 +115,9 @@ namespace PrinoVex.Web.ExecutionService
             return name;
         }
 
-        public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
+        public void Configure(IApplicationBuilder app, IWebHostEnvironment env, IHostApplicationLifetime lifetime)
         {
+            lifetime.ApplicationStopped.Register(() => app.ApplicationServices.GetRequiredService<IScheduler>().Shutdown().Wait());
             CrmHelper.Initialize(env);
             app.UseExceptionHandler(env);
             app.UseRouting();

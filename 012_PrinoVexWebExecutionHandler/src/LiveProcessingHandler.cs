@@ -87,8 +87,8 @@ namespace PrinoVex.Web.ExecutionHandler
 				// Clears the list so the next pass queues only the newly requested resource.
 				Resource_List = new List<TResource>();
 				// Blocks until an on-demand ID arrives; Stop calls CompleteAdding, so an idle wait
-				// ends there instead of hanging.
-				OnDemandSourceId = ProducerItemCollection.Take();
+				// ends there instead of hanging (TryTake gives false there, where Take throws).
+				ProducerItemCollection.TryTake(out OnDemandSourceId, System.Threading.Timeout.Infinite);
 				// Ends the loop after Stop, even when cancellation was not requested.
 				if (ProducerItemCollection.IsAddingCompleted)
 				{
