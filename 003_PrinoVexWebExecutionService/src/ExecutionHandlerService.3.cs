@@ -46,7 +46,7 @@ namespace PrinoVex.Web.ExecutionService
                             processPackageInfo = new GoogleVaultHandler<User, UserJob>((int)commandParameters.Project.ID, sourceProviderFacade, destinationProviderFacade, iRepository);
                             break;
                         default:
-                            switch (job.ResourceName)
+                            switch (commandParameters.ResourceName)
                             {
                                 case Common.ResourceName.User:
                                     // Users in REVIEW mode get the live-processing handler; every

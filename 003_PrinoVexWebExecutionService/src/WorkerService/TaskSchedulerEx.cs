@@ -69,7 +69,7 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                 IRepository repo = new Repository(ws.Name);
                 // Only enabled schedules are loaded, and each schedule's project is looked up
                 // again through the workspace repository before dispatch.
-                var schedulesToRun = repo.MasterRepo.ScheduleRepo.Search(x => x.IsEnabled);
+                var schedulesToRun = repo.MasterRepo.ScheduleRepo.Search(x => x.IsEnabled, true);
                 foreach (var schedule in schedulesToRun)
                 {
                     Logger.LogInformation("Running schedule for project: " + ws.Name + " type:" + schedule.ScheduleType.ToString());
