@@ -78,7 +78,7 @@ namespace PrinoVex.Web.ExecutionService
                     // Only a newly built handler is initialised and stored under pathKey; the
                     // reuse branch skips both.
                     processPackageInfo.Initialize();
-                    _instancesClassHolder.Add(pathKey, processPackageInfo);
+                    lock (_SyncRoot) _instancesClassHolder.Add(pathKey, processPackageInfo);
                 }
                 else
                 {
@@ -191,7 +191,7 @@ namespace PrinoVex.Web.ExecutionService
         /// </summary>
         private object GetProcessHandlerPackageInfoForKey(string pathKey)
         {
-            return _instancesClassHolder.TryGetValue(pathKey, out var handler) ? handler : null;
+            lock (_SyncRoot) return _instancesClassHolder.TryGetValue(pathKey, out var handler) ? handler : null;
         }
     }
 }
