@@ -43,12 +43,12 @@ namespace PrinoVex.Tests.ExecutionService
                 Schedule = new Schedule
                 {
                     Project = Project,
-                    Name = "fetch every second",
+                    Name = "fetch every five seconds",
                     IsEnabled = true,
                     JobType = ScheduleJobType.ScheduleExecution,
                     JobName = StandardJobName.FetchSourceResources,
                     ResourceName = ResourceName.Users,
-                    ScheduleInterval = new ScheduleInterval { IntervalType = ScheduleIntervalType.Custom, CronString = "0/1 * * * * ?" }
+                    ScheduleInterval = new ScheduleInterval { IntervalType = ScheduleIntervalType.Custom, CronString = "0/5 * * * * ?" }
                 };
                 Repository.MasterRepo.ScheduleRepo.Insert(Schedule);
 
@@ -58,19 +58,22 @@ namespace PrinoVex.Tests.ExecutionService
                 for (var Until = DateTime.Now.AddSeconds(30); DateTime.Now < Until && Repository.MasterRepo.UserRepo.GetBySourceID("ann@example.org") == null;)
                     await Task.Delay(100);
                 Assert.NotNull(Repository.MasterRepo.UserRepo.GetBySourceID("ann@example.org"));
-                // The first firing queued the job (later ones, while it ran, were refused).
+                // The first firing queued the job.
                 var Run = Repository.MasterRepo.ScheduleRunsRepo.GetAll().OrderBy(x => x.ID).First();
                 Assert.Equal(Schedule.ID, Run.ScheduleID);
                 Assert.Null(Run.Error);
             }
             finally
             {
-                // Other programs of this test run that start later see the workspace too.
+                // Other programs of this test run that start later see the workspace too. The
+                // program stops, with its scheduler, before the workspace is removed.
                 if (Schedule != null)
                 {
                     Schedule.IsEnabled = false;
                     Repository.MasterRepo.ScheduleRepo.Update(Schedule);
                 }
+                Host.Factory.Dispose();
+                await JobRunTests.Finished(Workspace, StandardJobName.FetchSourceResources, ResourceName.Users);
                 Folder.Delete(true);
             }
         }
