@@ -22,7 +22,9 @@ namespace PrinoVex.Tests.ExecutionService
         {
             var Folder = Directory.CreateTempSubdirectory("prinovex-folders");
             using var Host = new ServiceHost();
-            string Workspace = Host.Folder.NewWorkspace();
+            // The other programs of this test run that start while the schedule is enabled run it
+            // too, in this workspace, until they stop: it is left in the run's data folder.
+            string Workspace = "ws" + Guid.NewGuid().ToString("N");
             var Repository = new Repository(Workspace);
             Schedule Schedule = null;
             try
@@ -65,15 +67,11 @@ namespace PrinoVex.Tests.ExecutionService
             }
             finally
             {
-                // Other programs of this test run that start later see the workspace too. The
-                // program stops, with its scheduler, before the workspace is removed.
                 if (Schedule != null)
                 {
                     Schedule.IsEnabled = false;
                     Repository.MasterRepo.ScheduleRepo.Update(Schedule);
                 }
-                Host.Factory.Dispose();
-                await JobRunTests.Finished(Workspace, StandardJobName.FetchSourceResources, ResourceName.Users);
                 Folder.Delete(true);
             }
         }
