@@ -46,7 +46,7 @@ namespace PrinoVex.Web.ExecutionService
                             processPackageInfo = new GoogleVaultHandler<User, UserJob>((int)commandParameters.Project.ID, sourceProviderFacade, destinationProviderFacade, iRepository);
                             break;
                         default:
-                            switch (job.ResourceName)
+                            switch (commandParameters.ResourceName)
                             {
                                 case Common.ResourceName.User:
                                     // Users in REVIEW mode get the live-processing handler; every
@@ -78,7 +78,7 @@ namespace PrinoVex.Web.ExecutionService
                     // Only a newly built handler is initialised and stored under pathKey; the
                     // reuse branch skips both.
                     processPackageInfo.Initialize();
-                    _instancesClassHolder.Add(pathKey, processPackageInfo);
+                    lock (_SyncRoot) _instancesClassHolder.Add(pathKey, processPackageInfo);
                 }
                 else
                 {
@@ -191,7 +191,7 @@ namespace PrinoVex.Web.ExecutionService
         /// </summary>
         private object GetProcessHandlerPackageInfoForKey(string pathKey)
         {
-            return _instancesClassHolder.TryGetValue(pathKey, out var handler) ? handler : null;
+            lock (_SyncRoot) return _instancesClassHolder.TryGetValue(pathKey, out var handler) ? handler : null;
         }
     }
 }

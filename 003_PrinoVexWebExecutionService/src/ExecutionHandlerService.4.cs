@@ -65,7 +65,7 @@ namespace PrinoVex.Web.ExecutionService
                     // An existing record is matched by source address ignoring case, so a repeated
                     // import updates that record instead of adding a new one.
                     var entity = repo.Get(
-                        c => string.Equals(c.SourceEmailID, options.fields[0].Trim(), StringComparison.CurrentCultureIgnoreCase)
+                        c => c.SourceEmailID.ToLower() == options.fields[0].Trim().ToLower()
                         );
 
                     if (entity == null)
@@ -126,7 +126,7 @@ namespace PrinoVex.Web.ExecutionService
 
         private void ProcessGroupSourceTagsCSVForCobra(HandlerCommandParams command, PrinoVex.Web.DataProvider.IRepository dataService, PrinoVex.Web.DataProvider.Model.Master.StandardJob standardJob)
         {
-            ProcessResourceCSVForCobra<PrinoVex.Web.DataProvider.Model.Master.User>(command, dataService, standardJob, 2, (r, fields) =>
+            ProcessResourceCSVForCobra<PrinoVex.Web.DataProvider.Model.Master.Group>(command, dataService, standardJob, 2, (r, fields) =>
             {
                 // Group rows carry no destination column, so the destination is set to the source
                 // address.

@@ -52,7 +52,7 @@ namespace PrinoVex.Web.ExecutionService
                         continue;
                     }
 
-                    var site = repo.Get(x => x.SourceUrl.Equals(fields[0].Trim(), StringComparison.CurrentCultureIgnoreCase));
+                    var site = repo.Get(x => x.SourceUrl.ToLower() == fields[0].Trim().ToLower());
                     if (site == null)
                     {
                         site = new Site();
@@ -134,9 +134,9 @@ namespace PrinoVex.Web.ExecutionService
                         continue;
                     }
 
-                    // Teams are matched on SourceEmailID case-insensitively under the current
-                    // culture; same last-row-wins and 100-item batching rules as ImportSites.
-                    var resource = repo.Get(x => x.SourceEmailID.Equals(fields[0].Trim(), StringComparison.CurrentCultureIgnoreCase));
+                    // Teams are matched on SourceEmailID case-insensitively; same last-row-wins and
+                    // 100-item batching rules as ImportSites.
+                    var resource = repo.Get(x => x.SourceEmailID.ToLower() == fields[0].Trim().ToLower());
 
                     if (resource == null)
                     {
@@ -195,7 +195,7 @@ namespace PrinoVex.Web.ExecutionService
                 dynamic config = JObject.Parse(r.JobConfiguration);
                 // JobConfiguration must be JSON with an "ids" array of numeric resource IDs; an
                 // empty or missing selection ends the job without a report.
-                List<long> ids = config.ids.FromObject<List<long>>();
+                List<long> ids = config.ids.ToObject<List<long>>();
                 if (ids == null || ids.Count == 0)
                 {
                     _logger.LogError("Nothing is selected to execute");
