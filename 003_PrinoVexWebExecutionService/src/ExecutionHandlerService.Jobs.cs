@@ -93,14 +93,14 @@ namespace PrinoVex.Web.ExecutionService
         }
 
         /// <summary>
-        /// User, Group, Team or Site for any name of that kind (USER, Users, UserResource, ...);
-        /// other names as they are.
+        /// User, Group, Team or Site for any name of that kind (USER, Users, UserResource, ...;
+        /// Everyone, the users live processing runs, is User); other names as they are.
         /// </summary>
         private static ResourceName ResourceKind(ResourceName Name)
         {
             switch (Name)
             {
-                case ResourceName.USER: case ResourceName.Users: case ResourceName.UserResource: return ResourceName.User;
+                case ResourceName.USER: case ResourceName.Users: case ResourceName.UserResource: case ResourceName.Everyone: return ResourceName.User;
                 case ResourceName.GROUP: case ResourceName.Groups: case ResourceName.GroupResource: return ResourceName.Group;
                 case ResourceName.TEAM: case ResourceName.Teams: case ResourceName.TeamResource: return ResourceName.Team;
                 case ResourceName.SITE: case ResourceName.Sites: case ResourceName.WebCollectionResource: return ResourceName.Site;

@@ -42,8 +42,8 @@ namespace PrinoVex.Tests.ExecutionService
             string Source = "s" + Guid.NewGuid().ToString("N").Substring(0, 10) + ".example.org", Destination = "d" + Guid.NewGuid().ToString("N").Substring(0, 10) + ".example.org";
             string Workspace = Host.Folder.NewWorkspace();
             var Project = new Project { Name = Workspace, SourceType = ProviderType.Microsoft_Office365, DestinationType = ProviderType.Microsoft_Office365, ProjectMode = ProjectMode.Migration };
-            Project.SourceAuthConfigs.Add(new ProjectAuthConfig { Name = "source", Enabled = true, AuthConfig = Tenant(Source, "admin@" + Source, "ann@" + Source) });
-            Project.DestinationAuthConfigs.Add(new ProjectAuthConfig { Name = "destination", Enabled = true, AuthConfig = Tenant(Destination, "admin@" + Destination, "ann@" + Destination) });
+            Project.SourceAuthConfigs.Add(Handler.HandlerRunTests.Validated(Tenant(Source, "admin@" + Source, "ann@" + Source)));
+            Project.DestinationAuthConfigs.Add(Handler.HandlerRunTests.Validated(Tenant(Destination, "admin@" + Destination, "ann@" + Destination)));
             // The project requires the user on both sides, and its own platform check is done.
             Project.WorkLoadOptions.User.SourcePermission = new ApiPermission { IsRequired = true, IsValidationDone = true, Value = true };
             Project.WorkLoadOptions.User.DestinationPermission = new ApiPermission { IsRequired = true, IsValidationDone = true, Value = true };
@@ -67,6 +67,10 @@ namespace PrinoVex.Tests.ExecutionService
             Assert.NotEqual(ActivationStatus.Activated, Ann.ActivationState);
             Assert.False(new Repository(Workspace).MasterRepo.UserRepo.GetBySourceID("bob@" + Source).MarkedForExecution);
             Assert.NotNull(new Repository(Workspace).MasterRepo.StandardJobRepo.GetbyName(StandardJobName.StartExecution, ResourceName.Everyone));
+            // That job runs the marked users; this route needs a licence, and the gate refuses Ann.
+            for (var Until = DateTime.Now.AddSeconds(60); Ann.ActivationState != ActivationStatus.ActivationFailed && DateTime.Now < Until; await Task.Delay(100))
+                Ann = new Repository(Workspace).MasterRepo.UserRepo.GetBySourceID("ann@" + Source);
+            Assert.Equal(ActivationStatus.ActivationFailed, Ann.ActivationState);
 
             // Ann, marked and not stopped, is not taken again.
             Started = await ServiceHost.Read(await Client.PostAsync("api/LiveProcessing/startexecution", ServiceHost.Json(IDs.Take(1))));

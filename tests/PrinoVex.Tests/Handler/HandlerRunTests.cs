@@ -166,7 +166,7 @@ namespace PrinoVex.Tests.Handler
             return (Repository, Project, Job);
         }
 
-        static ProjectAuthConfig Validated(AuthenticationConfig Config)
+        internal static ProjectAuthConfig Validated(AuthenticationConfig Config)
         {
             var AuthConfig = new ProjectAuthConfig { Name = "default", Enabled = true, AuthConfig = Config };
             foreach (var Option in new[] { AuthConfig.WorkLoadOptions.User, AuthConfig.WorkLoadOptions.UserCreation, AuthConfig.WorkLoadOptions.Email })
