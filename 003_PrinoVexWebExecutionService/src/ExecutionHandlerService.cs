@@ -65,10 +65,10 @@ namespace PrinoVex.Web.ExecutionService
             {
                 while (true)
                 {
-                    // The loop only stops through this cancellation check, which throws
-                    // OperationCanceledException out of the task and ends ExecuteAsync.
+                    // The loop stops when the host stops: the check, or the wait for the next
+                    // command, throws OperationCanceledException out of the task and ends ExecuteAsync.
                     cancellationToken.ThrowIfCancellationRequested();
-                    var handlerCommand = _handlerCommandQueue.getTopElement();
+                    var handlerCommand = _handlerCommandQueue.getTopElement(cancellationToken);
                     // Commands other than ExecuteStandardJob are taken off the queue and dropped
                     // without any action.
                     if (handlerCommand.Command.Equals(Commands.ExecuteStandardJob))
@@ -136,6 +136,7 @@ namespace PrinoVex.Web.ExecutionService
             {
                 group = new Group();
             }
+            group.Name = GroupItem.ItemName;
             group.SourceEmailID = GroupItem.UserEmailID;
             group.SourceInternalID = GroupItem.ItemID;
             group.IsTeam = GroupItem.IsTeamGroup;
@@ -274,6 +275,7 @@ namespace PrinoVex.Web.ExecutionService
                         {
 
                             var Resource = ProcessResourceRecord(Repository, ResourceItem, AsSource);
+                            Resource.ProjectID = CommandParameters.Project.ID;
                             if (AsSource)
                             {
                                 // Update or save is decided by whether the Id already exists in

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Threading;
 
 namespace PrinoVex.Web.ExecutionService
 {
@@ -16,11 +17,11 @@ namespace PrinoVex.Web.ExecutionService
         }
 
         /// <summary>
-        /// Takes the oldest command, waiting until one is there.
+        /// Takes the oldest command, waiting until one is there or the wait is cancelled.
         /// </summary>
-        public T getTopElement()
+        public T getTopElement(CancellationToken Cancellation = default)
         {
-            return Commands.Take();
+            return Commands.Take(Cancellation);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.IO;
 using System.Linq;
 using System.Text;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
@@ -50,6 +51,8 @@ namespace PrinoVex.Web.ExecutionService
         public const string WorkspaceHeader = "WorkspaceName";
 
         public static JobProcessingSetting JobProcessingSetting { get; private set; }
+
+        private static readonly object TemplatesLock = new object();
 
         public IConfiguration Configuration { get; }
 
@@ -118,6 +121,12 @@ namespace PrinoVex.Web.ExecutionService
         public void Configure(IApplicationBuilder app, IWebHostEnvironment env, IHostApplicationLifetime lifetime)
         {
             lifetime.ApplicationStopped.Register(() => app.ApplicationServices.GetRequiredService<IScheduler>().Shutdown().Wait());
+            // The mapping templates ship beside the program and reach the data folder, where
+            // TemplatesController reads them; a template already there is kept.
+            lock (TemplatesLock)
+                foreach (string Template in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Templates")))
+                    if (!File.Exists(PrinoVex.Web.Common.Helper.GetAppDataFolderPath() + Path.GetFileName(Template)))
+                        File.Copy(Template, PrinoVex.Web.Common.Helper.GetAppDataFolderPath() + Path.GetFileName(Template));
             CrmHelper.Initialize(env);
             app.UseExceptionHandler(env);
             app.UseRouting();

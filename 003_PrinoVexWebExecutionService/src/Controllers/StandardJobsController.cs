@@ -153,11 +153,12 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                 FileUtil.RenameExistingFile(filePath);
             }
 
-            // FileMode.Create truncates or creates the file, and the write finishes before the
-            // command is queued, so the background job never sees a partial file.
+            // FileMode.Create truncates or creates the file, and the file is written and closed
+            // before the command is queued, so the background job never sees a partial or open file.
             using (var stream = System.IO.File.Open(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write))
             {
                 await CsvFile.CopyToAsync(stream);
+                stream.Close();
 
                 // Unlike the configuration path, no HandlerContext is attached here.
                 var handlerCommand = new HandlerCommand
@@ -173,8 +174,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
 
                 _handlerCommandQueue.Add(handlerCommand);
 
-                // 201 reports that the job was queued, not that it ran; the response is sent while
-                // the stream is still open.
+                // 201 reports that the job was queued, not that it ran.
                 return StatusCode(201, new { Job = standardJob, Polling = isPolling });
             }
         }

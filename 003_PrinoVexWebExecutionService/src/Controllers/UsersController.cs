@@ -325,7 +325,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             {
                 return NotFound("User Not Found with Specified Source Id - " + UserEmailID);
             }
-            if (User.OverallStatus < ExecutionStatus.Inprogress)
+            if (User.OverallStatus == ExecutionStatus.Initiated || User.OverallStatus == ExecutionStatus.Inprogress || User.OverallStatus == ExecutionStatus.Paused)
             {
                 return BadRequest("User Execution in Progress - Cannot Clear Data");
             }

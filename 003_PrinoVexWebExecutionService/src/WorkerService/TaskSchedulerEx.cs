@@ -30,7 +30,7 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
         private Task _ExecutingTask;
         //Token to send signal from StopAsync method to the ExecuteAsync method.
         private readonly CancellationTokenSource _StoppingCts = new CancellationTokenSource();
-        private readonly Dictionary<long, TriggerKey> JobTriggerKeys = new Dictionary<long, TriggerKey>();
+        private readonly Dictionary<string, TriggerKey> JobTriggerKeys = new Dictionary<string, TriggerKey>();
         private readonly IEventBus EventBus = Web.Common.EventBus.GetInstance("ScheduleEventAggregator");
 
 
@@ -161,7 +161,7 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                             Logger.LogError($"On : Schedule Null .. {oob.ProjectID}");
                             return;
                         }
-                        StopSchedule(schedule);
+                        StopSchedule(schedule, oob.RepositoryDomainName);
                         break;
                     default:
                         Logger.LogError($"On : Schedule Event Id null  {oob.ScheduleEventId}");
@@ -182,21 +182,21 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                     StandardJob(Project, Schedule, Workspace);
                     break;
                 case ScheduleJobType.CleanupTemporaryFiles:
-                    RegisterCleanupOldTaskExecutions(Schedule);
+                    RegisterCleanupOldTaskExecutions(Schedule, Workspace);
                     break;
                 case ScheduleJobType.RerunCrashedJobs:
-                    RegisterRerunCrashedJobs(Schedule);
+                    RegisterRerunCrashedJobs(Schedule, Workspace);
                     break;
                 default:
                     Logger.LogError("Schedule Job Type : Schedule Job Type Does Not Match");
                     break;
             }
         }
-        public void StopSchedule(Schedule Schedule)
+        public void StopSchedule(Schedule Schedule, string WorkspaceName)
         {
             // Only schedules registered since this process started are in JobTriggerKeys, so a
             // schedule not yet dispatched cannot be stopped through this path.
-            var result = JobTriggerKeys.TryGetValue(Schedule.ID, out var triggerKey);
+            var result = JobTriggerKeys.TryGetValue(ScheduleKey(WorkspaceName, Schedule), out var triggerKey);
             if (!result)
             {
                 Logger.LogError($"StopSchedule : Job: {Schedule.ID} does not exist");
@@ -217,44 +217,45 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                 }
             };
 
-            // Job and trigger both use the schedule ID as their name, so re-registering the same
-            // schedule replaces the earlier entry rather than adding a second one.
-            var job = CreateJob<StartExecutionJob>(Schedule.ID.ToString(), nameof(StartExecutionJob));
+            // Job and trigger both use the workspace and schedule ID as their name, so re-registering
+            // the same schedule replaces the earlier entry rather than adding a second one, and
+            // another workspace's schedule of the same ID stands beside it.
+            var job = CreateJob<StartExecutionJob>(ScheduleKey(Workspace.Name, Schedule), nameof(StartExecutionJob));
             job.JobDataMap.Put("HandlerCommand", command);
             job.JobDataMap.Put("WorkspaceName", Workspace.Name);
             job.JobDataMap.Put("ScheduleId", Schedule.ID);
 
             var trigger = CreateTrigger(Schedule, job.Key.Name, job.Key.Group, nameof(StartExecutionJob));
-            ScheduleJob(Schedule.ID, job, trigger);
+            ScheduleJob(job.Key.Name, job, trigger);
         }
 
-        private void RegisterCleanupOldTaskExecutions(Schedule schedule)
+        private void RegisterCleanupOldTaskExecutions(Schedule schedule, Helpers.Workspace Workspace)
         {
-            var job = CreateJob<CleanTemporaryStorageJob>(schedule.ID.ToString(), nameof(StartExecutionJob));
+            var job = CreateJob<CleanTemporaryStorageJob>(ScheduleKey(Workspace?.Name, schedule), nameof(StartExecutionJob));
             // Setting StartAt on the schedule changes the shared Schedule object, so the first
             // cleanup run happens ten minutes after registration whatever StartAt was stored.
             schedule.ScheduleInterval.StartAt = DateTime.Now.AddMinutes(10);
             var trigger = CreateTrigger(schedule, job.Key.Name, job.Key.Group, nameof(StartExecutionJob));
-            ScheduleJob(schedule.ID, job, trigger);
+            ScheduleJob(job.Key.Name, job, trigger);
         }
 
-        private void RegisterRerunCrashedJobs(Schedule schedule)
+        private void RegisterRerunCrashedJobs(Schedule schedule, Helpers.Workspace Workspace)
         {
-            var job = CreateJob<RerunCrashedExecutionJobs>(schedule.ID.ToString(), nameof(StartExecutionJob));
+            var job = CreateJob<RerunCrashedExecutionJobs>(ScheduleKey(Workspace?.Name, schedule), nameof(StartExecutionJob));
             job.JobDataMap.Put("Schedule", schedule);
             // The schedule goes into the job data before StartAt is overwritten, so the job sees
             // the same object with StartAt set one minute after registration.
             schedule.ScheduleInterval.StartAt = DateTime.Now.AddMinutes(1);
             var trigger = CreateTrigger(schedule, job.Key.Name, job.Key.Group, nameof(StartExecutionJob));
-            ScheduleJob(schedule.ID, job, trigger);
+            ScheduleJob(job.Key.Name, job, trigger);
         }
 
         /// <summary>
-        /// The trigger key is built from the schedule ID and group, so an existing trigger with
-        /// that key means this schedule is already registered; it is unscheduled first so the new
-        /// job and trigger can be added under the same identity.
+        /// The trigger key is built from the workspace, schedule ID and group, so an existing
+        /// trigger with that key means this schedule is already registered; it is unscheduled first
+        /// so the new job and trigger can be added under the same identity.
         /// </summary>
-        private void ScheduleJob(long id, IJobDetail job, ITrigger trigger)
+        private void ScheduleJob(string id, IJobDetail job, ITrigger trigger)
         {
             if (Scheduler.CheckExists(trigger.Key).Result)
             {
@@ -279,7 +280,7 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
         {
             var trigger = TriggerBuilder
                 .Create()
-                .WithIdentity(schedule.ID.ToString(), triggerGroup)
+                .WithIdentity(jobName, triggerGroup)
                 .WithSchedule(GetScheduler(schedule.ScheduleInterval))
                 .ForJob(jobName, jobGroup);
             // StartAt is applied only when set; without it, Quartz starts the trigger from the
@@ -290,6 +291,11 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                 trigger.EndAt(schedule.ScheduleInterval.EndAt);
             return trigger.Build();
         }
+
+        /// <summary>
+        /// A schedule's name among the registered ones: each workspace numbers its schedules from 1.
+        /// </summary>
+        private static string ScheduleKey(string WorkspaceName, Schedule Schedule) => WorkspaceName + "/" + Schedule.ID;
 
         private static IJobDetail CreateJob<T>(string Identity, string group = "Default") where T : IJob
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using System.Net.Http;
@@ -51,6 +52,17 @@ namespace PrinoVex.Tests.ExecutionService
             request = new HttpRequestMessage(HttpMethod.Get, "api/HealthCheck");
             request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", Token("another-secret-of-thirty-two-or-more-characters"));
             Assert.Equal(HttpStatusCode.Unauthorized, (await client.SendAsync(request)).StatusCode);
+        }
+
+        [Fact]
+        public async Task TheProgramStopsWithoutWaitingForItsNextCommand()
+        {
+            using var Host = new ServiceHost();
+            await Host.Factory.CreateClient().GetAsync("api/HealthCheck");
+
+            var Stopping = Stopwatch.StartNew();
+            await Host.Factory.DisposeAsync();
+            Assert.True(Stopping.Elapsed < TimeSpan.FromSeconds(10), $"stopped in {Stopping.Elapsed}");
         }
     }
 }

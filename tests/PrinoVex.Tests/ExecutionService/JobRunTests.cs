@@ -87,9 +87,10 @@ namespace PrinoVex.Tests.ExecutionService
         }
 
         [Fact]
-        public async Task UsersAreFetchedFromTheSource()
+        public async Task UsersAndGroupsAreFetchedFromTheSourceIntoTheProject()
         {
-            var (Workspace, Repository, Client) = Lay(new[] { "ann", "bob" }, new string[0]);
+            var (Workspace, Repository, Client) = Lay(new[] { "ann", "bob" }, new[] { "ann" });
+            Root.Lay($"graph/{Src}/groups/sales/group.json", $"{{\"displayName\":\"Sales\",\"mail\":\"sales@{Src}\"}}");
 
             var Job = await Run(Client, Workspace, StandardJobName.FetchSourceResources, ResourceName.Users, ServiceHost.Json(new { }));
 
@@ -97,6 +98,17 @@ namespace PrinoVex.Tests.ExecutionService
             var Users = Repository.MasterRepo.UserRepo.GetAll().OrderBy(x => x.SourceEmailID).ToList();
             Assert.Equal(new[] { $"ann@{Src}", $"bob@{Src}" }, Users.Select(x => x.SourceEmailID));
             Assert.Equal(new[] { "ann Lee", "bob Lee" }, Users.Select(x => x.Name));
+
+            // The fetched users are the project's: marked through the controller, the jobs and the
+            // validation status see them.
+            await Client.PutAsync("api/Users/markForExecution", ServiceHost.Json(new { IsMarked = "true" }));
+            Assert.Equal(2, (int)(await ServiceHost.Read(await Client.GetAsync("api/Users/validationstatus")))["ressult"]["selectedCount"]);
+            Job = await Run(Client, Workspace, StandardJobName.ValidateResources, ResourceName.Users, ServiceHost.Json(new { }));
+            Assert.Equal(2, Job.TotalWork);
+            Assert.NotEqual(ResourceValidationStatus.None, Repository.MasterRepo.UserRepo.GetBySourceID($"ann@{Src}").ResourceValidationStatus);
+
+            Job = await Run(Client, Workspace, StandardJobName.FetchSourceResources, ResourceName.Groups, ServiceHost.Json(new { }));
+            Assert.Equal("Sales", Repository.MasterRepo.GroupRepo.GetBySourceID($"sales@{Src}").Name);
         }
 
         [Fact]

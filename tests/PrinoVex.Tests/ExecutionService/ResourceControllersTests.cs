@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using PrinoVex.Web.DataProvider;
+using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
 using Xunit;
 
@@ -88,6 +89,20 @@ namespace PrinoVex.Tests.ExecutionService
             Assert.Equal(3, (int)Marked["selectedResources"]);
             Marked = await ServiceHost.Read(await Client.PutAsync($"api/{Kind}/markForExecution?FilterQuery=Name==bob", ServiceHost.Json(new JObject { [MarkKey] = "false" })));
             Assert.Equal(2, (int)Marked["selectedResources"]);
+        }
+
+        [Fact]
+        public async Task AUsersDataIsResetOnlyWhenItsExecutionIsNotRunning()
+        {
+            string Workspace = Host.LayWorkspace();
+            var Repository = new Repository(Workspace);
+            Repository.MasterRepo.UserRepo.Insert(new User { Name = "ann", SourceEmailID = "ann@src.example.org", OverallStatus = ExecutionStatus.Inprogress });
+            Repository.MasterRepo.UserRepo.Insert(new User { Name = "bob", SourceEmailID = "bob@src.example.org", OverallStatus = ExecutionStatus.Completed });
+            var Client = Host.Client(Workspace);
+
+            Assert.Equal(HttpStatusCode.BadRequest, (await Client.PutAsync("api/Users/reset?UserEmailID=ann@src.example.org", null)).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await Client.PutAsync("api/Users/reset?UserEmailID=bob@src.example.org", null)).StatusCode);
+            Assert.Equal(ExecutionStatus.Pending, Repository.MasterRepo.UserRepo.GetBySourceID("bob@src.example.org").OverallStatus);
         }
     }
 }

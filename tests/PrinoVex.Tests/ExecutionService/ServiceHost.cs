@@ -6,8 +6,6 @@ using System.Security.Claims;
 using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc.Testing;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json.Linq;
 using PrinoVex.Tests.DataProvider;
@@ -23,8 +21,7 @@ namespace PrinoVex.Tests.ExecutionService
     /// The running program, with all its hosted services, over a fresh data folder; each test lays
     /// its own workspace (listed in Workspaces.json, its project in MasterDatabase.db) and talks to
     /// it through the WorkspaceName header. The background services only ever see workspaces that
-    /// the tests lay, and a short shutdown time keeps a queue loop that waits for its next command
-    /// from holding the host's end.
+    /// the tests lay.
     /// </summary>
     public sealed class ServiceHost : IDisposable
     {
@@ -33,8 +30,7 @@ namespace PrinoVex.Tests.ExecutionService
 
         public ServiceHost()
         {
-            Factory = new WebApplicationFactory<StartupInitializer>().WithWebHostBuilder(Builder =>
-                Builder.ConfigureServices(Services => Services.Configure<HostOptions>(Options => Options.ShutdownTimeout = TimeSpan.FromSeconds(2))));
+            Factory = new WebApplicationFactory<StartupInitializer>();
         }
 
         public string LayWorkspace(ProjectMode Mode = ProjectMode.Migration, ProviderType Source = ProviderType.Microsoft_Office365, ProviderType Destination = ProviderType.Microsoft_Office365)

@@ -58,22 +58,22 @@ namespace PrinoVex.Tests.ExecutionService
             Assert.Equal(HttpStatusCode.BadRequest, (await Client.PostAsync("api/Authentication", ServiceHost.Json(new { token = InnerToken(Email, Secret + "-other") }))).StatusCode);
         }
 
-        [Theory]
-        [InlineData(ProjectMode.Migration, "UserMappingTemplate.csv")]
-        [InlineData(ProjectMode.Backup, "BackupUserMappingTemplate.csv")]
-        public async Task TheUserMappingTemplateFollowsTheProjectMode(ProjectMode Mode, string TemplateFile)
+        [Fact]
+        public async Task TheMappingTemplatesShipWithTheProgram()
         {
-            var Client = Host.Client(Host.LayWorkspace(Mode));
-            File.WriteAllText(Path.Combine(Helper.GetAppDataFolderPath(), TemplateFile), "template " + TemplateFile);
+            var Client = Host.Client(Host.LayWorkspace(ProjectMode.Backup));
 
-            var Response = await Client.GetAsync("api/Templates/UserMapping");
-            Assert.Equal(HttpStatusCode.OK, Response.StatusCode);
-            Assert.Equal("template " + TemplateFile, await Response.Content.ReadAsStringAsync());
-            Assert.Equal("user_mapping.xlsx", Response.Content.Headers.ContentDisposition.FileName);
+            foreach (var (Template, Header) in new[] { ("UserMapping", "SourceEmailID,DestinationEmailID,MarkedForExecution"), ("GroupMapping", "SourceEmailID,MarkedForExecution"), ("TeamMapping", "SourceEmailID,DestinationName"), ("SiteMapping", "SourceUrl,DestinationUrl,MarkedForExecution") })
+            {
+                var Response = await Client.GetAsync("api/Templates/" + Template);
+                Assert.Equal(HttpStatusCode.OK, Response.StatusCode);
+                Assert.Equal(Header, (await Response.Content.ReadAsStringAsync()).TrimEnd());
+                Assert.Equal(Template.Replace("Mapping", "_mapping").ToLowerInvariant() + ".xlsx", Response.Content.Headers.ContentDisposition.FileName);
+            }
 
-            // A template not laid in the data folder is refused.
-            File.Delete(Path.Combine(Helper.GetAppDataFolderPath(), "SiteMappingTemplate.csv"));
-            Assert.Equal(HttpStatusCode.BadRequest, (await Client.GetAsync("api/Templates/SiteMapping")).StatusCode);
+            // A backup project's user template is its own file; one not in the data folder is refused.
+            File.Delete(Path.Combine(Helper.GetAppDataFolderPath(), "BackupUserMappingTemplate.csv"));
+            Assert.Equal(HttpStatusCode.BadRequest, (await Client.GetAsync("api/Templates/UserMapping")).StatusCode);
         }
 
         [Fact]

@@ -1,11 +1,15 @@
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
+using PrinoVex.Web.ExecutionService;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace PrinoVex.Tests.ExecutionService
@@ -82,6 +86,31 @@ namespace PrinoVex.Tests.ExecutionService
             // Only a .csv file is taken, and not an empty one.
             Assert.Equal(HttpStatusCode.BadRequest, (await Client.PostAsync("api/StandardJobs/ImportResourceMappings/Users", Upload(Csv, "users.xlsx"))).StatusCode);
             Assert.Equal(HttpStatusCode.BadRequest, (await Client.PostAsync("api/StandardJobs/ImportResourceMappings/Users", Upload("", "users.csv"))).StatusCode);
+        }
+
+        [Fact]
+        public async Task TheUploadedCsvIsClosedBeforeItsImportIsQueued()
+        {
+            // The command is taken off the queue here, in place of the service's loop, and the CSV
+            // opened at once, as the import opens it; the taker waits before each upload, as the
+            // loop does. A file still open is caught only now and then, so this runs 60 times.
+            using var Factory = Host.Factory.WithWebHostBuilder(Builder => Builder.ConfigureServices(Services =>
+                Services.Remove(Services.Single(x => x.ImplementationType == typeof(ExecutionHandlerService)))));
+            var Client = Factory.CreateClient();
+            Client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", ServiceHost.Token());
+            Client.DefaultRequestHeaders.Add(StartupInitializer.WorkspaceHeader, Host.LayWorkspace());
+            var Queue = Factory.Services.GetRequiredService<HandlerCommandQueue<HandlerCommand>>();
+            for (int Round = 0; Round < 60; Round++)
+            {
+                var Opened = Task.Run(() =>
+                {
+                    Queue.getTopElement();
+                    File.OpenRead(Path.Combine(Helper.GetAppDataFolderPath(), "CSVImports", "ImportResourceMappings.csv")).Dispose();
+                });
+                await Task.Delay(5);
+                Assert.Equal(HttpStatusCode.Created, (await Client.PostAsync("api/StandardJobs/ImportResourceMappings/Users", Upload("Src,Dst,Marked\r\n", "users.csv"))).StatusCode);
+                await Opened;
+            }
         }
 
         private static MultipartFormDataContent Upload(string Text, string FileName)
