@@ -119,7 +119,8 @@ namespace PrinoVex.Web.ExecutionHandler
                         ParentID = FolderObj.SourceID,
                         From = WorkLoadJob.From,
                         To = WorkLoadJob.To,
-                        PageSize = ModuleOptions.ListPageSize
+                        PageSize = ModuleOptions.ListPageSize,
+                        Filter = ModuleOptions.QueryFilter ?? new Filter()
                     };
                     try
                     {

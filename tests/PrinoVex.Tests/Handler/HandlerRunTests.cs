@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
@@ -61,16 +62,7 @@ namespace PrinoVex.Tests.Handler
                 Mime("Quarterly budget", "The budget for the second quarter is attached.", "2021-03-04T05:06:07Z"));
             Root.Lay($"graph/{Tenant}/users/{AliceAddress}/mail/Inbox/lunch.eml",
                 Mime("Lunch", "Shall we meet at noon?", "2021-03-05T12:00:00Z"));
-            StartServers();
-            var Destination = new AuthenticationConfig().SetUserID(AliceAddress);
-            Destination.MailXaminer = new MailXaminer
-            {
-                MailXaminerServerUrl = Cases.Urls.First() + "/api",
-                DataIngestionUrl = Search.Urls.First(),
-                CaseID = CaseID,
-                AssignedDomain = Tenant
-            };
-            var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Office365, GraphConfig(), ProviderType.Elasticsearch, Destination);
+            var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Office365, GraphConfig(), ProviderType.Elasticsearch, IndexConfig());
 
             Run(Repository, Project, Job);
 
@@ -99,6 +91,21 @@ namespace PrinoVex.Tests.Handler
         }
 
         [Fact]
+        public void AnExchangeMailboxIsIndexedWhole()
+        {
+            foreach (var Mail in new[] { "Inbox/budget", "Inbox/lunch", "Projects/kickoff" })
+                Root.Lay($"ews/{AliceAddress}/{Mail}.eml", Mime(Mail, "About " + Mail, "2021-03-04T05:06:07Z"));
+            var Source = new AuthenticationConfig(AuthenticationType.ServiceAccountBased).SetUserID(AliceAddress).SetAdminID("admin@" + Tenant).SetPassword("secret");
+            Source.ExchangeServer = new ExchangeServerConfig { ServerIP = "127.0.0.1", ExchangeServerVersion = ExchangeServerVersion.EXCHANGE2016 };
+            var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Exchange, Source, ProviderType.Elasticsearch, IndexConfig());
+
+            Run(Repository, Project, Job);
+
+            Assert.Equal(3, Repository.MasterRepo.UserRepo.GetBySourceID(AliceAddress).Summary.Email.ProcessedCount);
+            Assert.Equal(3, IndexedMails().Count());
+        }
+
+        [Fact]
         public void ALicensedRouteRefusesEveryResourceWhenNoLicenceServerAnswers()
         {
             string Folder = Path.Combine(Root.Path, "folders");
@@ -117,6 +124,8 @@ namespace PrinoVex.Tests.Handler
             Assert.False(Directory.Exists(Path.Combine(Root.Path, "graph", Tenant, "users", AliceAddress, "mail")));
         }
 
+        JToken IndexedMails() => JObject.Parse(new HttpClient().GetStringAsync(Search.Urls.First() + "/mails/_search").Result)["hits"]["hits"];
+
         static string Mime(string Subject, string Body, string Date) =>
             $"From: Alice <alice@example.com>\r\nTo: Bob <bob@example.org>\r\nSubject: {Subject}\r\nDate: {DateTime.Parse(Date).ToUniversalTime():r}\r\n" +
             $"Message-ID: <{Guid.NewGuid():N}@example.com>\r\nMIME-Version: 1.0\r\nContent-Type: text/plain; charset=utf-8\r\n\r\n{Body}\r\n";
@@ -127,7 +136,8 @@ namespace PrinoVex.Tests.Handler
             return new AuthenticationConfig(AuthenticationType.ServiceAccount).SetAdminID("admin@" + Tenant).SetUserID("admin@" + Tenant).SetDomainName(Tenant);
         }
 
-        void StartServers()
+        /// <summary>The search index and case server, started, as the destination of Alice's mail.</summary>
+        AuthenticationConfig IndexConfig()
         {
             Root.Lay("case/case-server.json", new JObject
             {
@@ -143,6 +153,15 @@ namespace PrinoVex.Tests.Handler
             Cases = CaseServer.CaseServerHost.Build(new[] { "--Port", "0", "--DataFile", Path.Combine(Root.Path, "case", "case-server.json"), "--SearchServerUrl", Search.Urls.First() });
             Cases.StartAsync().Wait();
             ForgetIndexClients();
+            var Destination = new AuthenticationConfig().SetUserID(AliceAddress);
+            Destination.MailXaminer = new MailXaminer
+            {
+                MailXaminerServerUrl = Cases.Urls.First() + "/api",
+                DataIngestionUrl = Search.Urls.First(),
+                CaseID = CaseID,
+                AssignedDomain = Tenant
+            };
+            return Destination;
         }
 
         /// <summary>
