@@ -183,6 +183,8 @@ namespace PrinoVex.Web.SysMicrosoft
                 if (Time.Item2.HasValue)
                     EmailMessage.SetExtendedProperty(new ExtendedPropertyDefinition(Time.Item1, MapiPropertyType.SystemTime), Time.Item2.Value.UtcDateTime);
             }
+            // As loaded from the mailbox, not edited.
+            EmailMessage.IsDirty = false;
             return EmailMessage;
         }
 

@@ -5,7 +5,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+
+// The Microsoft 365 provider hands on the messages it reads from Graph as loaded ones, not dirty.
+[assembly: InternalsVisibleTo("PrinoVex.Web.SysMicrosoft")]
 
 namespace Microsoft.Exchange.WebServices.Data
 {

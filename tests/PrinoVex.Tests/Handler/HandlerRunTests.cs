@@ -79,6 +79,10 @@ namespace PrinoVex.Tests.Handler
             // The case server's data load job of the mailbox has taken both messages.
             var CaseData = JObject.Parse(File.ReadAllText(Path.Combine(Root.Path, "case", "case-server.json")));
             Assert.Contains(CaseData["Collections"][$"cases/{CaseID}/dataloadjobs"], LoadJob => (string)LoadJob["Name"] == AliceAddress && (int)LoadJob["ProcessedCount"] == 2);
+            // Read from the mailbox, neither is indexed as deleted.
+            var Hits = IndexedMails();
+            Assert.Equal(2, Hits.Count());
+            Assert.All(Hits, Hit => Assert.False((bool)Hit["_source"]["isDeleted"]));
 
             // The project's next run writes none of them again: items done are passed over.
             var Next = new ProjectJob { ProjectID = Project.ID, From = Project.From, To = DateTime.Now, Status = ExecutionStatus.Inprogress, StartedOn = DateTime.Now };
