@@ -196,7 +196,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
 
         /// <summary>
         /// A user, group or team to make on the destination: the source's object and names under
-        /// the destination address (a team's address is the one its group gets there).
+        /// the destination address (a team's address is the one its group gets there; its name, the
+        /// destination name its mapping gives).
         /// </summary>
         public override UserItem Convert(UserItem SourceUserItem, ConverterParam ConverterParam)
         {
@@ -216,7 +217,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
 
         public override TeamItem Convert(TeamItem SourceTeamItem, ConverterParam ConverterParam)
         {
-            return new TeamItem(ConverterParam.DestinationEmailID, SourceTeamItem.Item) { ItemName = SourceTeamItem.ItemName };
+            return new TeamItem(ConverterParam.DestinationEmailID, SourceTeamItem.Item) { ItemName = GetTeamByInternalID(SourceTeamItem.ItemID)?.DestinationName ?? SourceTeamItem.ItemName };
         }
 
         /// <summary>

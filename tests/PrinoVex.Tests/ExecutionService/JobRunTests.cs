@@ -164,6 +164,21 @@ namespace PrinoVex.Tests.ExecutionService
         }
 
         [Fact]
+        public async Task AMarkedTeamIsMadeUnderItsMappedName()
+        {
+            var (Workspace, Repository, Client) = Lay(new string[0], new string[0]);
+            Root.Lay($"graph/{Src}/groups/sales/group.json", $"{{\"displayName\":\"Sales\",\"mail\":\"sales@{Src}\",\"mailNickname\":\"sales\",\"groupTypes\":[\"Unified\"]}}");
+            Root.Lay($"graph/{Src}/groups/sales/team.json", "{\"displayName\":\"Sales\"}");
+            Repository.MasterRepo.TeamRepo.Insert(new Team { Name = "Sales", SourceEmailID = $"sales@{Src}", SourceInternalID = "sales", DestinationEmailID = $"sales@{Dst}", DestinationName = "Sales Team", MarkedForExecution = true, ProjectID = ProjectID });
+
+            var Job = await Run(Client, Workspace, StandardJobName.CreateResources, ResourceName.Teams, ServiceHost.Json(new { }));
+
+            Assert.True(Job.Status == JobStatus.Completed, Job.Error?.ErrorExceptionJson ?? Job.Error?.Message);
+            string Made = Repository.MasterRepo.TeamRepo.GetBySourceID($"sales@{Src}").DestinationInternalID;
+            Assert.Contains("\"Sales Team\"", File.ReadAllText(Path.Combine(Root.Path, "graph", Dst, "groups", Made, "team.json")));
+        }
+
+        [Fact]
         public async Task TheSelectedTeamsMigrationIsMarkedComplete()
         {
             var (Workspace, Repository, Client) = Lay(new string[0], new string[0]);
