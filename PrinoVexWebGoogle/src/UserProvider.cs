@@ -44,7 +44,9 @@ namespace PrinoVex.Web.Google
             }
             catch (Exception Ex)
             {
-                throw Fail("Error reading user", Ex);
+                // A user the directory does not know is reported as GetUserMetaData reports it.
+                bool NotFound = (Ex as global::Google.GoogleApiException)?.HttpStatusCode == System.Net.HttpStatusCode.NotFound;
+                throw new ProviderException("Error reading user", new Error(NotFound ? ErrorCode.MailBoxDoesNotExist : ErrorCode.ProviderUnknownError, Ex));
             }
         }
 

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using PrinoVex.Tests.Google;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
@@ -45,12 +46,14 @@ namespace PrinoVex.Tests.ExecutionService
             return new AuthenticationConfig(AuthenticationType.ServiceAccount).SetAdminID("admin@" + Domain).SetUserID("admin@" + Domain).SetDomainName(Domain);
         }
 
-        private (string, IRepository, HttpClient) Lay(string[] SourceUsers, string[] DestinationUsers)
+        /// <summary>A Microsoft 365 project, or with a Google domain a project on that domain's both sides.</summary>
+        private (string, IRepository, HttpClient) Lay(string[] SourceUsers, string[] DestinationUsers, GoogleDomain Google = null)
         {
             string Workspace = Host.Folder.NewWorkspace();
-            var Project = new Project { Name = Workspace, SourceType = ProviderType.Microsoft_Office365, DestinationType = ProviderType.Microsoft_Office365, ProjectMode = ProjectMode.Migration };
-            Project.SourceAuthConfigs.Add(new ProjectAuthConfig { Name = "source", Enabled = true, AuthConfig = Tenant(Root, Src, SourceUsers) });
-            Project.DestinationAuthConfigs.Add(new ProjectAuthConfig { Name = "destination", Enabled = true, AuthConfig = Tenant(Root, Dst, DestinationUsers) });
+            var Type = Google == null ? ProviderType.Microsoft_Office365 : ProviderType.Google_GSuite;
+            var Project = new Project { Name = Workspace, SourceType = Type, DestinationType = Type, ProjectMode = ProjectMode.Migration };
+            Project.SourceAuthConfigs.Add(new ProjectAuthConfig { Name = "source", Enabled = true, AuthConfig = Google?.Config("admin") ?? Tenant(Root, Src, SourceUsers) });
+            Project.DestinationAuthConfigs.Add(new ProjectAuthConfig { Name = "destination", Enabled = true, AuthConfig = Google?.Config("admin") ?? Tenant(Root, Dst, DestinationUsers) });
             Project.WorkLoadOptions.User.SourcePermission = new ApiPermission { IsRequired = true, IsValidationDone = true, Value = true };
             Project.WorkLoadOptions.User.DestinationPermission = new ApiPermission { IsRequired = true, IsValidationDone = true, Value = true };
             var Repository = new Repository(Workspace);
@@ -138,6 +141,20 @@ namespace PrinoVex.Tests.ExecutionService
             // Bob has no destination mailbox; Cid, not marked, is not looked at.
             Assert.NotEqual(ResourceValidationStatus.Successfull, Repository.MasterRepo.UserRepo.GetBySourceID($"bob@{Src}").ResourceValidationStatus);
             Assert.Equal(ResourceValidationStatus.None, Repository.MasterRepo.UserRepo.GetBySourceID($"cid@{Src}").ResourceValidationStatus);
+        }
+
+        [Fact]
+        public async Task AGoogleUserTheDirectoryLacksIsValidatedAsFailed()
+        {
+            using var Google = new GoogleDomain();
+            Google.AddUser("ann", "{\"suspended\": false}");
+            var (Workspace, Repository, Client) = Lay(null, null, Google);
+            Repository.MasterRepo.UserRepo.Insert(new User { Name = "ann", SourceEmailID = Google.Email("ann"), DestinationEmailID = Google.Email("bob"), MarkedForExecution = true, ProjectID = ProjectID });
+
+            var Job = await Run(Client, Workspace, StandardJobName.ValidateResources, ResourceName.Users, ServiceHost.Json(new { }));
+
+            Assert.True(Job.Status == JobStatus.Completed, Job.Error?.ErrorExceptionJson ?? Job.Error?.Message);
+            Assert.Equal(ResourceValidationStatus.Failed, Repository.MasterRepo.UserRepo.GetBySourceID(Google.Email("ann")).ResourceValidationStatus);
         }
 
         [Fact]
