@@ -8,7 +8,8 @@
 // ASP.NET Core development certificate of the user who runs it (CN=localhost; made and trusted
 // with "dotnet dev-certs https --trust"), so clients that always ask for TLS connect to
 // "localhost". Sign-in (AUTH PLAIN/LOGIN) is offered on the secured connection and takes the
-// User and Password settings when they are given, any user otherwise.
+// User and Password settings when they are given (mail is then taken only once signed in as that
+// user), any user otherwise.
 //
 // Start: dotnet run --project stubs/MailServer -- --Port 2525 [--User u --Password p]
 // Port 0 takes a free port; the port is printed as "Listening on localhost:<port>".
@@ -60,7 +61,7 @@ namespace MailServer
 
             var Options = new SmtpServerOptionsBuilder()
                 .ServerName("localhost")
-                .Endpoint(Endpoint => Endpoint.Endpoint(new IPEndPoint(IPAddress.Loopback, Port)).Certificate(DevelopmentCertificate()))
+                .Endpoint(Endpoint => Endpoint.Endpoint(new IPEndPoint(IPAddress.Loopback, Port)).Certificate(DevelopmentCertificate()).AuthenticationRequired(User != null))
                 .Build();
             var Services = new ServiceProvider();
             Services.Add(new EmlStore(Folder));

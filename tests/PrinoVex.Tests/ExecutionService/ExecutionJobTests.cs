@@ -21,7 +21,8 @@ namespace PrinoVex.Tests.ExecutionService
     /// <summary>
     /// StartExecution and the jobs around it through the running program: a user's mail migrated
     /// to the search index with the start notification mailed and the detailed report downloaded;
-    /// a licensed route refused; a live execution stopped.
+    /// a notification the SMTP server refuses for a wrong sign-in; a licensed route refused; a
+    /// live execution stopped.
     /// </summary>
     [Collection(StandinRoot.Name)]
     public class ExecutionJobTests : IClassFixture<ServiceHost>, IDisposable
@@ -158,6 +159,29 @@ namespace PrinoVex.Tests.ExecutionService
             string Rows = string.Concat(Zip.Entries.Select(Entry => new StreamReader(Entry.Open()).ReadToEnd()));
             Assert.Contains("Quarterly budget", Rows);
             Assert.Contains("Lunch", Rows);
+        }
+
+        [Fact]
+        public async Task ANotificationIsNotSentWithoutTheServersSignIn()
+        {
+            Mail = MailServerHost.Start(new[] { "--Port", "0", "--User", "notifier", "--Password", "secret" });
+            var (Workspace, Repository, Project) = Lay(ProviderType.Microsoft_Office365, GraphConfig(), ProviderType.Microsoft_Office365, GraphConfig());
+            Project.ProjectSettings.SMTPConfig = new SMTPConfiguration { Enabled = true, Server = "localhost", Port = Mail.Port, Username = "notifier", Password = "wrong", Sender = "migration@example.org" };
+            Project.ProjectSettings.NotificationSettings.OnStartEvent.Body = "Dear {{###UserName###}}, your mail is on its way.";
+            Repository.MasterRepo.ProjectRepo.Update(Project);
+            Host.Client(Workspace).Dispose();
+            var Notification = new Notification { Status = ExecutionStatus.Pending, NotificationTemplateId = NotificationTemplateId.StartEvent, Recipient = Alice };
+            Repository.MasterRepo.NotificationRepo.Insert(Notification);
+
+            // As the handler stamps a resource's start, until the program's mail service (started
+            // in the background) takes it.
+            for (var Until = DateTime.Now.AddSeconds(30); Notification.Status is ExecutionStatus.Pending or ExecutionStatus.Inprogress && DateTime.Now < Until; await Task.Delay(200))
+            {
+                EventBus.GetInstance("mailnotification").Publish("start", new MigrationEvent(Workspace, NotificationTemplateId.StartEvent), null);
+                Notification = Repository.MasterRepo.NotificationRepo.GetByID(Notification.ID);
+            }
+            Assert.Equal(ExecutionStatus.Error, Notification.Status);
+            Assert.False(Directory.Exists(Path.Combine(Mail.Folder, Alice)));
         }
 
         [Fact]
