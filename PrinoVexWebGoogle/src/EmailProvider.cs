@@ -11,7 +11,7 @@ using PrinoVex.Web.Common;
 namespace PrinoVex.Web.Google
 {
     /// <summary>
-    /// The user's Gmail mailbox: labels are the folders, messages are read and written as raw MIME.
+    /// The user's Gmail mailbox: labels that file messages are the folders, messages are read and written as raw MIME.
     /// </summary>
     public class EmailProvider : GoogleBaseProvider<EmailItem>, IEmailProvider<EmailItem>
     {
@@ -222,7 +222,7 @@ namespace PrinoVex.Web.Google
         }
 
         /// <summary>
-        /// All the labels of the mailbox, in one page.
+        /// The labels of the mailbox that file messages (not the mark labels), in one page.
         /// </summary>
         public class LabelIterator : BasePageIterator<FolderItem>
         {
@@ -241,7 +241,7 @@ namespace PrinoVex.Web.Google
                 try
                 {
                     var Labels = Context.GmailServiceObj.Users.Labels.List(UserEmailID).Execute().Labels ?? new List<Label>();
-                    return Labels.Select(Label => Context.ToFolderItem(Label, Labels)).ToList();
+                    return Labels.Where(Label => !MarkLabels.Contains(Label.Id)).Select(Label => Context.ToFolderItem(Label, Labels)).ToList();
                 }
                 catch (Exception Ex)
                 {

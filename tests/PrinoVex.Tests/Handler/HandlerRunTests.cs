@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 using PrinoVex.Forensic.Indexer;
 using PrinoVex.Tests.DataProvider;
+using PrinoVex.Tests.Google;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
@@ -32,11 +33,13 @@ namespace PrinoVex.Tests.Handler
         readonly WebDataFolder Data = new WebDataFolder();
         readonly string Tenant = "t" + Guid.NewGuid().ToString("N").Substring(0, 12) + ".example.org";
         WebApplication Search, Cases;
+        GoogleDomain Google;
 
         string AliceAddress => Alice + "@" + Tenant;
 
         public void Dispose()
         {
+            Google?.Dispose();
             Cases?.StopAsync().Wait();
             Search?.StopAsync().Wait();
             ForgetIndexClients();
@@ -62,15 +65,7 @@ namespace PrinoVex.Tests.Handler
             Root.Lay($"graph/{Tenant}/users/{AliceAddress}/mail/Inbox/lunch.eml",
                 Mime("Lunch", "Shall we meet at noon?", "2021-03-05T12:00:00Z"));
             StartServers();
-            var Destination = new AuthenticationConfig().SetUserID(AliceAddress);
-            Destination.MailXaminer = new MailXaminer
-            {
-                MailXaminerServerUrl = Cases.Urls.First() + "/api",
-                DataIngestionUrl = Search.Urls.First(),
-                CaseID = CaseID,
-                AssignedDomain = Tenant
-            };
-            var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Office365, GraphConfig(), ProviderType.Elasticsearch, Destination);
+            var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Office365, GraphConfig(), ProviderType.Elasticsearch, IndexConfig(AliceAddress, Tenant));
 
             Run(Repository, Project, Job);
 
@@ -96,6 +91,31 @@ namespace PrinoVex.Tests.Handler
             CaseData = JObject.Parse(File.ReadAllText(Path.Combine(Root.Path, "case", "case-server.json")));
             Assert.Equal(2, CaseData["Collections"][$"cases/{CaseID}/dataloadjobs"].Sum(LoadJob => (int?)LoadJob["ProcessedCount"] ?? 0));
             Assert.Equal(ExecutionStatus.Completed, Repository.MasterRepo.UserRepo.GetBySourceID(AliceAddress).OverallStatus);
+        }
+
+        /// <summary>
+        /// Alice's Gmail, a mail in INBOX and an unread one under Projects, moved to the index.
+        /// </summary>
+        Repository IndexGoogleMail()
+        {
+            Google = new GoogleDomain();
+            Google.AddUser(Alice);
+            Google.Lay(Alice, "gmail/INBOX/lunch.eml", Mime("Lunch", "Noon?", "2021-03-05T12:00:00Z"));
+            Google.Lay(Alice, "gmail/Projects/plan.eml", Mime("Plan", "Milestones.", "2021-03-08T09:30:00Z"));
+            Google.Lay(Alice, "gmail/Projects/plan.json", "{\"labelIds\": [\"UNREAD\"]}");
+            StartServers();
+            var (Repository, Project, Job) = LayProject(ProviderType.Google_GSuite, Google.Config("admin"), ProviderType.Elasticsearch, IndexConfig(Google.Email(Alice), Google.Domain), Google.Email(Alice));
+            Run(Repository, Project, Job);
+            return Repository;
+        }
+
+        [Fact]
+        public void GoogleMailIsIndexedUnderItsFolderLabelAndNoMarkIsAFolder()
+        {
+            var Mailbox = IndexGoogleMail().GetResourceRepository<User>(Google.Email(Alice));
+
+            Assert.Equal(new[] { "INBOX", "Projects" }, Mailbox.ProcessedItemRepo.GetAll(WorkLoadType.Email).Select(Item => Item.SourceParentID).OrderBy(ID => ID));
+            Assert.DoesNotContain(Mailbox.FolderRepo.GetAll(WorkLoadType.Email), Folder => Folder.SourceID == "UNREAD");
         }
 
         [Fact]
@@ -127,6 +147,13 @@ namespace PrinoVex.Tests.Handler
             return new AuthenticationConfig(AuthenticationType.ServiceAccount).SetAdminID("admin@" + Tenant).SetUserID("admin@" + Tenant).SetDomainName(Tenant);
         }
 
+        AuthenticationConfig IndexConfig(string User, string Domain)
+        {
+            var Config = new AuthenticationConfig().SetUserID(User);
+            Config.MailXaminer = new MailXaminer { MailXaminerServerUrl = Cases.Urls.First() + "/api", DataIngestionUrl = Search.Urls.First(), CaseID = CaseID, AssignedDomain = Domain };
+            return Config;
+        }
+
         void StartServers()
         {
             Root.Lay("case/case-server.json", new JObject
@@ -150,7 +177,7 @@ namespace PrinoVex.Tests.Handler
         /// open project job, and the user marked for execution. The project's domain is the
         /// workspace, whose databases the handler's resource contexts open.
         /// </summary>
-        (Repository, Project, ProjectJob) LayProject(ProviderType SourceType, AuthenticationConfig Source, ProviderType DestinationType, AuthenticationConfig Destination)
+        (Repository, Project, ProjectJob) LayProject(ProviderType SourceType, AuthenticationConfig Source, ProviderType DestinationType, AuthenticationConfig Destination, string From = null, string To = null)
         {
             string Workspace = Data.NewWorkspace();
             var Repository = new Repository(Workspace);
@@ -162,7 +189,7 @@ namespace PrinoVex.Tests.Handler
             Repository.MasterRepo.ProjectRepo.Insert(Project);
             var Job = new ProjectJob { ProjectID = Project.ID, From = Project.From, To = DateTime.Now, Status = ExecutionStatus.Inprogress, StartedOn = DateTime.Now };
             Repository.MasterRepo.ProjectJobRepo.Insert(Job);
-            Repository.MasterRepo.UserRepo.Insert(new User { Name = Alice, SourceEmailID = AliceAddress, DestinationEmailID = AliceAddress, MarkedForExecution = true });
+            Repository.MasterRepo.UserRepo.Insert(new User { Name = Alice, SourceEmailID = From ?? AliceAddress, DestinationEmailID = To ?? From ?? AliceAddress, MarkedForExecution = true });
             return (Repository, Project, Job);
         }
 
