@@ -2,13 +2,15 @@
 // server (the stand-in in stubs/SearchServer, or any Elasticsearch 7) through the case's aliases
 // "{caseID}_{index}". A rule group becomes a bool query: And = must, Or = should, Not = must_not,
 // NegateCriteria negates the group. A rule with a field becomes, by its data type: a range or term
-// (Date, Number), a term (Boolean), an exact term or terms (NoAnalysis, SearchType Terms), else by
-// search type and operator a match, match_phrase (quoted value, Contains), match_phrase_prefix
+// (Date, Number), a term (Boolean), an exact term or terms (NoAnalysis, SearchType Terms; on the
+// keyword sub-field of a field the index holds as text), else by search type and operator a
+// match, match_phrase (quoted value, Contains), match_phrase_prefix
 // (StartsWith), wildcard (Wildcard, EndsWith), regexp (Regx), fuzzy match (Fuzzy), sloppy phrase
 // (Proximity), or exists (IsEmpty, IsNotEmpty); NotEqual and NotContains negate it, and
 // IsNestedField wraps it in a nested query on the path before the first dot. A rule without a field
 // is a query_string over every field. Enum values are read by name, or by number in the order that
-// PrinoVex.Forensic.Common declares them.
+// PrinoVex.Forensic.Common declares them. IncludeFields names index fields or parts of a mail;
+// items answer IsUnread by the item model's name, UnRead.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,9 +34,33 @@ namespace CaseServer
             "GreaterThan", "GreaterThanEqual", "LessThan", "LessThanEqual", "Between", "NotBetween" };
         static readonly string[] Workloads = { "Email", "Calendar", "Document", "Chat", "Call", "Sms" };
         static readonly string[] Indices = { "mails", "calendars", "files", "chat", "calls", "sms" };
+        // The parts of a mail by the names its callers ask for (020's selection fields), as the
+        // index fields that hold them; any other name is taken as a field of the index.
+        static readonly Dictionary<string, string[]> Parts = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["InternetMessageId"] = new[] { "internetMessageID" },
+            ["ItemId"] = new[] { "ID", "FolderID", "IsUnread", "size" },
+            ["RemotePath"] = new[] { "folderPath" },
+            ["Subject"] = new[] { "subject" },
+            ["DateTime"] = new[] { "receivedDateTime", "sentOn", "creationTime" },
+            ["Body"] = new[] { "bodyFormat", "body", "hTMLBody" },
+            ["Attachment"] = new[] { "nAttachments" },
+            ["Header"] = new[] { "senderName", "senderEmailAddress", "to", "cC", "bCC", "replyTo", "importance", "transportMessageHeader" }
+        };
+        // Index fields that the callers' item model names otherwise (008's MailItem.UnRead).
+        static readonly Dictionary<string, string> ModelNames = new Dictionary<string, string> { ["IsUnread"] = "UnRead" };
         readonly string url;
 
         public CaseSearch(string url) => this.url = url.TrimEnd('/');
+
+        /// <summary>An item as its callers' model names its fields.</summary>
+        static JObject Answer(JObject source)
+        {
+            foreach (var p in source.Properties().Where(p => ModelNames.ContainsKey(p.Name)).ToList()) p.Replace(new JProperty(ModelNames[p.Name], p.Value));
+            return source;
+        }
+
+        static string Fields(string names) => string.Join(",", names.Split(',').SelectMany(n => Parts.TryGetValue(n.Trim(), out var f) ? f : new[] { n.Trim() }).Distinct());
 
         /// <summary>The index of a workload, given by name or by its flag value.</summary>
         public static string Index(string workload)
@@ -59,12 +85,12 @@ namespace CaseServer
         public async Task<JObject> Search(long caseId, string index, JToken ruleGroup, IQueryCollection q, bool topLevelOnly)
         {
             int number = int.TryParse(q["PageNumber"], out var pn) ? pn : 1, size = int.TryParse(q["PageSize"], out var ps) ? ps : 0;
-            var query = Query(caseId, ruleGroup, topLevelOnly);
+            var query = await Query(caseId, index, ruleGroup, topLevelOnly);
             var request = new JObject { ["query"] = query, ["track_total_hits"] = true };
             if (size >= 1) { request["from"] = size * (number - 1); request["size"] = size; }
             else request["size"] = 10000;
             var source = new JObject();
-            if (!string.IsNullOrEmpty(q["IncludeFields"])) source["includes"] = new JArray(q["IncludeFields"].ToString().Split(','));
+            if (!string.IsNullOrEmpty(q["IncludeFields"])) source["includes"] = new JArray(Fields(q["IncludeFields"]).Split(','));
             if (!string.IsNullOrEmpty(q["ExcludeFields"])) source["excludes"] = new JArray(q["ExcludeFields"].ToString().Split(','));
             if (source.Count > 0) request["_source"] = source;
             if (string.Equals(q["Highlight"], "true", StringComparison.OrdinalIgnoreCase))
@@ -77,7 +103,7 @@ namespace CaseServer
                 total = (int)(res["hits"]["total"] is JObject t ? t["value"] : res["hits"]["total"]);
                 foreach (var hit in res["hits"]["hits"].Children<JObject>())
                 {
-                    var item = hit["_source"] as JObject ?? new JObject();
+                    var item = Answer(hit["_source"] as JObject ?? new JObject());
                     if (hit["highlight"] is JObject marks) item["Highlights"] = marks;
                     items.Add(item);
                 }
@@ -88,14 +114,15 @@ namespace CaseServer
 
         public async Task<JToken> Get(long caseId, string index, string id, string includeFields)
         {
-            var path = $"/{caseId}_{index}/_doc/{Uri.EscapeDataString(id)}" + (string.IsNullOrEmpty(includeFields) ? "" : "?_source_includes=" + Uri.EscapeDataString(includeFields));
+            var path = $"/{caseId}_{index}/_doc/{Uri.EscapeDataString(id)}" + (string.IsNullOrEmpty(includeFields) ? "" : "?_source_includes=" + Uri.EscapeDataString(Fields(includeFields) + ",caseID"));
             var (status, res) = await Send(HttpMethod.Get, path, null);
             if (status == HttpStatusCode.NotFound) return null;
             if (status != HttpStatusCode.OK) throw new HttpRequestException($"{(int)status} {res}");
-            // A get through the alias does not apply its case filter, so the case is checked here.
+            // A get through the alias does not apply its case filter, so the case is checked here
+            // (its caseID is fetched with the fields asked for).
             var source = res["_source"] as JObject;
             return source != null && source.Properties().FirstOrDefault(p => string.Equals(p.Name, "caseID", StringComparison.OrdinalIgnoreCase))?.Value.ToString() == caseId.ToString()
-                ? source : null;
+                ? Answer(source) : null;
         }
 
         /// <summary>The number of the case's items of every workload that the rule group matches.</summary>
@@ -104,16 +131,19 @@ namespace CaseServer
             long total = 0;
             foreach (var index in Indices)
             {
-                var (status, res) = await Send(HttpMethod.Post, $"/{caseId}_{index}/_count", new JObject { ["query"] = Query(caseId, ruleGroup, !includeEmbedded) });
+                var (status, res) = await Send(HttpMethod.Post, $"/{caseId}_{index}/_count", new JObject { ["query"] = await Query(caseId, index, ruleGroup, !includeEmbedded) });
                 if (status == HttpStatusCode.OK) total += (long)res["count"];
             }
             return total;
         }
 
-        static JObject Query(long caseId, JToken ruleGroup, bool topLevelOnly)
+        /// <summary>The query of a rule group on the index, whose mapping says how it holds each field.</summary>
+        async Task<JObject> Query(long caseId, string index, JToken ruleGroup, bool topLevelOnly)
         {
+            var (status, mapping) = await Send(HttpMethod.Get, $"/{caseId}_{index}/_mapping", null);
+            var fields = status == HttpStatusCode.OK ? mapping.Properties().FirstOrDefault()?.Value["mappings"]?["properties"] as JObject : null;
             var must = new JArray();
-            if (ruleGroup is JObject rg) must.Add(Group(rg));
+            if (ruleGroup is JObject rg) must.Add(Group(rg, fields));
             var b = new JObject { ["must"] = must };
             if (topLevelOnly) b["must_not"] = new JArray(new JObject { ["term"] = new JObject { ["isEmbedded"] = true } });
             return new JObject { ["bool"] = b };
@@ -129,11 +159,11 @@ namespace CaseServer
         static JToken Get(JObject o, string name) =>
             o.Properties().FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase))?.Value;
 
-        static JObject Group(JObject g)
+        static JObject Group(JObject g, JObject fields)
         {
             var parts = new JArray();
-            foreach (var r in (Get(g, "Rules") as JArray ?? new JArray()).Children<JObject>()) parts.Add(Rule(r));
-            foreach (var c in (Get(g, "RuleGroups") as JArray ?? new JArray()).Children<JObject>()) parts.Add(Group(c));
+            foreach (var r in (Get(g, "Rules") as JArray ?? new JArray()).Children<JObject>()) parts.Add(Rule(r, fields));
+            foreach (var c in (Get(g, "RuleGroups") as JArray ?? new JArray()).Children<JObject>()) parts.Add(Group(c, fields));
             var b = new JObject();
             switch (Name(Get(g, "Condition"), Conditions).ToLowerInvariant())
             {
@@ -149,7 +179,7 @@ namespace CaseServer
 
         static JObject One(string kind, string field, JToken spec) => new JObject { [kind] = new JObject { [field] = spec } };
 
-        static JObject Rule(JObject r)
+        static JObject Rule(JObject r, JObject fields)
         {
             var field = (string)Get(r, "Field");
             var value = (string)Get(r, "Value") ?? "";
@@ -179,7 +209,13 @@ namespace CaseServer
                 if (op == "IsEmpty") q = Not(q);
             }
             else if (type == "NoAnalysis" || search == "Terms")
+            {
+                // An exact value is matched as the index holds it: a field held as analysed text
+                // by its keyword sub-field.
+                var keyword = (fields?[field]?["fields"] as JObject)?.Properties().FirstOrDefault(f => (string)f.Value["type"] == "keyword");
+                if (keyword != null) field += "." + keyword.Name;
                 q = value.Contains(',') ? One("terms", field, new JArray(value.Split(','))) : One("term", field, new JObject { ["value"] = value });
+            }
             else if (search == "Wildcard" || op == "EndsWith")
                 q = One("wildcard", field, new JObject { ["value"] = op == "EndsWith" ? "*" + value : value, ["case_insensitive"] = true });
             else if (search == "Regx") q = One("regexp", field, new JObject { ["value"] = value });

@@ -119,6 +119,21 @@ namespace PrinoVex.Tests.Handler
         }
 
         [Fact]
+        public void IndexedGoogleMailIsWrittenIntoAnotherGoogleUsersFolders()
+        {
+            IndexGoogleMail();
+            Google.AddUser("bob");
+            var (Repository, Project, Job) = LayProject(ProviderType.Elasticsearch, IndexConfig(Google.Email(Alice), Google.Domain), ProviderType.Google_GSuite, Google.Config("admin"), Google.Email(Alice), Google.Email("bob"));
+
+            Run(Repository, Project, Job);
+
+            string Gmail = Path.Combine(Google.UserFolder("bob"), "gmail");
+            Assert.Contains("Subject: Lunch", File.ReadAllText(Directory.GetFiles(Path.Combine(Gmail, "INBOX"), "*.eml").Single()));
+            Assert.Contains("Subject: Plan", File.ReadAllText(Directory.GetFiles(Path.Combine(Gmail, "Projects"), "*.eml").Single()));
+            Assert.Contains("UNREAD", File.ReadAllText(Directory.GetFiles(Path.Combine(Gmail, "Projects"), "*.json").Single()));
+        }
+
+        [Fact]
         public void ALicensedRouteRefusesEveryResourceWhenNoLicenceServerAnswers()
         {
             string Folder = Path.Combine(Root.Path, "folders");
