@@ -1,12 +1,13 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
+using System.Linq;
 using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 using PrinoVex.Forensic.Indexer;
 using PrinoVex.Tests.DataProvider;
+using PrinoVex.Tests.Google;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
@@ -33,11 +34,13 @@ namespace PrinoVex.Tests.Handler
         readonly WebDataFolder Data = new WebDataFolder();
         readonly string Tenant = "t" + Guid.NewGuid().ToString("N").Substring(0, 12) + ".example.org";
         WebApplication Search, Cases;
+        GoogleDomain Google;
 
         string AliceAddress => Alice + "@" + Tenant;
 
         public void Dispose()
         {
+            Google?.Dispose();
             Cases?.StopAsync().Wait();
             Search?.StopAsync().Wait();
             ForgetIndexClients();
@@ -62,7 +65,8 @@ namespace PrinoVex.Tests.Handler
                 Mime("Quarterly budget", "The budget for the second quarter is attached.", "2021-03-04T05:06:07Z"));
             Root.Lay($"graph/{Tenant}/users/{AliceAddress}/mail/Inbox/lunch.eml",
                 Mime("Lunch", "Shall we meet at noon?", "2021-03-05T12:00:00Z"));
-            var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Office365, GraphConfig(), ProviderType.Elasticsearch, IndexConfig());
+            StartServers();
+            var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Office365, GraphConfig(), ProviderType.Elasticsearch, IndexConfig(AliceAddress, Tenant));
 
             Run(Repository, Project, Job);
 
@@ -94,6 +98,46 @@ namespace PrinoVex.Tests.Handler
             Assert.Equal(ExecutionStatus.Completed, Repository.MasterRepo.UserRepo.GetBySourceID(AliceAddress).OverallStatus);
         }
 
+        /// <summary>
+        /// Alice's Gmail, a mail in INBOX and an unread one under Projects, moved to the index.
+        /// </summary>
+        Repository IndexGoogleMail()
+        {
+            Google = new GoogleDomain();
+            Google.AddUser(Alice);
+            Google.Lay(Alice, "gmail/INBOX/lunch.eml", Mime("Lunch", "Noon?", "2021-03-05T12:00:00Z"));
+            Google.Lay(Alice, "gmail/Projects/plan.eml", Mime("Plan", "Milestones.", "2021-03-08T09:30:00Z"));
+            Google.Lay(Alice, "gmail/Projects/plan.json", "{\"labelIds\": [\"UNREAD\"]}");
+            StartServers();
+            var (Repository, Project, Job) = LayProject(ProviderType.Google_GSuite, Google.Config("admin"), ProviderType.Elasticsearch, IndexConfig(Google.Email(Alice), Google.Domain), Google.Email(Alice));
+            Run(Repository, Project, Job);
+            return Repository;
+        }
+
+        [Fact]
+        public void GoogleMailIsIndexedUnderItsFolderLabelAndNoMarkIsAFolder()
+        {
+            var Mailbox = IndexGoogleMail().GetResourceRepository<User>(Google.Email(Alice));
+
+            Assert.Equal(new[] { "INBOX", "Projects" }, Mailbox.ProcessedItemRepo.GetAll(WorkLoadType.Email).Select(Item => Item.SourceParentID).OrderBy(ID => ID));
+            Assert.DoesNotContain(Mailbox.FolderRepo.GetAll(WorkLoadType.Email), Folder => Folder.SourceID == "UNREAD");
+        }
+
+        [Fact]
+        public void IndexedGoogleMailIsWrittenIntoAnotherGoogleUsersFolders()
+        {
+            IndexGoogleMail();
+            Google.AddUser("bob");
+            var (Repository, Project, Job) = LayProject(ProviderType.Elasticsearch, IndexConfig(Google.Email(Alice), Google.Domain), ProviderType.Google_GSuite, Google.Config("admin"), Google.Email(Alice), Google.Email("bob"));
+
+            Run(Repository, Project, Job);
+
+            string Gmail = Path.Combine(Google.UserFolder("bob"), "gmail");
+            Assert.Contains("Subject: Lunch", File.ReadAllText(Directory.GetFiles(Path.Combine(Gmail, "INBOX"), "*.eml").Single()));
+            Assert.Contains("Subject: Plan", File.ReadAllText(Directory.GetFiles(Path.Combine(Gmail, "Projects"), "*.eml").Single()));
+            Assert.Contains("UNREAD", File.ReadAllText(Directory.GetFiles(Path.Combine(Gmail, "Projects"), "*.json").Single()));
+        }
+
         [Fact]
         public void AnExchangeMailboxIsIndexedWhole()
         {
@@ -101,7 +145,8 @@ namespace PrinoVex.Tests.Handler
                 Root.Lay($"ews/{AliceAddress}/{Mail}.eml", Mime(Mail, "About " + Mail, "2021-03-04T05:06:07Z"));
             var Source = new AuthenticationConfig(AuthenticationType.ServiceAccountBased).SetUserID(AliceAddress).SetAdminID("admin@" + Tenant).SetPassword("secret");
             Source.ExchangeServer = new ExchangeServerConfig { ServerIP = "127.0.0.1", ExchangeServerVersion = ExchangeServerVersion.EXCHANGE2016 };
-            var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Exchange, Source, ProviderType.Elasticsearch, IndexConfig());
+            StartServers();
+            var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Exchange, Source, ProviderType.Elasticsearch, IndexConfig(AliceAddress, Tenant));
 
             Run(Repository, Project, Job);
 
@@ -140,8 +185,14 @@ namespace PrinoVex.Tests.Handler
             return new AuthenticationConfig(AuthenticationType.ServiceAccount).SetAdminID("admin@" + Tenant).SetUserID("admin@" + Tenant).SetDomainName(Tenant);
         }
 
-        /// <summary>The search index and case server, started, as the destination of Alice's mail.</summary>
-        AuthenticationConfig IndexConfig()
+        AuthenticationConfig IndexConfig(string User, string Domain)
+        {
+            var Config = new AuthenticationConfig().SetUserID(User);
+            Config.MailXaminer = new MailXaminer { MailXaminerServerUrl = Cases.Urls.First() + "/api", DataIngestionUrl = Search.Urls.First(), CaseID = CaseID, AssignedDomain = Domain };
+            return Config;
+        }
+
+        void StartServers()
         {
             Root.Lay("case/case-server.json", new JObject
             {
@@ -157,15 +208,6 @@ namespace PrinoVex.Tests.Handler
             Cases = CaseServer.CaseServerHost.Build(new[] { "--Port", "0", "--DataFile", Path.Combine(Root.Path, "case", "case-server.json"), "--SearchServerUrl", Search.Urls.First() });
             Cases.StartAsync().Wait();
             ForgetIndexClients();
-            var Destination = new AuthenticationConfig().SetUserID(AliceAddress);
-            Destination.MailXaminer = new MailXaminer
-            {
-                MailXaminerServerUrl = Cases.Urls.First() + "/api",
-                DataIngestionUrl = Search.Urls.First(),
-                CaseID = CaseID,
-                AssignedDomain = Tenant
-            };
-            return Destination;
         }
 
         /// <summary>
@@ -173,7 +215,7 @@ namespace PrinoVex.Tests.Handler
         /// open project job, and the user marked for execution. The project's domain is the
         /// workspace, whose databases the handler's resource contexts open.
         /// </summary>
-        (Repository, Project, ProjectJob) LayProject(ProviderType SourceType, AuthenticationConfig Source, ProviderType DestinationType, AuthenticationConfig Destination)
+        (Repository, Project, ProjectJob) LayProject(ProviderType SourceType, AuthenticationConfig Source, ProviderType DestinationType, AuthenticationConfig Destination, string From = null, string To = null)
         {
             string Workspace = Data.NewWorkspace();
             var Repository = new Repository(Workspace);
@@ -185,7 +227,7 @@ namespace PrinoVex.Tests.Handler
             Repository.MasterRepo.ProjectRepo.Insert(Project);
             var Job = new ProjectJob { ProjectID = Project.ID, From = Project.From, To = DateTime.Now, Status = ExecutionStatus.Inprogress, StartedOn = DateTime.Now };
             Repository.MasterRepo.ProjectJobRepo.Insert(Job);
-            Repository.MasterRepo.UserRepo.Insert(new User { Name = Alice, SourceEmailID = AliceAddress, DestinationEmailID = AliceAddress, MarkedForExecution = true });
+            Repository.MasterRepo.UserRepo.Insert(new User { Name = Alice, SourceEmailID = From ?? AliceAddress, DestinationEmailID = To ?? From ?? AliceAddress, MarkedForExecution = true });
             return (Repository, Project, Job);
         }
 
