@@ -123,10 +123,11 @@ namespace PrinoVex.Web.ExecutionService
             lifetime.ApplicationStopped.Register(() => app.ApplicationServices.GetRequiredService<IScheduler>().Shutdown().Wait());
             // The mapping templates ship beside the program and reach the data folder, where
             // TemplatesController reads them; a template already there is kept.
+            string DataFolder = PrinoVex.Web.Common.Helper.GetAppDataFolderPath();
             lock (TemplatesLock)
                 foreach (string Template in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Templates")))
-                    if (!File.Exists(PrinoVex.Web.Common.Helper.GetAppDataFolderPath() + Path.GetFileName(Template)))
-                        File.Copy(Template, PrinoVex.Web.Common.Helper.GetAppDataFolderPath() + Path.GetFileName(Template));
+                    if (!File.Exists(DataFolder + Path.GetFileName(Template)))
+                        File.Copy(Template, DataFolder + Path.GetFileName(Template));
             CrmHelper.Initialize(env);
             app.UseExceptionHandler(env);
             app.UseRouting();

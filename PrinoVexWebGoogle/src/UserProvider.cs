@@ -44,10 +44,18 @@ namespace PrinoVex.Web.Google
             }
             catch (Exception Ex)
             {
-                // A user the directory does not know is reported as GetUserMetaData reports it.
-                bool NotFound = (Ex as global::Google.GoogleApiException)?.HttpStatusCode == System.Net.HttpStatusCode.NotFound;
-                throw new ProviderException("Error reading user", new Error(NotFound ? ErrorCode.MailBoxDoesNotExist : ErrorCode.ProviderUnknownError, Ex));
+                throw UserFail("Error reading user", Ex);
             }
+        }
+
+        /// <summary>
+        /// A user the directory does not know is reported as MailBoxDoesNotExist, so that the
+        /// callers mark it as not existing; any other failure as ProviderUnknownError.
+        /// </summary>
+        private static ProviderException UserFail(string Message, Exception Ex)
+        {
+            bool NotFound = (Ex as global::Google.GoogleApiException)?.HttpStatusCode == System.Net.HttpStatusCode.NotFound;
+            return new ProviderException(Message, new Error(NotFound ? ErrorCode.MailBoxDoesNotExist : ErrorCode.ProviderUnknownError, Ex));
         }
 
         private static UserItem ToUserItem(User User)
@@ -182,10 +190,7 @@ namespace PrinoVex.Web.Google
             }
             catch (Exception Ex)
             {
-                // A user the directory does not know is reported so that the callers mark it as
-                // not existing.
-                bool NotFound = (Ex as global::Google.GoogleApiException)?.HttpStatusCode == System.Net.HttpStatusCode.NotFound;
-                throw new ProviderException("Error in GetUserMetaData ", new Error(NotFound ? ErrorCode.MailBoxDoesNotExist : ErrorCode.ProviderUnknownError, Ex));
+                throw UserFail("Error in GetUserMetaData ", Ex);
             }
             UserMetaData.SetIsUserExist(true);
             // A Suspended value of null counts as not active, because only an explicit false
