@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using PrinoVex.Web.Common;
+using PrinoVex.Web.ExecutionService.Helpers;
 
 namespace PrinoVex.Tests.DataProvider
 {
     /// <summary>
     /// The program's data folder for these tests: a fresh temp folder through PRINOVEX_APPDATA
     /// (unless another test class already chose one; the variable is process-wide), and a fresh
-    /// workspace per test, removed at the end.
+    /// workspace per test, removed at the end unless the programs list it.
     /// </summary>
     public sealed class WebDataFolder : IDisposable
     {
@@ -31,7 +33,10 @@ namespace PrinoVex.Tests.DataProvider
         public void Dispose()
         {
             Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-            foreach (string Name in Workspaces)
+            // A workspace listed for the programs' background services stays: a program of another
+            // test class, still running, may open it again, and would find its database half gone.
+            var Listed = AppWorkspace.GetWorkspaces().WorkspaceList.Select(Workspace => Workspace.Name).ToList();
+            foreach (string Name in Workspaces.Except(Listed))
                 if (Directory.Exists(Helper.GetAppDataDomainPath(Name)))
                     Directory.Delete(Helper.GetAppDataDomainPath(Name), true);
         }

@@ -196,8 +196,9 @@ namespace PrinoVex.Tests.ExecutionService
             var Client = Host.Client(Workspace);
 
             Assert.Equal(HttpStatusCode.Created, (await Client.PostAsync("api/StandardJobs/StartExecution/Users", ServiceHost.Json(FullRun))).StatusCode);
+            // The refusal is saved in two writes: the activation state, then the error.
             User User = null;
-            for (var Until = DateTime.Now.AddSeconds(60); User?.ActivationState != ActivationStatus.ActivationFailed && DateTime.Now < Until; await Task.Delay(100))
+            for (var Until = DateTime.Now.AddSeconds(60); (User?.ActivationState != ActivationStatus.ActivationFailed || User.Error == null) && DateTime.Now < Until; await Task.Delay(100))
                 User = Repository.MasterRepo.UserRepo.GetBySourceID(Alice);
             Assert.Equal(ActivationStatus.ActivationFailed, User.ActivationState);
             Assert.Equal(ErrorCode.NoLicense, User.Error.ErrorCode);

@@ -104,7 +104,8 @@ namespace PrinoVex.Tests.ExecutionService
             {
                 var Opened = Task.Run(() =>
                 {
-                    Queue.getTopElement();
+                    // Commands that the schedules of other tests' workspaces queue here are passed over.
+                    while (Queue.getTopElement().Parameters.StandardJobName != StandardJobName.ImportResourceMappings) { }
                     File.OpenRead(Path.Combine(Helper.GetAppDataFolderPath(), "CSVImports", "ImportResourceMappings.csv")).Dispose();
                 });
                 await Task.Delay(5);
