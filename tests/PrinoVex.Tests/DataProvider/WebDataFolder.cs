@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.ExecutionService.Helpers;
 
@@ -28,6 +29,26 @@ namespace PrinoVex.Tests.DataProvider
             lock (Workspaces)
                 Workspaces.Add(Name);
             return Name;
+        }
+
+        private static readonly object ListLock = new object();
+
+        /// <summary>
+        /// Lists the workspace in Workspaces.json for the programs' background services. The file
+        /// is written whole under another name and moved over the old one, so that a program of
+        /// another test class, reading it at start, sees the old list or the new one and never a
+        /// half-written file (the program's reader then finds no list).
+        /// </summary>
+        public static void List(string Name, string Mode)
+        {
+            lock (ListLock)
+            {
+                var All = AppWorkspace.GetWorkspaces();
+                All.WorkspaceList.Add(new Workspace { Name = Name, ProjectMode = Mode, CreatedOn = DateTime.Now });
+                string Listing = Helper.GetAppDataFolderPath() + "Workspaces.json";
+                File.WriteAllText(Listing + ".new", JsonConvert.SerializeObject(All, Formatting.Indented));
+                File.Move(Listing + ".new", Listing, true);
+            }
         }
 
         public void Dispose()

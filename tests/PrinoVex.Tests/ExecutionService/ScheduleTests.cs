@@ -2,11 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using PrinoVex.Tests.DataProvider;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
-using PrinoVex.Web.ExecutionService.Helpers;
 using Xunit;
 
 namespace PrinoVex.Tests.ExecutionService
@@ -41,7 +41,7 @@ namespace PrinoVex.Tests.ExecutionService
                         AuthConfig = new AuthenticationConfig(AuthenticationType.BasicAuth).SetAuthenticationMode(AuthenticationMode.FileSystemRead).SetFileSystem(new FileSystemConfig { FolderPath = Path.Combine(Folder.FullName, User) })
                     });
                     Repository.MasterRepo.ProjectRepo.Insert(Project);
-                    AppWorkspace.UpdateWorkspaceList(Repository.DomainName, Project.ProjectMode.ToString());
+                    WebDataFolder.List(Repository.DomainName, Project.ProjectMode.ToString());
                     Repository.MasterRepo.StandardJobRepo.Insert(new StandardJob { Name = StandardJobName.FetchSourceResources, ResourceName = ResourceName.Users, Status = JobStatus.Completed });
                     Workspaces[i].Schedule = new Schedule
                     {

@@ -37,7 +37,7 @@ namespace PrinoVex.Tests.ExecutionService
         {
             string Name = Folder.NewWorkspace();
             new Repository(Name).MasterRepo.ProjectRepo.Insert(new Project { Name = Name, SourceType = Source, DestinationType = Destination, ProjectMode = Mode });
-            AppWorkspace.UpdateWorkspaceList(Name, Mode.ToString());
+            WebDataFolder.List(Name, Mode.ToString());
             return Name;
         }
 
