@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 using PrinoVex.Forensic.Common;
 using PrinoVex.Forensic.Common.IndexerParams;
-using PrinoVex.Forensic.Indexer;
 using PrinoVex.Forensic.Indexer.Repositories;
 using PrinoVex.Forensic.IndexerItems;
 using PrinoVex.Web.Common;
@@ -29,35 +26,14 @@ namespace PrinoVex.Tests.ElasticSearch
     {
         const long CaseID = 42;
         readonly string root = Path.Combine(Path.GetTempPath(), "prinovex-standin-" + Guid.NewGuid().ToString("N"));
-        readonly WebApplication search, cases;
-        readonly string caseFile;
+        readonly CaseServers servers;
 
         public EmailProviderTests()
         {
             if (Environment.GetEnvironmentVariable("PRINOVEX_APPDATA") == null)
                 Environment.SetEnvironmentVariable("PRINOVEX_APPDATA", Path.Combine(Path.GetTempPath(), "prinovex-tests-" + Guid.NewGuid()));
-            // The case server's users, case and data load plugin, entered by hand as its README says.
-            caseFile = Path.Combine(root, "case", "case-server.json");
-            Directory.CreateDirectory(Path.GetDirectoryName(caseFile));
-            File.WriteAllText(caseFile, new JObject
-            {
-                ["Users"] = new JArray(new JObject { ["LoginID"] = "MigratorApi", ["PasswordHash"] = "<API_PASSCODE>" }),
-                ["Collections"] = new JObject
-                {
-                    ["cases"] = new JArray(new JObject { ["ID"] = CaseID, ["Name"] = "Migration" }),
-                    ["master/plugins/dataload"] = new JArray(new JObject { ["ID"] = ElasticConstant.MigratorPluginID, ["Name"] = "Migrator" })
-                }
-            }.ToString());
-            search = SearchServer.SearchServerHost.Build(new[] { "--Port", "0" });
-            search.StartAsync().Wait();
-            cases = CaseServer.CaseServerHost.Build(new[] { "--Port", "0", "--DataFile", caseFile, "--SearchServerUrl", search.Urls.First() });
-            cases.StartAsync().Wait();
-            ForgetIndexClient();
+            servers = new CaseServers(root, CaseID);
         }
-
-        /// <summary>The indexer keeps the first client it makes, at the first address it is given.</summary>
-        static void ForgetIndexClient() =>
-            typeof(ESClient).GetProperty("ElasticClient", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
         static EmailItem Message(string id, string subject, string body) => new EmailItem("alice@example.com", new MailItem
         {
@@ -74,13 +50,7 @@ namespace PrinoVex.Tests.ElasticSearch
         public void WrittenMailIsFoundInTheIndex()
         {
             var config = new AuthenticationConfig().SetUserID("alice@example.com");
-            config.MailXaminer = new MailXaminer
-            {
-                MailXaminerServerUrl = cases.Urls.First() + "/api",
-                DataIngestionUrl = search.Urls.First(),
-                CaseID = CaseID,
-                AssignedDomain = "example.com"
-            };
+            config.MailXaminer = servers.Account("example.com");
             var authenticator = new Authenticator().Initialize(config);
             Assert.True(authenticator.Authenticate());
 
@@ -96,7 +66,7 @@ namespace PrinoVex.Tests.ElasticSearch
             Assert.True(authenticator.LogOFF());
 
             // The IDs are prefixed with the evidence the case server made for the mailbox.
-            var data = JObject.Parse(File.ReadAllText(caseFile));
+            var data = JObject.Parse(File.ReadAllText(servers.DataFile));
             var evidence = (JObject)data["Collections"][$"cases/{CaseID}/evidences"].Single();
             Assert.Equal("alice@example.com", (string)evidence["Name"]);
             Assert.Equal(200, (long)evidence["Size"]);
@@ -119,7 +89,7 @@ namespace PrinoVex.Tests.ElasticSearch
             // A search through the indexer finds the budget mail by a word of its body, in the
             // custodian's mails of the case.
             IndexerMappingConfig.TryLoadConfig(out var mapping);
-            var repo = new IndexerRepository(new InitializeSettings(new Uri(search.Urls.First())) { IndexerMappingConfig = mapping }, CaseID);
+            var repo = new IndexerRepository(new InitializeSettings(new Uri(servers.Search.Urls.First())) { IndexerMappingConfig = mapping }, CaseID);
             var found = repo.EmailRepo.Search(new RuleGroup
             {
                 Condition = Condition.And,
@@ -137,9 +107,7 @@ namespace PrinoVex.Tests.ElasticSearch
 
         public void Dispose()
         {
-            ForgetIndexClient();
-            cases.StopAsync().Wait();
-            search.StopAsync().Wait();
+            servers.Dispose();
             Directory.Delete(root, true);
         }
     }

@@ -3,17 +3,13 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Threading.Tasks;
 using MailServer;
-using Microsoft.AspNetCore.Builder;
-using Newtonsoft.Json.Linq;
-using PrinoVex.Forensic.Indexer;
+using PrinoVex.Tests.ElasticSearch;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
-using PrinoVex.Web.ElasticSearch;
 using Xunit;
 
 namespace PrinoVex.Tests.ExecutionService
@@ -31,7 +27,7 @@ namespace PrinoVex.Tests.ExecutionService
         private readonly ServiceHost Host;
         private readonly StandinRoot Root = new StandinRoot();
         private readonly string Tenant = "t" + Guid.NewGuid().ToString("N").Substring(0, 10) + ".example.org";
-        private WebApplication Search, Cases;
+        private CaseServers Cases;
         private MailServerHost Mail;
 
         private string Alice => "alice@" + Tenant;
@@ -44,20 +40,8 @@ namespace PrinoVex.Tests.ExecutionService
         public void Dispose()
         {
             Mail?.Dispose();
-            Cases?.StopAsync().Wait();
-            Search?.StopAsync().Wait();
-            ForgetIndexClients();
+            Cases?.Dispose();
             Root.Dispose();
-        }
-
-        /// <summary>
-        /// The indexer keeps the first client it makes and the case proxy the first sign-in's
-        /// token, for the process; this test's servers are others.
-        /// </summary>
-        static void ForgetIndexClients()
-        {
-            typeof(ESClient).GetProperty("ElasticClient", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(MailXaminerProxy).GetProperty(nameof(MailXaminerProxy.AuthToken)).SetValue(null, null);
         }
 
         /// <summary>
@@ -106,23 +90,10 @@ namespace PrinoVex.Tests.ExecutionService
         {
             Root.Lay($"graph/{Tenant}/users/{Alice}/mail/Inbox/budget.eml", Mime("Quarterly budget", "The budget is attached."));
             Root.Lay($"graph/{Tenant}/users/{Alice}/mail/Inbox/lunch.eml", Mime("Lunch", "Noon?"));
-            Root.Lay("case/case-server.json", new JObject
-            {
-                ["Users"] = new JArray(new JObject { ["LoginID"] = "MigratorApi", ["PasswordHash"] = "<API_PASSCODE>" }),
-                ["Collections"] = new JObject
-                {
-                    ["cases"] = new JArray(new JObject { ["ID"] = CaseID, ["Name"] = "Migration" }),
-                    ["master/plugins/dataload"] = new JArray(new JObject { ["ID"] = ElasticConstant.MigratorPluginID, ["Name"] = "Migrator" })
-                }
-            }.ToString());
-            Search = SearchServer.SearchServerHost.Build(new[] { "--Port", "0" });
-            await Search.StartAsync();
-            Cases = CaseServer.CaseServerHost.Build(new[] { "--Port", "0", "--DataFile", Path.Combine(Root.Path, "case", "case-server.json"), "--SearchServerUrl", Search.Urls.First() });
-            await Cases.StartAsync();
-            ForgetIndexClients();
+            Cases = new CaseServers(Root.Path, CaseID);
             Mail = MailServerHost.Start(new[] { "--Port", "0", "--User", "notifier", "--Password", "secret" });
             var Destination = new AuthenticationConfig().SetUserID(Alice);
-            Destination.MailXaminer = new MailXaminer { MailXaminerServerUrl = Cases.Urls.First() + "/api", DataIngestionUrl = Search.Urls.First(), CaseID = CaseID, AssignedDomain = Tenant };
+            Destination.MailXaminer = Cases.Account(Tenant);
             var (Workspace, Repository, Project) = Lay(ProviderType.Microsoft_Office365, GraphConfig(), ProviderType.Elasticsearch, Destination);
             // The project mails its users when their migration starts, through the SMTP stand-in.
             Project.ProjectSettings.SMTPConfig = new SMTPConfiguration { Enabled = true, Server = "localhost", Port = Mail.Port, Username = "notifier", Password = "secret", Sender = "migration@example.org", SenderName = "Migration" };

@@ -2,17 +2,14 @@ using System;
 using System.IO;
 using System.Net.Http;
 using System.Linq;
-using System.Reflection;
-using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
-using PrinoVex.Forensic.Indexer;
 using PrinoVex.Tests.DataProvider;
+using PrinoVex.Tests.ElasticSearch;
 using PrinoVex.Tests.Google;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
-using PrinoVex.Web.ElasticSearch;
 using PrinoVex.Web.ExecutionHandler;
 using PrinoVex.Web.ExecutionService.Utility;
 using Xunit;
@@ -33,7 +30,7 @@ namespace PrinoVex.Tests.Handler
         readonly StandinRoot Root = new StandinRoot();
         readonly WebDataFolder Data = new WebDataFolder();
         readonly string Tenant = "t" + Guid.NewGuid().ToString("N").Substring(0, 12) + ".example.org";
-        WebApplication Search, Cases;
+        CaseServers Cases;
         GoogleDomain Google;
 
         string AliceAddress => Alice + "@" + Tenant;
@@ -41,21 +38,9 @@ namespace PrinoVex.Tests.Handler
         public void Dispose()
         {
             Google?.Dispose();
-            Cases?.StopAsync().Wait();
-            Search?.StopAsync().Wait();
-            ForgetIndexClients();
+            Cases?.Dispose();
             Data.Dispose();
             Root.Dispose();
-        }
-
-        /// <summary>
-        /// The indexer keeps the first client it makes and the case proxy the first sign-in's
-        /// token, for the process; this test's servers are others.
-        /// </summary>
-        static void ForgetIndexClients()
-        {
-            typeof(ESClient).GetProperty("ElasticClient", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            typeof(MailXaminerProxy).GetProperty(nameof(MailXaminerProxy.AuthToken)).SetValue(null, null);
         }
 
         [Fact]
@@ -65,7 +50,7 @@ namespace PrinoVex.Tests.Handler
                 Mime("Quarterly budget", "The budget for the second quarter is attached.", "2021-03-04T05:06:07Z"));
             Root.Lay($"graph/{Tenant}/users/{AliceAddress}/mail/Inbox/lunch.eml",
                 Mime("Lunch", "Shall we meet at noon?", "2021-03-05T12:00:00Z"));
-            StartServers();
+            Cases = new CaseServers(Root.Path, CaseID);
             var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Office365, GraphConfig(), ProviderType.Elasticsearch, IndexConfig(AliceAddress, Tenant));
 
             Run(Repository, Project, Job);
@@ -81,7 +66,7 @@ namespace PrinoVex.Tests.Handler
             Assert.Equal(ExecutionStatus.Completed, Repository.MasterRepo.ProjectJobRepo.GetByID(Job.ID).Status);
 
             // The case server's data load job of the mailbox has taken both messages.
-            var CaseData = JObject.Parse(File.ReadAllText(Path.Combine(Root.Path, "case", "case-server.json")));
+            var CaseData = JObject.Parse(File.ReadAllText(Cases.DataFile));
             Assert.Contains(CaseData["Collections"][$"cases/{CaseID}/dataloadjobs"], LoadJob => (string)LoadJob["Name"] == AliceAddress && (int)LoadJob["ProcessedCount"] == 2);
             // Read from the mailbox, neither is indexed as deleted.
             var Hits = IndexedMails();
@@ -93,7 +78,7 @@ namespace PrinoVex.Tests.Handler
             Repository.MasterRepo.ProjectJobRepo.Insert(Next);
             Run(Repository, Project, Next);
             Assert.Equal(2, Repository.GetResourceRepository<User>(AliceAddress).ProcessedItemRepo.GetAll(WorkLoadType.Email).Count());
-            CaseData = JObject.Parse(File.ReadAllText(Path.Combine(Root.Path, "case", "case-server.json")));
+            CaseData = JObject.Parse(File.ReadAllText(Cases.DataFile));
             Assert.Equal(2, CaseData["Collections"][$"cases/{CaseID}/dataloadjobs"].Sum(LoadJob => (int?)LoadJob["ProcessedCount"] ?? 0));
             Assert.Equal(ExecutionStatus.Completed, Repository.MasterRepo.UserRepo.GetBySourceID(AliceAddress).OverallStatus);
         }
@@ -108,7 +93,7 @@ namespace PrinoVex.Tests.Handler
             Google.Lay(Alice, "gmail/INBOX/lunch.eml", Mime("Lunch", "Noon?", "2021-03-05T12:00:00Z"));
             Google.Lay(Alice, "gmail/Projects/plan.eml", Mime("Plan", "Milestones.", "2021-03-08T09:30:00Z"));
             Google.Lay(Alice, "gmail/Projects/plan.json", "{\"labelIds\": [\"UNREAD\"]}");
-            StartServers();
+            Cases = new CaseServers(Root.Path, CaseID);
             var (Repository, Project, Job) = LayProject(ProviderType.Google_GSuite, Google.Config("admin"), ProviderType.Elasticsearch, IndexConfig(Google.Email(Alice), Google.Domain), Google.Email(Alice));
             Run(Repository, Project, Job);
             return Repository;
@@ -145,7 +130,7 @@ namespace PrinoVex.Tests.Handler
                 Root.Lay($"ews/{AliceAddress}/{Mail}.eml", Mime(Mail, "About " + Mail, "2021-03-04T05:06:07Z"));
             var Source = new AuthenticationConfig(AuthenticationType.ServiceAccountBased).SetUserID(AliceAddress).SetAdminID("admin@" + Tenant).SetPassword("secret");
             Source.ExchangeServer = new ExchangeServerConfig { ServerIP = "127.0.0.1", ExchangeServerVersion = ExchangeServerVersion.EXCHANGE2016 };
-            StartServers();
+            Cases = new CaseServers(Root.Path, CaseID);
             var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Exchange, Source, ProviderType.Elasticsearch, IndexConfig(AliceAddress, Tenant));
 
             Run(Repository, Project, Job);
@@ -173,7 +158,7 @@ namespace PrinoVex.Tests.Handler
             Assert.False(Directory.Exists(Path.Combine(Root.Path, "graph", Tenant, "users", AliceAddress, "mail")));
         }
 
-        JToken IndexedMails() => JObject.Parse(new HttpClient().GetStringAsync(Search.Urls.First() + "/mails/_search").Result)["hits"]["hits"];
+        JToken IndexedMails() => JObject.Parse(new HttpClient().GetStringAsync(Cases.Search.Urls.First() + "/mails/_search").Result)["hits"]["hits"];
 
         static string Mime(string Subject, string Body, string Date) =>
             $"From: Alice <alice@example.com>\r\nTo: Bob <bob@example.org>\r\nSubject: {Subject}\r\nDate: {DateTime.Parse(Date).ToUniversalTime():r}\r\n" +
@@ -188,26 +173,8 @@ namespace PrinoVex.Tests.Handler
         AuthenticationConfig IndexConfig(string User, string Domain)
         {
             var Config = new AuthenticationConfig().SetUserID(User);
-            Config.MailXaminer = new MailXaminer { MailXaminerServerUrl = Cases.Urls.First() + "/api", DataIngestionUrl = Search.Urls.First(), CaseID = CaseID, AssignedDomain = Domain };
+            Config.MailXaminer = Cases.Account(Domain);
             return Config;
-        }
-
-        void StartServers()
-        {
-            Root.Lay("case/case-server.json", new JObject
-            {
-                ["Users"] = new JArray(new JObject { ["LoginID"] = "MigratorApi", ["PasswordHash"] = "<API_PASSCODE>" }),
-                ["Collections"] = new JObject
-                {
-                    ["cases"] = new JArray(new JObject { ["ID"] = CaseID, ["Name"] = "Migration" }),
-                    ["master/plugins/dataload"] = new JArray(new JObject { ["ID"] = ElasticConstant.MigratorPluginID, ["Name"] = "Migrator" })
-                }
-            }.ToString());
-            Search = SearchServer.SearchServerHost.Build(new[] { "--Port", "0" });
-            Search.StartAsync().Wait();
-            Cases = CaseServer.CaseServerHost.Build(new[] { "--Port", "0", "--DataFile", Path.Combine(Root.Path, "case", "case-server.json"), "--SearchServerUrl", Search.Urls.First() });
-            Cases.StartAsync().Wait();
-            ForgetIndexClients();
         }
 
         /// <summary>
