@@ -170,9 +170,8 @@ namespace TORTEZA.MessagingHelper
                         objSettings.ImageFileNamePattern, objSettings.ImageFormat);
 
 
-                        // On this path strHTMLBody is set only by the Aspose fallback. The HTML
-                        // converted from RTF stays in strBodyHtml and HTMLBody, and strBodyHtml is
-                        // later used as the plain body.
+                        // On this path strHTMLBody is set from the HTML converted from RTF, which
+                        // is also stored in HTMLBody, or else by the Aspose fallback.
                         IRtfGroup rtfDocumentRoot = null;
                         if (!(string.IsNullOrEmpty(p_emailItem.RTFBody)))
                             rtfDocumentRoot = ParseRtf(p_emailItem.RTFBody);
@@ -182,6 +181,7 @@ namespace TORTEZA.MessagingHelper
                         if (!string.IsNullOrEmpty(strBodyHtml))
                         {
                             p_emailItem.HTMLBody = strBodyHtml;
+                            strHTMLBody = strBodyHtml;
                         }
                         else
                         {
@@ -460,7 +460,7 @@ namespace TORTEZA.MessagingHelper
                                 else // genral attachment
                                 {
                                     //Check for extension
-                                    if (!(removeInvalidChar(objAttachments.FileName)).EndsWith(strExtension)) // for attach without ext.
+                                    if (!string.IsNullOrEmpty(strExtension) && !(removeInvalidChar(objAttachments.FileName)).EndsWith(strExtension)) // for attach without ext.
                                     {
                                         objEmail.AddDataAttachment(removeInvalidChar(objAttachments.FileName) + strExtension, objAttachments.AsArray);
                                         nAdded++;
@@ -860,9 +860,9 @@ namespace TORTEZA.MessagingHelper
                     strCharSet = getCharSet(strBody);
                     Encoding objEncoding = null;
 
-                    // Any code page except -1 is used here, including 0. A code page .NET does not
+                    // Any positive code page is used here. A code page .NET does not
                     // know throws and aborts the save.
-                    if (p_emailItem.InternetCodepage != -1)
+                    if (p_emailItem.InternetCodepage > 0)
                     {
                         objEncoding = Encoding.GetEncoding(p_emailItem.InternetCodepage);
                         strCharSet = objEncoding.BodyName;
@@ -895,12 +895,12 @@ namespace TORTEZA.MessagingHelper
                         if (!string.IsNullOrEmpty(p_emailItem.RTFBody))
                             rtfDocumentRoot = ParseRtf(p_emailItem.RTFBody);
                         IRtfDocument rtfDocument = InterpretRtf(rtfDocumentRoot, imageAdapter);
-                        strBodyText = ConvertHtml(rtfDocument, imageAdapter);
+                        strHTMLBody = ConvertHtml(rtfDocument, imageAdapter);
                     }
                     catch (System.Exception) { }
 
                     // Fall back to the plain text of the RTF body
-                    if (!string.IsNullOrEmpty(p_emailItem.RTFBody) && string.IsNullOrEmpty(strBodyText))
+                    if (!string.IsNullOrEmpty(p_emailItem.RTFBody) && string.IsNullOrEmpty(strHTMLBody))
                     {
                         // If the RTF-to-HTML conversion yields nothing, a RichTextBox is used to
                         // extract the plain text of the RTF.
@@ -1000,8 +1000,8 @@ namespace TORTEZA.MessagingHelper
                 objAddresses = null;
                 if (!string.IsNullOrEmpty(p_emailItem.BCC))
                 {
-                    // BCC and CC are split on commas, while To is split on semicolons below.
-                    string[] strArray = p_emailItem.BCC.Split(',');
+                    // BCC and CC are split on commas and semicolons, while To is split on semicolons below.
+                    string[] strArray = p_emailItem.BCC.Split(',', ';');
                     objAddresses = new MailBee.Mime.EmailAddressCollection();
                     for (int nIndex = 0; nIndex < strArray.Length; nIndex++)
                     {
@@ -1013,7 +1013,7 @@ namespace TORTEZA.MessagingHelper
                 objAddresses = null;
                 if (!string.IsNullOrEmpty(p_emailItem.CC))
                 {
-                    string[] strArray = p_emailItem.CC.Split(',');
+                    string[] strArray = p_emailItem.CC.Split(',', ';');
                     objAddresses = new MailBee.Mime.EmailAddressCollection();
                     for (int nIndex = 0; nIndex < strArray.Length; nIndex++)
                     {

@@ -752,9 +752,8 @@ namespace TORTEZA.MessagingHelper
                                 else
                                 {
                                     // The extension is added when the cleaned name does not end
-                                    // with it. An empty extension always matches EndsWith, so the
-                                    // name is kept.
-                                    if (!removeInvalidChar(AttachItem.FileName).EndsWith(strAttachmentFileExtension))
+                                    // with it. With no extension the name is kept.
+                                    if (!string.IsNullOrEmpty(strAttachmentFileExtension) && !removeInvalidChar(AttachItem.FileName).EndsWith(strAttachmentFileExtension))
                                     {
                                         email.AddDataAttachment(removeInvalidChar(AttachItem.FileName) + strAttachmentFileExtension, AttachItem.AsArray);
                                         finalCount++;
