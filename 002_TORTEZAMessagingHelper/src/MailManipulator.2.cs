@@ -142,10 +142,17 @@ namespace TORTEZA.MessagingHelper
                         objEncoding = Encoding.GetEncoding("utf-8");
                     else
                     {
-                        // GetEncoding throws for a charset name .NET does not know. The outer
-                        // catch then drops the whole message and an empty string is returned.
-                        objEncoding = Encoding.GetEncoding(strCharSet);
-                        objEmail.Charset = strCharSet;
+                        // GetEncoding throws for a charset name .NET does not know. UTF-8 is then
+                        // used for decoding and as the body charset.
+                        try
+                        {
+                            objEncoding = Encoding.GetEncoding(strCharSet);
+                            objEmail.Charset = strCharSet;
+                        }
+                        catch (System.Exception)
+                        {
+                            strCharSet = "utf-8";
+                        }
                     }
                     
                     if (objEncoding == null)
@@ -860,20 +867,34 @@ namespace TORTEZA.MessagingHelper
                     strCharSet = getCharSet(strBody);
                     Encoding objEncoding = null;
 
-                    // Any positive code page is used here. A code page .NET does not
-                    // know throws and aborts the save.
+                    // Any positive code page is used here. A code page or charset .NET does
+                    // not know leaves UTF-8.
                     if (p_emailItem.InternetCodepage > 0)
                     {
-                        objEncoding = Encoding.GetEncoding(p_emailItem.InternetCodepage);
-                        strCharSet = objEncoding.BodyName;
+                        try
+                        {
+                            objEncoding = Encoding.GetEncoding(p_emailItem.InternetCodepage);
+                            strCharSet = objEncoding.BodyName;
+                        }
+                        catch (System.Exception) { }
                     }
                     else if (strCharSet.Contains("utf-8") || strCharSet.Contains("unicode") || (strCharSet.Trim() == ""))
                         objEncoding = Encoding.GetEncoding("utf-8");
                     else
                     {
-                        objEncoding = Encoding.GetEncoding(strCharSet);
-                        objMessage.Charset = strCharSet;
+                        try
+                        {
+                            objEncoding = Encoding.GetEncoding(strCharSet);
+                            objMessage.Charset = strCharSet;
+                        }
+                        catch (System.Exception)
+                        {
+                            strCharSet = "utf-8";
+                        }
                     }
+
+                    if (objEncoding == null)
+                        objEncoding = Encoding.GetEncoding("utf-8");
 
                     strHTMLBody = objEncoding.GetString(p_emailItem.ByteArrHtmlBody);
                 }

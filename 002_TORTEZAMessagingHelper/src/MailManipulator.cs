@@ -443,10 +443,17 @@ namespace TORTEZA.MessagingHelper
                         new_encding = Encoding.GetEncoding("utf-8");
                     else
                     {
-                        // GetEncoding throws for an unknown charset name. That aborts the whole
-                        // conversion through the outer catch, and no EML is written.
-                        new_encding = Encoding.GetEncoding(charSet);
-                        email.Charset = charSet;
+                        // GetEncoding throws for an unknown charset name. UTF-8 is then used
+                        // for decoding and as the body charset.
+                        try
+                        {
+                            new_encding = Encoding.GetEncoding(charSet);
+                            email.Charset = charSet;
+                        }
+                        catch (Exception)
+                        {
+                            charSet = "utf-8";
+                        }
                     }
 
                     if (new_encding == null)
