@@ -69,7 +69,8 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             {
                 ValidateIssuerSigningKey = true,
                 IssuerSigningKey = new SymmetricSecurityKey(Encoding.ASCII.GetBytes(ConfigurationUtility.Configuration.Auth.Secret)),
-                ValidateLifetime = false,
+                ValidateLifetime = true,
+                RequireExpirationTime = false,
                 ValidateActor = false,
                 ValidateIssuer = false,
                 ValidateAudience = false
