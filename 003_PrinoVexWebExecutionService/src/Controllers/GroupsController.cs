@@ -59,7 +59,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             catch (Exception e)
             {
                 logger.LogError("Exception while GetGroupsList" + e);
-                return BadRequest(e);
+                return BadRequest();
             }
         }
 
@@ -83,7 +83,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             catch (Exception e)
             {
                 logger.LogError("Exception while GetGroupListCSV" + e);
-                return BadRequest(e);
+                return BadRequest();
             }
         }
 

@@ -74,9 +74,8 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             catch (Exception e)
             {
                 _logger.LogError("Error while getting Sites list  " + e);
-                // The exception object itself becomes the response body, unlike the other actions,
-                // which return an empty 400.
-                return BadRequest(e);
+                // As in the other actions, the response is an empty 400.
+                return BadRequest();
             }
         }
 
@@ -110,7 +109,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             catch (Exception e)
             {
                 _logger.LogError("Error while getting Sites list CSV : " + e);
-                return BadRequest(e);
+                return BadRequest();
             }
         }
 

@@ -48,7 +48,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             catch (Exception e)
             {
                 _logger.LogError("" + e, new object[] { });
-                return BadRequest(e);
+                return BadRequest();
             }
         }
 
@@ -71,7 +71,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             catch(Exception e)
             {
                 _logger.LogError("" + e, new object[] { });
-                return BadRequest(e);
+                return BadRequest();
             }
         }
 
