@@ -127,6 +127,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                 {
                     return NotFound("Group not found");
                 }
+                updatedGroup.ID = Id;
                 repository.MasterRepo.GroupRepo.Update(updatedGroup);
                 return Ok(updatedGroup);
 

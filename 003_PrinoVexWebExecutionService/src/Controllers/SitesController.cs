@@ -165,8 +165,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                     return NotFound("Site with given ID not found");
                 }
 
-                // The body is saved as sent; Id is used only for the existence check, so the
-                // body's own key decides which record Update writes.
+                updatedSite.ID = Id;
                 _repository.MasterRepo.SiteRepo.Update(updatedSite);
                 return Ok(updatedSite);
             }

@@ -117,6 +117,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                 {
                     return NotFound("Team Not Exist");
                 }
+                updatedTeam.ID = Id;
                 _repository.MasterRepo.TeamRepo.Update(updatedTeam);
                 return Ok(updatedTeam);
             }
