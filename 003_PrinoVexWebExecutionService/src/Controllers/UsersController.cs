@@ -77,7 +77,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             catch (Exception ex)
             {
                 _logger.LogError("GetUserListCSV Failed: " + ex);
-                return BadRequest(ex);
+                return BadRequest();
             }
         }
 
@@ -129,6 +129,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                 {
                     return NotFound("Id Not Found");
                 }
+                updatedUser.ID = Id;
                 _repository.MasterRepo.UserRepo.Update(updatedUser);
                 return Ok(updatedUser);
             }
@@ -169,7 +170,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             {
                 var path = patchDoc.Operations[0].path;
                 var Value = patchDoc.Operations[0].value;
-                switch (path.ToUpper())
+                switch (path.TrimStart('/').ToUpper())
                 {
                     case "DESTINATIONEMAILID":
                         {
@@ -196,6 +197,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
                                 }
                             }
                             user.Options = JsonConvert.DeserializeObject<ResourceOptions>(oldOptions.ToString());
+                            patchDoc.Operations.RemoveAt(0);
                             break;
                         }
                 }
@@ -250,7 +252,7 @@ namespace PrinoVex.Web.ExecutionService.Controllers
             catch (Exception ex)
             {
                 _logger.LogError("ValidateUser Failed - " + ex);
-                return BadRequest(ex);
+                return BadRequest();
             }
         }
 
