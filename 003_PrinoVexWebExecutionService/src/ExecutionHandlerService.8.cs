@@ -49,10 +49,9 @@ namespace PrinoVex.Web.ExecutionService
                 if (processingRequests.Count >= jobsPerCycles) continue;
 
                 processingRequests ??= new();
-                // TryAdd returns false when a job with the same ProcessKey is already running; the
-                // task is still started and runs the job, but it is not tracked in
-                // processingRequests, and its finally block removes the entry of the job that
-                // holds that key.
+                // A job with the same ProcessKey that is still running is not started again, so
+                // each key is held by one tracked job at a time.
+                if (processingRequests.ContainsKey(ProcessKey(commandParameters))) continue;
                 processingRequests.TryAdd(ProcessKey(commandParameters), Task.Run(() =>
                 {
                     IRepository repository = null;
@@ -221,17 +220,23 @@ namespace PrinoVex.Web.ExecutionService
                     {
                         // Runs on every exit path, including the early returns, so the final
                         // status, time and error are always saved and the slot is freed.
-                        if (job != null)
+                        try
                         {
-                            job.Status = status;
-                            job.LastUpdatedOn = job.CompletedOn = DateTime.Now;
-                            job.Error = error;
-                            repository?.MasterRepo.StandardJobRepo.Update(job);
+                            if (job != null)
+                            {
+                                job.Status = status;
+                                job.LastUpdatedOn = job.CompletedOn = DateTime.Now;
+                                job.Error = error;
+                                repository?.MasterRepo.StandardJobRepo.Update(job);
+                            }
                         }
-                        Task task;
-                        // Removing by the same key frees a slot in the concurrency limit. It
-                        // happens even when job is null.
-                        processingRequests?.TryRemove(ProcessKey(commandParameters), out task);
+                        finally
+                        {
+                            Task task;
+                            // Removing by the same key frees a slot in the concurrency limit. It
+                            // happens even when job is null or the status write fails.
+                            processingRequests?.TryRemove(ProcessKey(commandParameters), out task);
+                        }
                     }
                 }, tokenSource.Token));
 
