@@ -70,6 +70,13 @@ namespace PrinoVex.Web.ExecutionService.Helpers
             try
             {
                 var Workspaces = GetWorkspaces();
+                // Read the file again without swallowing errors, so that an unreadable file is not
+                // taken as an empty list and overwritten.
+                var WorkspacePath = GetPath();
+                if (File.Exists(WorkspacePath))
+                {
+                    Workspaces = JsonConvert.DeserializeObject<Workspaces>(File.ReadAllText(WorkspacePath));
+                }
                 if (Workspaces.WorkspaceList.FirstOrDefault(w => w.Name == Name) == null)
                 {
                     // Creation time is stored in local time.
