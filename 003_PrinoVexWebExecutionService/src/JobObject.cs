@@ -32,10 +32,12 @@ namespace PrinoVex.Web.ExecutionService.Interop {
     [StructLayout(LayoutKind.Explicit)]
     internal struct ControlInfo {
 
+        [FieldOffset(0)]
+        public CpuFlags ControlFlags;
         /// <summary>
         /// In hard-cap mode this is a share of the CPU times 100, so 2000 means 20%.
         /// </summary>
-        [FieldOffset(0)]
+        [FieldOffset(4)]
         public uint CpuRate;
         /// <summary>
         /// Weight and MinRate share offset 4, so writing one overwrites the other. The flags decide
