@@ -214,9 +214,10 @@ namespace PrinoVex.Web.ExecutionService.Utility
                                 // throws.
                                 FieldInfo field = resource.Summary.GetType().GetField(workload.ToString());
                                 object value = field.GetValue(resource.Summary);
-                                // If the value is not a WorkLoadSummary, no cells are added at
-                                // all, and the rest of the row shifts left relative to the header.
-                                if (value is WorkLoadSummary summary)
+                                // A workload without a summary gets three empty cells, so the
+                                // row stays aligned with the header.
+                                var summary = value as WorkLoadSummary;
+                                if (value == null || summary != null)
                                 {
                                     if (summary != null)
                                     {
@@ -457,22 +458,22 @@ namespace PrinoVex.Web.ExecutionService.Utility
                                             resultSet.Add(item.DestinationID);
                                         }
                                         resultSet.Add(item.Status.ToString());
-                                        // Commas are replaced with spaces in names and error text
-                                        // so they do not break the unescaped columns. Path and
-                                        // Note are not treated this way.
+                                        // Commas are replaced with spaces in names, paths, notes
+                                        // and error text so they do not break the unescaped
+                                        // columns.
                                         resultSet.Add(item.SourceName?.Replace(",", " "));
                                         if (!IsMigration)
                                         {
                                             resultSet.Add(item.DestinationName?.Replace(",", " "));
                                         }
-                                        resultSet.Add(item.SourcePath);
+                                        resultSet.Add(item.SourcePath?.Replace(",", " "));
 
                                         if (!IsMigration)
                                         {
-                                            resultSet.Add(item.DestinationPath);
+                                            resultSet.Add(item.DestinationPath?.Replace(",", " "));
                                         }
                                         resultSet.Add(item.ErrorJSON?.Replace(",", " "));
-                                        resultSet.Add(item.Note);
+                                        resultSet.Add(item.Note?.Replace(",", " "));
                                         resultSet.Add(ConvertSizeToUnits(item.Size));
 
                                         var csvLine = GetCSVRow(resultSet.ToArray());
@@ -535,12 +536,12 @@ namespace PrinoVex.Web.ExecutionService.Utility
             var filterParams = new FilterParams { Descending = false, SortBy = nameof(Resource.ID) };
 
             string ResourceName = PrinoVex.Web.Common.Helper.GetResourName(typeof(TResource).FullName);
-            // The header always has a single leading source column, but SPO rows put two cells
-            // there, the source URL and the destination URL, so those rows are wider than the
-            // header.
+            // The header has a leading source column, plus a destination column outside
+            // migration mode and always for SPO, whose rows put the source URL and the
+            // destination URL in those positions.
             var headerList = new List<string>() { "Source Email ID-" + ResourceName };
 
-            if (!IsMigration)
+            if (!IsMigration || ResourceDBParam.ResourceName == PrinoVex.Web.Common.Constants.Module.SPO)
             {
                 headerList.Add("Destination Email ID-" + ResourceName);
             }
