@@ -190,10 +190,10 @@ namespace PrinoVex.Web.ExecutionService.Utility
 
             PagingParams PagingParams = new PagingParams() { PageNumber = 1, PageSize = 500 };
             PagedList<TResource> list = null;
+            List<TResource> PendingResources = new List<TResource>();
             do
             {
                 list = ResourceRepo.GetAll(PagingParams, FilterParams);
-                List<TResource> MigratingResources = new List<TResource>();
 
                 foreach (TResource Resource in list.Items)
                 {
@@ -205,23 +205,29 @@ namespace PrinoVex.Web.ExecutionService.Utility
 
                     Resource.MarkedForExecution = MarkForExecution;
 
-                    MigratingResources.Add(Resource);
-
-                    // Writes in batches of 500. With a page size of 500 the in-loop flush can fire
-                    // once at most, and the leftover is written after the loop.
-                    if (MigratingResources.Count % 500 == 0)
-                    {
-                        ResourceRepo.Update(MigratingResources);
-                        MigratingResources.Clear();
-                    }
+                    PendingResources.Add(Resource);
                 }
-
-                if (MigratingResources.Count > 0)
-                    ResourceRepo.Update(MigratingResources);
 
                 PagingParams.PageNumber++;
 
             } while (list.Pages.HasNextPage);
+
+            // All pages are read before any write, so the filtered set does not change while
+            // paging. Writes are made in batches of 500, and the leftover is written at the end.
+            List<TResource> MigratingResources = new List<TResource>();
+            foreach (TResource Resource in PendingResources)
+            {
+                MigratingResources.Add(Resource);
+
+                if (MigratingResources.Count % 500 == 0)
+                {
+                    ResourceRepo.Update(MigratingResources);
+                    MigratingResources.Clear();
+                }
+            }
+
+            if (MigratingResources.Count > 0)
+                ResourceRepo.Update(MigratingResources);
 
             // Counts are read again from the repository after the updates, not worked out from
             // this loop.
