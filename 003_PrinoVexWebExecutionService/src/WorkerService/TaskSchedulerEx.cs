@@ -72,9 +72,16 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                 var schedulesToRun = repo.MasterRepo.ScheduleRepo.Search(x => x.IsEnabled, true);
                 foreach (var schedule in schedulesToRun)
                 {
-                    Logger.LogInformation("Running schedule for project: " + ws.Name + " type:" + schedule.ScheduleType.ToString());
-                    var project = repo.MasterRepo.ProjectRepo.GetByID(schedule.Project.ID);
-                    DispatchToScheduler(schedule, project, ws);    
+                    try
+                    {
+                        Logger.LogInformation("Running schedule for project: " + ws.Name + " type:" + schedule.ScheduleType.ToString());
+                        var project = repo.MasterRepo.ProjectRepo.GetByID(schedule.Project.ID);
+                        DispatchToScheduler(schedule, project, ws);    
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.LogError($"OnStartSchedulers : Error on schedule {schedule.ID} : {ex}");
+                    }
                 }
             }
         }
@@ -147,10 +154,9 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                             Logger.LogError($"On : Schedule Null .. {oob.ProjectID}");
                             return;
                         }
-                        // The workspace is matched by project name, so a project whose name
-                        // matches no workspace passes null here, and a standard job then fails on
-                        // Workspace.Name.
-                        var workspace = Helpers.AppWorkspace.GetWorkspaces().WorkspaceList.FirstOrDefault(x => x.Name == project.Name);
+                        // The workspace is matched by the repository domain name the event came
+                        // from, the same name the repository was opened with.
+                        var workspace = Helpers.AppWorkspace.GetWorkspaces().WorkspaceList.FirstOrDefault(x => x.Name == oob.RepositoryDomainName);
                         DispatchToScheduler(schedule, project, workspace);
                         break;
                     case ScheduleEventId.StopSchedule:
