@@ -58,8 +58,8 @@ namespace PrinoVex.Forensic.Common
         }
 
         /// <summary>
-        /// Recurses through ProviderException errors and inner exceptions, but every path ends on a
-        /// null exception, so the shown code always returns null.
+        /// Recurses through ProviderException errors and inner exceptions and returns the deepest
+        /// ProviderException error found, or null when there is none.
         /// </summary>
         public static Error GetAPIError(Exception exception)
         {
@@ -67,7 +67,7 @@ namespace PrinoVex.Forensic.Common
 
             if (exception is ProviderException PEx)
             {
-                return GetAPIError(PEx.Error?.ErrorException);
+                return GetAPIError(PEx.Error?.ErrorException) ?? PEx.Error;
             }
             else
             {
