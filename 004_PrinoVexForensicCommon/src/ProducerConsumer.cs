@@ -63,9 +63,8 @@ namespace PrinoVex.Forensic.Common
                 ConsumerTasks[i].Start();
             }
 
-            // Queues a default item to reset the wait signal; for reference types it is null and
-            // is taken but never run.
-            AddItem(default(T));
+            // Resets the wait signal without queueing an item.
+            WaitToFinishManualReset.Reset();
 
             ProcessConsumer();
 
