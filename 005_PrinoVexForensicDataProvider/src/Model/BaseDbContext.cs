@@ -98,7 +98,7 @@ public override int SaveChanges()
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Task<int> SaveChangesAsync(CancellationToken cancellationToken = default(CancellationToken))
+        public override async Task<int> SaveChangesAsync(CancellationToken cancellationToken = default(CancellationToken))
         {
             int retryCount = 10;
             bool MustRetry = false;
@@ -108,7 +108,7 @@ public override int SaveChanges()
                 {
                     MustRetry = false;
                     this.OnBeforeSaving();
-                    return base.SaveChangesAsync(cancellationToken);
+                    return await base.SaveChangesAsync(cancellationToken);
                 }
                 catch (DbUpdateConcurrencyException ex)
                 {
@@ -164,7 +164,7 @@ public override int SaveChanges()
 
             } while ((MustRetry) && (retryCount > 0));
             // After a non-lock error is logged, the save is started once more outside any handler.
-            return base.SaveChangesAsync(cancellationToken);
+            return await base.SaveChangesAsync(cancellationToken);
         }
 
 
