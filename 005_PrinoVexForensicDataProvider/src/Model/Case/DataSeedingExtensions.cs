@@ -231,11 +231,9 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                     Rules = new List<Rule> {
                         new Rule {
                             // The four branches stand for 31-day months, 30-day months, days up to
-                            // 28 in any month, and day 29 in the years listed after "20". As
-                            // written, the day classes use [1-9] after 1 or 2, so days such as 10
-                            // and 20 fall outside the first branch.
+                            // 28 in any month, and day 29 in the years listed after "20".
                             Field = string.Empty,
-                            Value = "((0?[1-9]|[12][1-9]|3[01]).(0?[13578]|1[02]).20[0-9]{2}|(0?[1-9]|[12][1-9]|30).(0?[13456789]|1[012]).20[0-9]{2}|(0?[1-9]|1[1-9]|2[0-8]).(0?[123456789]|1[012]).20[0-9]{2}|(0?[1-9]|[12][1-9]).(0?[123456789]|1[012]).20(00|04|08|12|16|20|24|28|32|36|40|44|48|52|56|60|64|68|72|76|80|84|88|92|96))",
+                            Value = "((0?[1-9]|[12][0-9]|3[01]).(0?[13578]|1[02]).20[0-9]{2}|(0?[1-9]|[12][0-9]|30).(0?[13456789]|1[012]).20[0-9]{2}|(0?[1-9]|1[0-9]|2[0-8]).(0?[123456789]|1[012]).20[0-9]{2}|(0?[1-9]|[12][0-9]).(0?[123456789]|1[012]).20(00|04|08|12|16|20|24|28|32|36|40|44|48|52|56|60|64|68|72|76|80|84|88|92|96))",
                             Operator = Common.Operator.MATCHES,
                             SearchType = Common.SearchType.ANY_TERM
                         }
@@ -302,9 +300,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                     CreatedOn = DateTime.UtcNow
                 };
 
-                // One or more name characters, then any single character, then "com". The '.' is
-                // unescaped, so "examplecom" with any letter before "com" such as "xcom" also
-                // matches.
+                // One or more name characters, then a literal ".com", for example "example.com".
                 var dotCom = new StandardFilter {
                     Name = ".com",
                     ConstantID = StandardFilters.DOTCOM,
@@ -315,7 +311,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // An empty Field applies the pattern to all the applicable fields of
                             // the workload.
                             Field = string.Empty,
-                            Value = "([0-9a-zA-Z_%+\\-]+.com)",
+                            Value = "([0-9a-zA-Z_%+\\-]+\\.com)",
                             Operator = Common.Operator.MATCHES,
                             SearchType = Common.SearchType.ANY_TERM
                         }
@@ -324,7 +320,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                     ParentID = internetPattern.ID,
                 };
 
-                // Same shape as the .com rule with "edu"; the unescaped '.' matches any character.
+                // Same shape as the .com rule with "edu".
                 var dotEdu = new StandardFilter {
                     Name = ".edu",
                     ConstantID = StandardFilters.DOTEDU,
@@ -335,7 +331,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // An empty Field applies the pattern to all the applicable fields of
                             // the workload.
                             Field = string.Empty,
-                            Value = "([0-9a-zA-Z_%+\\-]+.edu)",
+                            Value = "([0-9a-zA-Z_%+\\-]+\\.edu)",
                             Operator = Common.Operator.MATCHES,
                             SearchType = Common.SearchType.ANY_TERM
                         }
@@ -344,7 +340,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                     ParentID = internetPattern.ID,
                 };
 
-                // Same shape as the .com rule with "gov"; the unescaped '.' matches any character.
+                // Same shape as the .com rule with "gov".
                 var dotGov = new StandardFilter {
                     Name = ".gov",
                     ConstantID = StandardFilters.DOTGOV,
@@ -355,7 +351,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // An empty Field applies the pattern to all the applicable fields of
                             // the workload.
                             Field = string.Empty,
-                            Value = "([0-9a-zA-Z_%+\\-]+.gov)",
+                            Value = "([0-9a-zA-Z_%+\\-]+\\.gov)",
                             Operator = Common.Operator.MATCHES,
                             SearchType = Common.SearchType.ANY_TERM
                         }
@@ -364,8 +360,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                     ParentID = internetPattern.ID,
                 };
 
-                // Same shape as the .com rule with "info"; the unescaped '.' matches any
-                // character.
+                // Same shape as the .com rule with "info".
                 var dotInfo = new StandardFilter {
                     Name = ".info",
                     ConstantID = StandardFilters.DOTINFO,
@@ -376,7 +371,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // An empty Field applies the pattern to all the applicable fields of
                             // the workload.
                             Field = string.Empty,
-                            Value = "([0-9a-zA-Z_%+\\-]+.info)",
+                            Value = "([0-9a-zA-Z_%+\\-]+\\.info)",
                             Operator = Common.Operator.MATCHES,
                             SearchType = Common.SearchType.ANY_TERM
                         }
@@ -385,8 +380,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                     ParentID = internetPattern.ID,
                 };
 
-                // Same shape as the .com rule with "museum"; the unescaped '.' matches any
-                // character.
+                // Same shape as the .com rule with "museum".
                 var dotMuseum = new StandardFilter {
                     Name = ".museum",
                     ConstantID = StandardFilters.DOTMUSEUM,
@@ -397,7 +391,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // An empty Field applies the pattern to all the applicable fields of
                             // the workload.
                             Field = string.Empty,
-                            Value = "([0-9a-zA-Z_%+\\-]+.museum)",
+                            Value = "([0-9a-zA-Z_%+\\-]+\\.museum)",
                             Operator = Common.Operator.MATCHES,
                             SearchType = Common.SearchType.ANY_TERM
                         }
@@ -406,7 +400,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                     ParentID = internetPattern.ID,
                 };
 
-                // Same shape as the .com rule with "net"; the unescaped '.' matches any character.
+                // Same shape as the .com rule with "net".
                 var dotNet = new StandardFilter {
                     Name = ".net",
                     ConstantID = StandardFilters.DOTNET,
@@ -417,7 +411,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // An empty Field applies the pattern to all the applicable fields of
                             // the workload.
                             Field = string.Empty,
-                            Value = "([0-9a-zA-Z_%+\\-]+.net)",
+                            Value = "([0-9a-zA-Z_%+\\-]+\\.net)",
                             Operator = Common.Operator.MATCHES,
                             SearchType = Common.SearchType.ANY_TERM
                         }
@@ -426,7 +420,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                     ParentID = internetPattern.ID,
                 };
 
-                // Same shape as the .com rule with "org"; the unescaped '.' matches any character.
+                // Same shape as the .com rule with "org".
                 var dotOrg = new StandardFilter {
                     Name = ".org",
                     ConstantID = StandardFilters.DOTORG,
@@ -437,7 +431,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // An empty Field applies the pattern to all the applicable fields of
                             // the workload.
                             Field = string.Empty,
-                            Value = "([0-9a-zA-Z_%+\\-]+.org)",
+                            Value = "([0-9a-zA-Z_%+\\-]+\\.org)",
                             Operator = Common.Operator.MATCHES,
                             SearchType = Common.SearchType.ANY_TERM
                         }
@@ -730,9 +724,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                     CreatedOn = DateTime.UtcNow
                 };
 
-                // Each branch starts with "3", one of '4', '|' or '7', then "\\[" in the C#
-                // string, which the regex reads as a literal '[' followed by "0-9]". The pattern
-                // therefore does not read as a digit class there.
+                // Each branch starts with "3", one of '4', '|' or '7', then a digit class.
                 var amexNumber = new StandardFilter {
                     Name = "American Express Number",
                     ConstantID = StandardFilters.AMEXNUMBER,
@@ -743,7 +735,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
                             // An empty Field applies the pattern to all the applicable fields of
                             // the workload.
                             Field = string.Empty,
-                            Value = "((3[4|7]\\[0-9]{13})([0-9]{13})|(3[4|7]\\[0-9]{2}[- ]?[0-9]{6}[- ]?[0-9]{5})|(3[4|7]\\[0-9]{2}[- ]?[0-9]{4}[- ]?[0-9]{4}[- ]?[0-9]{3}))",
+                            Value = "((3[4|7][0-9]{13})([0-9]{13})|(3[4|7][0-9]{2}[- ]?[0-9]{6}[- ]?[0-9]{5})|(3[4|7][0-9]{2}[- ]?[0-9]{4}[- ]?[0-9]{4}[- ]?[0-9]{3}))",
                             Operator = Common.Operator.MATCHES,
                             SearchType = Common.SearchType.ANY_TERM
                         }
