@@ -49,13 +49,17 @@ namespace PrinoVex.Forensic.DataProvider.Repositories
         public virtual PagedList<T> Search(RuleGroup RuleGroup, PagingParams pagingParams)
         {
             // The values list is filled while GetSearchExpression runs, so ToArray has to be
-            // called after the string is built. C# evaluates the arguments left to right, which
+            // called after the string is built. Building the string in its own statement first
             // keeps that order.
             var entities = GetDbContext().Set<T>().AsNoTracking();
 
             List<object> values = new List<object>();
-            // An empty rule group produces an empty predicate string.
-            entities = entities.Where(GetSearchExpression(RuleGroup, values), values.ToArray());
+            // An empty rule group produces an empty predicate string, and then no filter is applied.
+            string searchExpression = GetSearchExpression(RuleGroup, values);
+            if (!string.IsNullOrEmpty(searchExpression))
+            {
+                entities = entities.Where(searchExpression, values.ToArray());
+            }
 
             // Paging is applied by PagedList to the query as built here, without tracking.
             return new PagedList<T>(entities, pagingParams);
