@@ -22,11 +22,11 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Case
             foreach (long RoleID in AddedRoles)
             {
                 UserRole UserRole = new UserRole() { UserID = UserID, RoleID = RoleID };
-                UserRole Existing = await DbContext.Set<UserRole>().FirstOrDefaultAsync(UserRole => UserRole.UserID == UserID && UserRole.RoleID == RoleID);
+                UserRole Existing = await DbContext.Set<UserRole>().AsNoTracking().FirstOrDefaultAsync(UserRole => UserRole.UserID == UserID && UserRole.RoleID == RoleID);
                 // A new instance is attached rather than the loaded one; when a row already exists
                 // the Modified state makes SaveChanges issue an update instead of a duplicate
-                // insert. The earlier query tracks an entity with the same keys, so attaching this
-                // one may conflict in the change tracker.
+                // insert. The earlier query does not track its result, so attaching this one does
+                // not conflict in the change tracker.
                 DbContext.Entry(UserRole).State = Existing == null ? EntityState.Added : EntityState.Modified;
             }
             // All roles in the list are saved in one call, so an empty list saves nothing.
