@@ -94,7 +94,13 @@ namespace PrinoVex.Forensic.ForensicsFramework.GeoIp
                 // Blocks the consumer thread on the async lookup, since the consumer callback is
                 // synchronous.
                 EntityMetadataItem.GeoLocation = this.IPLookup.Lookup(EntityMetadataItem.Entity).Result;
-                if (null != EntityMetadataItem.GeoLocation) LookedUpEntityMetadataItems.Add(EntityMetadataItem);
+                if (null != EntityMetadataItem.GeoLocation)
+                {
+                    lock (LookedUpEntityMetadataItems)
+                    {
+                        LookedUpEntityMetadataItems.Add(EntityMetadataItem);
+                    }
+                }
             }
             catch (Exception ex)
             {
