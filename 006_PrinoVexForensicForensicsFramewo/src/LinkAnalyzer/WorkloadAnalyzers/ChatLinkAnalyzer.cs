@@ -70,7 +70,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                 case EntityType.Email:
                     SenderRules.Rules.Add(new Rule()
                     {
-                        Field = "call_cb_participants",
+                        Field = "chat_cb_participants",
                         Value = Receiver.Entity,
                         SearchType = SearchType.Wildcard,
                         Operator = Operator.Contains,
