@@ -24,9 +24,9 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
             // The initiator and receiver list are joined with a space so one split handles both.
             string InvolvedEntityString = CallItem.CallInitiator + Constants.SpaceString + CallItem.RecieverNames;
 
-            // Splitting on both space and ';' means consecutive separators or a null part yield
-            // empty tokens, and those become entities too.
-            List<string> InvolvedEmails = InvolvedEntityString.Split(new char[] { ' ', ';' }).ToList();
+            // Splitting on both space and ';' drops the empty tokens left by consecutive
+            // separators or a null part.
+            List<string> InvolvedEmails = InvolvedEntityString.Split(new char[] { ' ', ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
             foreach (var item in InvolvedEmails)
             {

@@ -25,9 +25,9 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
             // also shows up among the participants, and the grouping below collapses that repeat.
             string InvolvedEntityString = ChatItem.Sender + Constants.SpaceString + ChatItem.Participants;
 
-            // Both ' ' and ';' separate tokens, so empty strings can appear between adjacent
-            // separators.
-            List<string> InvolvedEmails = InvolvedEntityString.Split(new char[] { ' ', ';' }).ToList();
+            // Both ' ' and ';' separate tokens; the empty entries left by adjacent separators are
+            // dropped.
+            List<string> InvolvedEmails = InvolvedEntityString.Split(new char[] { ' ', ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
             foreach (var item in InvolvedEmails)
             {

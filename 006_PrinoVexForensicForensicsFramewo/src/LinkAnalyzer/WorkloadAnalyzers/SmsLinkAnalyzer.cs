@@ -20,12 +20,12 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
         public override List<EntityMetadataItem> ExtractEntities(SmsItem SmsItem)
         {
             var metadata = new List<EntityMetadataItem>();
-            // The comma joining the sender and target is not one of the split characters, so
-            // "123,456" stays a single entity.
+            // The comma joining the sender and target is one of the split characters, so
+            // "123,456" gives two entities.
             string Text = SmsItem.SenderID + "," + SmsItem.TargetNos;
-            // Splitting on spaces and semicolons gives empty entries for doubled separators; they
-            // are kept and then grouped into one empty entity.
-            List<string> phoneNumbers = Text.Split(' ', ';').ToList();
+            // Splitting on spaces, semicolons and commas drops the empty entries left by doubled
+            // or trailing separators.
+            List<string> phoneNumbers = Text.Split(new[] { ' ', ';', ',' }, System.StringSplitOptions.RemoveEmptyEntries).ToList();
             foreach (var item in phoneNumbers)
             {
                 var phone = new EntityMetadataItem()
