@@ -8,7 +8,7 @@ using CreateIndexRequest = PrinoVex.Forensic.Common.IndexerParams.CreateIndexReq
 
 namespace PrinoVex.Forensic.Indexer.Repositories
 {
-    public class CalendarRepository : DocumentRepository<CalendarItem>, ICalendarRepository
+    public partial class CalendarRepository : DocumentRepository<CalendarItem>, ICalendarRepository
     {
         public async Task<bool> CreateIndex(CreateIndexRequest CreateIndexRequest)
         {
