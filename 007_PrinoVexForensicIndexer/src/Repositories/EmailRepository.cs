@@ -52,11 +52,11 @@ namespace PrinoVex.Forensic.Indexer.Repositories
         {
             var client = GetElasticClient();
             // Counterpart of the synchronous pipeline setup, under the same pipeline name.
-            // Extracted text is written to the "_ingest._value.attachment" target named here.
+            // Extracted text is written to the "_ingest._value.AttachmentEntry" target named here.
             PutPipelineResponse response = await client.Ingest.PutPipelineAsync("attachmentpipeline", p => p.Processors(pp => pp.Foreach<MailItem>(
                                                                                                                                             fe => fe.Field(f => f.NAttachments).Processor(
                                                                                                                                             fep => fep.Attachment<Nest.Attachment>(
-                                                                                                                                            a => a.Field("_ingest._value.data").TargetField("_ingest._value.attachment").IndexedCharacters(-1).IgnoreMissing().IgnoreFailure())))));
+                                                                                                                                            a => a.Field("_ingest._value.data").TargetField("_ingest._value.AttachmentEntry").IndexedCharacters(-1).IgnoreMissing().IgnoreFailure())))));
             if (!response.IsValid)
                 throw new IndexerException("Failed to create attachment pipeline", new PrinoVex.Forensic.Common.Error(ErrorCode.Indexer_Unable_to_Initialize));
 
