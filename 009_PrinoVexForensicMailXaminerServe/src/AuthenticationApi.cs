@@ -67,8 +67,9 @@ namespace PrinoVex.Forensic.MailXaminerServerProxy.Proxy {
             dynamic loginPost = new JObject();
             loginPost.LoginID = LoginID;
             loginPost.PasswordHash = PasswordHash;
-            // The status code is not checked; an error reply is still read as a token response.
+            // A reply with an error status throws here instead of being read as a token response.
             HttpResponseMessage response = await ExecuteAsync(HttpMethod.Post, "", loginPost);
+            response.EnsureSuccessStatusCode();
             AuthenticationResponse resObj = await ReadAndDeserializeResponseAsync(response);
             return resObj;
         }
