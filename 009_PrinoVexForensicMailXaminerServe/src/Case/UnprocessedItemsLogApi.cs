@@ -30,8 +30,13 @@ namespace PrinoVex.Forensic.MailXaminerServerProxy.Proxy.Case
             // Every log in the list goes to the "bulk" path in a single POST as one JSON array.
             System.Net.Http.HttpResponseMessage HttpResponse = await ExecuteAsync(System.Net.Http.HttpMethod.Post, string.Format("bulk"), UnprocessedItemsLogs);
 
-            // Unlike the other calls here, the status code is not checked before the body is
-            // deserialized, so an error response reaches the deserializer.
+            // As with the other calls here, the status code is checked before the body is
+            // deserialized, so an error response does not reach the deserializer.
+            if (!HttpResponse.IsSuccessStatusCode)
+            {
+                string ErrorContent = await ReadResponseAsync(HttpResponse);
+                throw new ServerProxyException((int)HttpResponse.StatusCode, ErrorContent);
+            }
             return await ReadAndDeserializeResponseAsync<List<UnprocessedItemsLog>>(HttpResponse);
         }
     }
