@@ -11,9 +11,9 @@ namespace PrinoVex.Forensic.MailXaminerServerProxy.Proxy
         public ClientServiceProxy(string BaseUrl, string AuthToken, HttpClient HttpClient)
         {
             this.AuthToken = AuthToken;
-            // The plugin client gets an empty token, so its requests carry no Authorization
-            // header; the token is only kept on AuthToken.
-            InvokePluginApi = new InvokePluginApi(BaseUrl ?? string.Empty, string.Empty, HttpClient);
+            // The plugin client gets the stored token, so its requests carry the Authorization
+            // header; the token is also kept on AuthToken.
+            InvokePluginApi = new InvokePluginApi(BaseUrl ?? string.Empty, AuthToken ?? string.Empty, HttpClient);
         }
     }
 }
