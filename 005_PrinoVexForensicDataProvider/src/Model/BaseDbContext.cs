@@ -81,19 +81,17 @@ public override int SaveChanges()
                     }
                     else
                     {
-                        // Any other error is logged and not rethrown, so the loop ends and the
-                        // caller gets -1.
+                        // Any other error is logged and rethrown to the caller.
                         new LogInformation()
                         {
                             FunctionName = nameof(BaseDbContext) + " -> SaveChanges()",
                             Message = "Error updating database " + this.Name
-                        }.WriteErrorLog(ex, Logger);
+                        }.WriteErrorLog(ex, Logger); throw;
                     }
                 }
 
             } while ((MustRetry) && (retryCount > 0));
-            // -1 tells the caller that the save failed and its error was logged rather than
-            // thrown.
+            // -1 means nothing was saved; every path above returns or throws first.
             return -1;
         }
 

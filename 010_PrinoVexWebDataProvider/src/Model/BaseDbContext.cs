@@ -59,13 +59,13 @@ namespace PrinoVex.Web.DataProvider.Model
                     }
                     else
                     {
-                        // Other errors are logged and swallowed; the loop then ends and -1 is
-                        // returned.
+                        // Other errors are logged and rethrown to the caller.
                         new LogInformation { FunctionName = "BaseDbContext -> SaveChanges()", Message = $"Error updating database {Name}" }.WriteErrorLog(ex, Logger);
+                        throw;
                     }
                 }
             } while (retryException && retry > 0);
-            // -1 means nothing was saved because a non-lock error was swallowed.
+            // -1 means nothing was saved; every path above returns or throws first.
             return -1;
         }
     }
