@@ -117,7 +117,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
             foreach(var WorkLoad in WorkLoadOptionsProps)
             {
                 var executionOption= (WorkLoadOption)entity.WorkLoadOptions.GetType().GetProperty(WorkLoad).GetValue(entity.WorkLoadOptions, null);
-                if (Constants.NestedWorkLoad.ContainsKey(WorkLoad))
+                if (executionOption != null && Constants.NestedWorkLoad.ContainsKey(WorkLoad))
                 {
                     // Child workloads copy the parent's date filter, group mapping and permission
                     // settings before the account settings are synced.
