@@ -136,13 +136,14 @@ namespace PrinoVex.Web.ElasticSearch
             mailItem.CustodianID = Custodian.ID;
             mailItem.EvidenceID = Evidence.ID;
 
-            // A null NAttachments list is replaced with an empty one, and nested attachments are
-            // then not ingested for that mail even if Attachments has entries.
+            // A null NAttachments list is replaced with an empty one; nested attachments in
+            // Attachments are ingested either way.
             if (mailItem.NAttachments == null)
             {
                 mailItem.NAttachments = new List<AttachmentItem>();
             }
-            else if (mailItem.Attachments?.Count > 0)
+
+            if (mailItem.Attachments?.Count > 0)
             {
                 IngestNestedAttachment(mailItem.Attachments, IndexerRepository.EmailRepo);
             }
