@@ -117,7 +117,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                             }
                             path.Insert(0, ParentFolder + "/");
                         }
-                        parentFolder = converterParam.Folders.FirstOrDefault(f => f.DestinationID == parentFolder.DestinationParentID);
+                        parentFolder = string.IsNullOrEmpty(parentFolder.DestinationParentID) ? null : converterParam.Folders.FirstOrDefault(f => f.DestinationID == parentFolder.DestinationParentID);
                     }
                     // An over-long ancestor path is dropped, and the label becomes top-level under
                     // its own name.
