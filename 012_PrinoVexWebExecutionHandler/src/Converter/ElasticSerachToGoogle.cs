@@ -127,15 +127,14 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 }
                 Byte[] data = Encoding.UTF8.GetBytes(SourceEmailItem.Raw);
                 // Up to 4194304 bytes (4 MiB), the raw text is encoded as base64url without
-                // padding, as the Gmail raw field uses. Larger items get standard base64 of every
-                // byte except the last.
+                // padding, as the Gmail raw field uses. Larger items are encoded the same way.
                 if (4194304L >= SourceEmailItem.SizeEstimate)
                 {
                     message.Raw = System.Convert.ToBase64String(data).TrimEnd(padding).Replace('+', '-').Replace('/', '_');
                 }
                 else
                 {
-                    message.Raw = System.Convert.ToBase64String(data, 0, data.Length - 1);
+                    message.Raw = System.Convert.ToBase64String(data).TrimEnd(padding).Replace('+', '-').Replace('/', '_');
                 }
                 // ItemID takes the source's parent ID, not the message ID.
                 DestinationEmailItem = new Common.EmailItem(ConvertParam.DestinationEmailID, message)

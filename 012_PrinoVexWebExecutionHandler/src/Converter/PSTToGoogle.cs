@@ -823,15 +823,15 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 }
 
                 // Messages up to 4194304 bytes (4 MB) get URL-safe base64: trailing '=' padding
-                // removed, '+' becomes '-' and '/' becomes '_'. Larger messages keep standard
-                // base64 with padding. For example, a 5 MB message skips the substitution.
+                // removed, '+' becomes '-' and '/' becomes '_'. Larger messages are encoded the
+                // same way.
                 if (4194304L >= SourceEmailItem.SizeEstimate)
                 {
                     message.Raw = System.Convert.ToBase64String(SourceEmail.MimeContent.Content).TrimEnd(trimChars).Replace('+', '-').Replace('/', '_');
                 }
                 else
                 {
-                    message.Raw = System.Convert.ToBase64String(SourceEmail.MimeContent.Content);
+                    message.Raw = System.Convert.ToBase64String(SourceEmail.MimeContent.Content).TrimEnd(trimChars).Replace('+', '-').Replace('/', '_');
                 }
 
                 destinationEmailItem = new EmailItem(converterParam.DestinationEmailID, message)
