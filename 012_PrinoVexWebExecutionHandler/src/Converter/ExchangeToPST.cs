@@ -1053,20 +1053,35 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
 
             DestinationTimeZoneInfo = TimeZoneInfo.FindSystemTimeZoneById(destinationTimezoneId);
           
-            // The rule carries zero biases and fixed transition rules with a fixed year. Only the
-            // key name set by the caller comes from the actual zone, so offsets are not derived
-            // from DestinationTimeZoneInfo here.
+            // The rule carries the zone's base offset and, when the zone observes daylight
+            // saving, the transitions of its last recurring (not fixed-date) adjustment rule that
+            // has not ended. Zones without daylight saving get empty transition rules.
+            TimeZoneInfo.AdjustmentRule currentRule = DestinationTimeZoneInfo.GetAdjustmentRules().LastOrDefault(r => r.DateEnd >= DateTime.Today && r.DaylightDelta != TimeSpan.Zero && !r.DaylightTransitionStart.IsFixedDateRule);
             mapiCalendarTimeZoneInfo = new MapiCalendarTimeZoneInfo()
             {
-                Bias = 0,
+                Bias = -(int)DestinationTimeZoneInfo.BaseUtcOffset.TotalMinutes,
                 StandardBias = 0,
-                DaylightBias = 0,
-                DaylightDate = daylightTransitionTime,
-                StandardDate = standardTransitionTime,
+                DaylightBias = currentRule == null ? 0 : -(int)currentRule.DaylightDelta.TotalMinutes,
+                DaylightDate = currentRule == null ? new MapiCalendarTimeZoneRule() : ToMapiCalendarTimeZoneRule(currentRule.DaylightTransitionStart),
+                StandardDate = currentRule == null ? new MapiCalendarTimeZoneRule() : ToMapiCalendarTimeZoneRule(currentRule.DaylightTransitionEnd),
                 Year = (ushort)2015,
                 TimeZoneFlags = MapiCalendarTimeZoneFlags.TZRULE_FLAG_EFFECTIVE_TZREG,
             };
             return mapiCalendarTimeZoneInfo;
+        }
+        private MapiCalendarTimeZoneRule ToMapiCalendarTimeZoneRule(TimeZoneInfo.TransitionTime transition)
+        {
+            return new MapiCalendarTimeZoneRule()
+            {
+                Hour = (ushort)transition.TimeOfDay.Hour,
+                Milliseconds = (ushort)transition.TimeOfDay.Millisecond,
+                Minute = (ushort)transition.TimeOfDay.Minute,
+                Month = (ushort)transition.Month,
+                Seconds = (ushort)transition.TimeOfDay.Second,
+                Year = 0,
+                DayOfWeek = transition.DayOfWeek,
+                Position = getWeekIndex((DayOfTheWeekIndex)(transition.Week - 1))
+            };
         }
         private FolderItem FolderConversion(FolderItem SourceFolderItem, ConverterParam converterParam)
         {
