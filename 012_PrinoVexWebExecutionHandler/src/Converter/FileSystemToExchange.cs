@@ -81,9 +81,12 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     FolderItem.ParentItemID = ParentFolder == null ? "ROOT" : ParentFolder.DestinationID;
                     // Drops the leading "Top of Personal Folders" segment but keeps the backslash,
                     // e.g. "Top of Personal Folders\Inbox" becomes "\Inbox". If there is no
-                    // backslash, IndexOf returns -1 and Remove throws.
+                    // backslash, the whole path is dropped and an empty path remains.
                     if (SourceFolderItem.Path.StartsWith("Top of Personal Folders"))
-                        FolderItem.Path=SourceFolderItem.Path.Remove(0, SourceFolderItem.Path.IndexOf('\\'));
+                    {
+                        int SeparatorIndex = SourceFolderItem.Path.IndexOf('\\');
+                        FolderItem.Path=SourceFolderItem.Path.Remove(0, SeparatorIndex < 0 ? SourceFolderItem.Path.Length : SeparatorIndex);
+                    }
                 }
             }
             catch (Exception ex)

@@ -130,12 +130,12 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     folderItem.ParentItemID = folder == null ? "ROOT" : folder.DestinationID;
                     // This removes the top-level archive segment and keeps the first backslash.
                     // For example, "Top of Personal Folders\Inbox\Sub" becomes "\Inbox\Sub". A
-                    // path with this prefix but no backslash makes IndexOf return -1, so Remove
-                    // throws and the error is wrapped below. Paths without the prefix are not
-                    // copied here.
+                    // path with this prefix but no backslash is dropped whole, leaving an empty
+                    // path. Paths without the prefix are not copied here.
                     if (SourceFolderItem.Path.StartsWith("Top of Personal Folders"))
                     {
-                        folderItem.Path = SourceFolderItem.Path.Remove(0, SourceFolderItem.Path.IndexOf("\\"));
+                        int SeparatorIndex = SourceFolderItem.Path.IndexOf("\\");
+                        folderItem.Path = SourceFolderItem.Path.Remove(0, SeparatorIndex < 0 ? SourceFolderItem.Path.Length : SeparatorIndex);
                     }
                 }
             }
