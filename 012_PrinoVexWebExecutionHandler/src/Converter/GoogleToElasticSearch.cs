@@ -28,10 +28,10 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             // A missing size estimate is stored as zero.
             MailItem.Size = GoogleMessage.SizeEstimate ?? 0;
             MailItem.ConversationIndex = GoogleMessage.ThreadId;
-            // LabelIds is read without a null check, so a message with no labels throws here.
-            MailItem.UnRead = GoogleMessage.LabelIds.Contains("UNREAD");
+            // A message with no labels is treated as read and not trashed.
+            MailItem.UnRead = GoogleMessage.LabelIds?.Contains("UNREAD") == true;
             // Trashed messages are parented to the TRASH label instead of their source folder.
-            if (GoogleMessage.LabelIds.Contains("TRASH"))
+            if (GoogleMessage.LabelIds?.Contains("TRASH") == true)
             {
                 MailItem.Parent = "TRASH";
             }
@@ -39,7 +39,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             {
                 MailItem.Parent = SourceEmailItem.ParentItemID;
             }
-            MailItem.Categories = string.Join(",", GoogleMessage.LabelIds);
+            MailItem.Categories = string.Join(",", GoogleMessage.LabelIds ?? Enumerable.Empty<string>());
             // Folder is always null at this point, so the lookup always runs.
             if (Folder == null)
             {
