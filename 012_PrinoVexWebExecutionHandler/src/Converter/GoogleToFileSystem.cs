@@ -502,10 +502,10 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 }
                 if (SourceContact.Birthdays?.Count > 0)
                 {
-                    // A structured date is preferred, and each of its parts is cast from a
-                    // nullable value. The free-text birthday is used only when no structured date
-                    // produced a value.
-                    if (SourceContact.Birthdays[0].Date != null)
+                    // A structured date with a year is preferred, and each of its parts is cast
+                    // from a nullable value. The free-text birthday is used only when no
+                    // structured date produced a value.
+                    if (SourceContact.Birthdays[0].Date != null && SourceContact.Birthdays[0].Date.Year > 0)
                     {
                         DateTime dateTime = new DateTime((int)SourceContact.Birthdays[0].Date.Year, (int)SourceContact.Birthdays[0].Date.Month, (int)SourceContact.Birthdays[0].Date.Day);
                         DestinationVcard.BirthDate = dateTime.ToString("yyyyMMdd");

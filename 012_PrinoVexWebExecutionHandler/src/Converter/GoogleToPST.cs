@@ -287,8 +287,10 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 }
                 if (SourceContactItem1.Birthdays?.Count > 0)
                 {
-                    if (SourceContactItem1.Birthdays[0].Date != null)
+                    if (SourceContactItem1.Birthdays[0].Date != null && SourceContactItem1.Birthdays[0].Date.Year > 0)
                         DestinationcontactItem.Events.Birthday = new DateTime((int)SourceContactItem1.Birthdays[0].Date.Year, (int)SourceContactItem1.Birthdays[0].Date.Month, (int)SourceContactItem1.Birthdays[0].Date.Day);
+                    else if (SourceContactItem1.Birthdays[0].Date != null)
+                        PropertySetInBody.AppendLine(" Birthday =" + SourceContactItem1.Birthdays[0].Date.Month.ToString() + "/" + SourceContactItem1.Birthdays[0].Date.Day.ToString());
                     else
                         DestinationcontactItem.Events.Birthday = System.DateTime.ParseExact(SourceContactItem1.Birthdays[0].Text, "MM-dd-yyyy", null);
                 }
@@ -619,11 +621,9 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             if (SourceDatetime.DateTimeRaw != null)
             {
                 var datetimeString = SourceDatetime.DateTimeRaw;
-                // DateTimeRaw is cut just after the time part: IndexOf('T') + 9 keeps "THH:mm:ss",
-                // so an offset or fraction is dropped. For example "2021-03-05T09:30:00-05:00"
-                // becomes "2021-03-05T09:30:00", which is parsed as local clock time and then
-                // shifted to UTC with the machine's own offset, not the event's.
-                dateTime = System.Convert.ToDateTime(datetimeString.Substring(0, datetimeString.IndexOf('T') + 9));
+                // DateTimeRaw is parsed together with its own offset. For example
+                // "2021-03-05T09:30:00-05:00" becomes 14:30 UTC, whatever the machine's offset is.
+                dateTime = DateTimeOffset.Parse(datetimeString, CultureInfo.InvariantCulture).UtcDateTime;
                 dateTime = dateTime.ToUniversalTime();
             }
             else if (SourceDatetime.DateTime != null)
@@ -855,8 +855,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 }
                 VC.Event.RemindersData reminders = SourceCalendarItem1.Reminders;
                 // When overrides exist, each one with minutes overwrites the last, so the final
-                // override in the list decides ReminderDelta. The else branches read
-                // reminders.UseDefault, so they expect Reminders to be present.
+                // override in the list decides ReminderDelta. Missing Reminders leave the reminder
+                // unset.
                 if (reminders != null && reminders.Overrides != null)
                 {
                     foreach (VC.EventReminder rm in reminders.Overrides)
@@ -869,7 +869,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                         }
                     }
                 }
-                else if (reminders.UseDefault == true)
+                else if (reminders != null && reminders.UseDefault == true)
                 {
                     {
                         DestinationMapiCalendar.ReminderDelta = 10;       //Default reminder has 10 minute interval in Outlook and gmail doesn't have default value
