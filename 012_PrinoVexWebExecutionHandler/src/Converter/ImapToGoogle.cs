@@ -79,7 +79,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 #region IMAP
                 // Items of 4 MiB or less get base64url with the '=' padding trimmed, e.g. 3 bytes
                 // become 4 characters with no padding and 4 bytes become "AAAAAA" after trimming
-                // "==". Larger items keep standard base64.
+                // "==". Larger items get the same base64url encoding.
                 if (4 * 1048576 >= SourceEmailItem.SizeEstimate)
                 {
                     DestinationData.Raw = System.Convert.ToBase64String(bytes).TrimEnd(charsToTrim).Replace('+', '-').Replace('/', '_');
@@ -88,8 +88,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 {
                     DestinationData.Raw = System.Convert.ToBase64String(bytes);
 
-                    //Ignoring last illegal character from the restored item
-                    DestinationData.Raw = System.Convert.ToBase64String(bytes, 0, bytes.Length - 1);
+                    //Encoding the whole restored item as base64url
+                    DestinationData.Raw = System.Convert.ToBase64String(bytes).TrimEnd(charsToTrim).Replace('+', '-').Replace('/', '_');
                 }
                 #endregion
                 // ItemID is set to the parent folder ID, not the source item ID.
