@@ -56,13 +56,13 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             Chilkat.Email sourceMessage = (Chilkat.Email)SourceEmailItem.Item;
             try
             {
-                // ItemID is filled from ParentItemID, so it carries the source folder's identifier
-                // rather than the message's own.
+                // ItemID is filled from the source's ItemID, so it carries the message's own
+                // identifier.
                 destEmailItem = new PrinoVex.Web.Common.EmailItem(converterParam.DestinationEmailID, null)
                 {
                     Raw = SourceEmailItem.Raw,
                     ItemName = SourceEmailItem.ItemName,
-                    ItemID = SourceEmailItem.ParentItemID,
+                    ItemID = SourceEmailItem.ItemID,
                     SizeEstimate = SourceEmailItem.SizeEstimate,
                     ItemDateTime = SourceEmailItem.ItemDateTime,
                     ParentItemID = SourceEmailItem.ParentItemID,
@@ -72,6 +72,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 // match, ff is null and dId stays null.
                 var ff = converterParam.Folders.FirstOrDefault(f => f.SourceID == SourceEmailItem.ParentItemID);
                 string dId = ff?.DestinationID;
+                if (dId != null)
+                    destEmailItem.ParentItemID = dId;
             }
             catch (Exception ex)
             {
