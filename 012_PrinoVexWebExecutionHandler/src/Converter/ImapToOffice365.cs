@@ -34,7 +34,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 // Every migrated message starts unflagged, whatever its source state.
                 email.Flag = new Flag();
                 email.Flag.FlagStatus = ItemFlagStatus.NotFlagged;
-                email.SetExtendedProperty(new ExtendedPropertyDefinition(3591, MapiPropertyType.Boolean), "1");
+                email.SetExtendedProperty(new ExtendedPropertyDefinition(3591, MapiPropertyType.Integer), 1);
 
                 //Date
                 DateTime DateUTCse = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
