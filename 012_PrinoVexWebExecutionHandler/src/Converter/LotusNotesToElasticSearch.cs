@@ -298,7 +298,7 @@ void ReadAttachmentData(
                 {
                     AttachmentItem Attachment = InitializeAttachment(destinatinCalendarItem.Appointment_ID,
                         destinatinCalendarItem.Appointment_ID.strCalendarID);
-                    Attachment.Data = System.Convert.ToBase64String(NotesAttachment.FileData);
+                    Attachment.Data = NotesAttachment.FileData != null ? System.Convert.ToBase64String(NotesAttachment.FileData) : string.Empty;
                     Attachment.DisplayName = NotesAttachment.Name;
                     Attachment.FileName = NotesAttachment.Name;
                     // A null FileData gives size 0. Name may be null, hence the empty-string
@@ -306,7 +306,7 @@ void ReadAttachmentData(
                     Attachment.FileSize = NotesAttachment.FileData != null ? NotesAttachment.FileData.Length : 0;
                     Attachment.Extension = Path.GetExtension(Attachment.FileName ?? string.Empty);
                     Attachment.ContentID = Guid.NewGuid().ToString();
-                    Attachment.AttachUniqueID = new Guid().ToString();
+                    Attachment.AttachUniqueID = Guid.NewGuid().ToString();
                     Attachment.FolderID = destinatinCalendarItem.Appointment_ID.m_objFolderID.m_strFolderID;
                     destinatinCalendarItem.NAttachments.Add(Attachment);
                     // Mail attachments (.eml, .emlx, .msg) are also unpacked into embedded
@@ -383,7 +383,7 @@ void SetRecurrenceData(
                     // For "F" rules, a RepeatDates array holding a single empty entry means no
                     // occurrence count. Otherwise the count comes from RepeatFor, and an empty
                     // RepeatFor gives 0. A non-numeric RepeatFor throws.
-                    Occurrence = notesCalendarResponse.RepeatDates.Count();
+                    Occurrence = notesCalendarResponse.RepeatDates?.Count() ?? 0;
                     if(notesCalendarResponse.RepeatDates != null && Occurrence == 1 &&
                        string.IsNullOrEmpty(notesCalendarResponse.RepeatDates[0]))
                         Occurrence = 0;
