@@ -1166,8 +1166,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             }
 
             // RepeatForUnit supplies the unit only when RepeatUnit is empty or "C". Any other
-            // RepeatUnit leaves the unit empty, which hits the default case and makes Recurrence
-            // null.
+            // RepeatUnit is used as the unit itself.
             if (string.IsNullOrEmpty(NotesCalendarResponse.RepeatUnit))
             {
                 RepeatUnit = NotesCalendarResponse.RepeatForUnit;
@@ -1175,6 +1174,10 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             else if (NotesCalendarResponse.RepeatUnit == "C")
             {
                 RepeatUnit = NotesCalendarResponse.RepeatForUnit;
+            }
+            else
+            {
+                RepeatUnit = NotesCalendarResponse.RepeatUnit;
             }
 
             // An empty interval means every 1 unit. Convert.ToInt32 returns 0 for null and throws
