@@ -380,8 +380,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             // The returned item wraps the same appointment instance that is filled in below.
             CalendarItem DestinationCalendarItem = new CalendarItem(ConverterParam.DestinationEmailID, appointment);
 
-            // The catch below swallows every exception. A failure part way through still returns
-            // the item, with only the steps before the failure applied.
+            // Every failure part way through is reported as a ConvertException, with the first
+            // exception kept inside.
             try
             {
                 var folder = GetFolder(SourceCalendarItem.ParentItemID, ConverterParam);
@@ -489,8 +489,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     }
 
                 }
-                // IsAllDay must have a value. If it is null, the conversion stops here and the
-                // partial item is returned.
+                // IsAllDay must have a value. If it is null, the conversion stops here and an
+                // error is reported.
                 appointment.IsAllDayEvent = evt.IsAllDay.Value;
 
 
@@ -606,6 +606,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             }
             catch (Exception ex)
             {
+                throw new ConvertException("Error convert calendar item", new PrinoVex.Web.Common.Error(PrinoVex.Web.Common.ErrorCode.Unknown, ex));
             }
 
             return DestinationCalendarItem;
@@ -642,10 +643,12 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                         }
                         else
                         {
-                            // A daily pattern without weekdays gets a DailyPattern with no
-                            // interval or start date from the source here. The start date is set
-                            // after the switch.
+                            // A daily pattern without weekdays gets a DailyPattern with the source
+                            // interval but no start date here. The start date is set after the
+                            // switch.
                             DestinationEvent.Recurrence = (Microsoft.Exchange.WebServices.Data.Recurrence)new Microsoft.Exchange.WebServices.Data.Recurrence.DailyPattern();
+                            if (SourceRecurrance.Pattern.Interval.HasValue)
+                                ((Microsoft.Exchange.WebServices.Data.Recurrence.DailyPattern)DestinationEvent.Recurrence).Interval = SourceRecurrance.Pattern.Interval.Value;
                         }
 
                         break;
@@ -677,6 +680,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                             Microsoft.Exchange.WebServices.Data.DayOfTheWeek[] daysOfWeek = this.GetMultipleWeekDetails(SourceRecurrance.Pattern.DaysOfWeek);
                             ((Microsoft.Exchange.WebServices.Data.Recurrence.RelativeMonthlyPattern)DestinationEvent.Recurrence).DayOfTheWeek = daysOfWeek[0];
                             ((Microsoft.Exchange.WebServices.Data.Recurrence.RelativeMonthlyPattern)DestinationEvent.Recurrence).DayOfTheWeekIndex = this.getWeekIndex(SourceRecurrance.Pattern.Index);
+                            if (SourceRecurrance.Pattern.Interval.HasValue)
+                                ((Microsoft.Exchange.WebServices.Data.Recurrence.RelativeMonthlyPattern)DestinationEvent.Recurrence).Interval = SourceRecurrance.Pattern.Interval.Value;
                         }
                         else
                         {
