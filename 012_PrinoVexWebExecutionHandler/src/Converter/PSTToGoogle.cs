@@ -92,9 +92,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     ModifiedTime = (DateTime)SourceDocumentItem.ItemDateTime,
                 };
 
-                // A file whose parent folder was not mapped gets no parents. The ParentItemID
-                // assignment below then reads Parents[0] on null and throws, and the catch
-                // rethrows it.
+                // A file whose parent folder was not mapped gets no parents, and its
+                // ParentItemID is then null.
                 if (ConverterParam.Folders.FirstOrDefault(f => f.SourceID == SourceDocumentItem.ParentItemID) == null)
                 {
                     fileObject.Parents = null;
@@ -119,7 +118,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     ItemDateTime = SourceDocumentItem.ItemDateTime,
                     ItemCreatedDateTime = SourceDocumentItem.ItemCreatedDateTime,
                     ItemID = SourceDocumentItem.ItemID,
-                    ParentItemID = fileObject.Parents[0],
+                    ParentItemID = fileObject.Parents?[0],
                     SizeEstimate = SourceDocumentItem.SizeEstimate,
                     Path = SourceDocumentItem.Path,
                     FileData = SourceDocumentItem.FileData,
@@ -205,15 +204,14 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
 
                 if (SourceItem.ImAddresses != null && SourceItem.ImAddresses.Count() > 0)
                 {
-                    // A new single-item list is built on each pass, so only one IM entry remains
-                    // whatever the source count. Its FormattedProtocol is the collection's
-                    // ToString, not the address.
+                    // Each IM address adds one entry to a shared list, with the address as its
+                    // FormattedProtocol.
+                    List<ImClient> imClients = new List<ImClient>();
                     foreach (var address in SourceItem.ImAddresses)
                     {
-                        List<ImClient> imClients = new List<ImClient>();
                         imClients.Add(new ImClient()
                         {
-                            FormattedProtocol = SourceItem.ImAddresses.ToString()
+                            FormattedProtocol = address
                         });
 
                         Contact.ImClients = imClients;
@@ -661,8 +659,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                         }
                         else
                         {
-                            sourcedatetime = DateTime.Parse(sourceItem.End.DateTime);
-                            sourcedatetime = sourcedatetime.ToUniversalTime();
+                            sourcedatetime = DateTime.Parse(sourceItem.End.DateTime, null, System.Globalization.DateTimeStyles.AdjustToUniversal);
+                            sourcedatetime = DateTime.SpecifyKind(sourcedatetime, DateTimeKind.Unspecified);
                         }
 
                         TimeZoneInfo SourceTimeZone = TimeZoneInfo.FindSystemTimeZoneById(GetTimeZone(sourceItem.End.TimeZone));
@@ -673,7 +671,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                         googleCal.End = new global::Google.Apis.Calendar.v3.Data.EventDateTime
                         {
                             DateTimeRaw = GMTDATETIME.ToString("yyyy-MM-ddTHH:mm:ss"),
-                            TimeZone = sourceItem.OriginalEndTimeZone.Contains("/")
+                            TimeZone = originalEndTimeZone.Contains("/")
                                                 ? originalEndTimeZone
                                                 : TimeZoneConverter.TZConvert.WindowsToIana(originalEndTimeZone, "001").Replace("Etc/UTC", "Etc/GMT")
                         };
