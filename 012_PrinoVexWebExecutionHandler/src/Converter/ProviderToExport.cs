@@ -367,7 +367,10 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 Folder ParentFolderName = GetParentFolder(SourceCalendarItem, ConverterParam, ref CalName);
                 DestinationCalendarItem = new CalendarItem(ConverterParam.DestinationEmailID, null);
                 htmlbody = GenerateHtmlForCalendar(SourceCalendarItem, DestinationCalendarItem);
+                CalendarItem AttachmentHolder = DestinationCalendarItem;
                 DestinationCalendarItem = new CalendarItem(ConverterParam.DestinationEmailID, htmlbody);
+                DestinationCalendarItem.Attachments = AttachmentHolder.Attachments;
+                DestinationCalendarItem.HasAttachments = AttachmentHolder.HasAttachments;
                 DestinationCalendarItem.ItemName = CalName;
                 DestinationCalendarItem.ItemDateTime = SourceCalendarItem.ItemDateTime;
                 DestinationCalendarItem.SizeEstimate = SourceCalendarItem.SizeEstimate;
@@ -454,7 +457,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     string AttendeesDisplayNames = null, AttendeesEmailIdID = null, AttendeesStaus = null, AttendType = null;
                     foreach (var item in SourceCalendarItem_Event?.Attendees)
                     {
-                        string Attendtype = (item?.Optional == false) ? "REQ-PARTICIPANT" : "NON-PARTICIPANT";
+                        string Attendtype = (item?.Optional != true) ? "REQ-PARTICIPANT" : "NON-PARTICIPANT";
                         AttendeesDisplayNames = AttendeesDisplayNames + item?.DisplayName + ",";
                         AttendeesEmailIdID = AttendeesEmailIdID + item?.Email + " ,";
                         AttendeesStaus = AttendeesStaus + item?.ResponseStatus + " ,";
@@ -533,6 +536,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     string Recurrence = null;
                     foreach (var Recur in SourceCalendarItem_Event.Recurrence)
                     {
+                        if (!Recur.StartsWith("RRULE", StringComparison.OrdinalIgnoreCase))
+                            continue;
                         Recurrence = ParseRRule(Recur, StartdateTime, EndedateTime);
                         StrBuilder.Append(MaptohtmlTable("Recurrence:", Recurrence));
                         if (Recurrence.Contains("daily"))
@@ -952,6 +957,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                                         stringbuilder1.AppendLine(item?.FormattedType + " = " + item?.Value);
                                     break;
                                 default:
+                                    stringbuilder1.AppendLine(item?.FormattedType + " = " + item?.Value);
                                     break;
                             }
                         }
@@ -977,7 +983,9 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     StrBuilder.Append(MaptohtmlTable("NickName:", null));
 
                 DateTime Date = DateTime.MinValue;
-                if (SourceContactItem_Person.Birthdays?.Count > 0)
+                if (SourceContactItem_Person.Birthdays?.Count > 0 && !(SourceContactItem_Person.Birthdays[0]?.Date?.Year > 0))
+                    StrBuilder.Append(MaptohtmlTable("Birthday:", SourceContactItem_Person.Birthdays[0]?.Date?.Month + "/" + SourceContactItem_Person.Birthdays[0]?.Date?.Day));
+                else if (SourceContactItem_Person.Birthdays?.Count > 0)
                 {
                     Date = new DateTime((int)SourceContactItem_Person?.Birthdays?[0]?.Date?.Year, (int)SourceContactItem_Person?.Birthdays?[0]?.Date?.Month, (int)SourceContactItem_Person?.Birthdays?[0]?.Date?.Day);
                     StrBuilder.Append(MaptohtmlTable("Birthday:", Date.Date.ToString()));
