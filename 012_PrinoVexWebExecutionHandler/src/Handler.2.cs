@@ -210,6 +210,7 @@ namespace PrinoVex.Web.ExecutionHandler
                                     // The item is taken again from the context rather than from
                                     // the local copy.
                                     ExtractedSourceDocument = (DocumentItem)ItemContextObj.SourceItem;
+                                    ExtractedSourceDocument.FileData = ChunkDataObj1.FileData;
                                 }
 
                                 DestinationDocumentItem = Context.Destination.Write(ExtractedSourceDocument);
@@ -255,9 +256,14 @@ namespace PrinoVex.Web.ExecutionHandler
                             // IsUploaded is reused to hold whether this chunk was accepted.
                             IsUploaded = Context.Destination.WriteDocumentChunk(DestinationDocumentItem, ref DestinationChunk);
 
+                            if (!IsUploaded)
+                            {
+                                DestinationDocumentItem = null;
+                                return Error.GetInvalidOperation("Write Chunk", "Restore opeartion failed");
+                            }
+
                             // The loop leaves only when the last chunk is both marked EOF and
-                            // accepted. A rejected last chunk keeps the loop going with the
-                            // advanced offsets.
+                            // accepted. A rejected chunk ends the write with an error.
                             if (DestinationChunk.IsEOF && IsUploaded)
                             {
                                 DestinationDocumentItem.IsEOF = true;
@@ -419,7 +425,14 @@ namespace PrinoVex.Web.ExecutionHandler
 
                     IsUploaded = Context.Destination.WriteDocumentChunk(DestinationDocumentItem, ref ChunkDataObj);
 
-                    // The loop exits only after the last chunk is accepted.
+                    // A rejected chunk ends the upload with an error.
+                    if (!IsUploaded)
+                    {
+                        ResultErrorObj = Error.GetInvalidOperation("Write Chunk", "Upload EML To Drive failed");
+                        break;
+                    }
+
+                    // The loop exits after the last chunk is accepted.
                     if (ChunkDataObj.IsEOF && IsUploaded)
                     {
                         DestinationDocumentItem.IsEOF = true;
