@@ -190,9 +190,9 @@ namespace PrinoVex.Web.ExecutionHandler
             ReturnError = null;
             try
             {
-                // Only a task still running is waited on and validated; a null or already
-                // completed task returns false without its result being read here.
-                if (TaskToWait != null && TaskToWait.IsCompleted == false)
+                // A null task returns false; a running or already completed task is waited on
+                // and its result validated.
+                if (TaskToWait != null)
                 {
                     // Wait blocks this thread until the write finishes. A faulted task throws
                     // AggregateException, which the catch below logs before returning false.
@@ -228,8 +228,8 @@ namespace PrinoVex.Web.ExecutionHandler
         /// <summary>
         /// Logs the input error's exception when there is one, then asks
         /// Error.ValidateErrorToDisContinue whether the error stops the workload and logs a warning
-        /// when it does. The returned value is false on every path shown, and ReturnError carries
-        /// what the static check produced.
+        /// when it does. The returned value is true only when the error stops the workload, and
+        /// ReturnError carries what the static check produced.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool ValidateErrorToDisContinue(ExecutionContext<TResource, TResourceJob> Context, DM.WorkLoadType WorkLoadType, Error InputError, out Error ReturnError)
@@ -260,6 +260,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 // ReturnError may carry no exception, so the null-conditional passes null rather
                 // than throwing.
                 Context.ResourceContext.LogError(LogInformationObj, ReturnError?.ErrorException, Handler<TResource, TResourceJob>.HandlerLogger);
+                return true;
             }
 
             return false;
