@@ -163,7 +163,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     long offsetStart = 0;
                     long offsetEnd = SourceDocumentItem.ChunkSize; //this is the chunk size
 
-                    bool isLastChunk = (SourceDocumentItem.FileSize < SourceDocumentItem.ChunkSize);
+                    bool isLastChunk = (SourceDocumentItem.FileSize <= SourceDocumentItem.ChunkSize);
 
                     int ChunkIndex = 0;
                     // Offsets are half-open: a chunk covers [offsetStart, offsetEnd) and is sent
@@ -251,7 +251,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
                             // The EOF flag on the destination document is what IsUploaded reports
                             // after the loop.
-                            if (ChunkDataObj.IsEOF && IsWritten)
+                            if (ChunkDataObj.IsEOF && IsWritten && ResultErrorObj == null)
                             {
                                 DestinationDocument.IsEOF = true;
                                 ChunkDataObj.FileData = null;
@@ -318,7 +318,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     long offsetStart = 0;
                     long offsetEnd = SourceDocumentItem.ChunkSize; //this is the chunk size
 
-                    bool isLastChunk = (SourceDocumentItem.FileSize < SourceDocumentItem.ChunkSize);
+                    bool isLastChunk = (SourceDocumentItem.FileSize <= SourceDocumentItem.ChunkSize);
                     int ChunkIndex = 0;
                     while (offsetEnd <= SourceDocumentItem.FileSize)
                     {
@@ -367,11 +367,12 @@ namespace PrinoVex.Web.ExecutionHandler
                         }
                         finally
                         {
-                            // In sync mode, only a written EOF chunk marks the destination
-                            // complete. IsUploaded is set only by the async path.
+                            // In sync mode, only a written EOF chunk, with no earlier chunk
+                            // error, marks the destination complete. IsUploaded is set only by
+                            // the async path.
                             if (IsWritten)
                             {
-                                if (ChunkDataObj.IsEOF)
+                                if (ChunkDataObj.IsEOF && ResultErrorObj == null)
                                 {
                                     DestinationDocument.IsEOF = true;
                                     ChunkDataObj.FileData = null;
