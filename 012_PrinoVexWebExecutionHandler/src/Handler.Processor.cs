@@ -461,7 +461,8 @@ namespace PrinoVex.Web.ExecutionHandler
                             if (lookupState.LookupData != null)
                                 SourceTeamChannelMessageItem.BodyContent = lookupState.LookupData.Body;
                         }
-                        // convertedData starts as the body captured before any lookup replacement.
+                        // convertedData starts as the body after any lookup replacement.
+                        emailText = SourceTeamChannelMessageItem.BodyContent;
                         convertedData = emailText;
                         // Regex items keep their original body; HTML stripping and entity
                         // replacement apply only to others.
