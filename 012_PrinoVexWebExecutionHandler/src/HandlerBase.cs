@@ -644,7 +644,7 @@ namespace PrinoVex.Web.ExecutionHandler
                         var type = HandlerHelper.GetWorkLoadType(workLoad);
                         var ModuleOption = HandlerHelper.GetModuleWorkLoadOptions(type, ModuleSettings);
                         // A default workload runs even if the project did not select it.
-                        if ((HandlerHelper.GetProjectModuleWorkLoadOptions(type, Project).MarkedForExecution
+                        if ((HandlerHelper.GetProjectModuleWorkLoadOptions(type, Project)?.MarkedForExecution == true
                              && ModuleOption.IsApplicable) || ModuleOption.IsDefaultWorkLoad)
                         {
                             ResourceContextObj.UpdateResourceAndResourceJobWorkLoadStatus(true, type);

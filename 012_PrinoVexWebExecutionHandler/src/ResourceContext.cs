@@ -272,9 +272,8 @@ namespace PrinoVex.Web.ExecutionHandler
             var ModuleWorkLoadOption = HandlerHelper.GetModuleWorkLoadOptions(WorkLoadType, this.ModuleSettings);
             if ((WorkLoadOption != null && WorkLoadOption.MarkedForExecution) || (ModuleWorkLoadOption != null && ModuleWorkLoadOption.IsDefaultWorkLoad))
             {
-                // WorkLoadOption is dereferenced here even when only the module default made the
-                // condition true.
-                if (WorkLoadOption.ApplyDateFilter)
+                // When only the module default made the condition true, there is no date filter.
+                if (WorkLoadOption != null && WorkLoadOption.ApplyDateFilter)
                 {
                     var WorkLoadJobList = ResourceContextRepo.WorkLoadJobRepo.Search(WorkLoadType, CJD => CJD.From == WorkLoadOption.StartDate && CJD.To == WorkLoadOption.EndDate && CJD.ExcludeFromJob == false).ToList();
                     // A chunk with the exact filter range is reused unless IgnoreStartDateOffSet
@@ -668,10 +667,21 @@ namespace PrinoVex.Web.ExecutionHandler
                     {
                         if (WorkLoadJobTypeList.ContainsKey(CurrentActiveWorkLoad))
                         {
-                            // The summary object is taken from ResourceJob, but the rollup below
-                            // assigns a new object to the local reference only.
-                            WorkLoadSummary WorkLoadSummary = HandlerHelper.GetResourceJobSummay<TResourceJob>(CurrentActiveWorkLoad, ResourceJob);
+                            // The summary object is taken from ResourceJob, and the rolled-up
+                            // values are copied back into it.
+                            WorkLoadSummary StoredWorkLoadSummary = HandlerHelper.GetResourceJobSummay<TResourceJob>(CurrentActiveWorkLoad, ResourceJob);
+                            WorkLoadSummary WorkLoadSummary = StoredWorkLoadSummary;
                             WorkLoadSummaryRollUp(ref WorkLoadSummary, CurrentActiveWorkLoad, WorkLoadJobTypeList[CurrentActiveWorkLoad]);
+                            if (StoredWorkLoadSummary != null && WorkLoadSummary != null && !ReferenceEquals(StoredWorkLoadSummary, WorkLoadSummary))
+                            {
+                                StoredWorkLoadSummary.WorkLoadType = WorkLoadSummary.WorkLoadType;
+                                StoredWorkLoadSummary.From = WorkLoadSummary.From;
+                                StoredWorkLoadSummary.To = WorkLoadSummary.To;
+                                StoredWorkLoadSummary.ProcessStartedOn = WorkLoadSummary.ProcessStartedOn;
+                                StoredWorkLoadSummary.ProcessCompletedOn = WorkLoadSummary.ProcessCompletedOn;
+                                StoredWorkLoadSummary.ProcessedCount = WorkLoadSummary.ProcessedCount;
+                                StoredWorkLoadSummary.TotalItemsProcessedSize = WorkLoadSummary.TotalItemsProcessedSize;
+                            }
                         } // else the WorkLoadSummary is possible be another module
 
                         ResourceJobRepo.Update(ResourceJob);
@@ -1020,7 +1030,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 WorkLoadType WorkLoadType = HandlerHelper.GetWorkLoadType(WorkLoad);
                 var ModuleWorkLoadOption = HandlerHelper.GetModuleWorkLoadOptions(WorkLoadType, this.ModuleSettings);
                 var WorkLoadOption = HandlerHelper.GetProjectModuleWorkLoadOptions(WorkLoadType, Project);
-                if (WorkLoadOption.MarkedForExecution || ModuleWorkLoadOption.IsDefaultWorkLoad)
+                if ((WorkLoadOption != null && WorkLoadOption.MarkedForExecution) || ModuleWorkLoadOption.IsDefaultWorkLoad)
                 {
                     if (ModuleWorkLoadOption.IsApplicable)
                     {
@@ -1046,7 +1056,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 WorkLoadType WorkLoadType = HandlerHelper.GetWorkLoadType(WorkLoad);
                 var ModuleWorkLoadOption = HandlerHelper.GetModuleWorkLoadOptions(WorkLoadType, this.ModuleSettings);
                 var WorkLoadOption = HandlerHelper.GetProjectModuleWorkLoadOptions(WorkLoadType, Project);
-                if (WorkLoadOption.MarkedForExecution || ModuleWorkLoadOption.IsDefaultWorkLoad)
+                if ((WorkLoadOption != null && WorkLoadOption.MarkedForExecution) || ModuleWorkLoadOption.IsDefaultWorkLoad)
                 {
                     if (ModuleWorkLoadOption.IsApplicable)
                     {
