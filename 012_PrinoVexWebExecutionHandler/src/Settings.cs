@@ -556,7 +556,7 @@ namespace PrinoVex.Web.ExecutionHandler
                     // case when it does this. A route the file leaves out keeps the default from
                     // its property initializer. A key set to an explicit null replaces that
                     // default with null.
-                    tempSettingObject = JsonConvert.DeserializeObject<SettingJson>(Helper.DecryptFileContents(SettingsJsonPath));
+                    tempSettingObject = JsonConvert.DeserializeObject<SettingJson>(Helper.DecryptFileContents(SettingsJsonPath)) ?? tempSettingObject;
                 }
             }
             catch { }
