@@ -132,11 +132,12 @@ namespace PrinoVex.Web.FileSystem
             // Includes inherited rules and returns them keyed by SecurityIdentifier, so each entry
             // can be cast to FileSystemAccessRule.
             var rules = dirSecurity.GetAccessRules(true, true, typeof(SecurityIdentifier));
-            // Only the first rule in the list is ever looked at: each branch of the body returns.
+            // Only rules for the Users group are looked at; the first one carrying WriteData decides.
             foreach (System.Security.AccessControl.AuthorizationRule seg in rules)
             {
                 var rule = (FileSystemAccessRule)seg;
-                // A first rule without WriteData gives false, even if a later rule would grant
+                if (!users.Equals(rule.IdentityReference)) continue;
+                // A rule without WriteData is skipped, so a later rule may still grant
                 // write access.
                 if (((rule.FileSystemRights & FileSystemRights.WriteData) > 0))
                 {
@@ -149,7 +150,6 @@ namespace PrinoVex.Web.FileSystem
                         return false;
                     }
                 }
-                return false;
             }
             return false;
         }
