@@ -36,6 +36,8 @@ namespace PrinoVex.Web.FileSystem
 
             try
             {
+                if (!Path.GetFullPath(FileName).StartsWith(Path.GetFullPath(RootPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                    throw new UnauthorizedAccessException("Item is outside the root folder");
                 NewContent = new StringBuilder();
                 string Content = File.ReadAllText(FileName);
                 NewContent.Append(Content);
