@@ -50,10 +50,14 @@ namespace PrinoVex.Web.FileSystem
                     NewContent.Append(strbuilder.ToString() + "\r\n" + Content.ToString());
                 }
                 
-                // Only an exact CRLF-terminated "END:VCARD" counts as closed. A file ending in
-                // "END:VCARD" with no newline, or with LF only, gets a second END line appended.
-                if (Content.EndsWith("\r\nEND:VCARD\r\n") == false)
+                // A last line of "END:VCARD", with any line ending or none, counts as closed.
+                // Otherwise an END line is appended on a line of its own.
+                if (Content.TrimEnd().EndsWith("\nEND:VCARD") == false)
                 {
+                    if (NewContent.Length > 0 && NewContent[NewContent.Length - 1] != '\n')
+                    {
+                        NewContent.Append("\r\n");
+                    }
                     NewContent.Append("END:VCARD");
                 }
                 
