@@ -292,9 +292,9 @@ namespace PrinoVex.Web.FileSystem
                             {
                                 using (var fsO = File.Open(filesysfile.Path, FileMode.Open))
                                 {
-                                    // The rewrite starts at EndOffset for non-first chunks, not at
-                                    // the chunk's StartOffset.
-                                    long Pos = ChunkData.ChunkIndex > 0 ? ChunkData.EndOffset : 0;
+                                    // The rewrite starts at the chunk's StartOffset for non-first
+                                    // chunks.
+                                    long Pos = ChunkData.ChunkIndex > 0 ? ChunkData.StartOffset : 0;
                                     fsO.Seek((Pos), SeekOrigin.Begin);
                                     if (ChunkData.FileData != null)
                                     {
@@ -307,14 +307,14 @@ namespace PrinoVex.Web.FileSystem
                         catch (Exception)
                         {
                             // An open or write failure, such as a locked file, is retried up to
-                            // six times in all, 15 seconds apart. After that the chunk is dropped
-                            // silently and true is still returned.
+                            // six times in all, 15 seconds apart. After that the error is passed
+                            // on to the caller.
                             if (counter++ < 5)
                             {
                                 System.Threading.Thread.Sleep(15000);
                                 continue;
                             }
-                            break;
+                            throw;
                         }
                     }
                     return true;
