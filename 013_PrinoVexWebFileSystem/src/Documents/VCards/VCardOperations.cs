@@ -55,10 +55,10 @@ namespace PrinoVex.Web.FileSystem.Documents.VCards {
             if (StreetAddress != null && StreetAddress.Contains("\n")) {
 
                 sb.AppendFormat("ADR;TYPE={0}{1};LABEL=\"{2}\";ENCODING=QUOTED-PRINTABLE:;;",
-                    Type.ToString(), IsDefault ? ";PREF:1" : "", label);
+                    Type.ToString(), IsDefault ? ";PREF=1" : "", label);
             } else {
                 sb.AppendFormat("ADR;TYPE={0}{1};LABEL=\"{2}\";{3}:;;",
-                    Type.ToString(), IsDefault ? ";PREF:1" : "", label, VCard.UTF8Encoding
+                    Type.ToString(), IsDefault ? ";PREF=1" : "", label, VCard.UTF8Encoding
                 );
             }
 
@@ -105,16 +105,16 @@ namespace PrinoVex.Web.FileSystem.Documents.VCards {
                 // they appear out of order.
                 builder.AppendFormat("TEL;TYPE={0}{1};{3}:{2}",
                     Type.ToString()?.Replace('_', ';'),
-                    IsDefault ? ";PREF:1" : "",
+                    IsDefault ? ";PREF=1" : "",
                     Number,
                     VCard.UTF8Encoding
                 );
             } else {
                 // Non-fax numbers get an extra VOICE parameter; for example CELL with IsDefault
-                // set gives TEL;TYPE=CELL;PREF:1;VOICE;charset=utf-8: followed by the number.
+                // set gives TEL;TYPE=CELL;PREF=1;VOICE;charset=utf-8: followed by the number.
                 builder.AppendFormat("TEL;TYPE={0}{1};VOICE;{3}:{2}",
                     Type.ToString()?.Replace('_', ';'),
-                    IsDefault ? ";PREF:1" : "",
+                    IsDefault ? ";PREF=1" : "",
                     Number, VCard.UTF8Encoding
                 );
             }
