@@ -118,6 +118,10 @@ namespace PrinoVex.Web.GoogleVault
         /// Internal use only
         /// </summary>
         public static System.Threading.CancellationToken CancellationToken { get; set; }
+        /*
+         * Cancellation token of the job run by this instance.
+         */
+        private System.Threading.CancellationToken JobCancellationToken;
         /// <summary>
         /// Initializes the google vault provider instance
         /// </summary>
@@ -165,6 +169,7 @@ namespace PrinoVex.Web.GoogleVault
             EmailContext = Context;
             Workload = WorkLoad.MAIL;
             CancellationToken = Context.ProviderResourceContext.CancellationToken;
+            JobCancellationToken = Context.ProviderResourceContext.CancellationToken;
             return ProcessExport(Workload);
         }
         /// <summary>
@@ -178,6 +183,7 @@ namespace PrinoVex.Web.GoogleVault
             DocumentContext = Context;
             Workload = WorkLoad.DRIVE;
             CancellationToken = Context.ProviderResourceContext.CancellationToken;
+            JobCancellationToken = Context.ProviderResourceContext.CancellationToken;
             return ProcessExport(Workload);
         }
         /// <summary>
@@ -235,23 +241,21 @@ namespace PrinoVex.Web.GoogleVault
                 RaiseProviderEvent(ProviderEvent.CreatingMatter);
                 // The counter is shared by every instance in the process; a value of 2 or more
                 // means another thread is already inside the matter and export creation step.
-                Interlocked.Increment(ref ConcurrentExportCounter);
-                if (ConcurrentExportCounter >= 2)
+                if (Interlocked.Increment(ref ConcurrentExportCounter) >= 2)
                 {
                     // Reset closes the gate for waiting threads; the finally block below is what
                     // opens it again after the current creator finishes.
                     manualResetEventObj.Reset();
+                }
                     // A waiter rechecks the count after every wake and sleeps 31 seconds each
                     // round, so creations across threads are spread out instead of overlapping on
                     // the same matter.
-                    while (ProcessingExportCount >= 1)
-                    {
-                        manualResetEventObj.WaitOne();
-                        Thread.Sleep(31000);
+                while (Interlocked.CompareExchange(ref ProcessingExportCount, 1, 0) != 0)
+                {
+                    manualResetEventObj.WaitOne();
+                    Thread.Sleep(31000);
 
-                    }
                 }
-                Interlocked.Increment(ref ProcessingExportCount);
                 try
                 {
                     // Pauses 31 seconds before every matter and export creation, even with no
@@ -283,7 +287,7 @@ namespace PrinoVex.Web.GoogleVault
                     {
                         // Returning here skips the finally below, so the export stays in the vault
                         // and a later run can pick it up by name.
-                        if (CancellationToken.IsCancellationRequested)
+                        if (JobCancellationToken.IsCancellationRequested)
                         {
                             return null;
                         }
@@ -336,7 +340,7 @@ namespace PrinoVex.Web.GoogleVault
                                 // A cancellation during download returns before the count check,
                                 // but the finally block still deletes the export, so the files
                                 // already downloaded are kept only locally.
-                                if (CancellationToken.IsCancellationRequested)
+                                if (JobCancellationToken.IsCancellationRequested)
                                 {
                                     return null;
                                 }
@@ -619,7 +623,7 @@ namespace PrinoVex.Web.GoogleVault
                         Corpus = workLoad.ToString(),
                         DataScope = DataScope.ALL_DATA.ToString(),
                         AccountInfo = accountInfo,
-                        StartTime = this.StartTime?.AddDays(1),
+                        StartTime = this.StartTime,
                         EndTime = this.EndTime,
                         SearchMethod = "ACCOUNT",
                         MailOptions = new MailOptions()
