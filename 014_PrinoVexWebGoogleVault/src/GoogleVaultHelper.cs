@@ -256,6 +256,7 @@ namespace PrinoVex.Web.GoogleVault
                         Logger.Info(RequestID + ":    Timed Out at" + DateTime.Now.TimeOfDay);
                         Logger.Info(RequestID + ": End------------------------------------------------------------------");
                         needRetry = true;
+                        error = new Error(ErrorCode.GOOGLE_SDK_REQUEST_TIMEDOUT, new TimeoutException());
 
                         // A timed-out call is treated as retryable; the abandoned worker is
                         // aborted before the next attempt.
@@ -295,6 +296,7 @@ namespace PrinoVex.Web.GoogleVault
                 catch (OperationCanceledException ex)
                 {
                     Logger.Error("InvokeApiCall :- OperationCanceledException :-" + ex.ToString());
+                    error = new Error(ErrorCode.GOOGLE_SDK_OPERATION_CANCELLED, ex);
                     continue;
                 }
                 catch (GoogleApiException ex)
