@@ -78,13 +78,13 @@ namespace PrinoVex.Web.GoogleVault
                 // An ItemID without a '/' makes the second part throw; the catch below wraps that
                 // as a ProviderException like any other failure.
                 var RecordKey = ProviderSelect.ItemID.Split('/')[0];
-                var MessageId = ProviderSelect.ItemID.Split('/')[1];
+                var MessageId = ProviderSelect.ItemID.Substring(RecordKey.Length + 1);
 
                 // ItemID has the form "RecordKey/MessageId"; only the Inbox subfolder of the
-                // archive under RecordKey is searched, and the first message whose internet
-                // message id contains MessageId wins.
+                // archive under RecordKey is searched for the message whose internet message id,
+                // without its angle brackets, is MessageId.
                 message = PSTIterator.ExportPayloads[RecordKey].FileHandle.RootFolder.GetSubFolder("Inbox", true)
-                    .EnumerateMapiMessages().FirstOrDefault(Mapimsg => Mapimsg.InternetMessageId.Contains(MessageId));
+                    .EnumerateMapiMessages().FirstOrDefault(Mapimsg => Mapimsg.InternetMessageId?.Trim(new char[] { '<', '>' }) == MessageId);
                 if (message != null)
                 {
                     var AsoseMessage = PSTIterator.ExtractEmailMessage(message);

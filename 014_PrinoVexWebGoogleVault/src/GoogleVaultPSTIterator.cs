@@ -62,11 +62,8 @@ namespace PrinoVex.Web.GoogleVault
                 {
                     emailMessage.Categories = new EWS.StringList(message.Categories.AsEnumerable());
                 }
-                // The extra property is set only for unsent messages.
-                if (message.Flags.HasFlag(MapiMessageFlags.MSGFLAG_UNSENT))
-                {
-                    emailMessage.SetExtendedProperty(new EWS.ExtendedPropertyDefinition(3591, EWS.MapiPropertyType.Integer), "1");
-                }
+                // The message flags property carries the stored read and unsent state.
+                emailMessage.SetExtendedProperty(new EWS.ExtendedPropertyDefinition(3591, EWS.MapiPropertyType.Integer), (int)message.Flags);
                 emailMessage.SetExtendedProperty(new EWS.ExtendedPropertyDefinition(3590,EWS.MapiPropertyType.SystemTime), message.DeliveryTime.ToUniversalTime());
                 emailMessage.SetExtendedProperty(new EWS.ExtendedPropertyDefinition(57, EWS.MapiPropertyType.SystemTime), message.ClientSubmitTime.ToUniversalTime());
 
@@ -149,7 +146,7 @@ namespace PrinoVex.Web.GoogleVault
                         string MessageId = Message?.InternetMessageId?.Trim(new char[] { '<', '>' });
                         // Messages without an Internet message id are skipped, as are ids already
                         // seen in this page; items from earlier pages are not checked.
-                        if (MessageId != null && emailItems.FirstOrDefault(i => i.ItemID.Contains(MessageId)) == null)
+                        if (MessageId != null && emailItems.FirstOrDefault(i => i.ItemID == ParentId + "/" + MessageId) == null)
                         {
                             var ewsEmailMessage = ExtractEmailMessage(Message);
                             var emailItem = new EmailItem(UserEmailID, ewsEmailMessage);
