@@ -31,9 +31,8 @@ namespace PrinoVex.Web.GoogleVault
 
                 if (User != null)
                 {
-                    // The item is keyed by the provider's UserEmailID rather than by any field of
-                    // the returned user.
-                    return new UserItem(this.UserEmailID, User);
+                    // The item is keyed by the returned user's PrimaryEmail.
+                    return new UserItem(User.PrimaryEmail, User);
                 }
 
                 return null;
@@ -104,8 +103,7 @@ namespace PrinoVex.Web.GoogleVault
                     // instead of null.
                     if (this.UsersList != null && this.UsersList.UsersValue != null)
                     {
-                        // Listed users are keyed by PrimaryEmail, while the single-user Read keys
-                        // the item by the provider's own UserEmailID.
+                        // Listed users are keyed by PrimaryEmail, as in the single-user Read.
                         PageData = this.UsersList.UsersValue.Select(user => new UserItem(user.PrimaryEmail, user)
                         {
                             FirstName = user.Name?.GivenName,
