@@ -146,14 +146,14 @@ namespace PrinoVex.Web.IMAP
             Authenticate();
             if (mode == PermissionMode.Read)
             {
-                permissions.User.Read = new ApiPermission() { Value = IsServerConnected, IsValidationDone = true }; ;
-                permissions.Email.Read = new ApiPermission() { Value = IsServerConnected, IsValidationDone = true };
+                permissions.User.Read = new ApiPermission() { Value = IsAuthenticated, IsValidationDone = true }; ;
+                permissions.Email.Read = new ApiPermission() { Value = IsAuthenticated, IsValidationDone = true };
 
             }
             if (mode == PermissionMode.Write)
             {
-                permissions.User.Write = new ApiPermission() { Value = IsServerConnected, IsValidationDone = true }; ;
-                permissions.Email.Write = new ApiPermission() { Value = IsServerConnected, IsValidationDone = true };
+                permissions.User.Write = new ApiPermission() { Value = IsAuthenticated, IsValidationDone = true }; ;
+                permissions.Email.Write = new ApiPermission() { Value = IsAuthenticated, IsValidationDone = true };
 
             }
             return permissions;
