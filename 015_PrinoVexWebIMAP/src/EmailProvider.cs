@@ -316,18 +316,21 @@ namespace PrinoVex.Web.IMAP
                 {
                     //Get List of Message Ids
 
-                    string string300 = ProviderQuery.From?.Day + "-" + ProviderQuery.From?.ToString("MMM") + "-" + ProviderQuery.From?.Year;
+                    string string300 = ProviderQuery.From?.Day + "-" + ProviderQuery.From?.ToString("MMM", CultureInfo.InvariantCulture) + "-" + ProviderQuery.From?.Year;
                     // IMAP BEFORE and SENTBEFORE exclude the given day, so one day is added to
                     // make the To date inclusive. Example: To = 5 Mar 2020 gives "6-Mar-2020", so
                     // mail sent on 5 Mar is still matched.
                     DateTime? dayAfterTo = ProviderQuery.To?.AddDays(1);
                     // Dates must be in IMAP "d-MMM-yyyy" form, such as "6-Mar-2020". "MMM" uses
-                    // the current culture, so a culture whose month abbreviations differ from the
-                    // English ones would produce criteria the server rejects. If From or To is
-                    // null, the matching part is empty and the criteria are malformed.
-                    string string600 = dayAfterTo?.Day + "-" + dayAfterTo?.ToString("MMM") + "-" + dayAfterTo?.Year;
+                    // the invariant culture, so month abbreviations are always the English ones.
+                    // If From or To is null, that bound is left out; with neither, all mail matches.
+                    string string600 = dayAfterTo?.Day + "-" + dayAfterTo?.ToString("MMM", CultureInfo.InvariantCulture) + "-" + dayAfterTo?.Year;
 
-                    string Searchcriteria = "SENTSINCE " + string300 + " SENTBEFORE " + string600;
+                    string Searchcriteria = ((ProviderQuery.From == null ? "" : "SENTSINCE " + string300) + (dayAfterTo == null ? "" : " SENTBEFORE " + string600)).Trim();
+                    if (Searchcriteria.Length == 0)
+                    {
+                        Searchcriteria = "ALL";
+                    }
 
                     Context.SetPeekModeForIMAPClient();
 
@@ -338,7 +341,8 @@ namespace PrinoVex.Web.IMAP
                         // Yahoo and AOL are searched with a raw UID SEARCH command using SINCE and
                         // BEFORE (internal date) rather than SENTSINCE and SENTBEFORE, and the UID
                         // list is parsed by hand from the untagged reply.
-                        Searchcriteria = "UID SEARCH SINCE " + string300 + " BEFORE " + string600;
+                        string rawCriteria = ((ProviderQuery.From == null ? "" : "SINCE " + string300) + (dayAfterTo == null ? "" : " BEFORE " + string600)).Trim();
+                        Searchcriteria = "UID SEARCH " + (rawCriteria.Length == 0 ? "ALL" : rawCriteria);
 
                         InvokeApi<string> SendRawCMDIterator = () =>
                         {
