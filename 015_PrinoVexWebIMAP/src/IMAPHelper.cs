@@ -183,8 +183,10 @@ namespace PrinoVex.Web.IMAP
                             ExecuteTryBlock = true; //The request should be retried on the main thread
                             // Thread.Abort is available on .NET Framework. It stops the stuck
                             // worker so that it does not keep holding the Chilkat connection.
-                            APIInvokeThread.Abort(); //Abort the sub thread on which the task ran, so that it does not block the access to the mail server
-                            APICallTask.Dispose();
+                            if (APIInvokeThread != null)
+                                APIInvokeThread.Abort(); //Abort the sub thread on which the task ran, so that it does not block the access to the mail server
+                            if (APICallTask.IsCompleted)
+                                APICallTask.Dispose();
                         }
                     }
                     catch (AggregateException e)
@@ -225,8 +227,9 @@ namespace PrinoVex.Web.IMAP
                             Reauthenticate(ContextObject, ErrorOccured);
                         }
                     }
-                    else if (IsInternetAvailable())
+                    else if (IsInternetAvailable() && !Ex.Message.Contains("Error Get Raw Content") && !Ex.Message.Contains("Error SelectParentFolder"))
                     {
+                        ErrorOccured = new Error(ErrorCode.IMAP_API_EXCEPTION_OCCURRED, Ex);
                         // With internet available, a re-login happens only if the client has
                         // dropped. ExecuteTryBlock is not changed here, so the loop continues with
                         // its value from an earlier attempt.
