@@ -160,10 +160,10 @@ namespace PrinoVex.Web.IMAP
                         //Set meta data about the sub thread that executes this task
                         APIInvokeThread = Thread.CurrentThread;
                         return InvokeApiFunction.Invoke();
-                    });
+                    }, TaskCreationOptions.LongRunning);
                     try
                     {
-                        APICallTask.Start();
+                        APICallTask.Start(TaskScheduler.Default);
                         // The call waits at most 180000 ms (3 minutes) on each attempt.
                         bool is_completed = APICallTask.Wait(TotalThreadTimeout);
                         //The task has successfully completed

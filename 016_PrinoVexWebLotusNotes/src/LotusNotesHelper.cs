@@ -48,10 +48,10 @@ namespace PrinoVex.Web.LotusNotes
                         Logger.Info(RequestID + ":   End Time : " + DateTime.Now.TimeOfDay.ToString());
                         Logger.Info(RequestID + ": End------------------------------------------------------------------");
                         return Result;
-                    });
+                    }, TaskCreationOptions.LongRunning);
                     Logger.Info(RequestID + ": Start------------------------------------------------------------------");
                     Logger.Info(RequestID + ":   Start Time : " + DateTime.Now.TimeOfDay.ToString() + ", Retry Count: " + (RetryCount + 1 - LastRetry));
-                    APITask.Start();
+                    APITask.Start(TaskScheduler.Default);
                     // A null return only comes from the timeout path; a faulted task throws
                     // AggregateException out of Result into the handler below.
                     if (APITask.Wait(RequestTimeOutMillSeconds * ExternalRetryFactor))

@@ -344,10 +344,10 @@ namespace PrinoVex.Web.MicrosoftExchange
                         Logger.Info(RequestID.ToString() + ":   End Time : " + DateTime.Now.TimeOfDay.ToString());
                         Logger.Info(RequestID.ToString() + ": End------------------------------------------------------------------");
                         return result;
-                    });
+                    }, System.Threading.Tasks.TaskCreationOptions.LongRunning);
                     Logger.Info(RequestID.ToString() + ": Start------------------------------------------------------------------");
                     Logger.Info(RequestID.ToString() + ":   Start Time : " + DateTime.Now.TimeOfDay.ToString() + ", Retry Count: " + (orgRetryCount + 1 - RetryCount).ToString());
-                    exchangeTask.Start();
+                    exchangeTask.Start(System.Threading.Tasks.TaskScheduler.Default);
                     // 300000 ms is 5 minutes.
                     if (exchangeTask.Wait(300000))
                     {
