@@ -159,8 +159,11 @@ namespace PrinoVex.Web.LotusNotes
                 {
                     //ignore
                 }
-                Helper.KillProcess(ServiceExeName);
-                Helper.CleanDirectory(Helper.GetAppTempFolderPath() + Path.DirectorySeparatorChar + (ServerConfig?.PortNumber));
+                if (ServerConfig != null)
+                {
+                    Helper.KillProcess(ServiceExeName);
+                    Helper.CleanDirectory(Helper.GetAppTempFolderPath() + Path.DirectorySeparatorChar + (ServerConfig?.PortNumber));
+                }
                 Thread.Sleep(3000);
                 NoteSessionResponse = null;
                 LotusNotesService = null;
