@@ -126,20 +126,23 @@ namespace PrinoVex.Web.MBOX
 			{
 				var directoryInfo = new System.IO.DirectoryInfo(destDir);
 				var directorySecurity = directoryInfo.GetAccessControl();
-				// The value is not the current user but the built-in Users group, and it is never
-				// compared with a rule.
-				var currentUser = new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinUsersSid, null);
+				// The current Windows account; rules for other identities are skipped.
+				var currentUser = System.Security.Principal.WindowsIdentity.GetCurrent();
 
 				var accessRules = directorySecurity.GetAccessRules(true, true, typeof(System.Security.Principal.SecurityIdentifier));
 				foreach (System.Security.AccessControl.FileSystemAccessRule rule in accessRules)
 				{
-					// Only the first access rule decides; a folder with no rules counts as not
-					// writable.
+					// The first write rule for the current account or its groups decides; with
+					// none, the folder counts as not writable.
+					if (!rule.IdentityReference.Equals(currentUser.User) && (currentUser.Groups == null || !currentUser.Groups.Contains(rule.IdentityReference)))
+					{
+						continue;
+					}
 					if ((rule.FileSystemRights & System.Security.AccessControl.FileSystemRights.WriteData) > 0 && rule.AccessControlType != System.Security.AccessControl.AccessControlType.Deny)
 					{
 						return true;
 					}
-					else
+					else if ((rule.FileSystemRights & System.Security.AccessControl.FileSystemRights.WriteData) > 0)
 					{
 						return false;
 					}

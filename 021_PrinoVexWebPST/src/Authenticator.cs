@@ -53,9 +53,8 @@ namespace PrinoVex.Web.PST
 		}
 
 		/// <summary>
-		/// As the other folder authenticators judge it: the folder's first access rule must grant
-		/// WriteData; off Windows, where folders have no access control list, its owner's write
-		/// bit decides.
+		/// The folder's first WriteData rule for the current account or its groups must allow it;
+		/// off Windows, where folders have no access control list, its owner's write bit decides.
 		/// </summary>
 		private static bool HasFolderWritePermission(string FolderPath)
 		{
@@ -63,8 +62,10 @@ namespace PrinoVex.Web.PST
 				return false;
 			if (!OperatingSystem.IsWindows())
 				return (File.GetUnixFileMode(FolderPath) & UnixFileMode.UserWrite) != 0;
+			WindowsIdentity CurrentUser = WindowsIdentity.GetCurrent();
 			foreach (FileSystemAccessRule Rule in new DirectoryInfo(FolderPath).GetAccessControl().GetAccessRules(true, true, typeof(SecurityIdentifier)))
-				return (Rule.FileSystemRights & FileSystemRights.WriteData) != 0 && Rule.AccessControlType != AccessControlType.Deny;
+				if ((Rule.FileSystemRights & FileSystemRights.WriteData) != 0 && (Rule.IdentityReference.Equals(CurrentUser.User) || (CurrentUser.Groups != null && CurrentUser.Groups.Contains(Rule.IdentityReference))))
+					return Rule.AccessControlType != AccessControlType.Deny;
 			return false;
 		}
 
