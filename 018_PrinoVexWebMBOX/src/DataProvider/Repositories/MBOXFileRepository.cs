@@ -17,12 +17,14 @@ namespace PrinoVex.Web.MBOX.DataProvider.Repositories
         {
             MBOXFile file = this.GetDbContext().Set<MBOXFile>().FirstOrDefault(file_ => file_.FilePath == FilePath);
 
-            return file.ScanCompleted;
+            return file != null && file.ScanCompleted;
         }
 
         public void MarkScanCompeted(string FilePath)
         {
             MBOXFile file = ((MBOXDbContext)this.GetDbContext()).Set<MBOXFile>().FirstOrDefault(file_ => file_.FilePath == FilePath);
+            if (file == null)
+                return;
             file.ScanCompleted = true;
 
             // The file's current write time is stored so a later change to the archive can be told
