@@ -112,14 +112,15 @@ namespace PrinoVex.Web.MBOX
             {
                 while (i < input.Length)
                 {
-                    // A soft line break "=\r\n" is dropped. Reading i+1 and i+2 near the end of
-                    // the input throws, and the catch below handles it.
-                    if ((input[i] == '=') && (input[i + 1] == '\r') &&
+                    // A soft line break "=\r\n" is dropped. An "=" without two hex digits after
+                    // it is kept as a literal character.
+                    if ((input[i] == '=') && (i + 2 < input.Length) && (input[i + 1] == '\r') &&
                         (input[i + 2] == '\n'))
                     {
                         i += 3;
                     }
-                    else if (input[i] == '=')
+                    else if (input[i] == '=' && i + 2 < input.Length &&
+                        Uri.IsHexDigit(input[i + 1]) && Uri.IsHexDigit(input[i + 2]))
                     {
                         // "=" followed by two hex digits becomes one byte, e.g. "=C3=A9" gives
                         // bytes 0xC3 0xA9, which is "é" in UTF-8.
@@ -143,10 +144,10 @@ namespace PrinoVex.Web.MBOX
             {
                 return Encoding.UTF8.GetString(b.ToArray());
             }
-            // ISO-2022-JP is decoded with the Shift_JIS encoding rather than by its own name.
+            // ISO-2022-JP is decoded by its own name.
             if (string.Compare(bodycharset, "ISO-2022-JP", true) == 0)
             {
-                return Encoding.GetEncoding("Shift_JIS").GetString(b.ToArray());
+                return Encoding.GetEncoding("ISO-2022-JP").GetString(b.ToArray());
             }
             // An unknown charset name makes Encoding.GetEncoding throw, and that is not caught
             // here.
