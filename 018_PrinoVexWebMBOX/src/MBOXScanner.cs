@@ -92,7 +92,11 @@ namespace PrinoVex.Web.MBOX
         {
             // Uses the list built by UpdateMBOXFilesToDB when present. Otherwise it falls back to
             // every archive whose scan is not complete.
-            var SourceFileList = MBOXRepository.UserRepo.GetCurrentUser().SourceFileList ?? MBOXRepository.MBOXFileRepo.Search(mboxfile => mboxfile.ScanCompleted == false, "FilePath", false).ToList();
+            var SourceFileList = MBOXRepository.UserRepo.GetCurrentUser().SourceFileList;
+            if (SourceFileList == null || !SourceFileList.Any())
+            {
+                SourceFileList = MBOXRepository.MBOXFileRepo.Search(mboxfile => mboxfile.ScanCompleted == false, "FilePath", false).ToList();
+            }
             
             string FolderPath = AuthenticationConfig.FileSystem.FolderPath + Path.DirectorySeparatorChar + AuthenticationConfig.UserID;
             // Called for its side effect of inserting any folders not yet in the database.
@@ -308,7 +312,7 @@ namespace PrinoVex.Web.MBOX
                                                 ItemType = MailItemType,
                                                 Start = StartOffset,
                                                 End = EndOffset,
-                                                ParentID = FolderPath.Substring(GetUserFolderPath(MBOXFilePath).Length + 1).Replace("\\", "/"),
+                                                ParentID = FolderPath.Substring(Math.Min(GetUserFolderPath(MBOXFilePath).Length + 1, FolderPath.Length)).Replace("\\", "/"),
                                             };
 
                                             // Skips messages already stored (same archive, same
@@ -410,6 +414,23 @@ namespace PrinoVex.Web.MBOX
                                         {
                                             myIsStartFound = false;
                                             EmailStart = false;
+                                            if (StartOffset < EndOffset)
+                                            {
+                                                FilesystemFile sourceFile = new FilesystemFile()
+                                                {
+                                                    SourceID = StartOffset.ToString() + "_" + EndOffset.ToString(),
+                                                    MBOXFile = MBOXFilePath,
+                                                    ItemType = MailItemType,
+                                                    Start = StartOffset,
+                                                    End = EndOffset,
+                                                    ParentID = FolderPath.Substring(Math.Min(GetUserFolderPath(MBOXFilePath).Length + 1, FolderPath.Length)).Replace("\\", "/"),
+                                                };
+
+                                                if (!MBOXRepository.FileRepo.GetExists(file => file.MBOXFile == sourceFile.MBOXFile && file.Start == sourceFile.Start))
+                                                {
+                                                    MBOXRepository.FileRepo.Insert(sourceFile);
+                                                }
+                                            }
                                             if (PrevStart >= 0)
                                             {
                                                 // the next message starts where the current one ended
@@ -447,7 +468,7 @@ namespace PrinoVex.Web.MBOX
                             ItemType = MailItemType,
                             Start = StartOffset,
                             End = FileSize,
-                            ParentID = FolderPath.Substring(GetUserFolderPath(MBOXFilePath).Length + 1).Replace("\\", "/"),
+                            ParentID = FolderPath.Substring(Math.Min(GetUserFolderPath(MBOXFilePath).Length + 1, FolderPath.Length)).Replace("\\", "/"),
                         };
 
                         if (!MBOXRepository.FileRepo.GetExists(file => file.MBOXFile == sourceFile.MBOXFile && file.Start == sourceFile.Start))
@@ -487,9 +508,9 @@ namespace PrinoVex.Web.MBOX
             
             // Length of the user root folder, root + "\" + UserID, plus one character. With root
             // "C:\data" and user "7" this is 9 + 1 = 10, so the first 10 characters of the path
-            // are taken.
+            // are taken; a separator is appended first, so the user folder itself also fits.
             int sizeofUserFolder = (AuthenticationConfig.FileSystem.FolderPath+System.IO.Path.DirectorySeparatorChar+AuthenticationConfig.UserID).Length + 1;
-            return MBOXHelper.GetParent(RelativePath.Substring(0, sizeofUserFolder));
+            return MBOXHelper.GetParent((RelativePath + System.IO.Path.DirectorySeparatorChar).Substring(0, sizeofUserFolder));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -510,7 +531,7 @@ namespace PrinoVex.Web.MBOX
                     readLength = (int)(endOffset - startOffset);
                 }
                 File.ReadData(out data, (ulong)startOffset, (uint)readLength);
-                for (int Index = 0; Index < data.Length; Index++)
+                for (int Index = 0; Index + 12 < data.Length; Index++)
                 {
                     if (IsMessageIDMarkerFound(ref data, ref Index) || IsMIMEMarkerFound(ref data, ref Index))
                     {
