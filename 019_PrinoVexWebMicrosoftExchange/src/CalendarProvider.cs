@@ -234,7 +234,7 @@ namespace PrinoVex.Web.MicrosoftExchange
                     }
                     else
                     {
-                        task = ((Appointment)sourceAppointment).Save(new FolderId(Item.ParentItemID));
+                        task = ((Appointment)sourceAppointment).Save(new FolderId(Item.ParentItemID), SendInvitationsMode.SendToNone);
                     }
                     // The save task is awaited synchronously so that the new Id is available when
                     // the result item is built below.
