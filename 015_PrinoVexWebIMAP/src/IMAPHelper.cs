@@ -181,6 +181,7 @@ namespace PrinoVex.Web.IMAP
                         else //Task has not execute successfully within a threshold time. So the sub thread needs to be terminated
                         {
                             ExecuteTryBlock = true; //The request should be retried on the main thread
+                            ErrorOccured = new Error(ErrorCode.TASK_CANCELLED_TIME_ELAPSED, new TimeoutException("The API call timed out."));
                             // Thread.Abort is available on .NET Framework. It stops the stuck
                             // worker so that it does not keep holding the Chilkat connection.
                             if (APIInvokeThread != null)
@@ -267,8 +268,7 @@ namespace PrinoVex.Web.IMAP
 
             } while (ExecuteTryBlock && Retries >= 0);
 
-            // A recorded error is wrapped in a ProviderException. If attempts end only through
-            // timeouts, no error is recorded and default(TResult) is returned instead.
+            // A recorded error, a timeout included, is wrapped in a ProviderException.
             if (ErrorOccured != null)
             {
                 throw new ProviderException(ErrorCode.PROVIDER_EXCEPTION_OCCURRED.ToString(), ErrorOccured);

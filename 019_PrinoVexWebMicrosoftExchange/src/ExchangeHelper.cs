@@ -257,9 +257,9 @@ namespace PrinoVex.Web.MicrosoftExchange
             {
                 var eObj = (Microsoft.Exchange.WebServices.Data.ServiceRequestException)ExceptionObj;
                 // This overload returns null when the message matches none of the authentication
-                // patterns. InvokeApiCall then keeps error null, and if no retry is set it ends
-                // the loop and returns default(TResult).
-                return ProcessEWSServiceException(eObj, ref DoRetry, ContextObject, RetryCount);
+                // patterns; that case is reported as an undefined error.
+                return ProcessEWSServiceException(eObj, ref DoRetry, ContextObject, RetryCount)
+                    ?? new Error(ErrorCode.APIFailed_Undefined, exceptionObj);
             }
             else if (ExceptionObj is Microsoft.Exchange.WebServices.Data.ServiceResponseException)
             {
@@ -358,6 +358,7 @@ namespace PrinoVex.Web.MicrosoftExchange
                         Logger.Info(RequestID.ToString() + ":    Timed Out at" + DateTime.Now.TimeOfDay.ToString());
                         Logger.Info(RequestID.ToString() + ": End------------------------------------------------------------------");
                         DoRetry = true;
+                        error = new Error(ErrorCode.APIFailed_Timeout, new TimeoutException("The API call timed out."));
                         try
                         {
                             // APIInvokeThread is null if the task never started running; that
