@@ -263,11 +263,11 @@ namespace PrinoVex.Web.PST
 
                 if (CalendarEvent.IsAllDay)
                 {
-                    // All-day start is read in the local machine's standard zone but still
-                    // labelled with the event's start zone; the end is pushed 24 hours later so
+                    // All-day start is read in the event's start zone and labelled with it;
+                    // the end is pushed 24 hours later so
                     // the last day is included, e.g. a one-day event dated on the 5th ends at
                     // midnight on the 6th.
-                    calEvent.Start = DateTimeTimeZone.FromDateTime(TimeZoneInfo.ConvertTimeBySystemTimeZoneId(CalendarEvent.StartDate, TimeZone.CurrentTimeZone.StandardName));
+                    calEvent.Start = DateTimeTimeZone.FromDateTime(TimeZoneInfo.ConvertTimeBySystemTimeZoneId(CalendarEvent.StartDate, startTimeZone));
                     calEvent.Start.TimeZone = startTimeZone;
                     calEvent.End = DateTimeTimeZone.FromDateTime(TimeZoneInfo.ConvertTimeBySystemTimeZoneId(CalendarEvent.EndDate.AddHours(24), endTimeZone));
                     calEvent.End.TimeZone = endTimeZone;
@@ -430,7 +430,7 @@ namespace PrinoVex.Web.PST
                             // other frequencies copy the period as is.
                             DestinationEvent.Recurrence.Pattern.Interval = SourceEvent.Recurrence.RecurrencePattern.Period != 0 ? Convert.ToInt32(SourceEvent.Recurrence.RecurrencePattern.Period) : 1;
                             MapiCalendarDailyRecurrencePattern DailyPattern = ((MapiCalendarDailyRecurrencePattern)SourceEvent.Recurrence.RecurrencePattern);
-                            SetDaysOfTheWeek(DailyPattern.DayOfWeek.ToString(), DestinationEvent);
+                            SetMonthlyDaysOfTheWeek(DailyPattern.DayOfWeek, DestinationEvent);
                             SetFirstDayOfWeek(SourceEvent.Recurrence.RecurrencePattern.WeekStartDay, DestinationEvent);
 
                             break;
@@ -438,7 +438,7 @@ namespace PrinoVex.Web.PST
                             DestinationEvent.Recurrence.Pattern.Type = RecurrencePatternType.Weekly;
                             DestinationEvent.Recurrence.Pattern.Interval = Convert.ToInt32(SourceEvent.Recurrence.RecurrencePattern.Period);
                             MapiCalendarWeeklyRecurrencePattern WeeklyPattern = ((MapiCalendarWeeklyRecurrencePattern)SourceEvent.Recurrence.RecurrencePattern);
-                            SetDaysOfTheWeek(WeeklyPattern.DayOfWeek.ToString(), DestinationEvent);
+                            SetMonthlyDaysOfTheWeek(WeeklyPattern.DayOfWeek, DestinationEvent);
                             SetFirstDayOfWeek(SourceEvent.Recurrence.RecurrencePattern.WeekStartDay, DestinationEvent);
                             break;
                         case MapiCalendarRecurrenceFrequency.Monthly:
