@@ -31,12 +31,12 @@ namespace PrinoVex.Web.MBOX.DataProvider.Model.Paging
         }
 
         /// <summary>
-        /// With 11 items and page size 5 this gives 3; a page size of 0 makes the division infinite
-        /// or NaN.
+        /// With 11 items and page size 5 this gives 3; a page size of 0 means unpaged, so all
+        /// items form a single page.
         /// </summary>
         public int TotalPages
         {
-            get { return (int)Math.Ceiling(TotalItems / (double)PageSize); }
+            get { return PageSize == 0 ? 1 : (int)Math.Ceiling(TotalItems / (double)PageSize); }
         }
 
         public bool HasPreviousPage

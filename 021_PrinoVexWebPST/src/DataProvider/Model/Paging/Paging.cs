@@ -37,8 +37,8 @@ namespace PrinoVex.Web.PST.DataProvider.Model.Paging
         public int TotalPages
         {
             // Ceiling rounds up a partial last page, e.g. 11 items at size 5 gives 3 pages. A
-            // PageSize of 0 divides to infinity or NaN before the int cast.
-            get { return (int)Math.Ceiling((double)TotalItems / PageSize); }
+            // PageSize of 0 means unpaged, so all items form a single page.
+            get { return PageSize == 0 ? 1 : (int)Math.Ceiling((double)TotalItems / PageSize); }
         }
 
         public bool HasPreviousPage
