@@ -13,16 +13,17 @@ namespace PrinoVex.Web.PST.DataProvider.Repositories
 
         public bool IsScanCompeted(string FilePath)
         {
-            // FirstOrDefault gives null for an unknown path, so the next line throws a
-            // NullReferenceException.
+            // FirstOrDefault gives null for an unknown path, which counts as not scanned.
             PSTFile PSTFileData = GetDbContext().Set<PSTFile>().FirstOrDefault(file => file.FilePath == FilePath);
 
-            return PSTFileData.ScanCompleted;
+            return PSTFileData != null && PSTFileData.ScanCompleted;
         }
 
         public void MarkScanCompeted(string FilePath)
         {
             PSTFile PSTFileData = ((PSTDbContext)GetDbContext()).Set<PSTFile>().FirstOrDefault(file => file.FilePath == FilePath);
+            if (PSTFileData == null)
+                return;
             PSTFileData.ScanCompleted = true;
             // Stores the file's current write time, letting later checks tell whether it changed
             // after the scan.
