@@ -163,7 +163,7 @@ namespace PrinoVex.Web.PST
                         ParentItemID = ProviderSelect.ParentID,
                         ItemName = message.Subject,
                         ItemDateTime = (submittedOn != DateTime.MinValue) ? submittedOn : fileSystemfile.CreatedOn,
-                        IsDraft = (message.Flags == MapiMessageFlags.MSGFLAG_UNSENT),
+                        IsDraft = message.Flags.HasFlag(MapiMessageFlags.MSGFLAG_UNSENT),
                         IsRead = email.IsRead,
                         SizeEstimate = message.Properties[MapiPropertyTag.PR_MESSAGE_SIZE].GetLong()
                     };
