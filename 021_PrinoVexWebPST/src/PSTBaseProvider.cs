@@ -173,7 +173,7 @@ namespace PrinoVex.Web.PST
 					}
 					catch (Exception ex)
 					{
-						if (retry <= 0)
+						if (retry <= 1)
 						{
 							throw ex;
 						}
