@@ -48,7 +48,7 @@ namespace PrinoVex.Web.PST
                 foreach (var PSTFile in PSTFiles)
                 {
                     var DbPSTRepo = new PSTRepository("Backup_Default", currentUser.SourceEmailID);
-                    if (DbPSTRepo.PSTFileRepo.Search(pstfile => pstfile.FilePath != PSTFile, "FilePath").FirstOrDefault() == null)
+                    if (DbPSTRepo.PSTFileRepo.Search(pstfile => pstfile.FilePath == PSTFile, "FilePath").FirstOrDefault() == null)
                     {
                         // An existing record is matched by exact path text, so the same file
                         // reached through a differently written path is inserted again.
@@ -79,6 +79,7 @@ namespace PrinoVex.Web.PST
                                 PSTFileAddOrUpdate.ScanCompleted = false;
                                 currentUser.ScanCompleted = false; //Here in User instance only to Avoid Serializing List
                                 PSTRepository.PSTFileRepo.Update(PSTFileAddOrUpdate);
+                                currentUser.SourceFileList.Add(PSTFileAddOrUpdate);
                             }
                         }
 
@@ -156,7 +157,16 @@ namespace PrinoVex.Web.PST
                 {
                     foreach (FilesystemFolder folder in IncompleteFiSyFoderScanInfo)
                     {
-                        var FSFinfo = personalstorage.GetFolderById(folder.SourceID);
+                        FolderInfo FSFinfo = null;
+                        try
+                        {
+                            FSFinfo = personalstorage.GetFolderById(folder.SourceID);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        if (FSFinfo == null)
+                            continue;
                         // ContentCount sets where paging stops in RetriveFolderItems. Empty
                         // folders are skipped.
                         FolderItemCount = FSFinfo.ContentCount;
