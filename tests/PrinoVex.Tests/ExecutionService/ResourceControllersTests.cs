@@ -91,6 +91,27 @@ namespace PrinoVex.Tests.ExecutionService
             Assert.Equal(2, (int)Marked["selectedResources"]);
         }
 
+        // A body sent without its ID updates the resource the route names.
+        [Theory]
+        [InlineData("Users", "result")]
+        [InlineData("Groups", "items")]
+        [InlineData("Teams", "items")]
+        [InlineData("Sites", "data")]
+        public async Task AnUpdateWritesTheResourceOfTheRoute(string Kind, string ListKey)
+        {
+            string Workspace = Host.LayWorkspace();
+            Lay(new Repository(Workspace), Kind);
+            var Client = Host.Client(Workspace);
+            long ID = (long)(await ServiceHost.Read(await Client.GetAsync($"api/{Kind}?PageNumber=1&PageSize=1")))[ListKey][0]["id"];
+            var Item = (JObject)await ServiceHost.Read(await Client.GetAsync($"api/{Kind}/{ID}"));
+            Item.Remove("id");
+            Item["name"] = "Ann Lee";
+
+            Assert.Equal(HttpStatusCode.OK, (await Client.PutAsync($"api/{Kind}/{ID}", new StringContent(Item.ToString(), Encoding.UTF8, "application/json"))).StatusCode);
+            Assert.Equal("Ann Lee", (string)(await ServiceHost.Read(await Client.GetAsync($"api/{Kind}/{ID}")))["name"]);
+            Assert.Equal(3, (int)(await ServiceHost.Read(await Client.GetAsync($"api/{Kind}/count")))["totalResources"]);
+        }
+
         [Fact]
         public async Task AUsersDataIsResetOnlyWhenItsExecutionIsNotRunning()
         {
