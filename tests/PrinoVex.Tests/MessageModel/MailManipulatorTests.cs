@@ -54,6 +54,21 @@ namespace PrinoVex.Tests.MessageModel
             Assert.ThrowsAny<Exception>(() => manipulator.ParseRtf("plain text"));
         }
 
+        // An attachment whose Extension is not set (only its file name has one) is still written.
+        [Fact]
+        public void AnAttachmentWithoutItsExtensionIsWritten()
+        {
+            Mail NewMail() => new Mail { Subject = "s", SenderEmailAddress = "ann@example.org", To = "bob@example.org", Body = "b", Attachments = new ArrayList { new Attachment { FileName = "notes.txt", AsArray = System.Text.Encoding.ASCII.GetBytes("hello") } } };
+            string Eml = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".eml");
+            var Mail = NewMail();
+            Assert.True(new MailManipulator().convertEmailItemToEml(ref Mail, Eml, System.IO.Path.GetTempPath()));
+            string Written = System.IO.File.ReadAllText(Eml);
+            System.IO.File.Delete(Eml);
+
+            Assert.Contains("notes.txt", Written);
+            Assert.Contains("notes.txt", new MailManipulator().GenerateMIME(NewMail(), null, System.IO.Path.GetTempPath()));
+        }
+
         // Lotus Notes names the pattern "RecurrencePattern_Weekly"; the sentence is chosen by the
         // pattern's name, so that name must read as the weekly pattern.
         [Fact]
