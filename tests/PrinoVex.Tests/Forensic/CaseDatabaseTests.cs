@@ -103,6 +103,18 @@ namespace PrinoVex.Tests.Forensic
         }
 
         [Fact]
+        public void EmptyRuleGroupSearchPagesAllRows()
+        {
+            var custodians = new CaseContextRepository(new CaseDataProviderContext(9, "Case9")).CustodianRepo;
+            foreach (var name in new[] { "Gina", "Hank" })
+                custodians.Insert(new Custodian { Name = name, EmailAddress = name.ToLower() + "@example.org", Active = true });
+
+            var page = custodians.Search(new RuleGroup { Condition = Condition.And, Rules = new List<Rule>() }, new PagingParams { PageNumber = 1, PageSize = 2 });
+            Assert.Equal(2, page.Items.Count());
+            Assert.Equal(3, page.Pages.TotalItems); // with the seeded "Default"
+        }
+
+        [Fact]
         public void MasterDatabaseLinksCasesToSeededUsers()
         {
             var master = new MasterRepository();
