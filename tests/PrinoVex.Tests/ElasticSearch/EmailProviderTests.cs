@@ -105,6 +105,28 @@ namespace PrinoVex.Tests.ElasticSearch
             Assert.Equal(new[] { "example.com", "example.org", "example.net" }, mail.DomainFieldForReport);
         }
 
+        [Fact]
+        public void MailAttachedToAMailIsIndexed()
+        {
+            var config = new AuthenticationConfig().SetUserID("alice@example.com");
+            config.MailXaminer = servers.Account("example.com");
+            var authenticator = new Authenticator().Initialize(config);
+            Assert.True(authenticator.Authenticate());
+            var provider = new EmailProvider();
+            provider.SetAuthenticator(authenticator);
+            provider.Initialize();
+
+            var minutes = Message("m3", "Minutes", "The agenda is attached.");
+            ((MailItem)minutes.Item).Attachments = new System.Collections.ArrayList { new MailItem { ID = "m3a", Subject = "Agenda", IsEmbedded = true, NAttachments = new List<AttachmentItem>() } };
+            provider.Write(minutes);
+            Assert.True(provider.Close());
+
+            var evidenceID = (string)JObject.Parse(File.ReadAllText(servers.DataFile))["Collections"][$"cases/{CaseID}/evidences"].Single()["ID"];
+            IndexerMappingConfig.TryLoadConfig(out var mapping);
+            var repo = new IndexerRepository(new InitializeSettings(new Uri(servers.Search.Urls.First())) { IndexerMappingConfig = mapping }, CaseID);
+            Assert.Equal("Agenda", repo.EmailRepo.GetByID(evidenceID + "m3a")?.Subject);
+        }
+
         public void Dispose()
         {
             servers.Dispose();
