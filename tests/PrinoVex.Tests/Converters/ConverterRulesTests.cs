@@ -80,6 +80,22 @@ namespace PrinoVex.Tests.Converters
         }
 
         /// <summary>
+        /// A folder whose parent is in the folder map but not made at the destination yet is
+        /// named under the parent's source name, and the conversion ends.
+        /// </summary>
+        [Fact]
+        public void GmailLabelUnderAParentNotMadeYetIsNamedAfterIt()
+        {
+            ConverterParam ConverterParam = Param(WorkLoadType.Email, "{}", new Folder { SourceID = "src-new", SourceName = "Projects", WorkLoadType = WorkLoadType.Email });
+            FolderItem Source = new FolderItem("jane@src.example", null) { ItemID = "f1", ItemName = "Sub", ParentItemID = "src-new", Path = "Projects/Sub", FolderType = FolderType.Email };
+
+            var Conversion = System.Threading.Tasks.Task.Run(() => Make("FilesystemToGoolge").Convert(Source, ConverterParam));
+
+            Assert.True(Conversion.Wait(TimeSpan.FromSeconds(10)), "The label conversion did not end.");
+            Assert.Equal("Projects/Sub", ((Label)Conversion.Result.Item).Name);
+        }
+
+        /// <summary>
         /// User mappings come before group mappings; groups count only where the caller allows
         /// them; an address that maps to nothing gives null.
         /// </summary>
