@@ -96,6 +96,27 @@ namespace PrinoVex.Tests.Converters
         }
 
         /// <summary>
+        /// A message over 4 MiB goes to Gmail whole, as base64url like a small one.
+        /// </summary>
+        [Theory]
+        [InlineData("ImapToGoogle")]
+        [InlineData("ElasticSerachToGoogle")]
+        public void ALargeMessageGoesToGmailWhole(string Converter)
+        {
+            string Mime = "Subject: Big\r\n\r\nWhy? >>> the rest is long.\r\n";
+            EmailItem Source = new EmailItem("jane@src.example", new PrinoVex.Forensic.IndexerItems.MailItem())
+            {
+                ItemID = "m1", ParentItemID = "src-parent", Raw = Mime, SizeEstimate = 5 * 1048576, IsRead = true,
+            };
+
+            string Raw = ((global::Google.Apis.Gmail.v1.Data.Message)Make(Converter).Convert(Source, Param(WorkLoadType.Email, "{}", Mapped("src-parent", "dst-parent", WorkLoadType.Email))).Item).Raw;
+
+            Assert.DoesNotContain(Raw, c => c == '+' || c == '/' || c == '=');
+            string Base64 = Raw.Replace('-', '+').Replace('_', '/');
+            Assert.Equal(Mime, System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(Base64.PadRight(Base64.Length + (4 - Base64.Length % 4) % 4, '='))));
+        }
+
+        /// <summary>
         /// User mappings come before group mappings; groups count only where the caller allows
         /// them; an address that maps to nothing gives null.
         /// </summary>
