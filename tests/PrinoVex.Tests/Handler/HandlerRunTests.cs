@@ -83,6 +83,20 @@ namespace PrinoVex.Tests.Handler
             Assert.Equal(ExecutionStatus.Completed, Repository.MasterRepo.UserRepo.GetBySourceID(AliceAddress).OverallStatus);
         }
 
+        [Fact]
+        public void TheUsersJobSummaryCountsTheMailItMigrated()
+        {
+            Root.Lay($"graph/{Tenant}/users/{AliceAddress}/mail/Inbox/budget.eml", Mime("Budget", "Attached.", "2021-03-04T05:06:07Z"));
+            Root.Lay($"graph/{Tenant}/users/{AliceAddress}/mail/Inbox/lunch.eml", Mime("Lunch", "Noon?", "2021-03-05T12:00:00Z"));
+            Cases = new CaseServers(Root.Path, CaseID);
+            var (Repository, Project, Job) = LayProject(ProviderType.Microsoft_Office365, GraphConfig(), ProviderType.Elasticsearch, IndexConfig(AliceAddress, Tenant));
+
+            Run(Repository, Project, Job);
+
+            var UserJob = Repository.MasterRepo.GetResourceJobRepo<UserJob>(new ResourceDBParam { ResourceName = "Users" }).GetAll().Single();
+            Assert.Equal(2, UserJob.Summary.Email.ProcessedCount);
+        }
+
         /// <summary>
         /// Alice's Gmail, a mail in INBOX and an unread one under Projects, moved to the index.
         /// </summary>
