@@ -103,6 +103,17 @@ namespace PrinoVex.Tests.FileProviders
             Assert.Equal("bob@example.org", ((Aspose.Email.PersonalInfo.VCard.VCardContact)Card.Item).Emails.Single().EmailAddress);
         }
     
+        // A card saved without its END line and without a final line break is closed on a
+        // line of its own, so its last property keeps its value.
+        [Fact]
+        public void ReadsACardThatLacksItsEndLineAndFinalLineBreak()
+        {
+            Put("Contact/Friends/bob.vcf", "VERSION:3.0\r\nFN:Bob Stone\r\nEMAIL;TYPE=WORK:bob@example.org");
+            var Contacts = Open<FS.ContactProvider, ContactItem>(SignIn(new FS.Authenticator(), Root, AuthenticationMode.FileSystemRead));
+            var Card = ReadFolderItems(Contacts, "Contact/Friends", "*.vcf").Single();
+            Assert.Equal("bob@example.org", ((Aspose.Email.PersonalInfo.VCard.VCardContact)Card.Item).Emails.Single().EmailAddress);
+        }
+
         // A folder ID from the query is taken relative to the user's root: one that leads out of
         // it, or the workload folder itself, lists nothing.
         [Theory]
