@@ -38,6 +38,19 @@ namespace PrinoVex.Tests.FileProviders
             Assert.Contains("body 2\nFrom here on, a quoted line.", Messages[1].Raw.Replace("\r\n", "\n"));
             Assert.Equal(new DateTime(2024, 1, 2, 10, 3, 0, DateTimeKind.Utc), Messages[2].ItemDateTime.ToUniversalTime());
         }
+
+        // An archive left in the user folder itself, beside the folders, does not stop the scan.
+        [Fact]
+        public void ScansTheFoldersBesideAnArchiveInTheUserFolder()
+        {
+            Directory.CreateDirectory(Path.Combine(Root, User, "Mail"));
+            File.WriteAllText(Path.Combine(Root, User, "Mail", "Inbox.mbox"), Message(1) + Message(2));
+            File.WriteAllText(Path.Combine(Root, User, "Loose.mbox"), Message(3));
+            var Provider = Open<MBOX.EmailProvider, EmailItem>(SignIn(new MBOX.Authenticator(), Root, AuthenticationMode.ForFolders));
+
+            Assert.Equal(2, ReadAll(Provider.Read(new ProviderQuery { ParentID = "Mail", PageSize = 10 })).Count);
+        }
+
     
         // Mail clients append to an archive; when it has changed since its scan, the next start
         // scans it again and adds the messages that came, none twice.
