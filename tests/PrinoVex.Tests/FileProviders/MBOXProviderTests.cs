@@ -51,6 +51,18 @@ namespace PrinoVex.Tests.FileProviders
             Assert.Equal(2, ReadAll(Provider.Read(new ProviderQuery { ParentID = "Mail", PageSize = 10 })).Count);
         }
 
+        // A page size of 0 reads unpaged: every message comes on the one page, with none after it.
+        [Fact]
+        public void ReadsEveryMessageOnOnePageWhenUnpaged()
+        {
+            Directory.CreateDirectory(Path.Combine(Root, User, "Mail"));
+            File.WriteAllText(Path.Combine(Root, User, "Mail", "Inbox.mbox"), Message(1) + Message(2));
+            var Provider = Open<MBOX.EmailProvider, EmailItem>(SignIn(new MBOX.Authenticator(), Root, AuthenticationMode.ForFolders));
+
+            var Iterator = Provider.Read(new ProviderQuery { ParentID = "Mail", PageSize = 0 });
+            Assert.Equal(2, Iterator.GetPageData().Count);
+            Assert.False(Iterator.HasNextPage());
+        }
     
         // Mail clients append to an archive; when it has changed since its scan, the next start
         // scans it again and adds the messages that came, none twice.
