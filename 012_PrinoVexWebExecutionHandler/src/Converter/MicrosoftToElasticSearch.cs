@@ -217,9 +217,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             }
             if (SourceAppItem.Recurrence != null)
             {
-                // currentRecurrence is filled by the helpers but never attached to
-                // destinationAppointment; only IsRecurring and RecurrenceType reach the returned
-                // item.
+                // currentRecurrence is filled by the helpers and attached to destinationAppointment's
+                // RecurrenceObject after the switch.
                 Recurrence currentRecurrence = new Recurrence();
                 var CurrentDate = destinationAppointment.Start;
                 destinationAppointment.IsRecurring = true;
@@ -254,6 +253,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     default:
                         break;
                 }
+                destinationAppointment.RecurrenceObject = currentRecurrence;
             }
             return new CalendarItem(ConverterParam.DestinationEmailID, destinationAppointment);            
         }
