@@ -131,7 +131,7 @@ namespace PrinoVex.Web.ExecutionService
                     AccountInfoIDCSV = channelList.FirstOrDefault(e => e.SourceInternalID.Equals(channel.ItemID))?.AccountInfoIDCSV ?? string.Empty
                 }).ToList();
 
-                ((SelreNiaRepository<TeamChannel>)teamChannelsRepo).Update(mapedTeamChannels);
+                ((IBaseRepository<TeamChannel>)teamChannelsRepo).Update(mapedTeamChannels);
             }
 
             // Should be after above code
@@ -156,10 +156,10 @@ namespace PrinoVex.Web.ExecutionService
                 // Clear and then lost.
                 lock (c.StandardJob)
                 {
-                    ((SelreNiaRepository<Team>)c.Repository.MasterRepo.TeamRepo).Update(c.ToUpdadateResourceItems);
+                    ((IBaseRepository<Team>)c.Repository.MasterRepo.TeamRepo).Update(c.ToUpdadateResourceItems);
                     c.ToUpdadateResourceItems.Clear();
                     c.StandardJob.LastUpdatedOn = DateTime.Now;
-                    ((SelreNiaRepository<StandardJob>)c.Repository.MasterRepo.StandardJobRepo).Update(c.StandardJob);
+                    ((IBaseRepository<StandardJob>)c.Repository.MasterRepo.StandardJobRepo).Update(c.StandardJob);
                 }
 
             }
@@ -357,10 +357,10 @@ namespace PrinoVex.Web.ExecutionService
             {
                 lock (c.StandardJob)
                 {
-                    ((SelreNiaRepository<Site>)c.Repository.MasterRepo.SiteRepo).Update(c.ToUpdadateResourceItems);
+                    ((IBaseRepository<Site>)c.Repository.MasterRepo.SiteRepo).Update(c.ToUpdadateResourceItems);
                     c.ToUpdadateResourceItems.Clear();
                     c.StandardJob.LastUpdatedOn = DateTime.Now;
-                    ((SelreNiaRepository<StandardJob>)c.Repository.MasterRepo.StandardJobRepo).Update(c.StandardJob);
+                    ((IBaseRepository<StandardJob>)c.Repository.MasterRepo.StandardJobRepo).Update(c.StandardJob);
                 }
 
             }
@@ -422,10 +422,10 @@ namespace PrinoVex.Web.ExecutionService
             {
                 lock (c.StandardJob)
                 {
-                    ((SelreNiaRepository<Group>)c.Repository.MasterRepo.GroupRepo).Update(c.ToUpdadateResourceItems);
+                    ((IBaseRepository<Group>)c.Repository.MasterRepo.GroupRepo).Update(c.ToUpdadateResourceItems);
                     c.ToUpdadateResourceItems.Clear();
                     c.StandardJob.LastUpdatedOn = DateTime.Now;
-                    ((SelreNiaRepository<StandardJob>)c.Repository.MasterRepo.StandardJobRepo).Update(c.StandardJob);
+                    ((IBaseRepository<StandardJob>)c.Repository.MasterRepo.StandardJobRepo).Update(c.StandardJob);
                 }
 
             }

@@ -7,7 +7,7 @@ namespace PrinoVex.Forensic.IndexerItems
     /// <summary>
     /// Class  BaseItem
     /// </summary>
-    public class BaseItem : SelreNiaItem
+    public class BaseItem : IBaseItem
     {
         /// <summary>
         /// Gets or sets the id.

@@ -6,7 +6,7 @@ namespace PrinoVex.Forensic.IndexerItems
     /// <summary>
     /// Adds folder placement, tagging, review flags and extracted entities to the basic item.
     /// </summary>
-    public interface ICommonBaseItem : SelreNiaItem
+    public interface ICommonBaseItem : IBaseItem
     {
         string FolderPath { get; set; }
         string FolderID { get; set; }

@@ -3,7 +3,7 @@ namespace PrinoVex.Forensic.IndexerItems
     /// <summary>
     /// Members are read-only here; implementers decide how values are set.
     /// </summary>
-    public interface IFolderItem: SelreNiaItem
+    public interface IFolderItem: IBaseItem
     {
         string Name { get;  }
         string FolderPath { get;  }

@@ -11,7 +11,7 @@ namespace PrinoVex.Forensic.DataProvider.Model
 /// <summary>
 /// Common key, name and timestamp columns shared by every stored record.
 /// </summary>
-public abstract class BaseEntity : SelreNiaEntity
+public abstract class BaseEntity : IBaseEntity
     {
         private long m_ID;
         /// <summary>

@@ -18,7 +18,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories
     /// <summary>
     /// base repository for all generic entity
     /// </summary>
-    public abstract partial class BaseRepository<T> : SelreNiaRepository<T> where T : BaseEntity
+    public abstract partial class BaseRepository<T> : IBaseRepository<T> where T : BaseEntity
     {
         public BaseRepository()
         {

@@ -19,7 +19,7 @@ using Error = PrinoVex.Forensic.Common.Error;
 
 namespace PrinoVex.Forensic.Indexer.Repositories
 {
-    public abstract class BaseRepository<T> : SelreNiaRepository<T>
+    public abstract class BaseRepository<T> : IBaseRepository<T>
         where T : BaseItem
     {
         #region Fields
@@ -703,9 +703,9 @@ namespace PrinoVex.Forensic.Indexer.Repositories
                         {
                             foreach (var document in buffer)
                             {
-                                // The cast assumes every T implements SelreNiaItem. If one does not,
+                                // The cast assumes every T implements IBaseItem. If one does not,
                                 // the buffer callback throws an InvalidCastException.
-                                var item = (SelreNiaItem)document;
+                                var item = (IBaseItem)document;
                                 descriptor.Index<T>(d => d
                                     .Index(_indexName)
                                     .Document(document)
@@ -766,7 +766,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
 
             foreach (var document in entityList)
             {
-                var item = (SelreNiaItem)document;
+                var item = (IBaseItem)document;
                 bulk.Index<T>(d => d
                      .Index(_indexName)
                      .Document(document)
@@ -886,7 +886,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
 
             foreach (var document in entityList)
             {
-                var item = (SelreNiaItem)document;
+                var item = (IBaseItem)document;
                 // Bulk "index" operations replace each whole document, unlike the partial merge
                 // done by Update(Id, entity).
                 bulkDescriptor.Index<T>(d => d
@@ -914,7 +914,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
 
             foreach (var document in entityList)
             {
-                var item = (SelreNiaItem)document;
+                var item = (IBaseItem)document;
                 bulkDescriptor.Index<T>(d => d
                      .Index(_alias)
                      .Document(document)

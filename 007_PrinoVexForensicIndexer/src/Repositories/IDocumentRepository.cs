@@ -9,7 +9,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
     /// <summary>
     /// Adds lookup of distinct entity values to the base repository.
     /// </summary>
-    public interface IDocumentRepository<T> : SelreNiaRepository<T> where T : BaseItem
+    public interface IDocumentRepository<T> : IBaseRepository<T> where T : BaseItem
     {
         /// <summary>
         /// Returns the distinct values of DistinctField across documents that match both the active

@@ -11,7 +11,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
     /// Base for repositories of processed items, which return paged workload details for all
     /// records or only the failed ones.
     /// </summary>
-    public abstract class BaseProcessedItemRepository<T> : BaseWorkLoadTypeRepository<T>, SelreNiaProcessedItemRepository<T> where T : BaseEntity
+    public abstract class BaseProcessedItemRepository<T> : BaseWorkLoadTypeRepository<T>, IBaseProcessedItemRepository<T> where T : BaseEntity
     {
         public BaseProcessedItemRepository(ResourceWorkLoadDataProviderContext UserDataProviderContext) : base(UserDataProviderContext)
         {

@@ -10,7 +10,7 @@ using PrinoVex.Web.DataProvider.Paging;
 
 namespace PrinoVex.Web.DataProvider.Repositories
 {
-    public abstract partial class BaseRepository<T> : SelreNiaRepository<T> where T : BaseEntity
+    public abstract partial class BaseRepository<T> : IBaseRepository<T> where T : BaseEntity
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BaseRepository()

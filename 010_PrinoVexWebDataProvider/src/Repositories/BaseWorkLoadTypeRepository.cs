@@ -15,7 +15,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
     /// one entity type can live in a separate store per kind of item.
     /// </summary>
     public class BaseWorkLoadTypeRepository<T> :
-       SelreNiaWorkLoadTypeRepository<T>
+       IBaseWorkLoadTypeRepository<T>
                     where T : BaseEntity
     {
         public readonly ResourceWorkLoadDataProviderContext Context;

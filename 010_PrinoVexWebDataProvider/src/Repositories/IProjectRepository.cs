@@ -3,7 +3,7 @@ using PrinoVex.Web.DataProvider.Model.Master;
 
 namespace PrinoVex.Web.DataProvider.Repositories
 {
-    public interface IProjectRepository : SelreNiaRepository<Project>
+    public interface IProjectRepository : IBaseRepository<Project>
     {
         Project GetDefaultProject();
         /// <summary>

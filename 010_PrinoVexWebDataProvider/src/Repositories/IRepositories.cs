@@ -6,7 +6,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
     // The repositories that the master and resource-context repositories hand out, by what each
     // one stores.
 
-    public interface IResourceJobRepository<TResourceJob> : SelreNiaRepository<TResourceJob>
+    public interface IResourceJobRepository<TResourceJob> : IBaseRepository<TResourceJob>
         where TResourceJob : ResourceJob
     {
     }
@@ -23,31 +23,31 @@ namespace PrinoVex.Web.DataProvider.Repositories
     {
     }
 
-    public interface IProjectJobRepository : SelreNiaRepository<ProjectJob>
+    public interface IProjectJobRepository : IBaseRepository<ProjectJob>
     {
     }
 
-    public interface INotificationRepository : SelreNiaRepository<Notification>
+    public interface INotificationRepository : IBaseRepository<Notification>
     {
     }
 
-    public interface IScheduleRunRepository : SelreNiaRepository<ScheduleRun>
+    public interface IScheduleRunRepository : IBaseRepository<ScheduleRun>
     {
     }
 
-    public interface IThreadRepository : SelreNiaRepository<Thread>
+    public interface IThreadRepository : IBaseRepository<Thread>
     {
     }
 
-    public interface IWorkLoadJobRepository : SelreNiaWorkLoadTypeRepository<WorkLoadJob>
+    public interface IWorkLoadJobRepository : IBaseWorkLoadTypeRepository<WorkLoadJob>
     {
     }
 
-    public interface IProcessedItemRepository : SelreNiaProcessedItemRepository<ProcessedItem>
+    public interface IProcessedItemRepository : IBaseProcessedItemRepository<ProcessedItem>
     {
     }
 
-    public interface IFolderRepository : SelreNiaProcessedItemRepository<Folder>
+    public interface IFolderRepository : IBaseProcessedItemRepository<Folder>
     {
     }
 }

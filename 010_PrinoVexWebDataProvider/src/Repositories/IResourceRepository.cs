@@ -4,7 +4,7 @@ using PrinoVex.Web.DataProvider.Model.Master;
 
 namespace PrinoVex.Web.DataProvider.Repositories
 {
-    public interface IResourceRepository<TResource> : SelreNiaRepository<TResource>
+    public interface IResourceRepository<TResource> : IBaseRepository<TResource>
         where TResource : Model.Master.Resource
     {
         TResource GetBySourceID(string SourceID);

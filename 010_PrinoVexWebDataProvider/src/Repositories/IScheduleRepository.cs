@@ -5,7 +5,7 @@ using PrinoVex.Web.DataProvider.Model.Master;
 
 namespace PrinoVex.Web.DataProvider.Repositories
 {
-    public interface IScheduleRepository : SelreNiaRepository<Schedule>
+    public interface IScheduleRepository : IBaseRepository<Schedule>
     {
         /// <summary>
         /// When includeProject is true, each schedule is returned with its project data loaded as

@@ -4,7 +4,7 @@ using PrinoVex.Web.DataProvider.Model.Master;
 
 namespace PrinoVex.Web.DataProvider.Repositories
 {
-    public interface IStandardJobRepository : SelreNiaRepository<StandardJob>
+    public interface IStandardJobRepository : IBaseRepository<StandardJob>
     {
         /// <summary>
         /// Both names are nullable, so a caller may pass either one as null.

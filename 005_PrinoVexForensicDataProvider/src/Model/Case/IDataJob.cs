@@ -6,7 +6,7 @@ namespace PrinoVex.Forensic.DataProvider.Model.Case
     /// <summary>
     /// A job is also a base entity, so it carries ID, Name and CreatedOn.
     /// </summary>
-    public interface IDataJob : SelreNiaEntity
+    public interface IDataJob : IBaseEntity
     {
         DateTime StartedOn { get; set; }
         DateTime CompletedOn { get; set; }

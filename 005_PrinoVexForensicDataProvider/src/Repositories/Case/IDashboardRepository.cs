@@ -6,7 +6,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Case
     /// <summary>
     /// Dashboards belong to a single case.
     /// </summary>
-    public interface IDashboardRepository : SelreNiaRepository<Dashboard>
+    public interface IDashboardRepository : IBaseRepository<Dashboard>
     {
         /// <summary>
         /// Gets the Case's default dashboard. Returns null if the default dashboard is not found.

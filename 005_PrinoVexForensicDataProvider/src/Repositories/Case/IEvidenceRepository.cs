@@ -9,7 +9,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Case
     /// <summary>
     /// Evidence is stored per case and linked to custodians.
     /// </summary>
-    public interface IEvidenceRepository : SelreNiaRepository<Evidence>
+    public interface IEvidenceRepository : IBaseRepository<Evidence>
     {
         PagedList<Evidence> GetCustodianEvidences(long CustodianID, PagingParams PagingParams, FilterParams FilterParams);
         /// <summary>

@@ -7,7 +7,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Case
     /// <summary>
     /// Gadgets are the parts that make up a dashboard.
     /// </summary>
-    public interface IGadgetRepository : SelreNiaRepository<Gadget>
+    public interface IGadgetRepository : IBaseRepository<Gadget>
     {
         /// <summary>
         /// Returns the gadgets of one dashboard.

@@ -6,7 +6,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Case
     /// <summary>
     /// Opening, closing and selecting each take the whole search instance rather than an ID.
     /// </summary>
-    public interface ISearchInstanceRepository : SelreNiaRepository<SearchInstance>
+    public interface ISearchInstanceRepository : IBaseRepository<SearchInstance>
     {
         Task OpenSearchAsync(SearchInstance searchInstance);
         Task CloseSearchAsync(SearchInstance searchInstance);

@@ -8,7 +8,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Case
     /// <summary>
     /// Standard filters are kept per case and split by filter type.
     /// </summary>
-    public interface IStandardFiltersRepository : SelreNiaRepository<StandardFilter>
+    public interface IStandardFiltersRepository : IBaseRepository<StandardFilter>
     {
         /// <summary>
         /// This paged overload also takes a filter type, on top of the paging and filter

@@ -9,7 +9,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Case
     /// Role assignment for users inside one case; the master store keeps its own user and role
     /// links.
     /// </summary>
-    public interface IUserRepository : SelreNiaRepository<User>
+    public interface IUserRepository : IBaseRepository<User>
     {
         /// <summary>
         /// Gets the list of Roles assigned to the User.

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace PrinoVex.Forensic.DataProvider.Repositories.Master
 {
-    public interface IAuditLogRepository : SelreNiaRepository<AuditLog>
+    public interface IAuditLogRepository : IBaseRepository<AuditLog>
     {
         /// <summary>
         /// Reads the device only through the given audit log, so both IDs must match one link.

@@ -8,7 +8,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Master
     /// <summary>
     /// Cases as recorded in the master store, and the users allowed on each.
     /// </summary>
-    public interface ICaseRepository : SelreNiaRepository<Model.Master.Case>
+    public interface ICaseRepository : IBaseRepository<Model.Master.Case>
     {
         /// <summary>
         /// Returns one page of users assigned to the case.

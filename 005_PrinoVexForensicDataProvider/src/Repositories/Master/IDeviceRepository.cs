@@ -7,7 +7,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Master
     /// <summary>
     /// Devices in the master store, with the audit logs they appear in.
     /// </summary>
-    public interface IDeviceRepository : SelreNiaRepository<Device>
+    public interface IDeviceRepository : IBaseRepository<Device>
     {
         PagedList<AuditLog> GetDeviceAuditLogs(long DeviceID, PagingParams PagingParams);
         /// <summary>

@@ -5,21 +5,21 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Master
     /// <summary>
     /// History of the actions taken in the application.
     /// </summary>
-    public interface IActivityHistoryRepository : SelreNiaRepository<ActivityHistory>
+    public interface IActivityHistoryRepository : IBaseRepository<ActivityHistory>
     {
     }
 
     /// <summary>
     /// The plugins that load evidence.
     /// </summary>
-    public interface IDataLoadPluginRepository : SelreNiaRepository<DataLoadPlugin>
+    public interface IDataLoadPluginRepository : IBaseRepository<DataLoadPlugin>
     {
     }
 
     /// <summary>
     /// The plugins that export items.
     /// </summary>
-    public interface IDataExportPluginRepository : SelreNiaRepository<DataExportPlugin>
+    public interface IDataExportPluginRepository : IBaseRepository<DataExportPlugin>
     {
     }
 }

@@ -6,7 +6,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Master
     /// <summary>
     /// Projects in the master store, with one of them treated as the default.
     /// </summary>
-    public interface IProjectRepository : SelreNiaRepository<Project>
+    public interface IProjectRepository : IBaseRepository<Project>
     {
         /// <summary>
         /// Gets the default Project

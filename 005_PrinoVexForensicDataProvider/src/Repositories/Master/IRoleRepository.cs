@@ -7,7 +7,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Master
     /// <summary>
     /// Roles in the master store and the users who hold them.
     /// </summary>
-    public interface IRoleRepository : SelreNiaRepository<Role>
+    public interface IRoleRepository : IBaseRepository<Role>
     {
         PagedList<User> GetRoleUsers(long RoleID, PagingParams PagingParams);
         /// <summary>

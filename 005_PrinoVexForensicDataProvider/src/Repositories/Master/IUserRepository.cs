@@ -11,7 +11,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories.Master
     /// The master user plus its role, device and case links; assign and revoke calls change those
     /// links rather than the user row.
     /// </summary>
-    public interface IUserRepository : SelreNiaRepository<User>
+    public interface IUserRepository : IBaseRepository<User>
     {
         /// <summary>
         /// Get a user and the specified role 

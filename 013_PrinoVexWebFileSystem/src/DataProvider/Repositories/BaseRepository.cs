@@ -12,7 +12,7 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Repositories
     /// Each call opens its own context, so entities returned by one call are not tracked by the
     /// next.
     /// </summary>
-    public abstract class BaseRepository<T> : SelreNiaRepository<T> where T : BaseEntity
+    public abstract class BaseRepository<T> : IBaseRepository<T> where T : BaseEntity
     {
         private readonly string UserEmailID;
         private readonly string DomainName;

@@ -7,7 +7,7 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Repositories
     /// <summary>
     /// Allows control over the FilesystemFile repository
     /// </summary>
-    public interface IFileRepository : SelreNiaRepository<FilesystemFile>
+    public interface IFileRepository : IBaseRepository<FilesystemFile>
     {
         /// <summary>
         /// Looks up a file record by the id string it has in the source; which match is returned

@@ -6,7 +6,7 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Repositories
     /// <summary>
     /// Allows control over the FilesystemFolder repository
     /// </summary>
-    public interface IFolderRepository : SelreNiaRepository<FilesystemFolder>
+    public interface IFolderRepository : IBaseRepository<FilesystemFolder>
     {
         /// <summary>
         /// Looks up a folder record by the id string it has in the source.

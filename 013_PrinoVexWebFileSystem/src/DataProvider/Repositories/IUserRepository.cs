@@ -7,7 +7,7 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Repositories
     /// <summary>
     /// Allows controller over the User repository
     /// </summary>
-    public interface IUserRepository : SelreNiaRepository<User>
+    public interface IUserRepository : IBaseRepository<User>
     {
         /// <summary>
         /// Tells whether the backed-up flag is set for the user.

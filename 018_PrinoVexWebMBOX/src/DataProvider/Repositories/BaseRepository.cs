@@ -13,7 +13,7 @@ namespace PrinoVex.Web.MBOX.DataProvider.Repositories
     /// <summary>
     /// Each call opens a fresh context, so entities never stay tracked between calls.
     /// </summary>
-    public abstract class BaseRepository<T> : SelreNiaRepository<T> where T : BaseEntity
+    public abstract class BaseRepository<T> : IBaseRepository<T> where T : BaseEntity
     {
         private readonly string UserEmailID;
         private readonly string DomainName;

@@ -8,7 +8,7 @@ namespace PrinoVex.Web.MBOX.DataProvider.Repositories
     /// <summary>
     /// File store that adds lookup by source ID or by path.
     /// </summary>
-    public interface IFileRepository : SelreNiaRepository<FilesystemFile>
+    public interface IFileRepository : IBaseRepository<FilesystemFile>
     {
         FilesystemFile GetBySourceID(string SourceID);
         FilesystemFile GetByPath(string Path);

@@ -8,7 +8,7 @@ namespace PrinoVex.Web.MBOX.DataProvider.Repositories
     /// <summary>
     /// Folder store that adds lookup by source ID or by path.
     /// </summary>
-    public interface IFolderRepository : SelreNiaRepository<FilesystemFolder>
+    public interface IFolderRepository : IBaseRepository<FilesystemFolder>
     {
         FilesystemFolder GetBySourceID(string SourceID);
         FilesystemFolder GetByPath(string Path);

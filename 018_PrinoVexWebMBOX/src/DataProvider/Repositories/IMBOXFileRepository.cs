@@ -8,7 +8,7 @@ namespace PrinoVex.Web.MBOX.DataProvider.Repositories
 	/// <summary>
 	/// Archive store that tracks scan completion for each source ID and the active archive.
 	/// </summary>
-	public interface IMBOXFileRepository : SelreNiaRepository<MBOXFile>
+	public interface IMBOXFileRepository : IBaseRepository<MBOXFile>
 	{
 		bool IsScanCompeted(string SourceID);
 		void MarkScanCompeted(string SourceID);

@@ -8,7 +8,7 @@ namespace PrinoVex.Web.MBOX.DataProvider.Repositories
     /// <summary>
     /// User store that tracks scan completion and returns the current user.
     /// </summary>
-    public interface IUserRepository : SelreNiaRepository<User>
+    public interface IUserRepository : IBaseRepository<User>
     {
         bool IsScanCompeted();
         void MarkScanCompeted();

@@ -15,7 +15,7 @@ namespace PrinoVex.Web.PST.DataProvider.Repositories
     /// Every call opens a new PSTDbContext, so each operation runs in its own context and its own
     /// SaveChanges.
     /// </summary>
-    public abstract class BaseRepository<T> : SelreNiaRepository<T> where T : BaseEntity
+    public abstract class BaseRepository<T> : IBaseRepository<T> where T : BaseEntity
     {
         /// <summary>
         /// USer Specific Email ID

@@ -5,7 +5,7 @@ namespace PrinoVex.Web.PST.DataProvider.Repositories
     /// <summary>
     /// Folder lookups matching the file repository's shape.
     /// </summary>
-    public interface IFolderRepository : SelreNiaRepository<FilesystemFolder>
+    public interface IFolderRepository : IBaseRepository<FilesystemFolder>
     {
         FilesystemFolder GetBySourceID(string SourceID);
         FilesystemFolder GetByPath(string Path);

@@ -6,7 +6,7 @@ namespace PrinoVex.Web.PST.DataProvider.Repositories
     /// <summary>
     /// Scan state per archive file, keyed by the string SourceID.
     /// </summary>
-    public interface IPSTFileRepository : SelreNiaRepository<PSTFile>
+    public interface IPSTFileRepository : IBaseRepository<PSTFile>
     {
         bool IsScanCompeted(string SourceID);
         void MarkScanCompeted(string SourceID);

@@ -5,7 +5,7 @@ namespace PrinoVex.Web.PST.DataProvider.Repositories
     /// <summary>
     /// Scan state and lookup for the context's current user.
     /// </summary>
-    public interface IUserRepository : SelreNiaRepository<User>
+    public interface IUserRepository : IBaseRepository<User>
     {
         bool IsScanCompeted();
         void MarkScanCompeted();

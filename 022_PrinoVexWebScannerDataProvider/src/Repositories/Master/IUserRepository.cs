@@ -7,7 +7,7 @@ namespace PrinoVex.Web.ScannerDataProvider.Repositories.Master
     /// <summary>
     /// A repository over one table of the scanner's master database.
     /// </summary>
-    public interface IScannerMasterBaseRepository<T> : SelreNiaRepository<T> where T : BaseEntity
+    public interface IScannerMasterBaseRepository<T> : IBaseRepository<T> where T : BaseEntity
     {
     }
 

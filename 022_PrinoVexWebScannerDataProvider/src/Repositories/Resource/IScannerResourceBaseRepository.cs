@@ -9,7 +9,7 @@ namespace PrinoVex.Web.ScannerDataProvider.Repositories.Resource {
     /// Base contract for scanner repositories; adds a paged search on top of the shared repository
     /// members.
     /// </summary>
-    public interface IScannerResourceBaseRepository<T> : SelreNiaRepository<T> where T : BaseEntity {
+    public interface IScannerResourceBaseRepository<T> : IBaseRepository<T> where T : BaseEntity {
         /// <summary>
         /// A null Predicate applies no filter; rows sort by OrderBy, ascending unless
         /// OrderDescending, then by ThenBy.

@@ -10,7 +10,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
     /// Adds paged reads to the workload-scoped repository; every call names the WorkLoadType whose
     /// store it reads.
     /// </summary>
-    public interface SelreNiaProcessedItemRepository<T> : SelreNiaWorkLoadTypeRepository<T>
+    public interface IBaseProcessedItemRepository<T> : IBaseWorkLoadTypeRepository<T>
     where T : BaseEntity
     {
         PagedList<Model.Resource.Views.ResourceWorkLoadDetails> GetAllRecords(WorkLoadType WorkLoadType,PagingParams pagingParams, FilterParams filterParams);

@@ -9,10 +9,10 @@ using PrinoVex.Web.DataProvider.Model.Resource.WorkloadDataProvider;
 namespace PrinoVex.Web.DataProvider.Repositories
 {
     /// <summary>
-    /// Mirrors SelreNiaRepository, but every operation is scoped to one WorkLoadType, which selects
+    /// Mirrors IBaseRepository, but every operation is scoped to one WorkLoadType, which selects
     /// the store it uses.
     /// </summary>
-    public interface SelreNiaWorkLoadTypeRepository<T> where T : BaseEntity
+    public interface IBaseWorkLoadTypeRepository<T> where T : BaseEntity
     {
         IEnumerable<T> GetAll(WorkLoadType WorkLoadType);
         IEnumerable<T> Search(WorkLoadType WorkLoadType, Expression<Func<T, bool>> predicate);

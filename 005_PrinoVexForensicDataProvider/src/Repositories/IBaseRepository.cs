@@ -14,7 +14,7 @@ namespace PrinoVex.Forensic.DataProvider.Repositories
     /// <summary>
     /// Generic data access for one entity type. Each operation has both sync and async forms.
     /// </summary>
-    public interface SelreNiaRepository<T> where T: BaseEntity
+    public interface IBaseRepository<T> where T: BaseEntity
     {
         List<T> GetAll();
         /// <summary>

@@ -15,7 +15,7 @@ namespace PrinoVex.Forensic.Indexer.Repositories
     /// Common contract for every evidence-type repository; failed reads throw IndexerException
     /// instead of returning null.
     /// </summary>
-    public interface SelreNiaRepository<T> where T : BaseItem
+    public interface IBaseRepository<T> where T : BaseItem
     {
         #region Client Methods
         ElasticClient GetElasticClient();

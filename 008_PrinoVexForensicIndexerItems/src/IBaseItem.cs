@@ -3,7 +3,7 @@ using Nest;
 
 namespace PrinoVex.Forensic.IndexerItems
 {
-    public interface SelreNiaItem
+    public interface IBaseItem
     {
         /// <summary>
         /// Indexed under the field name "ID" regardless of how an implementing class names it.

@@ -11,7 +11,7 @@ namespace PrinoVex.Web.PST.DataProvider.Repositories
     /// Common data access for every entity type; OrderBy names a property as a string and defaults
     /// to "Name".
     /// </summary>
-    public interface SelreNiaRepository<T> where T : BaseEntity
+    public interface IBaseRepository<T> where T : BaseEntity
     {
         List<T> GetAll();
         PagedList<T> GetAll(PagingParams PagingParams);

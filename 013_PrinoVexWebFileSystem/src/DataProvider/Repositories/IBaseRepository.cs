@@ -12,7 +12,7 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Repositories
     /// Defines an interface that allows access to the base level basic operations
     /// </summary>
     /// <typeparam name="T">Entity model for the repository</typeparam>
-    public interface SelreNiaRepository<T> where T : BaseEntity
+    public interface IBaseRepository<T> where T : BaseEntity
     {
         /// <summary>
         /// Returns all the Records as a list

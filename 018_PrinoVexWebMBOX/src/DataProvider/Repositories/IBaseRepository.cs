@@ -10,7 +10,7 @@ namespace PrinoVex.Web.MBOX.DataProvider.Repositories
     /// <summary>
     /// Base data-access contract for every entity store. T must derive from BaseEntity.
     /// </summary>
-    public interface SelreNiaRepository<T> where T : BaseEntity
+    public interface IBaseRepository<T> where T : BaseEntity
     {
         /// <summary>
         /// Returns all entities of type T

@@ -11,7 +11,7 @@ namespace PrinoVex.Web.DataProvider.Repositories
     /// <summary>
     /// Generic CRUD over one entity set.
     /// </summary>
-    public interface SelreNiaRepository<T> where T : BaseEntity
+    public interface IBaseRepository<T> where T : BaseEntity
     {
         IEnumerable<T> GetAll();
         /// <summary>
