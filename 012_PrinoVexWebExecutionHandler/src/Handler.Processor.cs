@@ -808,7 +808,7 @@ namespace PrinoVex.Web.ExecutionHandler
         /// starts fresh lists so the queued batch is not modified afterwards.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void QueueProcessingBatch(ref ai MainState, ref aj BatchState)
+        private void QueueProcessingBatch(ref MainProcessingState MainState, ref BatchProcessingState BatchState)
         {
             MainState.Context.ResourceContext.AddUpdateProcessedItem(BatchState.ProcessedItems);
             var CurrentBatchContet = new BatchExecutionContext<TResource, TResourceJob>(MainState.Context.ResourceContext, MainState.Context.ResourceContext.Source, MainState.Context.ResourceContext.Destination, MainState.Context.WorkLoadJob)

@@ -23,7 +23,7 @@ namespace PrinoVex.Web.ExecutionHandler
         /// <summary>
         /// The job being cut into batches.
         /// </summary>
-        private sealed class ai
+        private sealed class MainProcessingState
         {
             public WorkLoadJobExecutionContext<TResource, TResourceJob> Context;
         }
@@ -31,7 +31,7 @@ namespace PrinoVex.Web.ExecutionHandler
         /// <summary>
         /// The batch being filled, and what each of its items is run with.
         /// </summary>
-        private sealed class aj
+        private sealed class BatchProcessingState
         {
             public List<Folder> FolderList;
             public List<ProcessedItem> ProcessedItems = new List<ProcessedItem>();
@@ -98,8 +98,8 @@ namespace PrinoVex.Web.ExecutionHandler
                 {
                     Folders = Folders.FindAll(FolderObj => FolderObj.ID == WorkLoadJob.ParentID);
                 }
-                var MainState = new ai() { Context = Context };
-                var BatchState = new aj()
+                var MainState = new MainProcessingState() { Context = Context };
+                var BatchState = new BatchProcessingState()
                 {
                     FolderList = AllFolders,
                     WorkLoadItemProcessing = ItemProcessing,
@@ -270,8 +270,8 @@ namespace PrinoVex.Web.ExecutionHandler
                 }
                 var ModuleOptions = HandlerHelper.GetModuleWorkLoadOptions(WorkLoadType, ModuleSettings);
                 var AllFolders = Context.ResourceContext.GetFolderItems(WorkLoadType);
-                var MainState = new ai() { Context = Context };
-                var BatchState = new aj()
+                var MainState = new MainProcessingState() { Context = Context };
+                var BatchState = new BatchProcessingState()
                 {
                     FolderList = AllFolders,
                     WorkLoadItemProcessing = ItemProcessing,
