@@ -343,7 +343,7 @@ namespace PrinoVex.Web.ExecutionHandler
             return ResultErrorObj;
         }
 
-#if OTHER_VERSION_DOCUMENT_CHUNKS // Another version of the ProcessDocumentChunks that Handler.5.cs builds (few lines match; this one sends a Microsoft -> Google attachment held in memory as one chunk); it stays out of the build (README).
+#if OTHER_VERSION_DOCUMENT_CHUNKS // Another version of the ProcessDocumentChunks that Handler.ItemWrites.cs builds (few lines match; this one sends a Microsoft -> Google attachment held in memory as one chunk); it stays out of the build (README).
         /// <summary>
         /// Reads a document chunk by chunk and writes each chunk in the background while the next
         /// one is read. IsSucess is true only after the last write has finished without error and

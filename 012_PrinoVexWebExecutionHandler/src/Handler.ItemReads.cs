@@ -142,7 +142,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 // captures the locals above, so they must not be reused for another item before it
                 // runs.
                 // The document is converted, written and its content uploaded by its write half
-                // (Handler.5), as contacts, categories and tasks are.
+                // (Handler.ItemWrites), as contacts, categories and tasks are.
                 WriteDocumentTask = new Task<Error>(() => ProcessDocumentItem(Context, ItemContextObj));
 #if OTHER_VERSION_DOCUMENT_WRITE // Another version's document write: it writes the source item unconverted (no folder mapping) and never records the item's state; it stays out of the build (README).
                 WriteDocumentTask = new Task<Error>(() =>
