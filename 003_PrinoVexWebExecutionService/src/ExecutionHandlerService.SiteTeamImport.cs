@@ -25,13 +25,13 @@ namespace PrinoVex.Web.ExecutionService
     {
         /// <summary>
         /// Imports site mappings from the job's CSV: column 0 source URL (match key), column 1
-        /// destination URL, column 2 the marked-for-execution flag; w is the required column count.
+        /// destination URL, column 2 the marked-for-execution flag; columnCount is the required column count.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ImportSites(HandlerCommandParams c, IRepository f, StandardJob r, int w)
+        private void ImportSites(HandlerCommandParams c, IRepository repository, StandardJob job, int columnCount)
         {
-            var repo = f.MasterRepo.SiteRepo;
-            using (var reader = OpenStandardJobFile(r.Name))
+            var repo = repository.MasterRepo.SiteRepo;
+            using (var reader = OpenStandardJobFile(job.Name))
             {
                 var row = string.Empty;
                 var toUpdateList = new List<Site>();
@@ -43,10 +43,10 @@ namespace PrinoVex.Web.ExecutionService
                 {
                     var fields = row.Split(',');
                     ++doneCount;
-                    // w is the exact column count; a row with fewer or extra commas is logged and
+                    // columnCount is the exact column count; a row with fewer or extra commas is logged and
                     // skipped but still counted in doneCount and progress. Quoted fields
                     // containing commas are split too.
-                    if (fields.Length != w)
+                    if (fields.Length != columnCount)
                     {
                         _logger.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
                         continue;
@@ -89,12 +89,12 @@ namespace PrinoVex.Web.ExecutionService
 
                     // The difference is negative when LastUpdatedOn is in the past, hence
                     // Math.Abs; progress is written at most about once per 10 seconds.
-                    var timeElapsedFromLastUpdate = r.LastUpdatedOn - DateTime.Now;
+                    var timeElapsedFromLastUpdate = job.LastUpdatedOn - DateTime.Now;
                     if (Math.Abs(timeElapsedFromLastUpdate.TotalSeconds) > 10)
                     {
-                        r.TotalWork = r.CompletedWork = doneCount;
-                        r.LastUpdatedOn = DateTime.Now;
-                        f.MasterRepo.StandardJobRepo.Update(r);
+                        job.TotalWork = job.CompletedWork = doneCount;
+                        job.LastUpdatedOn = DateTime.Now;
+                        repository.MasterRepo.StandardJobRepo.Update(job);
                     }
                 }
 
@@ -103,22 +103,22 @@ namespace PrinoVex.Web.ExecutionService
                 // value.
                 if (toUpdateList?.Count > 0)
                 {
-                    r.TotalWork = r.CompletedWork = doneCount;
-                    r.LastUpdatedOn = DateTime.Now;
-                    f.MasterRepo.StandardJobRepo.Update(r);
+                    job.TotalWork = job.CompletedWork = doneCount;
+                    job.LastUpdatedOn = DateTime.Now;
+                    repository.MasterRepo.StandardJobRepo.Update(job);
                     repo.Update(toUpdateList);
                 }
             }
         }
         /// <summary>
         /// Imports team mappings from the job's CSV: column 0 is the source email, column 1 the
-        /// destination name; w is the required column count.
+        /// destination name; columnCount is the required column count.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ImportTeams(HandlerCommandParams c, IRepository f, StandardJob r, int w)
+        private void ImportTeams(HandlerCommandParams c, IRepository repository, StandardJob job, int columnCount)
         {
-            var repo = f.MasterRepo.TeamRepo;
-            using (var reader = OpenStandardJobFile(r.Name))
+            var repo = repository.MasterRepo.TeamRepo;
+            using (var reader = OpenStandardJobFile(job.Name))
             {
                 var row = string.Empty;
                 var toUpdateList = new List<Team>();
@@ -128,7 +128,7 @@ namespace PrinoVex.Web.ExecutionService
                 {
                     var fields = row.Split(',');
                     ++doneCount;
-                    if (fields.Length != w)
+                    if (fields.Length != columnCount)
                     {
                         _logger.LogError(String.Format("Unable to process line {0} as all required entries are not present", doneCount + 1));
                         continue;
@@ -159,40 +159,40 @@ namespace PrinoVex.Web.ExecutionService
                         toUpdateList.Clear();
                     }
 
-                    var timeElapsedFromLastUpdate = r.LastUpdatedOn - DateTime.Now;
+                    var timeElapsedFromLastUpdate = job.LastUpdatedOn - DateTime.Now;
                     if (Math.Abs(timeElapsedFromLastUpdate.TotalSeconds) > 10)
                     {
-                        r.TotalWork = r.CompletedWork = doneCount;
-                        r.LastUpdatedOn = DateTime.Now;
-                        f.MasterRepo.StandardJobRepo.Update(r);
+                        job.TotalWork = job.CompletedWork = doneCount;
+                        job.LastUpdatedOn = DateTime.Now;
+                        repository.MasterRepo.StandardJobRepo.Update(job);
                     }
                 }
 
                 if (toUpdateList?.Count > 0)
                 {
-                    r.TotalWork = r.CompletedWork = doneCount;
-                    r.LastUpdatedOn = DateTime.Now;
-                    f.MasterRepo.StandardJobRepo.Update(r);
+                    job.TotalWork = job.CompletedWork = doneCount;
+                    job.LastUpdatedOn = DateTime.Now;
+                    repository.MasterRepo.StandardJobRepo.Update(job);
                     repo.Update(toUpdateList);
                 }
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private StreamReader OpenStandardJobFile(DataProvider.Model.StandardJobName c)
+        private StreamReader OpenStandardJobFile(DataProvider.Model.StandardJobName jobName)
         {
             // File name comes from the job name enum, e.g. a job named ImportResourceMappings
             // reads "<AppData>/CSVImports/ImportResourceMappings.csv", where the CSV import of
             // StandardJobsController writes it. Read as ASCII, so non-ASCII bytes do not survive.
-            var path = Path.Combine(Common.Helper.GetAppDataFolderPath(), "CSVImports", c.ToString() + ".csv");
+            var path = Path.Combine(Common.Helper.GetAppDataFolderPath(), "CSVImports", jobName.ToString() + ".csv");
             var fs = File.OpenRead(path);
             return new StreamReader(fs, System.Text.Encoding.ASCII);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void GenerateWorkloadReport(HandlerCommandParams c, IRepository f, StandardJob r)
+        private void GenerateWorkloadReport(HandlerCommandParams c, IRepository repository, StandardJob job)
         {
-            if (!string.IsNullOrEmpty(r.JobConfiguration))
+            if (!string.IsNullOrEmpty(job.JobConfiguration))
             {
-                dynamic config = JObject.Parse(r.JobConfiguration);
+                dynamic config = JObject.Parse(job.JobConfiguration);
                 // JobConfiguration must be JSON with an "ids" array of numeric resource IDs; an
                 // empty or missing selection ends the job without a report.
                 List<long> ids = config.ids.ToObject<List<long>>();
@@ -202,8 +202,8 @@ namespace PrinoVex.Web.ExecutionService
                     return;
                 }
 
-                r.TotalWork = ids.Count;
-                f.MasterRepo.StandardJobRepo.Update(r);
+                job.TotalWork = ids.Count;
+                repository.MasterRepo.StandardJobRepo.Update(job);
                 using (var scope = this.Services.CreateScope())
                 {
                     ICSVService csvService = scope.ServiceProvider.GetRequiredService<ICSVService>();
@@ -223,24 +223,24 @@ namespace PrinoVex.Web.ExecutionService
                     switch (c.ResourceName)
                     {
                         case ResourceName.User:
-                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.User>(path, c.Project, ids, f, csvService, r);
+                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.User>(path, c.Project, ids, repository, csvService, job);
                             break;
                         case ResourceName.Site:
-                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.Site>(path, c.Project, ids, f, csvService, r);
+                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.Site>(path, c.Project, ids, repository, csvService, job);
                             break;
                         case ResourceName.Team:
-                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.Team>(path, c.Project, ids, f, csvService, r);
+                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.Team>(path, c.Project, ids, repository, csvService, job);
                             break;
                         case ResourceName.Group:
-                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.Group>(path, c.Project, ids, f, csvService, r);
+                            CSVUtil.GenerateResourceWorkLoadDetailedCSV<PrinoVex.Web.DataProvider.Model.Master.Group>(path, c.Project, ids, repository, csvService, job);
                             break;
                     }
                     // The report path is written back into the job configuration so the location
                     // can be read from the stored job.
                     config.reportPath = path;
-                    r.JobConfiguration = config.ToString();
+                    job.JobConfiguration = config.ToString();
 
-                    f.MasterRepo.StandardJobRepo.Update(r);
+                    repository.MasterRepo.StandardJobRepo.Update(job);
                 }
             }
 
@@ -252,12 +252,12 @@ namespace PrinoVex.Web.ExecutionService
         /// guarded by locking the StandardJob.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ValidateMarkedResources<P, L>(HandlerCommandParams c, IRepository f, StandardJob r, bool fetchProviderResources, int consumerCount, ProducerConsumer<ResourceValidateContext<P, L>>.ConsumerFunction consumerFunction) where P : Resource where L : ProviderItem
+        private void ValidateMarkedResources<TResource, TItem>(HandlerCommandParams c, IRepository repository, StandardJob job, bool fetchProviderResources, int consumerCount, ProducerConsumer<ResourceValidateContext<TResource, TItem>>.ConsumerFunction consumerFunction) where TResource : Resource where TItem : ProviderItem
         {
             bool isTargetPresent = false;
-            PagedList<P> list = null;
+            PagedList<TResource> list = null;
             var param = new PagingParams { PageNumber = 1, PageSize = 50 };
-            var sourceUserFilter = (string.IsNullOrEmpty(r.JobConfiguration) || r.JobConfiguration == "{}") ? new FilterParams() : JsonConvert.DeserializeObject<FilterParams>(r.JobConfiguration);
+            var sourceUserFilter = (string.IsNullOrEmpty(job.JobConfiguration) || job.JobConfiguration == "{}") ? new FilterParams() : JsonConvert.DeserializeObject<FilterParams>(job.JobConfiguration);
             var sourceFacade = ProviderFacadesUtil.GetInitializedProviderFacade(c.Project.GetDefaultSourceAuthConfig(), c.Project.SourceType);
             var destFacade = ProviderFacadesUtil.GetInitializedProviderFacade(c.Project.GetDefaultDestinationAuthConfig(), c.Project.DestinationType);
             // Only these project modes compare against a target, which has its own addresses; in
@@ -266,17 +266,17 @@ namespace PrinoVex.Web.ExecutionService
             {
                 isTargetPresent = true;
             }
-            Common.ResourceName resourceName = Common.Helper.GetResourNameEnum(typeof(P).FullName);
-            var producerConsumer = new ProducerConsumer<ResourceValidateContext<P, L>>($"CSV {resourceName}", consumerCount, consumerFunction);
+            Common.ResourceName resourceName = Common.Helper.GetResourNameEnum(typeof(TResource).FullName);
+            var producerConsumer = new ProducerConsumer<ResourceValidateContext<TResource, TItem>>($"CSV {resourceName}", consumerCount, consumerFunction);
             producerConsumer.StartConsumer();
-            var ResourceParam = DataProviderHelper.PrepareResourceDBParam<P>();
-            IResourceRepository<P> r1 = f.MasterRepo.GetResourceRepo<P>(ResourceParam);
-            List<L> sourceResources = fetchProviderResources ? ProviderFacadesUtil.GetResources<L>(sourceFacade, resourceName) : new List<L>();
-            List<L> destResoruces = fetchProviderResources ? ProviderFacadesUtil.GetResources<L>(destFacade, resourceName) : new List<L>();
-            var ToUpdadateResourceItems = new List<P>();
+            var ResourceParam = DataProviderHelper.PrepareResourceDBParam<TResource>();
+            IResourceRepository<TResource> resourceRepository = repository.MasterRepo.GetResourceRepo<TResource>(ResourceParam);
+            List<TItem> sourceResources = fetchProviderResources ? ProviderFacadesUtil.GetResources<TItem>(sourceFacade, resourceName) : new List<TItem>();
+            List<TItem> destResoruces = fetchProviderResources ? ProviderFacadesUtil.GetResources<TItem>(destFacade, resourceName) : new List<TItem>();
+            var ToUpdadateResourceItems = new List<TResource>();
             do
             {
-                list = r1.GetMarkedForExecution(c.Project.ID, param, sourceUserFilter);
+                list = resourceRepository.GetMarkedForExecution(c.Project.ID, param, sourceUserFilter);
                 if (list == null || list.Items == null)
                 {
                     // Returning here leaves the consumers started but never told adding is
@@ -286,16 +286,16 @@ namespace PrinoVex.Web.ExecutionService
 
                 // TotalWork follows the current total from the database, since the marked set can
                 // change while paging.
-                if (r.TotalWork != list.Pages.TotalItems)
+                if (job.TotalWork != list.Pages.TotalItems)
                 {
-                    r.TotalWork = list.Pages.TotalItems;
-                    f.MasterRepo.StandardJobRepo.Update(r);
+                    job.TotalWork = list.Pages.TotalItems;
+                    repository.MasterRepo.StandardJobRepo.Update(job);
                 }
                 if (list.Items != null)
                 {
                     foreach (var u in list.Items)
                     {
-                        var validateUser = new ResourceValidateContext<P, L>(u, c.Project, f, r, !isTargetPresent);
+                        var validateUser = new ResourceValidateContext<TResource, TItem>(u, c.Project, repository, job, !isTargetPresent);
                         validateUser.SourceFacade = sourceFacade;
                         validateUser.DestinationFacade = destFacade;
                         validateUser.SourceResourceItems = sourceResources;
@@ -310,10 +310,10 @@ namespace PrinoVex.Web.ExecutionService
             // final flush happens only after all consumers finish so no item is added during it.
             producerConsumer.AddingCompleted();
             producerConsumer.WaitToFinish();
-            f.MasterRepo.StandardJobRepo.Update(r);
+            repository.MasterRepo.StandardJobRepo.Update(job);
             if (ToUpdadateResourceItems.Count > 0)
             {
-                r1.Update(ToUpdadateResourceItems);
+                resourceRepository.Update(ToUpdadateResourceItems);
             }
         }
 
