@@ -86,7 +86,7 @@ namespace PrinoVex.Web.ExecutionService.WorkerService
                     IRepository repo = new Repository(w.Name);
                     // Status values 0 and 1 are compared as integers; these are the pending and
                     // queued states.
-                    var Jobs = repo.MasterRepo.StandardJobRepo.Search(p => ((int)p.Status == 0 || (int)p.Status == 1));
+                    var Jobs = repo.MasterRepo.StandardJobRepo.Search(p => ((int)p.Status == (int)JobStatus.Pending || (int)p.Status == (int)JobStatus.Running));
                     foreach (var standardJobs in Jobs)
                     {
                         // The default project is read once per job, so it is fetched again for

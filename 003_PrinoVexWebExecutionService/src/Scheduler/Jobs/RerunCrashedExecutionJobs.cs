@@ -8,6 +8,7 @@ using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.ExecutionService.Helpers;
 using PrinoVex.Web.DataProvider.Repositories;
 using PrinoVex.Web.DataProvider;
+using PrinoVex.Web.DataProvider.Model;
 
 namespace PrinoVex.Web.ExecutionService.Scheduler.Jobs
 {
@@ -44,7 +45,7 @@ namespace PrinoVex.Web.ExecutionService.Scheduler.Jobs
                     IStandardJobRepository jobRepsository = repo.MasterRepo.StandardJobRepo;
                     // Status values 0 and 1 are taken as unfinished; any job left in those states
                     // is queued again on every run.
-                    var existingCrashedJobs = jobRepsository.Search(x => (int)x.Status == 0 || (int)x.Status == 1);
+                    var existingCrashedJobs = jobRepsository.Search(x => (int)x.Status == (int)JobStatus.Pending || (int)x.Status == (int)JobStatus.Running);
                     foreach (var job in existingCrashedJobs)
                     {
                         // One ScheduleRun per re-queued job, all under the same schedule ID, each

@@ -4,6 +4,7 @@ using Microsoft.Extensions.Logging;
 using Quartz;
 using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
+using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
 using PrinoVex.Web.DataProvider.Repositories;
 
@@ -103,7 +104,7 @@ namespace PrinoVex.Web.ExecutionService.Scheduler.Jobs
         /// </summary>
         private bool IsAnotherInstanceRunning(HandlerCommand c, IRepository repo)
         {
-            var job = repo.MasterRepo.StandardJobRepo.Get(x => ((int)x.Status == 0 || (int)x.Status == 1) && x.Name == c.Parameters.StandardJobName && x.ResourceName == c.Parameters.ResourceName);
+            var job = repo.MasterRepo.StandardJobRepo.Get(x => ((int)x.Status == (int)JobStatus.Pending || (int)x.Status == (int)JobStatus.Running) && x.Name == c.Parameters.StandardJobName && x.ResourceName == c.Parameters.ResourceName);
             return job != null;
         }
     }
