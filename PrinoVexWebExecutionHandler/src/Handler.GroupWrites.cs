@@ -377,7 +377,7 @@ namespace PrinoVex.Web.ExecutionHandler
                 // folder's DestinationID is used, which stays null when no folder was resolved.
                 if (DestinationGroupMemberItem.ParentItemID == null)
                 {
-                    DestinationGroupMemberItem.ParentItemID = (string)ItemContextObj.Folder?.DestinationID;
+                    DestinationGroupMemberItem.ParentItemID = ItemContextObj.Folder?.DestinationID;
                 }
                 var DestinationItem = Context.Destination.WriteGroupMember(DestinationGroupMemberItem);
 
@@ -433,7 +433,7 @@ namespace PrinoVex.Web.ExecutionHandler
             {
                 if (DestinationSiteListItem.ParentItemID == null)
                 {
-                    DestinationSiteListItem.ParentItemID = (string)ItemContextObj.Folder?.DestinationID;
+                    DestinationSiteListItem.ParentItemID = ItemContextObj.Folder?.DestinationID;
                 }
                 var DestinationItem = Context.Destination.WriteSiteListItem(DestinationSiteListItem);
 
@@ -498,7 +498,7 @@ namespace PrinoVex.Web.ExecutionHandler
             {
                 if (DestinationSiteGenericListItem.ParentItemID == null)
                 {
-                    DestinationSiteGenericListItem.ParentItemID = (string)ItemContextObj.Folder?.DestinationID;
+                    DestinationSiteGenericListItem.ParentItemID = ItemContextObj.Folder?.DestinationID;
                 }
                 var DestinationItem = Context.Destination.WriteSiteGenericListItem(DestinationSiteGenericListItem);
 
@@ -551,7 +551,7 @@ namespace PrinoVex.Web.ExecutionHandler
             {
                 if (DestinationTeamMemberItem.ParentItemID == null)
                 {
-                    DestinationTeamMemberItem.ParentItemID = (string)ItemContextObj.Folder?.DestinationID;
+                    DestinationTeamMemberItem.ParentItemID = ItemContextObj.Folder?.DestinationID;
                 }
                 var DestinationItem = Context.Destination.WriteTeamMember(DestinationTeamMemberItem);
 
@@ -604,7 +604,7 @@ namespace PrinoVex.Web.ExecutionHandler
             {
                 if (DestinationTeamChannelItem.ParentItemID == null)
                 {
-                    DestinationTeamChannelItem.ParentItemID = (string)ItemContextObj.Folder?.DestinationID;
+                    DestinationTeamChannelItem.ParentItemID = ItemContextObj.Folder?.DestinationID;
                 }
                 var DestinationItem = Context.Destination.WriteTeamChannel(DestinationTeamChannelItem);
 

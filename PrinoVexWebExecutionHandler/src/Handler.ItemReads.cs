@@ -219,7 +219,7 @@ namespace PrinoVex.Web.ExecutionHandler
 
                             // The end passed for slicing never goes past the bytes actually held,
                             // even if SizeEstimate differs from FileData.Length.
-                            int i1 = ExtractedSourceDocument.FileData.Length < WriteEnd ? (int)ExtractedSourceDocument.FileData.Length : WriteEnd;
+                            int i1 = ExtractedSourceDocument.FileData.Length < WriteEnd ? ExtractedSourceDocument.FileData.Length : WriteEnd;
                             byte[] chunk = Helper.GetByteChunk(ref WriteStart, ref i1, ExtractedSourceDocument.FileData, ModuleSettings.Document.ChunkSize);
 
                             ChunkData DestinationChunk = new ChunkData(ModuleSettings.Document.ChunkSize,

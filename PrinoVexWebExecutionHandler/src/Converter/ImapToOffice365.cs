@@ -53,8 +53,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 {
                     // The raw text is turned into UTF-8 bytes before it is attached as MIME
                     // content.
-                    byte[] bbb = System.Text.Encoding.UTF8.GetBytes(SourceEmailItem.Raw);
-                    email.MimeContent = new MimeContent("unicode", bbb);
+                    email.MimeContent = new MimeContent("unicode", System.Text.Encoding.UTF8.GetBytes(SourceEmailItem.Raw));
                 }
                 //Convert email
                 emailItem = new PrinoVex.Web.Common.EmailItem(ConverterParam.DestinationEmailID, email);
