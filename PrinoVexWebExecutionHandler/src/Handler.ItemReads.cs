@@ -219,8 +219,8 @@ namespace PrinoVex.Web.ExecutionHandler
 
                             // The end passed for slicing never goes past the bytes actually held,
                             // even if SizeEstimate differs from FileData.Length.
-                            int i1 = ExtractedSourceDocument.FileData.Length < WriteEnd ? ExtractedSourceDocument.FileData.Length : WriteEnd;
-                            byte[] chunk = Helper.GetByteChunk(ref WriteStart, ref i1, ExtractedSourceDocument.FileData, ModuleSettings.Document.ChunkSize);
+                            int ChunkEnd = ExtractedSourceDocument.FileData.Length < WriteEnd ? ExtractedSourceDocument.FileData.Length : WriteEnd;
+                            byte[] chunk = Helper.GetByteChunk(ref WriteStart, ref ChunkEnd, ExtractedSourceDocument.FileData, ModuleSettings.Document.ChunkSize);
 
                             ChunkData DestinationChunk = new ChunkData(ModuleSettings.Document.ChunkSize,
                                                                        ExtractedSourceDocument.SizeEstimate)
