@@ -96,7 +96,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                     Root.Rules.Add(new Rule()
                     {
                         Field = Utility.Config.MailConfig.MailField.Participants, //participants
-                        Value = (string)Sender.Entity,
+                        Value = Sender.Entity,
                         SearchType = Common.SearchType.Partial,
                         Operator = Common.Operator.And
                     });
@@ -107,7 +107,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                     Root.Rules.Add(new Rule()
                     {
                         Field = Utility.Config.MailConfig.MailField.Subject,
-                        Value = "*" + (string)Sender.Entity + "*",
+                        Value = "*" + Sender.Entity + "*",
                         SearchType = Common.SearchType.Wildcard,
                         Operator = Common.Operator.Or
                     });
@@ -116,7 +116,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                     Root.Rules.Add(new Rule()
                     {
                         Field = Utility.Config.MailConfig.MailField.Participants, //participants
-                        Value = (string)Sender.Entity,
+                        Value = Sender.Entity,
                         SearchType = Common.SearchType.Partial,
                         Operator = Common.Operator.Or
                     });
@@ -140,21 +140,21 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                             new Rule()
                             {
                                 Field = Utility.Config.MailConfig.MailField.CC,
-                                Value = (string) Receiver.Entity,
+                                Value = Receiver.Entity,
                                 SearchType = Common.SearchType.Partial,
                                 Operator = Common.Operator.And
                             },
                             new Rule()
                             {
                                 Field = Utility.Config.MailConfig.MailField.To,
-                                Value = (string) Receiver.Entity,
+                                Value = Receiver.Entity,
                                 SearchType = Common.SearchType.Partial,
                                 Operator = Common.Operator.And
                             },
                             new Rule()
                             {
                                 Field = Utility.Config.MailConfig.MailField.BCC,
-                                Value = (string) Receiver.Entity,
+                                Value = Receiver.Entity,
                                 SearchType = Common.SearchType.Partial,
                                 Operator = Common.Operator.And
                             }
@@ -179,21 +179,21 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                             new Rule()
                             {
                                 Field = Utility.Config.MailConfig.MailField.CC,
-                                Value = (string) Receiver.Entity,
+                                Value = Receiver.Entity,
                                 SearchType = Common.SearchType.Partial,
                                 Operator = Common.Operator.Or
                             },
                             new Rule()
                             {
                                 Field = Utility.Config.MailConfig.MailField.To,
-                                Value = (string) Receiver.Entity,
+                                Value = Receiver.Entity,
                                 SearchType = Common.SearchType.Partial,
                                 Operator = Common.Operator.Or
                             },
                             new Rule()
                             {
                                 Field = Utility.Config.MailConfig.MailField.BCC,
-                                Value = (string) Receiver.Entity,
+                                Value = Receiver.Entity,
                                 SearchType = Common.SearchType.Partial,
                                 Operator = Common.Operator.Or
                             }

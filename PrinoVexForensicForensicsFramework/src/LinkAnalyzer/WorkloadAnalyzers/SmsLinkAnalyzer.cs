@@ -58,7 +58,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                     Root.Rules.Add(new Rule()
                     {
                         Field = Utility.Config.SMSBasic.SenderID,
-                        Value = (string)Sender.Entity,
+                        Value = Sender.Entity,
                         SearchType = Common.SearchType.Partial,
                         Operator = Common.Operator.And
                     });
@@ -73,7 +73,7 @@ namespace PrinoVex.Forensic.ForensicsFramework.LinkAnalyzer.WorkloadAnalyzers
                     Root.Rules.Add(new Rule()
                     {
                         Field = Utility.Config.SMSBasic.TargetNos,
-                        Value = (string)Receiver.Entity,
+                        Value = Receiver.Entity,
                         SearchType = Common.SearchType.Partial,
                         Operator = Common.Operator.And
                     });
