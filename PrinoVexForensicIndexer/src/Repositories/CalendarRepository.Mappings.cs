@@ -16,27 +16,27 @@ namespace PrinoVex.Forensic.Indexer.Repositories
         private static ITextProperty MapToSecondaryField(TextPropertyDescriptor<CalendarItem> t) =>
             t.Name("not_analyzed").Analyzer("not_analyzed");
 
-        private static ITextProperty MapTextField1(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.CC).Fields(RecipientFields);
-        private static ITextProperty MapTextField2(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.BCC).Fields(RecipientFields);
-        private static ITextProperty MapTextField3(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.SenderName).Fields(TextFields);
-        private static ITextProperty MapTextField4(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.SenderEmailAddress).Fields(RecipientFields);
-        private static ITextProperty MapTextField5(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.SentOnBehalfOfName).Fields(TextFields);
-        private static ITextProperty MapTextField6(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.SentOnBehalfOfEmailAddress).Fields(RecipientFields);
-        private static ITextProperty MapTextField7(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.ReceivedByName).Fields(TextFields);
-        private static ITextProperty MapTextField8(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.ReceivedOnBehalfOfName).Fields(TextFields);
-        private static ITextProperty MapTextField9(TextPropertyDescriptor<CalendarItem> t) => MapOrganizer(t);
-        private static ITextProperty MapTextField10(TextPropertyDescriptor<CalendarItem> t) => MapRequiredAttendees(t);
-        private static ITextProperty MapTextField11(TextPropertyDescriptor<CalendarItem> t) => MapOptionalAttendees(t);
-        private static ITextProperty MapTextField12(TextPropertyDescriptor<CalendarItem> t) => MapResources(t);
-        private static ITextProperty MapTextField13(TextPropertyDescriptor<CalendarItem> t) => MapLocation(t);
-        private static ITextProperty MapTextField14(TextPropertyDescriptor<CalendarItem> t) => MapRecurrenceString(t);
-        private static ITextProperty MapTextField15(TextPropertyDescriptor<CalendarItem> t) => MapStartTimeZone(t);
-        private static ITextProperty MapTextField16(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.EndTimeZone).Fields(RecipientFields);
-        private static ITextProperty MapTextField17(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.FolderPath).Fields(f => f.Text(MapToSecondaryField));
-        private static ITextProperty MapTextField18(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.Categories).Fields(TextFields);
-        private static ITextProperty MapTextField19(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.ConversationTopic).Fields(TextFields);
-        private static ITextProperty MapTextField20(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.ReplyRecipientNames).Fields(RecipientFields);
-        private static ITextProperty MapTextField21(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.FileName).Analyzer("filename_analyzer").Fields(TextFields);
+        private static ITextProperty MapCCField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.CC).Fields(RecipientFields);
+        private static ITextProperty MapBCCField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.BCC).Fields(RecipientFields);
+        private static ITextProperty MapSenderNameField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.SenderName).Fields(TextFields);
+        private static ITextProperty MapSenderEmailAddressField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.SenderEmailAddress).Fields(RecipientFields);
+        private static ITextProperty MapSentOnBehalfOfNameField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.SentOnBehalfOfName).Fields(TextFields);
+        private static ITextProperty MapSentOnBehalfOfEmailAddressField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.SentOnBehalfOfEmailAddress).Fields(RecipientFields);
+        private static ITextProperty MapReceivedByNameField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.ReceivedByName).Fields(TextFields);
+        private static ITextProperty MapReceivedOnBehalfOfNameField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.ReceivedOnBehalfOfName).Fields(TextFields);
+        private static ITextProperty MapOrganizerField(TextPropertyDescriptor<CalendarItem> t) => MapOrganizer(t);
+        private static ITextProperty MapRequiredAttendeesField(TextPropertyDescriptor<CalendarItem> t) => MapRequiredAttendees(t);
+        private static ITextProperty MapOptionalAttendeesField(TextPropertyDescriptor<CalendarItem> t) => MapOptionalAttendees(t);
+        private static ITextProperty MapResourcesField(TextPropertyDescriptor<CalendarItem> t) => MapResources(t);
+        private static ITextProperty MapLocationField(TextPropertyDescriptor<CalendarItem> t) => MapLocation(t);
+        private static ITextProperty MapRecurrenceStringField(TextPropertyDescriptor<CalendarItem> t) => MapRecurrenceString(t);
+        private static ITextProperty MapStartTimeZoneField(TextPropertyDescriptor<CalendarItem> t) => MapStartTimeZone(t);
+        private static ITextProperty MapEndTimeZoneField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.EndTimeZone).Fields(RecipientFields);
+        private static ITextProperty MapFolderPathField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.FolderPath).Fields(f => f.Text(MapToSecondaryField));
+        private static ITextProperty MapCategoriesField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.Categories).Fields(TextFields);
+        private static ITextProperty MapConversationTopicField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.ConversationTopic).Fields(TextFields);
+        private static ITextProperty MapReplyRecipientNamesField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.ReplyRecipientNames).Fields(RecipientFields);
+        private static ITextProperty MapFileNameField(TextPropertyDescriptor<CalendarItem> t) => t.Name(n => n.FileName).Analyzer("filename_analyzer").Fields(TextFields);
 
         /// <summary>
         /// The folder part of the appointment id is a keyword, so items are found by their folder
