@@ -64,13 +64,13 @@ namespace PrinoVex.Forensic.Indexer
         /// <returns>An elastic search query</returns>
         public QueryContainer ProcessFilter(RuleGroup RuleGroup)
         {
-            // LC1, LC2 and LC3 collect the AND, OR and NOT children. A group has one Condition, so
-            // only one list is ever filled per group.
-            List<QueryContainer> LC1 = new List<QueryContainer>();
-            List<QueryContainer> LC2 = new List<QueryContainer>();
-            List<QueryContainer> LC3 = new List<QueryContainer>();
+            // mustQueries, shouldQueries and mustNotQueries collect the AND, OR and NOT children. A
+            // group has one Condition, so only one list is ever filled per group.
+            List<QueryContainer> mustQueries = new List<QueryContainer>();
+            List<QueryContainer> shouldQueries = new List<QueryContainer>();
+            List<QueryContainer> mustNotQueries = new List<QueryContainer>();
 
-            QueryContainer queryContainer1, queryContainer2, queryContainer3;
+            QueryContainer mustQuery, shouldQuery, mustNotQuery;
 
             QueryContainer subQuery;
 
@@ -84,19 +84,19 @@ namespace PrinoVex.Forensic.Indexer
                     switch (RuleGroup.Condition)
                     {
                         case Condition.And:
-                            LC1.Add(subQuery);
+                            mustQueries.Add(subQuery);
                             break;
                         case Condition.Or:
-                            LC2.Add(subQuery);
+                            shouldQueries.Add(subQuery);
                             break;
                         case Condition.Not:
-                            LC3.Add(subQuery);
+                            mustNotQueries.Add(subQuery);
                             break;
                     }
                 }
             }
 
-            QueryContainer subQuery1;
+            QueryContainer groupQuery;
 
             // The null-conditional means a null RuleGroups list is skipped the same way as an
             // empty one. Child groups recurse and are placed in the same list as this group's
@@ -105,17 +105,17 @@ namespace PrinoVex.Forensic.Indexer
             {
                 foreach (RuleGroup ChildRuleGroup in RuleGroup.RuleGroups)
                 {
-                    subQuery1 = ProcessFilter(ChildRuleGroup);
+                    groupQuery = ProcessFilter(ChildRuleGroup);
                     switch (RuleGroup.Condition)
                     {
                         case Condition.And:
-                            LC1.Add(subQuery1);
+                            mustQueries.Add(groupQuery);
                             break;
                         case Condition.Or:
-                            LC2.Add(subQuery1);
+                            shouldQueries.Add(groupQuery);
                             break;
                         case Condition.Not:
-                            LC3.Add(subQuery1);
+                            mustNotQueries.Add(groupQuery);
                             break;
                     }
                 }
@@ -123,17 +123,17 @@ namespace PrinoVex.Forensic.Indexer
 
             // NegateCriteria wraps the whole AND block in a NOT, with the operator ! on the
             // QueryContainer. It does not flip the individual rules inside.
-            queryContainer1 = !RuleGroup.NegateCriteria ? (QueryContainer) new BoolQuery
-                                  {Must = LC1} : !new BoolQuery {Must = LC1};
-            queryContainer2 = !RuleGroup.NegateCriteria ? (QueryContainer) new BoolQuery
-                                  {Should = LC2} : !new BoolQuery {Should = LC2};
+            mustQuery = !RuleGroup.NegateCriteria ? (QueryContainer) new BoolQuery
+                                  {Must = mustQueries} : !new BoolQuery {Must = mustQueries};
+            shouldQuery = !RuleGroup.NegateCriteria ? (QueryContainer) new BoolQuery
+                                  {Should = shouldQueries} : !new BoolQuery {Should = shouldQueries};
             // Combining with && merges the pieces into one bool query. An empty BoolQuery or
             // MultiMatchQuery from NEST is treated as conditionless and drops out. For example, an
             // OR group with two rules ends up as a single should clause holding those two rules,
             // and a NOT group as a must_not clause that none of its rules may match.
-            queryContainer3 = !RuleGroup.NegateCriteria ? (QueryContainer) new BoolQuery
-                                  {MustNot = LC3} : !new BoolQuery {MustNot = LC3};
-            return new MultiMatchQuery() && queryContainer1 && queryContainer2 && queryContainer3;
+            mustNotQuery = !RuleGroup.NegateCriteria ? (QueryContainer) new BoolQuery
+                                  {MustNot = mustNotQueries} : !new BoolQuery {MustNot = mustNotQueries};
+            return new MultiMatchQuery() && mustQuery && shouldQuery && mustNotQuery;
         }
         /// <summary>
         /// Building the query
@@ -719,18 +719,18 @@ namespace PrinoVex.Forensic.Indexer
 
                     // A single `"` character satisfies both StartsWith and EndsWith, so it is also
                     // routed to GetPhraseQuery.
-                    QueryContainer queryContainer1 = Rule.Value.StartsWith("\"") && Rule.Value.EndsWith("\"")
+                    QueryContainer textQuery = Rule.Value.StartsWith("\"") && Rule.Value.EndsWith("\"")
 
                         ? GetPhraseQuery(Rule)
                         : GetMultimatchQuery(Rule);
 
-                    if (Rule.IsNestedField) queryContainer1 = GetNestedQuery(Rule, queryContainer1);
+                    if (Rule.IsNestedField) textQuery = GetNestedQuery(Rule, textQuery);
 
-                    return Rule.Operator == Common.Operator.Equal ? queryContainer1 : !queryContainer1;
+                    return Rule.Operator == Common.Operator.Equal ? textQuery : !textQuery;
                 case Common.Operator.Contains:
                 case Common.Operator.NotContains:
 
-                    QueryContainer queryContainer2 = new MultiMatchQuery
+                    QueryContainer containsQuery = new MultiMatchQuery
                     {
                         Fields = Rule.Field + ".edge_ngrammed",
                         Query = Rule.Value,
@@ -741,14 +741,14 @@ namespace PrinoVex.Forensic.Indexer
                     Rule.FieldToHighlight = Rule.Field + ".edge_ngrammed";
 
                     if (Rule.IsNestedField)
-                        queryContainer2 = GetNestedQuery(Rule, queryContainer2);
+                        containsQuery = GetNestedQuery(Rule, containsQuery);
 
-                    return Rule.Operator == Common.Operator.Contains ? queryContainer2 : !queryContainer2;
+                    return Rule.Operator == Common.Operator.Contains ? containsQuery : !containsQuery;
 
                 case Common.Operator.StartsWith:
 
                     // StartsWith has no negated form and always returns the positive prefix match.
-                    QueryContainer queryContainer3 = new MatchPhrasePrefixQuery
+                    QueryContainer prefixQuery = new MatchPhrasePrefixQuery
                     {
                         Field = Rule.Field + ".not_analyzed",
                         Query = Rule.Value
@@ -757,20 +757,20 @@ namespace PrinoVex.Forensic.Indexer
                     Rule.FieldToHighlight = Rule.Field + ".not_analyzed";
 
                     if (Rule.IsNestedField)
-                        queryContainer3 = GetNestedQuery(Rule, queryContainer3);
+                        prefixQuery = GetNestedQuery(Rule, prefixQuery);
 
-                    return queryContainer3;
+                    return prefixQuery;
 
                 case Common.Operator.EndsWith:
 
                     // GetWildcardQuery may already have wrapped the query as nested through its
                     // own branches, so this can add a second nested layer.
-                    QueryContainer queryContainer4 = GetWildcardQuery(Rule);
+                    QueryContainer suffixQuery = GetWildcardQuery(Rule);
 
                     if (Rule.IsNestedField)
-                        queryContainer4 = GetNestedQuery(Rule, queryContainer4);
+                        suffixQuery = GetNestedQuery(Rule, suffixQuery);
 
-                    return queryContainer4;
+                    return suffixQuery;
 
                 case Common.Operator.IsNotEmpty:
                 case Common.Operator.IsEmpty:
@@ -779,7 +779,7 @@ namespace PrinoVex.Forensic.Indexer
                     // The two are joined as should clauses.
                     List<QueryContainer> list = new List<QueryContainer>();
 
-                    QueryContainer queryContainer5 = new MatchQuery
+                    QueryContainer emptyValueQuery = new MatchQuery
                     {
                         Field = Rule.Field + ".not_analyzed",
                         Query = "",
@@ -788,13 +788,13 @@ namespace PrinoVex.Forensic.Indexer
 
                     Rule.FieldToHighlight = Rule.Field + ".not_analyzed";
 
-                    list.Add(queryContainer5);
+                    list.Add(emptyValueQuery);
 
-                    QueryContainer queryContainer6 = !new ExistsQuery { Field = Rule.Field, IsVerbatim = true };
+                    QueryContainer noFieldQuery = !new ExistsQuery { Field = Rule.Field, IsVerbatim = true };
 
-                    list.Add(queryContainer6);
+                    list.Add(noFieldQuery);
 
-                    QueryContainer queryContainer7 = new BoolQuery { Should = list };
+                    QueryContainer missingQuery = new BoolQuery { Should = list };
 
                     // Value must parse as "true" or "false", in any letter case, or a
                     // FormatException is thrown. IsNotEmpty with false behaves the same as
@@ -803,10 +803,10 @@ namespace PrinoVex.Forensic.Indexer
 
                     if (Rule.Operator == Common.Operator.IsNotEmpty)
                     {
-                        return parseBoolean ? !queryContainer7 : queryContainer7;
+                        return parseBoolean ? !missingQuery : missingQuery;
                     }
 
-                    return parseBoolean ? queryContainer7 : !queryContainer7;
+                    return parseBoolean ? missingQuery : !missingQuery;
             }
         }
 
@@ -820,20 +820,20 @@ namespace PrinoVex.Forensic.Indexer
             var isToCtDate = Rule.ValueTo == "__#CURRENT_DATE__";
             if (isToCtDate)
                 Rule.ValueTo = DateTime.Now.ToString("yyyy-MM-dd");
-            QueryContainer queryContainer1;
+            QueryContainer query;
 
             switch (Rule.Operator)
             {
 
                 case Operator.GreaterThan:
-                    queryContainer1 = new DateRangeQuery
+                    query = new DateRangeQuery
                     {
                         Field = Rule.Field,
                         GreaterThan = DateMath.FromString(Rule.Value)
                     };
                     break;
                 case Operator.GreaterThanEqual:
-                    queryContainer1 = new DateRangeQuery
+                    query = new DateRangeQuery
                     {
                         Field = Rule.Field,
                         GreaterThanOrEqualTo = DateMath.FromString(Rule.Value)
@@ -841,140 +841,140 @@ namespace PrinoVex.Forensic.Indexer
                     };
                     break;
                 case Operator.LessThan:
-                    queryContainer1 = new DateRangeQuery
+                    query = new DateRangeQuery
                     {
                         Field = Rule.Field,
                         LessThan = DateMath.FromString(Rule.Value)
                     };
                     break;
                 case Operator.LessThanEqual:
-                    queryContainer1 = new DateRangeQuery
+                    query = new DateRangeQuery
                     {
                         Field = Rule.Field,
                         LessThanOrEqualTo = DateMath.FromString(Rule.Value)
                     };
                     break;
                 case Operator.Between:
-                    QueryContainer queryContainer2 = new DateRangeQuery
+                    QueryContainer fromQuery = new DateRangeQuery
                     {
                         Field = Rule.Field,
                         GreaterThanOrEqualTo = DateMath.FromString(Rule.Value)
                     };
-                    QueryContainer queryContainer3 = new DateRangeQuery
+                    QueryContainer toQuery = new DateRangeQuery
                     {
                         Field = Rule.Field,
                         LessThanOrEqualTo = DateMath.FromString(Rule.ValueTo)
                     };
-                    queryContainer1 = queryContainer2 && queryContainer3;
+                    query = fromQuery && toQuery;
                     break;
                 // NotBetween excludes both endpoints from the outside range. For example,
                 // 2020-01-01 to 2020-01-31 matches dates before the first or after the
                 // thirty-first.
                 case Operator.NotBetween:
-                    QueryContainer queryContainer4 = new DateRangeQuery
+                    QueryContainer beforeQuery = new DateRangeQuery
                     {
                         Field = Rule.Field,
                         LessThan = DateMath.FromString(Rule.Value)
                     };
-                    QueryContainer queryContainer5 = new DateRangeQuery
+                    QueryContainer afterQuery = new DateRangeQuery
                     {
                         Field = Rule.Field,
                         GreaterThan = DateMath.FromString(Rule.ValueTo)
                     };
-                    queryContainer1 = queryContainer4 || queryContainer5;
+                    query = beforeQuery || afterQuery;
                     break;
                 // Any other operator, Equal included, is an exact date match through an inclusive
                 // range from Value to Value. All operators except Equal negate it.
                 default:
-                    QueryContainer queryContainer6 = new DateRangeQuery
+                    QueryContainer onDateQuery = new DateRangeQuery
                     {
                         Field = Rule.Field,
                         GreaterThanOrEqualTo = DateMath.FromString(Rule.Value),
                         LessThanOrEqualTo = DateMath.FromString(Rule.Value)
                     };
-                    queryContainer1 = Rule.Operator == Common.Operator.Equal ? queryContainer6 : !queryContainer6;
+                    query = Rule.Operator == Common.Operator.Equal ? onDateQuery : !onDateQuery;
                     break;
             }
-            return queryContainer1;
+            return query;
         }
 
         private QueryContainer GetQueryForNumberRange(Rule Rule)
         {
-            QueryContainer queryContainer1;
+            QueryContainer query;
 
             // long.Parse throws on empty text, non-numeric text or values outside the Int64 range.
             switch (Rule.Operator)
             {
                 case Operator.GreaterThan:
-                    QueryContainer queryContainer2 = new LongRangeQuery
+                    QueryContainer greaterThanQuery = new LongRangeQuery
                     {
                         Field = Rule.Field,
                         GreaterThan = new long?(long.Parse(Rule.Value))
                     };
-                    queryContainer1 = queryContainer2;
+                    query = greaterThanQuery;
                     break;
                 case Operator.GreaterThanEqual:
-                    QueryContainer queryContainer3 = new LongRangeQuery
+                    QueryContainer greaterThanOrEqualQuery = new LongRangeQuery
                     {
                         Field = Rule.Field,
                         GreaterThanOrEqualTo = new long?(long.Parse(Rule.Value))
                     };
-                    queryContainer1 = queryContainer3;
+                    query = greaterThanOrEqualQuery;
                     break;
                 case Operator.LessThan:
-                    QueryContainer queryContainer4 = new LongRangeQuery
+                    QueryContainer lessThanQuery = new LongRangeQuery
                     {
                         Field = Rule.Field,
                         LessThan = new long?(long.Parse(Rule.Value))
                     };
-                    queryContainer1 = queryContainer4;
+                    query = lessThanQuery;
                     break;
                 case Operator.LessThanEqual:
-                    QueryContainer queryContainer5 = new LongRangeQuery
+                    QueryContainer lessThanOrEqualQuery = new LongRangeQuery
                     {
                         Field = Rule.Field,
                         LessThanOrEqualTo = new long?(long.Parse(Rule.Value))
                     };
-                    queryContainer1 = queryContainer5;
+                    query = lessThanOrEqualQuery;
                     break;
                 case Operator.Between:
-                    QueryContainer queryContainer6 = new LongRangeQuery
+                    QueryContainer fromQuery = new LongRangeQuery
                     {
                         Field = Rule.Field,
                         GreaterThanOrEqualTo = new long?(long.Parse(Rule.Value))
                     };
-                    QueryContainer queryContainer7 = new LongRangeQuery
+                    QueryContainer toQuery = new LongRangeQuery
                     {
                         Field = Rule.Field,
                         LessThanOrEqualTo = new long?(long.Parse(Rule.ValueTo))
                     };
-                    queryContainer1 = queryContainer6 && queryContainer7;
+                    query = fromQuery && toQuery;
                     break;
                 // As in the date version, the bounds themselves belong to Between, not NotBetween.
                 case Operator.NotBetween:
-                    QueryContainer queryContainer8 = new LongRangeQuery
+                    QueryContainer belowQuery = new LongRangeQuery
                     {
                         Field = Rule.Field,
                         LessThan = new long?(long.Parse(Rule.Value))
                     };
-                    QueryContainer queryContainer9 = new LongRangeQuery
+                    QueryContainer aboveQuery = new LongRangeQuery
                     {
                         Field = Rule.Field,
                         GreaterThan = new long?(long.Parse(Rule.ValueTo))
                     };
-                    queryContainer1 = queryContainer8 || queryContainer9;
+                    query = belowQuery || aboveQuery;
                     break;
                 default:
-                    QueryContainer queryContainer10 = new TermQuery
+                    QueryContainer termQuery = new TermQuery
                     {
                         Field = Rule.Field,
                         Value = long.Parse(Rule.Value)
                     };
-                    QueryContainer queryContainer11 = queryContainer10;
-                    queryContainer1 = Rule.Operator != Operator.Equal ? !queryContainer11 : queryContainer11;
+                    QueryContainer equalQuery = termQuery;
+                    query = Rule.Operator != Operator.Equal ? !equalQuery : equalQuery;
                     break;
             }
-            return queryContainer1;
+            return query;
         }
 
         /// <summary>
