@@ -14,9 +14,9 @@ namespace FileItems
         public String m_strCallID;
         public ConversationID m_objConvID;
         public ConversationType m_MessengerType;
-        public CallID(String p_strChatID, ConversationID p_objConvID)
+        public CallID(String p_strCallID, ConversationID p_objConvID)
         {
-            this.m_strCallID = p_strChatID;
+            this.m_strCallID = p_strCallID;
             this.m_objConvID = p_objConvID;
             this.m_MessengerType = ConversationType.CALL;
         }
