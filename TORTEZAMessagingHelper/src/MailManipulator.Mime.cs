@@ -681,13 +681,13 @@ namespace TORTEZA.MessagingHelper
                     // X-Priority header.
                     switch (p_emailItem.Importance)
                     {
-                        case 0:
+                        case (int)ImportanceType.LOW:
                             objEmail.AddHeaderField(strXPriority, "Low");
                             break;
-                        case 1:
+                        case (int)ImportanceType.NORMAL:
                             objEmail.AddHeaderField(strXPriority, "Normal");
                             break;
-                        case 2:
+                        case (int)ImportanceType.HIGH:
                             objEmail.AddHeaderField(strXPriority, "High");
                             break;
                     }

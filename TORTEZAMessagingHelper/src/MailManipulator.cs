@@ -956,13 +956,13 @@ namespace TORTEZA.MessagingHelper
                     // priority header.
                     switch (p_emailItem.Importance)
                     {
-                        case 0:
+                        case (int)ImportanceType.LOW:
                             email.AddHeaderField("X-Priority", "Low");
                             break;
-                        case 1:
+                        case (int)ImportanceType.NORMAL:
                             email.AddHeaderField("X-Priority", "Normal");
                             break;
-                        case 2:
+                        case (int)ImportanceType.HIGH:
                             email.AddHeaderField("X-Priority", "High");
                             break;
                     }
