@@ -103,7 +103,7 @@ namespace PrinoVex.Web.FileSystem
                     case PrinoVex.Web.Common.ExportMode.SingleFile:
                     case PrinoVex.Web.Common.ExportMode.SingleRead:
                         {
-                            return WriteFile(Item, Item.ItemName + this.FileExtension, Item.Item, PrepareCalenderItem) as PrinoVex.Web.Common.CalendarItem;
+                            return WriteFile(Item, Item.ItemName + this.FileExtension, Item.Item, PrepareCalenderItem);
                         }
 
                     default:
@@ -113,7 +113,7 @@ namespace PrinoVex.Web.FileSystem
                             PrinoVex.Web.FileSystem.Documents.ICalendar.CalendarEvent Calendar = (PrinoVex.Web.FileSystem.Documents.ICalendar.CalendarEvent)Item.Item;
                             // The file name is the item name plus FileExtension, and a null
                             // extension adds nothing.
-                            return WriteFile(Item, Item.ItemName + this.FileExtension, Calendar.ToString(Item, DomainName), PrepareCalenderItem) as PrinoVex.Web.Common.CalendarItem;
+                            return WriteFile(Item, Item.ItemName + this.FileExtension, Calendar.ToString(Item, DomainName), PrepareCalenderItem);
                         }
                 }
 

@@ -118,7 +118,7 @@ namespace PrinoVex.Web.FileSystem
                 // name, with no ".vcf" added.
                 if (this.ProviderResourceContext.ExportMode == ExportMode.ContainerForLargeItem)
                 {
-                    return (ContactItem)WriteFile(Item, Item.ItemName, Item.Item, PrepareContactItem);
+                    return WriteFile(Item, Item.ItemName, Item.Item, PrepareContactItem);
                 }
                 else
                 {
@@ -127,7 +127,7 @@ namespace PrinoVex.Web.FileSystem
                     VCard VCard = (VCard)Item.Item;
                     if (Item != null)
                     {
-                        return (ContactItem)WriteFile(Item, Item.ItemName + ".vcf",
+                        return WriteFile(Item, Item.ItemName + ".vcf",
                             VCard.ToString(), PrepareContactItem);
                     }
                     return null;

@@ -91,7 +91,7 @@ namespace PrinoVex.Web.FileSystem
             {
                 // Only an empty file is created here. The content arrives later through
                 // WriteChunk, keyed by the numeric ID that PrepareDocumentItem puts in ItemID.
-                return (DocumentItem)WriteFile(Item, Item.ItemName, string.Empty, PrepareDocumentItem);
+                return WriteFile(Item, Item.ItemName, string.Empty, PrepareDocumentItem);
             }
             catch (Exception ex)
             {
