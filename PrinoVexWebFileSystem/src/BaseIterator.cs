@@ -74,8 +74,7 @@ namespace PrinoVex.Web.FileSystem
 
             // This cast yields a list only when T is FolderItem; for any other T the result is
             // null.
-            var result = (object)FolderList1 as List<T>;
-            return result;
+            return (object)FolderList1 as List<T>;
 
         }
 

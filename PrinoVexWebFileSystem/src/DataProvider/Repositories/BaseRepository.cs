@@ -58,9 +58,7 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Repositories
         /// <param name="OrderDescending">true if order by is descending</param>
         public virtual List<T> Search(System.Linq.Expressions.Expression<System.Func<T, bool>> predicate = null, string OrderBy = "Name", bool OrderDescending = false)
         {
-            var iqueriable = PrepareIQueryable(OrderBy, OrderDescending, predicate);
-            var result = iqueriable.ToList();            
-            return result;
+            return PrepareIQueryable(OrderBy, OrderDescending, predicate).ToList();
         }
 
         /// <summary>
@@ -198,8 +196,7 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Repositories
         public T GetByID(long id)
         {
             // Returns null when no row has that ID.
-            var result = GetDbContext().Set<T>().FirstOrDefault(T => T.ID == id);
-            return result;
+            return GetDbContext().Set<T>().FirstOrDefault(T => T.ID == id);
         }
 
         /// <summary>

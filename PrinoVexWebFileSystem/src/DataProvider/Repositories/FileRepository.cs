@@ -16,8 +16,7 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Repositories
         {
             // Returns null when nothing matches. If several files share a source ID, no ordering
             // fixes which one is returned.
-            var result = GetDbContext().Set<FilesystemFile>().FirstOrDefault(f => f.SourceID == SourceID);
-            return result;
+            return GetDbContext().Set<FilesystemFile>().FirstOrDefault(f => f.SourceID == SourceID);
         }
 
         /// <summary>
@@ -26,8 +25,7 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Repositories
         public FilesystemFile GetByPath(string Path)
         {
             // Returns null when no file has exactly this path.
-            var result = GetDbContext().Set<FilesystemFile>().FirstOrDefault(f => f.Path == Path);
-            return result;
+            return GetDbContext().Set<FilesystemFile>().FirstOrDefault(f => f.Path == Path);
         }
     }
 }

@@ -12,15 +12,13 @@ namespace PrinoVex.Web.FileSystem.DataProvider.Repositories
         public FilesystemFolder GetBySourceID(string SourceID)
         {
             // Returns the first folder with this source ID, or null if there is none.
-            var result = GetDbContext().Set<FilesystemFolder>().FirstOrDefault(f => f.SourceID == SourceID);
-            return result;
+            return GetDbContext().Set<FilesystemFolder>().FirstOrDefault(f => f.SourceID == SourceID);
         }
 
         public FilesystemFolder GetByPath(string Path)
         {
             // Returns the first folder with exactly this path, or null.
-            var result = GetDbContext().Set<FilesystemFolder>().FirstOrDefault(f => f.Path == Path);
-            return result;
+            return GetDbContext().Set<FilesystemFolder>().FirstOrDefault(f => f.Path == Path);
         }
     }
 }
