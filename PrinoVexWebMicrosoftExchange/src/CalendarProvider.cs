@@ -230,11 +230,11 @@ namespace PrinoVex.Web.MicrosoftExchange
                     {
                         // Invitations are never sent when saving to the default calendar, so
                         // migrated meetings do not notify attendees.
-                        task = ((Appointment)sourceAppointment).Save(WellKnownFolderName.Calendar, SendInvitationsMode.SendToNone);
+                        task = sourceAppointment.Save(WellKnownFolderName.Calendar, SendInvitationsMode.SendToNone);
                     }
                     else
                     {
-                        task = ((Appointment)sourceAppointment).Save(new FolderId(Item.ParentItemID), SendInvitationsMode.SendToNone);
+                        task = sourceAppointment.Save(new FolderId(Item.ParentItemID), SendInvitationsMode.SendToNone);
                     }
                     // The save task is awaited synchronously so that the new Id is available when
                     // the result item is built below.
@@ -248,7 +248,7 @@ namespace PrinoVex.Web.MicrosoftExchange
                 }
                 CalendarItem = new CalendarItem(UserEmailID, sourceAppointment)
                 {
-                    ItemID = ((Appointment)sourceAppointment).Id.UniqueId,
+                    ItemID = sourceAppointment.Id.UniqueId,
                     ParentItemID = Item.ParentItemID,
                     SizeEstimate = Item.SizeEstimate,
                     ItemDateTime = Item.ItemDateTime

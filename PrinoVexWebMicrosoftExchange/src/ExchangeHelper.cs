@@ -281,10 +281,10 @@ namespace PrinoVex.Web.MicrosoftExchange
 
         private static Error ProcessEWSServiceException<TContext>(Microsoft.Exchange.WebServices.Data.ServiceResponseException serviceResponseException, ref bool doRetry, TContext context, int RetryCount)
         {
-            Logger.Info("ProcessEWSServiceException - ServiceResponseException = ErrorCode : " + ((ServiceResponseException)serviceResponseException).ErrorCode.ToString() + " Message : " + serviceResponseException.Message);
+            Logger.Info("ProcessEWSServiceException - ServiceResponseException = ErrorCode : " + serviceResponseException.ErrorCode.ToString() + " Message : " + serviceResponseException.Message);
             // EWS error code 263 is handled as 503 (retry after reauthentication). Every other
             // code is handled as 400, which never retries.
-            switch ((int)((ServiceResponseException)serviceResponseException).ErrorCode)
+            switch ((int)serviceResponseException.ErrorCode)
             {
                 case 263:
                     {
