@@ -253,14 +253,14 @@ namespace PrinoVex.Web.GoogleVault
                 while (Interlocked.CompareExchange(ref ProcessingExportCount, 1, 0) != 0)
                 {
                     manualResetEventObj.WaitOne();
-                    Thread.Sleep(31000);
+                    Thread.Sleep(GoogleVaultConstant.SleepTimer);
 
                 }
                 try
                 {
                     // Pauses 31 seconds before every matter and export creation, even with no
                     // other thread running, so consecutive matter changes are spaced apart.
-                    Thread.Sleep(31000);
+                    Thread.Sleep(GoogleVaultConstant.SleepTimer);
                     MatterInstance = CreateMatterInstance();
                     ExportInstance = CreateExportInstance(workLoad);
                 }
