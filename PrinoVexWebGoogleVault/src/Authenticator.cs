@@ -270,10 +270,10 @@ namespace PrinoVex.Web.GoogleVault
                 string[] properties = { "Email", "Document" };
                 foreach (var prop in properties)
                 {
-                    PropertyInfo test = Permissions.GetType().GetProperty(prop);
-                    if (test != null)
+                    PropertyInfo property = Permissions.GetType().GetProperty(prop);
+                    if (property != null)
                     {
-                        Workload workLoad = (Workload)test.GetValue(Permissions, null);
+                        Workload workLoad = (Workload)property.GetValue(Permissions, null);
                         // Read is granted only for workloads the user selected. Write is granted
                         // for every workload found.
                         if (workLoad != null && m_IsAuthenticated && mode == PermissionMode.Read &&
