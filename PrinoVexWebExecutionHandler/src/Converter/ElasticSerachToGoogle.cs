@@ -126,16 +126,9 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     message.LabelIds.Add("IMPORTANT");
                 }
                 Byte[] data = Encoding.UTF8.GetBytes(SourceEmailItem.Raw);
-                // Up to 4194304 bytes (4 MiB), the raw text is encoded as base64url without
-                // padding, as the Gmail raw field uses. Larger items are encoded the same way.
-                if (4194304L >= SourceEmailItem.SizeEstimate)
-                {
-                    message.Raw = System.Convert.ToBase64String(data).TrimEnd(padding).Replace('+', '-').Replace('/', '_');
-                }
-                else
-                {
-                    message.Raw = System.Convert.ToBase64String(data).TrimEnd(padding).Replace('+', '-').Replace('/', '_');
-                }
+                // Whatever its size, the raw text is encoded as base64url without padding, as the
+                // Gmail raw field uses.
+                message.Raw = System.Convert.ToBase64String(data).TrimEnd(padding).Replace('+', '-').Replace('/', '_');
                 // ItemID takes the source's parent ID, not the message ID.
                 DestinationEmailItem = new Common.EmailItem(ConvertParam.DestinationEmailID, message)
                 {

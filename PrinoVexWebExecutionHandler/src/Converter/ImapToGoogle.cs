@@ -77,20 +77,10 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
 
                 Byte[] bytes = Encoding.UTF8.GetBytes(SourceEmailItem.Raw);
                 #region IMAP
-                // Items of 4 MiB or less get base64url with the '=' padding trimmed, e.g. 3 bytes
+                // Items of any size get base64url with the '=' padding trimmed, e.g. 3 bytes
                 // become 4 characters with no padding and 4 bytes become "AAAAAA" after trimming
-                // "==". Larger items get the same base64url encoding.
-                if (4 * 1048576 >= SourceEmailItem.SizeEstimate)
-                {
-                    DestinationData.Raw = System.Convert.ToBase64String(bytes).TrimEnd(charsToTrim).Replace('+', '-').Replace('/', '_');
-                }
-                else
-                {
-                    DestinationData.Raw = System.Convert.ToBase64String(bytes);
-
-                    //Encoding the whole restored item as base64url
-                    DestinationData.Raw = System.Convert.ToBase64String(bytes).TrimEnd(charsToTrim).Replace('+', '-').Replace('/', '_');
-                }
+                // "==".
+                DestinationData.Raw = System.Convert.ToBase64String(bytes).TrimEnd(charsToTrim).Replace('+', '-').Replace('/', '_');
                 #endregion
                 // ItemID is set to the parent folder ID, not the source item ID.
                 TargetEmail = new EmailItem(converterParam.DestinationEmailID, DestinationData)

@@ -820,17 +820,9 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     message.LabelIds.Add(SourceLabelID);
                 }
 
-                // Messages up to 4194304 bytes (4 MB) get URL-safe base64: trailing '=' padding
-                // removed, '+' becomes '-' and '/' becomes '_'. Larger messages are encoded the
-                // same way.
-                if (4194304L >= SourceEmailItem.SizeEstimate)
-                {
-                    message.Raw = System.Convert.ToBase64String(SourceEmail.MimeContent.Content).TrimEnd(trimChars).Replace('+', '-').Replace('/', '_');
-                }
-                else
-                {
-                    message.Raw = System.Convert.ToBase64String(SourceEmail.MimeContent.Content).TrimEnd(trimChars).Replace('+', '-').Replace('/', '_');
-                }
+                // Messages of any size get URL-safe base64: trailing '=' padding removed, '+'
+                // becomes '-' and '/' becomes '_'.
+                message.Raw = System.Convert.ToBase64String(SourceEmail.MimeContent.Content).TrimEnd(trimChars).Replace('+', '-').Replace('/', '_');
 
                 destinationEmailItem = new EmailItem(converterParam.DestinationEmailID, message)
                 {
