@@ -40,7 +40,7 @@ namespace PrinoVex.Web.ExecutionService.Interop {
         [FieldOffset(4)]
         public uint CpuRate;
         /// <summary>
-        /// Weight and MinRate share offset 4, so writing one overwrites the other. The flags decide
+        /// CpuRate, Weight and MinRate share offset 4, so writing one overwrites the others. The flags decide
         /// which one applies.
         /// </summary>
         [FieldOffset(4)]

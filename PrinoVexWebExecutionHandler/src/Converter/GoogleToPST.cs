@@ -624,7 +624,6 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 // DateTimeRaw is parsed together with its own offset. For example
                 // "2021-03-05T09:30:00-05:00" becomes 14:30 UTC, whatever the machine's offset is.
                 dateTime = DateTimeOffset.Parse(datetimeString, CultureInfo.InvariantCulture).UtcDateTime;
-                dateTime = dateTime.ToUniversalTime();
             }
             else if (SourceDatetime.DateTime != null)
             {
