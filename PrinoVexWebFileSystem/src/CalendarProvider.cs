@@ -20,8 +20,7 @@ namespace PrinoVex.Web.FileSystem
         {
             PrinoVex.Web.Common.CalendarItem Item = null;
             var FilePath = ProviderSelect.ItemID.ToString();
-            var FullRoot = System.IO.Path.GetFullPath(RootPath).TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar);
-            if (!System.IO.Path.GetFullPath(FilePath).StartsWith(FullRoot + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+            if (!FileSystemHelper.IsUnderRoot(RootPath, FilePath))
             {
                 throw new Common.ProviderException("Error reading Calendar", new Common.Error(Common.ErrorCode.ProviderError, new UnauthorizedAccessException("Item is outside the root folder")));
             }

@@ -36,7 +36,7 @@ namespace PrinoVex.Web.FileSystem
 
             try
             {
-                if (!Path.GetFullPath(FileName).StartsWith(Path.GetFullPath(RootPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                if (!FileSystemHelper.IsUnderRoot(RootPath, FileName))
                     throw new UnauthorizedAccessException("Item is outside the root folder");
                 NewContent = new StringBuilder();
                 string Content = File.ReadAllText(FileName);

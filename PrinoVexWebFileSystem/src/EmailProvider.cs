@@ -41,7 +41,7 @@ namespace PrinoVex.Web.FileSystem
             MemoryStream stream = new MemoryStream();
             try
             {
-                if (!Path.GetFullPath(Full_path).StartsWith(Path.GetFullPath(FolderPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                if (!FileSystemHelper.IsUnderRoot(FolderPath, Full_path))
                     throw new UnauthorizedAccessException("Item is outside the root folder");
                 // A new Email is built on each call and kept in the shared field, so reading from
                 // two threads at once on one provider would mix up messages.

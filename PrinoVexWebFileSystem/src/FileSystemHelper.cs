@@ -17,6 +17,15 @@ namespace PrinoVex.Web.FileSystem
         }
 
         /// <summary>
+        /// Whether FilePath lies inside the folder RootPath, comparing full paths with the root's
+        /// trailing separator, so a root "/data" does not hold "/database/x" nor itself.
+        /// </summary>
+        public static bool IsUnderRoot(string RootPath, string FilePath)
+        {
+            return System.IO.Path.GetFullPath(FilePath).StartsWith(System.IO.Path.GetFullPath(RootPath).TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
         /// A message's Date header (RFC 2822, e.g. "Tue, 2 Jan 2024 10:00:00 +0100 (CET)") as text
         /// DateTime.Parse reads; text that is no such date comes back as it is.
         /// </summary>
