@@ -216,6 +216,29 @@ namespace PrinoVex.Web.MBOX
             try
             {
                 string FolderPath = MBOXFilePath.Substring(0, MBOXFilePath.LastIndexOf(Path.DirectorySeparatorChar));
+                // Stores one message's byte range. SourceID is "start_end", e.g. "0_4999", and
+                // ParentID is the archive's folder relative to the user folder with '/'
+                // separators. Messages already stored (same archive, same start) are skipped, so
+                // scanning a changed archive again adds only new ones: the former last message,
+                // stored up to the old end of file, is not added a second time.
+                void StoreMessage(long Start, long End)
+                {
+                    FilesystemFile sourceFile = new FilesystemFile()
+                    {
+                        SourceID = Start.ToString() + "_" + End.ToString(),
+                        MBOXFile = MBOXFilePath,
+                        ItemType = MailItemType,
+                        Start = Start,
+                        End = End,
+                        ParentID = FolderPath.Substring(Math.Min(GetUserFolderPath(MBOXFilePath).Length + 1, FolderPath.Length)).Replace("\\", "/"),
+                    };
+
+                    if (!MBOXRepository.FileRepo.GetExists(file => file.MBOXFile == sourceFile.MBOXFile && file.Start == sourceFile.Start))
+                    {
+                        MBOXRepository.FileRepo.Insert(sourceFile);
+                    }
+                }
+
                 File = new CFile(MBOXFilePath);
 
                 if (!File.OpenFile())
@@ -302,27 +325,7 @@ namespace PrinoVex.Web.MBOX
                                         // negative.
                                         if (StartOffset < EndOffset)
                                         {
-                                            // SourceID is "start_end", e.g. "0_4999", and ParentID
-                                            // is the archive's folder relative to the user folder
-                                            // with '/' separators.
-                                            FilesystemFile sourceFile = new FilesystemFile()
-                                            {
-                                                SourceID = StartOffset.ToString() + "_" + EndOffset.ToString(),
-                                                MBOXFile = MBOXFilePath,
-                                                ItemType = MailItemType,
-                                                Start = StartOffset,
-                                                End = EndOffset,
-                                                ParentID = FolderPath.Substring(Math.Min(GetUserFolderPath(MBOXFilePath).Length + 1, FolderPath.Length)).Replace("\\", "/"),
-                                            };
-
-                                            // Skips messages already stored (same archive, same
-                                            // start), so scanning a changed archive again adds
-                                            // only new ones: the former last message, stored up to
-                                            // the old end of file, is not added a second time.
-                                            if (!MBOXRepository.FileRepo.GetExists(file => file.MBOXFile == sourceFile.MBOXFile && file.Start == sourceFile.Start))
-                                            {
-                                                MBOXRepository.FileRepo.Insert(sourceFile);
-                                            }
+                                            StoreMessage(StartOffset, EndOffset);
                                         }
                                         // The message that ended the previous one becomes the open
                                         // message. Its end is unknown until the next confirmed
@@ -416,20 +419,7 @@ namespace PrinoVex.Web.MBOX
                                             EmailStart = false;
                                             if (StartOffset < EndOffset)
                                             {
-                                                FilesystemFile sourceFile = new FilesystemFile()
-                                                {
-                                                    SourceID = StartOffset.ToString() + "_" + EndOffset.ToString(),
-                                                    MBOXFile = MBOXFilePath,
-                                                    ItemType = MailItemType,
-                                                    Start = StartOffset,
-                                                    End = EndOffset,
-                                                    ParentID = FolderPath.Substring(Math.Min(GetUserFolderPath(MBOXFilePath).Length + 1, FolderPath.Length)).Replace("\\", "/"),
-                                                };
-
-                                                if (!MBOXRepository.FileRepo.GetExists(file => file.MBOXFile == sourceFile.MBOXFile && file.Start == sourceFile.Start))
-                                                {
-                                                    MBOXRepository.FileRepo.Insert(sourceFile);
-                                                }
+                                                StoreMessage(StartOffset, EndOffset);
                                             }
                                             if (PrevStart >= 0)
                                             {
@@ -461,20 +451,7 @@ namespace PrinoVex.Web.MBOX
                     // "5000_8192" for an 8192-byte file.
                     if (StartOffset < FileSize && !BreakEveryLoop)
                     {
-                        FilesystemFile sourceFile = new FilesystemFile()
-                        {
-                            SourceID = StartOffset.ToString() + "_" + FileSize.ToString(),
-                            MBOXFile = MBOXFilePath,
-                            ItemType = MailItemType,
-                            Start = StartOffset,
-                            End = FileSize,
-                            ParentID = FolderPath.Substring(Math.Min(GetUserFolderPath(MBOXFilePath).Length + 1, FolderPath.Length)).Replace("\\", "/"),
-                        };
-
-                        if (!MBOXRepository.FileRepo.GetExists(file => file.MBOXFile == sourceFile.MBOXFile && file.Start == sourceFile.Start))
-                        {
-                            MBOXRepository.FileRepo.Insert(sourceFile);
-                        }
+                        StoreMessage(StartOffset, FileSize);
                     }
                 }
             }
