@@ -326,11 +326,13 @@ namespace PrinoVex.Web.IMAP
                     // If From or To is null, that bound is left out; with neither, all mail matches.
                     string string600 = dayAfterTo?.Day + "-" + dayAfterTo?.ToString("MMM", CultureInfo.InvariantCulture) + "-" + dayAfterTo?.Year;
 
-                    string Searchcriteria = ((ProviderQuery.From == null ? "" : "SENTSINCE " + string300) + (dayAfterTo == null ? "" : " SENTBEFORE " + string600)).Trim();
-                    if (Searchcriteria.Length == 0)
+                    string Criteria(string Since, string Before)
                     {
-                        Searchcriteria = "ALL";
+                        string criteria = ((ProviderQuery.From == null ? "" : Since + " " + string300) + (dayAfterTo == null ? "" : " " + Before + " " + string600)).Trim();
+                        return criteria.Length == 0 ? "ALL" : criteria;
                     }
+
+                    string Searchcriteria = Criteria("SENTSINCE", "SENTBEFORE");
 
                     Context.SetPeekModeForIMAPClient();
 
@@ -341,8 +343,7 @@ namespace PrinoVex.Web.IMAP
                         // Yahoo and AOL are searched with a raw UID SEARCH command using SINCE and
                         // BEFORE (internal date) rather than SENTSINCE and SENTBEFORE, and the UID
                         // list is parsed by hand from the untagged reply.
-                        string rawCriteria = ((ProviderQuery.From == null ? "" : "SINCE " + string300) + (dayAfterTo == null ? "" : " BEFORE " + string600)).Trim();
-                        Searchcriteria = "UID SEARCH " + (rawCriteria.Length == 0 ? "ALL" : rawCriteria);
+                        Searchcriteria = "UID SEARCH " + Criteria("SINCE", "BEFORE");
 
                         InvokeApi<string> SendRawCMDIterator = () =>
                         {
