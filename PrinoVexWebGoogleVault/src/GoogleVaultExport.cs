@@ -247,9 +247,9 @@ namespace PrinoVex.Web.GoogleVault
                     // opens it again after the current creator finishes.
                     manualResetEventObj.Reset();
                 }
-                    // A waiter rechecks the count after every wake and sleeps 31 seconds each
-                    // round, so creations across threads are spread out instead of overlapping on
-                    // the same matter.
+                // A thread claims the step by moving the count from 0 to 1; a waiter rechecks it
+                // after every wake and sleeps 31 seconds each round, so creations across threads
+                // are spread out instead of overlapping on the same matter.
                 while (Interlocked.CompareExchange(ref ProcessingExportCount, 1, 0) != 0)
                 {
                     manualResetEventObj.WaitOne();
