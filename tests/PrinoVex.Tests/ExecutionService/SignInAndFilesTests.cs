@@ -12,6 +12,7 @@ using PrinoVex.Web.Common;
 using PrinoVex.Web.DataProvider;
 using PrinoVex.Web.DataProvider.Model;
 using PrinoVex.Web.DataProvider.Model.Master;
+using PrinoVex.Web.ExecutionService;
 using PrinoVex.Web.ExecutionService.Helpers;
 using Xunit;
 
@@ -96,6 +97,11 @@ namespace PrinoVex.Tests.ExecutionService
             var Response = await Client.GetAsync("api/File/detailedexecutionreport/Users");
             Assert.Equal(HttpStatusCode.OK, Response.StatusCode);
             Assert.Equal("report", await Response.Content.ReadAsStringAsync());
+
+            // Without a token the report is refused.
+            var Anonymous = Host.Factory.CreateClient();
+            Anonymous.DefaultRequestHeaders.Add(StartupInitializer.WorkspaceHeader, Workspace);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Anonymous.GetAsync("api/File/detailedexecutionreport/Users")).StatusCode);
             File.Delete(Report);
         }
     }
