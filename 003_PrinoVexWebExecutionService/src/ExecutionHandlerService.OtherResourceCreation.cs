@@ -105,22 +105,20 @@ namespace PrinoVex.Web.ExecutionService
                     job.TotalWork = resourceList.Pages.TotalItems;
                     dataRepo.MasterRepo.StandardJobRepo.Update(job);
                 }
-                // At most one page is processed while the next is being fetched. The wait happens
-                // before the shared resourceList is read by a new task. resourceList has already
-                // been replaced by the time the previous task finishes, but TaskMethod takes its
-                // items by enumerating resourceList when it begins.
+                // At most one page is processed while the next is being fetched. Each task is
+                // handed the page fetched for it, so the next fetch does not change what it reads.
                 waitableExecution?.Wait();
-                waitableExecution = new Task(TaskMethod);
+                var page = resourceList;
+                waitableExecution = new Task(() => TaskMethod(page));
                 waitableExecution.Start();
                 paginationParams.PageNumber++;
             } while (resourceList.Pages.HasNextPage);
             waitableExecution.Wait();
 
-            // Local function capturing resourceList by reference. It reads whichever page was
-            // assigned last before it starts enumerating.
-            void TaskMethod()
+            // Processes the records of the page it is handed.
+            void TaskMethod(DBWithPageItems<SharedResource> page)
             {
-                foreach (var resourceItem in resourceList.Items)
+                foreach (var resourceItem in page.Items)
                 {
                     var r = resourceItem;
 
