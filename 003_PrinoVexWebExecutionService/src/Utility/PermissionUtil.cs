@@ -177,15 +177,15 @@ namespace PrinoVex.Web.ExecutionService.Utility
         }
 
         /// <summary>
-        /// The flag is passed on as IsValidationDone, so a true value marks every permission done
-        /// while its value stays at the default.
+        /// Every permission of each account is cleared and left to be validated again, whichever
+        /// side the accounts are on.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<ProjectAuthConfig> ResetProjectAuthWorkLoadPermissions(List<ProjectAuthConfig> projectAuthConfigs, bool Source)
         {
             foreach (var projectAuthConfig in projectAuthConfigs)
             {
-                ResetProjectAuthWorkLoadPermissions(projectAuthConfig, Source);                
+                ResetProjectAuthWorkLoadPermissions(projectAuthConfig);                
             }
             return projectAuthConfigs;
         }
