@@ -13,9 +13,10 @@ namespace PrinoVex.Forensic.IndexerItems
     public class AttachmentItem : CommonBaseItem
     {
         /// <summary>
-        /// Mapped as a text field under this explicit name.
+        /// Mapped as an object field under this explicit name: the attachment pipeline writes the
+        /// extracted content and its details there.
         /// </summary>
-        [Nest.Text(Name = "AttachmentEntry")]
+        [Nest.Object(Name = "AttachmentEntry")]
         public Nest.Attachment AttachmentEntry { get; set; }
 
         /// <summary>

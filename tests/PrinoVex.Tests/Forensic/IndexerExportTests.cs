@@ -130,6 +130,8 @@ namespace PrinoVex.Tests.Forensic
             Assert.Equal("nested", (string)mapping["entities"]["type"]);
             Assert.Equal("keyword", (string)mapping["entities"]["properties"]["entity"]["type"]);
             Assert.Equal("keyword", (string)mapping["m_objMail_ID"]["properties"]["m_objFolderID"]["properties"]["m_strFolderID"]["type"]);
+            // The pipeline writes an object into an attachment's AttachmentEntry.
+            Assert.Equal("object", (string)mapping["nAttachments"]["properties"]["AttachmentEntry"]["type"]);
             Assert.Equal(5, (long)JObject.Parse(sent[2].Body)["filter"]["term"]["caseID"]["value"]);
 
             var document = JObject.Parse(sent[3].Body);
