@@ -32,7 +32,7 @@ namespace PrinoVex.Forensic.IndexerItems
         public override string ID
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get => string.Format("{0}{1}{2}", EvidenceID, CallID.m_objConvID.m_strConvID, CallID.m_strCallID);
+            get => string.Format("{0}:{1}:{2}", EvidenceID, CallID.m_objConvID.m_strConvID, CallID.m_strCallID);
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace PrinoVex.Forensic.IndexerItems
         public override string ID
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get => string.Format("{0}{1}{2}", EvidenceID, ChatID.m_objConvID.m_strConvID, ChatID.m_strChatID);
+            get => string.Format("{0}:{1}:{2}", EvidenceID, ChatID.m_objConvID.m_strConvID, ChatID.m_strChatID);
         }
 
         public FileItems.ChatID ChatID

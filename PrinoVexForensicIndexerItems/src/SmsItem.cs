@@ -14,9 +14,9 @@ namespace PrinoVex.Forensic.IndexerItems
         {
             get
             {
-                // The ID concatenates evidence ID, conversation ID and SMS ID with no separator,
-                // so different parts can join into the same string.
-                return string.Format("{0}{1}{2}", this.EvidenceID, this.SMSID.m_objConvID.m_strConvID, this.SMSID.m_strSMSID);
+                // The ID joins evidence ID, conversation ID and SMS ID with colons, so different
+                // parts do not join into the same string.
+                return string.Format("{0}:{1}:{2}", this.EvidenceID, this.SMSID.m_objConvID.m_strConvID, this.SMSID.m_strSMSID);
             }
         }
         /// <summary>
