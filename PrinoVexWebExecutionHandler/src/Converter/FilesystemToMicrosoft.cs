@@ -94,10 +94,9 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
 
             try
             {
-                // The raw text is converted from the URL-safe alphabet back to the standard one,
-                // with '-' becoming '+' and '_' becoming '/', and trailing '=' is trimmed. The
-                // resulting text is then stored as UTF-8 bytes; it is not decoded.
-                btArrayRawMime = System.Text.Encoding.UTF8.GetBytes(SourceEmailItem.Raw.TrimEnd('=').Replace('-', '+').Replace('_', '/'));
+                // The raw text is the message's MIME text, as the file system provider reads it;
+                // it is stored as UTF-8 bytes, as Convert above writes it.
+                btArrayRawMime = System.Text.Encoding.UTF8.GetBytes(SourceEmailItem.Raw);
                 var pid = converterParam.Folders.FirstOrDefault(f => f.SourceID == "Document_EmailFolder")?.DestinationID;
 
                 Microsoft.Graph.DriveItem driveItem = new Microsoft.Graph.DriveItem();

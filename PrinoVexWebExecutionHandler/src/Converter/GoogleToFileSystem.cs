@@ -284,8 +284,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 if (SourcEvent.Transparency != null)
                 {
                     // The API sends transparency in lowercase, such as "opaque", so it is compared
-                    // against the enum name lowercased. Any other value, or a missing one, is
-                    // treated as transparent and free.
+                    // against the enum name lowercased. Any other value is treated as transparent
+                    // and free; a missing one is the API's default, opaque and busy.
                     if (SourcEvent.Transparency.ToString().Equals(Transparency.OPAQUE.ToString().ToLower()))
                     {
                         DestinationEvent.Transp = Transparency.OPAQUE;
@@ -299,8 +299,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 }
                 else
                 {
-                    DestinationEvent.Transp = Transparency.TRANSPARENT;
-                    DestinationEvent.CalendarBusyStatus = CalendarBusyStatus.Free;
+                    DestinationEvent.Transp = Transparency.OPAQUE;
+                    DestinationEvent.CalendarBusyStatus = CalendarBusyStatus.Busy;
                 }
 
                 if (SourcEvent.Start.TimeZone != null)
@@ -394,13 +394,13 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
         [MethodImpl(MethodImplOptions.NoInlining)]
         private PrinoVex.Web.FileSystem.Documents.ICalendar.EventStatus GetResponseStatus(string SourceStatus)
         {
-            // This maps attendee response strings onto event status values. Any unmatched string,
-            // including null, gives NONE.
+            // This maps attendee response strings onto event status values: accepted is
+            // confirmed and declined cancelled. Any unmatched string, including null, gives NONE.
             switch (SourceStatus)
             {
-                case "confirmed":
+                case "accepted":
                     return EventStatus.CONFIRMED;
-                case "cancelled":
+                case "declined":
                     return EventStatus.CANCELLED;
                 case "tentative":
                     return EventStatus.TENTATIVE;

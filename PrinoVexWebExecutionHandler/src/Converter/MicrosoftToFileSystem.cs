@@ -112,11 +112,9 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 }
                 else
                 {
-                    // This branch runs only when Start.TimeZone is null. When the item carries a
-                    // TimeZone, this assignment sets StartTimeZone to that null value rather than
-                    // the item's zone. Otherwise it falls back to the machine's local standard
-                    // name.
-                    destinationCalendarEvent.StartTimeZone = SourceCalendarItem?.TimeZone != null ? sourceCalendarEvent.Start.TimeZone : TimeZoneInfo.Local.StandardName;
+                    // This branch runs only when Start.TimeZone is null: the item's TimeZone is
+                    // used, else the machine's local standard name.
+                    destinationCalendarEvent.StartTimeZone = SourceCalendarItem?.TimeZone != null ? SourceCalendarItem.TimeZone : TimeZoneInfo.Local.StandardName;
                     SetTimeZone(destinationCalendarEvent, destinationCalendarEvent.StartTimeZone);
                 }
 
@@ -135,9 +133,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 }
                 else
                 {
-                    // This mirrors the start-zone fallback but reads Start.TimeZone, not
-                    // End.TimeZone, for the item-level case.
-                    destinationCalendarEvent.EndTimeZone = SourceCalendarItem?.TimeZone != null ? sourceCalendarEvent.Start.TimeZone : TimeZoneInfo.Local.StandardName;
+                    // This mirrors the start-zone fallback.
+                    destinationCalendarEvent.EndTimeZone = SourceCalendarItem?.TimeZone != null ? SourceCalendarItem.TimeZone : TimeZoneInfo.Local.StandardName;
                     SetTimeZone(destinationCalendarEvent, destinationCalendarEvent.EndTimeZone);
                 }
 
@@ -272,14 +269,14 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
 
                 if (sourceCalendarEvent.ShowAs != null)
                 {
-                    // Free maps to OPAQUE and every other status to TRANSPARENT.
+                    // Free maps to TRANSPARENT and every other status to OPAQUE.
                     if (sourceCalendarEvent.ShowAs == Microsoft.Graph.FreeBusyStatus.Free)
                     {
-                        destinationCalendarEvent.Transp = Transparency.OPAQUE;
+                        destinationCalendarEvent.Transp = Transparency.TRANSPARENT;
                     }
                     else
                     {
-                        destinationCalendarEvent.Transp = Transparency.TRANSPARENT;
+                        destinationCalendarEvent.Transp = Transparency.OPAQUE;
                     }
                 }
 

@@ -14,6 +14,8 @@ using CalendarData = Google.Apis.Calendar.v3.Data;
 using GoogleEvent = Google.Apis.Calendar.v3.Data.Event;
 using Label = Google.Apis.Gmail.v1.Data.Label;
 using GraphEvent = Microsoft.Graph.Event;
+using IcsEvent = PrinoVex.Web.FileSystem.Documents.ICalendar.CalendarEvent;
+using Ics = PrinoVex.Web.FileSystem.Documents.ICalendar;
 
 namespace PrinoVex.Tests.Converters
 {
@@ -114,6 +116,62 @@ namespace PrinoVex.Tests.Converters
             Assert.DoesNotContain(Raw, c => c == '+' || c == '/' || c == '=');
             string Base64 = Raw.Replace('-', '+').Replace('_', '/');
             Assert.Equal(Mime, System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(Base64.PadRight(Base64.Length + (4 - Base64.Length % 4) % 4, '='))));
+        }
+
+        /// <summary>
+        /// An event written to an iCalendar file keeps its busy time and its attendees' answers: a
+        /// Google event that leaves transparency at its default is opaque and busy, accepted is
+        /// CONFIRMED and declined CANCELLED; a Microsoft 365 event shown as busy is opaque, and one
+        /// whose start and end name no zone takes the item's zone.
+        /// </summary>
+        [Fact]
+        public void AnEventWrittenToAFileKeepsItsBusyTimeAndAnswers()
+        {
+            ConverterParam ConverterParam = Param(WorkLoadType.Calendar, "{}", Mapped("cal", "dst-cal", WorkLoadType.Calendar));
+            var FromGoogle = (IcsEvent)Make("GoogleToFileSystem").Convert(new CalendarItem("ann@src.example", new GoogleEvent
+            {
+                Summary = "Review",
+                Start = new CalendarData.EventDateTime { DateTimeRaw = "2024-03-04T09:00:00+01:00", TimeZone = "Europe/Berlin" },
+                End = new CalendarData.EventDateTime { DateTimeRaw = "2024-03-04T10:00:00+01:00", TimeZone = "Europe/Berlin" },
+                Created = DateTime.UtcNow,
+                Updated = DateTime.UtcNow,
+                Attendees = new List<CalendarData.EventAttendee>
+                {
+                    new CalendarData.EventAttendee { Email = "bob@src.example", ResponseStatus = "accepted" },
+                    new CalendarData.EventAttendee { Email = "carol@src.example", ResponseStatus = "declined" },
+                },
+            }) { ItemID = "e1", ParentItemID = "cal" }, ConverterParam).Item;
+            Assert.Equal(Ics.Transparency.OPAQUE, FromGoogle.Transp);
+            Assert.Equal(Ics.CalendarBusyStatus.Busy, FromGoogle.CalendarBusyStatus);
+            Assert.Equal(new[] { Ics.EventStatus.CONFIRMED, Ics.EventStatus.CANCELLED }, FromGoogle.Attendees.Select(a => a.PartStatus));
+
+            var FromMicrosoft = (IcsEvent)Make("MicrosoftToFileSystem").Convert(new CalendarItem("ann@src.example", new GraphEvent
+            {
+                Subject = "Review",
+                Start = new Microsoft.Graph.DateTimeTimeZone { DateTime = "2024-03-04T09:00:00" },
+                End = new Microsoft.Graph.DateTimeTimeZone { DateTime = "2024-03-04T10:00:00" },
+                CreatedDateTime = DateTimeOffset.UtcNow,
+                LastModifiedDateTime = DateTimeOffset.UtcNow,
+                Categories = new List<string>(),
+                ShowAs = Microsoft.Graph.FreeBusyStatus.Busy,
+            }) { ItemID = "e2", ParentItemID = "cal", TimeZone = "Europe/Berlin" }, ConverterParam).Item;
+            Assert.Equal(Ics.Transparency.OPAQUE, FromMicrosoft.Transp);
+            Assert.Equal(("Europe/Berlin", "Europe/Berlin"), (FromMicrosoft.StartTimeZone, FromMicrosoft.EndTimeZone));
+        }
+
+        /// <summary>
+        /// A file system message uploaded to the drive as an .eml file holds the message's MIME
+        /// text as it was read.
+        /// </summary>
+        [Fact]
+        public void AMessageUploadedAsEmlHoldsItsMimeText()
+        {
+            string Mime = "Subject: Note\r\nContent-Type: multipart/mixed; boundary=\"----=_Part_1\"\r\n\r\n------=_Part_1\r\n\r\nHi_there-\r\n------=_Part_1--\r\n";
+            EmailItem Source = new EmailItem("jane@src.example", null) { ItemID = "m1", ItemName = "Inbox/Note.eml", Raw = Mime };
+
+            DocumentItem Document = Make("FilesystemToMicrosoft").ConvertEMLMime(Source, Param(WorkLoadType.Email, "{}", Mapped("Document_EmailFolder", "dst-drive", WorkLoadType.Email)));
+
+            Assert.Equal(Mime, System.Text.Encoding.UTF8.GetString(Document.FileData));
         }
 
         /// <summary>
