@@ -406,12 +406,13 @@ namespace PrinoVex.Web.MicrosoftExchange
                     RetryCount--;
                     if (error != null)
                     {
-                        // When the connection is down, it waits 10 s and sets the counter so that
-                        // the loop allows exactly one more attempt, whatever count was reached.
+                        // When the connection is down, it waits 10 s and retries; the counter is
+                        // lowered to 1 at most, never raised, so the loop still ends while the
+                        // connection stays down.
                         if (!Helper.InternetConnection())
                         {
                             DoRetry = true;
-                            RetryCount = 1;
+                            RetryCount = Math.Min(RetryCount, 1);
                             Thread.Sleep(10000);
                         }
 
