@@ -279,9 +279,9 @@ namespace PrinoVex.Web.ExecutionService
                 list = resourceRepository.GetMarkedForExecution(c.Project.ID, param, sourceUserFilter);
                 if (list == null || list.Items == null)
                 {
-                    // Returning here leaves the consumers started but never told adding is
-                    // complete, and skips the final flush.
-                    return;
+                    // Leaving the loop still tells the consumers adding is complete, waits for
+                    // them and flushes.
+                    break;
                 }
 
                 // TotalWork follows the current total from the database, since the marked set can
