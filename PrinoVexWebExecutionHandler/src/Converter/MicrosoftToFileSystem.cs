@@ -114,7 +114,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 {
                     // This branch runs only when Start.TimeZone is null: the item's TimeZone is
                     // used, else the machine's local standard name.
-                    destinationCalendarEvent.StartTimeZone = SourceCalendarItem?.TimeZone != null ? SourceCalendarItem.TimeZone : TimeZoneInfo.Local.StandardName;
+                    destinationCalendarEvent.StartTimeZone = SourceCalendarItem?.TimeZone ?? TimeZoneInfo.Local.StandardName;
                     SetTimeZone(destinationCalendarEvent, destinationCalendarEvent.StartTimeZone);
                 }
 
@@ -134,7 +134,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 else
                 {
                     // This mirrors the start-zone fallback.
-                    destinationCalendarEvent.EndTimeZone = SourceCalendarItem?.TimeZone != null ? SourceCalendarItem.TimeZone : TimeZoneInfo.Local.StandardName;
+                    destinationCalendarEvent.EndTimeZone = SourceCalendarItem?.TimeZone ?? TimeZoneInfo.Local.StandardName;
                     SetTimeZone(destinationCalendarEvent, destinationCalendarEvent.EndTimeZone);
                 }
 
