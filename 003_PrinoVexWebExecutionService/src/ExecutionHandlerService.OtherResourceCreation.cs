@@ -76,12 +76,12 @@ namespace PrinoVex.Web.ExecutionService
             var ReadSingleMethod = SourceFacade.GetType().GetMethod(readMethodSummary, new Type[] { typeof(ProviderSelect) });
             var readResourceMethod = DestinationFacade.GetType().GetMethod(DestinationReadMethodQuerySummary, new Type[] { typeof(ProviderQuery) });
             // Destination reads use pages of twenty. If the destination facade has no matching
-            // read method, prev is null and the loop below throws.
+            // read method, prev is null and the destination list stays empty.
             var prev = (IPageIterator<ResultProviderItem>)readResourceMethod?.Invoke(DestinationFacade, new object[] { new ProviderQuery { PageSize = 20 } });
             var DestinationResourceItemList = new List<ResultProviderItem>();
             // The whole destination list is loaded before any write, so records created during
             // this run are never matched as existing.
-            do
+            if (prev != null) do
             {
                 DestinationResourceItemList.AddRange(prev.GetPageData());
             } while (prev.HasNextPage());
@@ -94,9 +94,9 @@ namespace PrinoVex.Web.ExecutionService
                 resourceList = resourceRepo.GetMarkedForExecution(paramsObj.Project.ID, paginationParams, filterParam);
                 if (resourceList == null || resourceList.Items == null)
                 {
-                    // An empty or missing page ends the run without waiting for the task already
-                    // started, which may still be writing.
-                    return;
+                    // An empty or missing page ends the paging; the task already started is
+                    // still waited for below.
+                    break;
                 }
                 // TotalWork follows the marked count as it shrinks, so it can change from page to
                 // page.
@@ -113,7 +113,7 @@ namespace PrinoVex.Web.ExecutionService
                 waitableExecution.Start();
                 paginationParams.PageNumber++;
             } while (resourceList.Pages.HasNextPage);
-            waitableExecution.Wait();
+            waitableExecution?.Wait();
 
             // Processes the records of the page it is handed.
             void TaskMethod(DBWithPageItems<SharedResource> page)
@@ -128,9 +128,10 @@ namespace PrinoVex.Web.ExecutionService
                         {
                             PreProcessCreateResource();
                         }
-                        // First pass converts and writes the record as stored. Any failure is
-                        // swallowed so that the source re-read below still runs.
-                        try
+                        // Team and Group records are converted and written as stored. Any failure
+                        // is swallowed. Other records are written once, after the source re-read
+                        // below.
+                        if (UseInternalID) try
                         {
                             var providerItem = ConvertMethod.Invoke(
                                 providerConveter, new object[] { r, null }) as ResultProviderItem;

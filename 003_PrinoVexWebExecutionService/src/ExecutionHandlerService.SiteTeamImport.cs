@@ -182,10 +182,10 @@ namespace PrinoVex.Web.ExecutionService
         {
             // File name comes from the job name enum, e.g. a job named ImportResourceMappings
             // reads "<AppData>/CSVImports/ImportResourceMappings.csv", where the CSV import of
-            // StandardJobsController writes it. Read as ASCII, so non-ASCII bytes do not survive.
+            // StandardJobsController writes it. Read as UTF-8, which holds ASCII as it is.
             var path = Path.Combine(Common.Helper.GetAppDataFolderPath(), "CSVImports", jobName.ToString() + ".csv");
             var fs = File.OpenRead(path);
-            return new StreamReader(fs, System.Text.Encoding.ASCII);
+            return new StreamReader(fs, System.Text.Encoding.UTF8);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void GenerateWorkloadReport(HandlerCommandParams c, IRepository repository, StandardJob job)

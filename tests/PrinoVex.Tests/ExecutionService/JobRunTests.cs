@@ -120,13 +120,14 @@ namespace PrinoVex.Tests.ExecutionService
             var (Workspace, Repository, Client) = Lay(new string[0], new string[0]);
 
             var Job = await Run(Client, Workspace, StandardJobName.ImportResourceMappings, ResourceName.Users,
-                Upload($"Src,Dst,Marked\r\nann@{Src},ann@{Dst},True\r\nbob@{Src},bob@{Dst},False\r\nbad row\r\n"));
+                Upload($"Src,Dst,Marked\r\nann@{Src},ann@{Dst},True\r\nbjörn@{Src},björn@{Dst},False\r\nbad row\r\n"));
             Assert.True(Job.Status == JobStatus.Completed, Job.Error?.ErrorExceptionJson ?? Job.Error?.Message);
             Assert.Equal(3, Job.CompletedWork);
             var Ann = Repository.MasterRepo.UserRepo.GetBySourceID($"ann@{Src}");
             Assert.Equal($"ann@{Dst}", Ann.DestinationEmailID);
             Assert.True(Ann.MarkedForExecution);
-            Assert.False(Repository.MasterRepo.UserRepo.GetBySourceID($"bob@{Src}").MarkedForExecution);
+            // An address that is not all ASCII is read as it was written.
+            Assert.False(Repository.MasterRepo.UserRepo.GetBySourceID($"björn@{Src}").MarkedForExecution);
 
             // Group rows have no destination column: a group keeps its address, in the Groups database.
             Job = await Run(Client, Workspace, StandardJobName.ImportResourceMappings, ResourceName.Groups, Upload($"Src,Marked\r\nsales@{Src},True\r\n"));
@@ -229,7 +230,7 @@ namespace PrinoVex.Tests.ExecutionService
 
         private static MultipartFormDataContent Upload(string Text)
         {
-            return new MultipartFormDataContent { { new ByteArrayContent(Encoding.ASCII.GetBytes(Text)), "CsvFile", "mapping.csv" } };
+            return new MultipartFormDataContent { { new ByteArrayContent(Encoding.UTF8.GetBytes(Text)), "CsvFile", "mapping.csv" } };
         }
     }
 }
