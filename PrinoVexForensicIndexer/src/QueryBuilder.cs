@@ -304,8 +304,7 @@ namespace PrinoVex.Forensic.Indexer
                     Query = Rule.Value,
                     Fuzziness = Nest.Fuzziness.Auto
                 };
-                // The early return with nested defaults skips the Equal/negation step below. With an
-                // empty Field, a negating operator is therefore not applied in that case.
+                // The early return with nested defaults applies the Equal/negation step itself.
                 if (string.IsNullOrEmpty(Rule.Field))
                 {
                     query.Fields = DefaultSearchFields.FuzzySearch.Fields;
@@ -325,7 +324,7 @@ namespace PrinoVex.Forensic.Indexer
                             list.Add(multiquery);
                         }
                         list.Add(query);
-                        return new BoolQuery { Should = list };
+                        return Rule.Operator == Operator.Equal ? (QueryContainer)new BoolQuery { Should = list } : !new BoolQuery { Should = list };
                     }
                 }
                 else
@@ -370,8 +369,8 @@ namespace PrinoVex.Forensic.Indexer
             if (PrinoVex.Forensic.Common.Operator.Contains > Rule.Operator ||
                  PrinoVex.Forensic.Common.Operator.NotContains < Rule.Operator)
             {
-                // The default-field path returns without applying negation or IsNestedField. Only
-                // the explicit-field path below honours Equal against other operators.
+                // The default-field path returns without IsNestedField; both paths negate every
+                // operator but Equal.
                 if (string.IsNullOrEmpty(Rule.Field))
                 {
                     MultiMatchQuery query = new MultiMatchQuery
@@ -398,11 +397,11 @@ namespace PrinoVex.Forensic.Indexer
                             list.Add(multiquery);
                         }
                         list.Add(query);
-                        return new BoolQuery { Should = list };
+                        return Rule.Operator == Operator.Equal ? (QueryContainer)new BoolQuery { Should = list } : !new BoolQuery { Should = list };
                     }
                     else
                     {
-                        return query;
+                        return Rule.Operator == Operator.Equal ? (QueryContainer)query : !query;
                     }
                 }
                 else
@@ -460,7 +459,7 @@ namespace PrinoVex.Forensic.Indexer
                             list.Add(multiquery);
                         }
                         list.Add(query);
-                        return new BoolQuery { Should = list };
+                        return Rule.Operator == Operator.Equal ? (QueryContainer)new BoolQuery { Should = list } : !new BoolQuery { Should = list };
                     }
                 }
                 else
@@ -530,9 +529,9 @@ namespace PrinoVex.Forensic.Indexer
                             regxquery = GetNestedQuery(path, $"{_Field}{NestedUniqueIdentifier++}", regxquery);
                             queryies.Add(regxquery);
                         }
-                        return new BoolQuery { Should = queryies };
+                        return Rule.Operator == Operator.Equal ? (QueryContainer)new BoolQuery { Should = queryies } : !new BoolQuery { Should = queryies };
                     }
-                    return new BoolQuery { Should = queryies };
+                    return Rule.Operator == Operator.Equal ? (QueryContainer)new BoolQuery { Should = queryies } : !new BoolQuery { Should = queryies };
                 }
             }
             else
@@ -589,21 +588,24 @@ namespace PrinoVex.Forensic.Indexer
                                 list.Add(multiquery);
                             }
                             list.Add(wildcardquery);
-                            return new BoolQuery { Should = list };
+                            return Rule.Operator == Operator.Equal ? (QueryContainer)new BoolQuery { Should = list } : !new BoolQuery { Should = list };
                         }
                         else
                         {
-                            return wildcardquery;
+                            return Rule.Operator == Operator.Equal ? wildcardquery : !wildcardquery;
                         }
                     }
                     else
                     {
-                        return new Nest.WildcardQuery
+                        QueryContainer wildcardquery = new Nest.WildcardQuery
                         {
                             Field = Rule.Field,
                             Value = Rule.Value,
                             CaseInsensitive = true
                         };
+                        if (Rule.IsNestedField)
+                            wildcardquery = GetNestedQuery(Rule, wildcardquery);
+                        return Rule.Operator == Operator.Equal ? wildcardquery : !wildcardquery;
                     }
                 }
                 // EndsWith prepends "*" to the value and matches against the not_analyzed

@@ -92,6 +92,28 @@ namespace PrinoVex.Tests.Forensic
             AssertQuery("{'bool':{'must':[" + expected + "]}}", Group(Condition.And, false, new Rule { Field = "f", Value = value, Slop = 2, SearchType = searchType }));
         }
 
+        /// <summary>
+        /// A rule whose operator is not Equal excludes what it matches, whether it names a field or
+        /// searches the default ones (nested defaults included); a nested field is searched nested.
+        /// </summary>
+        [Theory]
+        [InlineData(SearchType.Fuzzy, "")]
+        [InlineData(SearchType.Proximity, "")]
+        [InlineData(SearchType.Stem, "")]
+        [InlineData(SearchType.Regx, "")]
+        [InlineData(SearchType.Wildcard, "")]
+        [InlineData(SearchType.Wildcard, "attachments.name")]
+        public void ANegatingOperatorExcludesWhatTheRuleMatches(SearchType searchType, string field)
+        {
+            var fields = new FieldList { Fields = new[] { "subject" }, AdditionalNestedFields = new[] { "attachments.name" } };
+            var builder = new QueryBuilder().SetDefaultSearchFields(new DefaultSearchFields { FuzzySearch = fields, ProximitySearch = fields, StemSearch = fields, RegexSearch = fields, WildcardSearch = fields });
+
+            var excluded = JObject.Parse(Json(builder, Group(Condition.And, false, new Rule { Field = field, Value = "a*", Operator = Operator.NotEqual, SearchType = searchType, IsNestedField = field != "" })))["bool"]["must"][0]["bool"]?["must_not"]?[0];
+
+            Assert.NotNull(excluded);
+            Assert.Equal(field != "", excluded["nested"] != null);
+        }
+
         [Fact]
         public void NestedFieldsAndDefaultFieldsNameTheirInnerHits()
         {
