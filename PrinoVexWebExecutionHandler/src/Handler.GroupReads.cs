@@ -18,14 +18,14 @@ namespace PrinoVex.Web.ExecutionHandler
     {
         /// <summary>
         /// Builds a folder's source path. A stored SourcePath is returned as is; otherwise the
-        /// parent taken is the first folder in the list whose SourcePath is also null.
+        /// parent taken is the folder in the list whose SourceID is the folder's SourceParentID.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetSourceFolderPath(DM.Resource.Folder Folder, List<DM.Resource.Folder> FolderList)
         {
             if (Folder.SourcePath == null)
             {
-                DM.Resource.Folder Parent = (from a in FolderList where a.SourcePath == null select a).FirstOrDefault();
+                DM.Resource.Folder Parent = (from a in FolderList where a.SourceID == Folder.SourceParentID select a).FirstOrDefault();
 
                 if (Parent == null)
                 {
@@ -55,7 +55,7 @@ namespace PrinoVex.Web.ExecutionHandler
         {
             if (Folder.DestinationPath == null)
             {
-                DM.Resource.Folder Parent = (from a in FolderList where a.DestinationPath == null select a).FirstOrDefault();
+                DM.Resource.Folder Parent = (from a in FolderList where a.SourceID == Folder.SourceParentID select a).FirstOrDefault();
                 if (Parent == null)
                 {
                     // A folder with no destination name keeps its source name, for example

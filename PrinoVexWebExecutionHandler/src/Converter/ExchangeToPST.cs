@@ -669,6 +669,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     // The pattern is chosen from the type name after '+', as in
                     // "Recurrence+WeeklyPattern". This relies on ToString returning the nested
                     // type's full name. An unmatched name leaves only the clip start set.
+                    List<Error> TimeZoneError = RecurrenceError;
                     switch (EwsCalendar.Recurrence.ToString().Split('+')[1])
                     {
                         case "DailyPattern":
@@ -686,8 +687,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                         case "WeeklyPattern":
                             Recurance(EwsCalendar.Recurrence, startDateTime, ref recurrence);
                             // Each pattern helper assigns a fresh list to RecurrenceError through
-                            // its out parameter, so any time zone error already recorded in that
-                            // list is lost here.
+                            // its out parameter; the time zone errors recorded before are put
+                            // back at its head after the switch.
                             Recuurance_WEEKLY(EwsCalendar.Recurrence, ref recurrence, startDateTime, out RecurrenceError);
                             break;
                         case "MonthlyPattern":
@@ -707,6 +708,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                             Recuurance_YEARLY(EwsCalendar.Recurrence, ref recurrence, startDateTime, out RecurrenceError);
                             break;
                     }
+                    if (RecurrenceError != TimeZoneError)
+                        RecurrenceError.InsertRange(0, TimeZoneError);
                     if (DestinationTimeZoneInfoStart != null)
                     {
                         recurrence.TimeZoneStruct = new MapiCalendarTimeZone();
@@ -756,7 +759,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
 
 
                 calendarItem.ParentItemID = SourceCalendarItem.ParentItemID;
-
+                Helper.AddWarningErrortoItem(calendarItem, RecurrenceError);
 
             }
             catch (Exception exe)

@@ -738,8 +738,11 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
 
                 calendarItem = new CalendarItem(converterParam.DestinationEmailID, DestinationEvent)
                 {
-                    ItemName = SourceCalendarItem.ItemName
+                    ItemID = SourceCalendarItem.ItemID,
+                    ItemName = SourceCalendarItem.ItemName,
+                    ParentItemID = destParentFolderID ?? "ROOT"
                 };
+                Helper.AddWarningErrortoItem(calendarItem, RecuuranceError);
                 //Adding Attachments for Calendar Item
                 if (SourceEvent.Attachments != null && SourceEvent.Attachments.Count > 0)
                 {
@@ -1199,7 +1202,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 // 3rd ends at 00:00 on the 4th.
                 if (CalendarEvent.IsAllDay)
                 {
-                    Microsoft.Graph.DateTimeTimeZone dtzstart_all = Microsoft.Graph.DateTimeTimeZone.FromDateTime(TimeZoneInfo.ConvertTimeBySystemTimeZoneId(CalendarEvent.StartDate, System.TimeZone.CurrentTimeZone.StandardName));
+                    Microsoft.Graph.DateTimeTimeZone dtzstart_all = Microsoft.Graph.DateTimeTimeZone.FromDateTime(TimeZoneInfo.ConvertTimeBySystemTimeZoneId(CalendarEvent.StartDate, EndTimeZone));
                     dtzstart_all.TimeZone = EndTimeZone;
                     calEvent.Start = dtzstart_all;
                     var endDate = CalendarEvent.EndDate;

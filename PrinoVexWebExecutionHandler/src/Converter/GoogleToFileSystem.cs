@@ -884,9 +884,9 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 String ItemName = !String.IsNullOrEmpty(ContactItem.ItemName) ? ContactItem.ItemName : "No Name";
 
                 // A contact whose first membership names a contact group is filed under
-                // myContacts. Otherwise the parent is a group feed path built from the user's
-                // address split at "@", which needs exactly one "@".
-                if (SourceContact.Memberships[0].ContactGroupMembership.ContactGroupResourceName != null && SourceContact.Memberships[0].ContactGroupMembership.ContactGroupResourceName?.Count() > 0)
+                // myContacts. Otherwise (no membership, or a domain one) the parent is a group feed
+                // path built from the user's address split at "@", which needs exactly one "@".
+                if (SourceContact.Memberships?.FirstOrDefault()?.ContactGroupMembership?.ContactGroupResourceName != null && SourceContact.Memberships[0].ContactGroupMembership.ContactGroupResourceName?.Count() > 0)
                 {
                     ContactItem.ParentItemID = "contactGroups/myContacts";
                 }

@@ -892,9 +892,9 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                         if (recPattern.Contains("FREQ="))
                         {
                             // Matching uses Contains on the whole line, so the checks run in this
-                            // order: WEEKLY, DAILY, MONTHLY, YEARLY. Errors reported through
-                            // RecurrenceError are collected here but not read afterwards, so a
-                            // failed pattern leaves the recurrence without a RecurrencePattern.
+                            // order: WEEKLY, DAILY, MONTHLY, YEARLY. A failed pattern leaves the
+                            // recurrence without a RecurrencePattern; the errors reported through
+                            // RecurrenceError for the last rule become the item's warnings.
                             if (recPattern.Contains("WEEKLY"))
                             {
                                 Recuurance_WEEKLY(recPattern, ref destrecurrence, Datetime1, out RecurrenceError);
@@ -962,6 +962,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 #endregion
                 DestinationItem = new Common.CalendarItem(converterParam.DestinationEmailID, DestinationMapiCalendar);
                 DestinationItem.ParentItemID = SourceCalendarItem.ParentItemID;
+                Helper.AddWarningErrortoItem(DestinationItem, RecurrenceError);
             }
             catch (Exception exp)
             {

@@ -218,12 +218,12 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 {
                     destinationfolderid.Append(sourceFolderName);
                 }
-                // The label name comes from the source path and not from the adjusted folder name,
-                // so the trimming and "_" prefix above only decide the system label Id. A user
-                // label always ends with a null Id.
+                // The label name comes from the source path, unless the trimming or "_" prefix
+                // above changed the name of a user label, which then takes the changed name. A
+                // user label always ends with a null Id.
                 destinationLabel = new global::Google.Apis.Gmail.v1.Data.Label
                 {
-                    Name = SourceFolderItem.Path,
+                    Name = labeltype == "user" && sourceFolderName != SourceFolderItem.ItemName ? sourceFolderName : SourceFolderItem.Path,
                     Type = labeltype,
                     Id = labeltype == "system" ? destinationfolderid.ToString().Trim('/') : null
                 };

@@ -542,12 +542,12 @@ void SetRecurrenceData(
                     if(notesCalendarResponse.RepeatUnit == "YP")
                     {
                         // The "YP" rule takes the week from the first dotted RepeatAdjust entry
-                        // and the day name from GetWeekDays. Enum.Parse throws if that text is
-                        // null or is not a single WeekDays name.
+                        // and the day from that entry's Notes day code (0 is Sunday), which is
+                        // the WeekDays value.
                         YearlyPattern.WeekEnum = (Weeks)GetWeekIndex(notesCalendarResponse.RepeatAdjust);
                         YearlyPattern.WeekDaysEnum =
                             (WeekDays)Enum.Parse(typeof(WeekDays),
-                                GetWeekDays(notesCalendarResponse.RepeatAdjust));
+                                notesCalendarResponse.RepeatAdjust.First(a => a.Contains(".")).Split('.')[1]);
                         YearlyPattern.RecSubType = RecSubType.YEARLY_WEEK;
                     }
                     else

@@ -74,11 +74,11 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 destinationCalendarEvent.Summary = sourceCalendarEvent.Subject;
                 destinationCalendarEvent.UID = sourceCalendarEvent.ICalUId;
                 // Start and End are parsed with the current culture and shifted to UTC from the
-                // server's local zone, not from the event's own TimeZone. The result is formatted
-                // as a basic iCalendar UTC stamp, e.g. 2024-03-05 09:30 local at UTC+1 ->
+                // event's own zone, else the item's, else the server's. The result is formatted
+                // as a basic iCalendar UTC stamp, e.g. 2024-03-05 09:30 at UTC+1 ->
                 // "20240305T083000Z".
-                destinationCalendarEvent.StartDate = System.Convert.ToDateTime(sourceCalendarEvent.Start.DateTime).ToUniversalTime().ToString("yyyyMMddTHHmmssZ");
-                destinationCalendarEvent.EndDate = System.Convert.ToDateTime(sourceCalendarEvent.End.DateTime).ToUniversalTime().ToString("yyyyMMddTHHmmssZ");
+                destinationCalendarEvent.StartDate = TimeZoneInfo.ConvertTimeToUtc(System.Convert.ToDateTime(sourceCalendarEvent.Start.DateTime), TimeZoneInfo.FindSystemTimeZoneById(sourceCalendarEvent.Start.TimeZone ?? SourceCalendarItem?.TimeZone ?? TimeZoneInfo.Local.Id)).ToString("yyyyMMddTHHmmssZ");
+                destinationCalendarEvent.EndDate = TimeZoneInfo.ConvertTimeToUtc(System.Convert.ToDateTime(sourceCalendarEvent.End.DateTime), TimeZoneInfo.FindSystemTimeZoneById(sourceCalendarEvent.End.TimeZone ?? SourceCalendarItem?.TimeZone ?? TimeZoneInfo.Local.Id)).ToString("yyyyMMddTHHmmssZ");
                 // .Value throws when either timestamp is missing, and the outer catch turns that
                 // into a ConvertException.
                 destinationCalendarEvent.CreatedDateTime = sourceCalendarEvent.CreatedDateTime.Value.ToUniversalTime().ToString("yyyyMMddTHHmmssZ");
@@ -465,12 +465,16 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             builder.Append(sourceItem.Recurrence.Pattern.Interval);
             builder.Append(";");
             // UNTIL takes its date from the recurrence range and its time of day from the event's
-            // end time. A Numbered range adds no COUNT in the weekly rule, so the weekly rule has
-            // no occurrence limit.
+            // end time. A Numbered range gives COUNT.
             if (sourceItem.Recurrence.Range.Type == RecurrenceRangeType.EndDate)
             {
                 var range = System.DateTime.Parse(sourceItem.End.DateTime, CultureInfo.InvariantCulture);
                 builder.Append(GetUNTILDateRange(sourceItem.Recurrence.Range.EndDate, range));
+                builder.Append(";");
+            }
+            if (sourceItem.Recurrence.Range.Type == RecurrenceRangeType.Numbered)
+            {
+                builder.Append("COUNT=" + sourceItem.Recurrence.Range.NumberOfOccurrences.ToString());
                 builder.Append(";");
             }
             builder.Append(GetBYDAYValue(sourceItem.Recurrence.Pattern.DaysOfWeek.ToList()));
@@ -611,12 +615,16 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             }
 
 
-            // The yearly rule has no COUNT branch, so a Numbered yearly range is written without a
-            // limit.
+            // The yearly rule ends with UNTIL or, for a Numbered range, COUNT.
             if (sourceItem.Recurrence.Range.Type == RecurrenceRangeType.EndDate)
             {
                 var range = System.DateTime.Parse(sourceItem.End.DateTime, CultureInfo.InvariantCulture);
                 builder.Append(GetUNTILDateRange(sourceItem.Recurrence.Range.EndDate, range));
+            }
+
+            if (sourceItem.Recurrence.Range.Type == RecurrenceRangeType.Numbered)
+            {
+                builder.Append("COUNT=" + sourceItem.Recurrence.Range.NumberOfOccurrences.ToString());
             }
 
             return builder.ToString();

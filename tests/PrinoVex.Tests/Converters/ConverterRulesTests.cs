@@ -53,6 +53,7 @@ namespace PrinoVex.Tests.Converters
         [InlineData("MicrosoftToGoogle", WorkLoadType.Email, "f1", "Sub", "src-parent", "Sub", "dst-parent", "Label:Work/Sub")]
         [InlineData("MicrosoftToGoogle", WorkLoadType.Email, "f1", "Sub", "unknown", "Sub", null, "Label:Sub")]
         [InlineData("MicrosoftToPST", WorkLoadType.Email, "f1", "Sub/1", "src-parent", "Sub_1", "src-parent", "MailFolder:")]
+        [InlineData("ImapToGoogle", WorkLoadType.Email, "f1", "Snoozed", "unknown", "_Snoozed", null, "Label:_Snoozed")]
         public void FolderGoesUnderTheDestinationOfItsParent(string Converter, WorkLoadType WorkLoadType, string SourceID, string SourceName, string SourceParent,
             string ExpectedName, string ExpectedParent, string ExpectedFolder)
         {
@@ -122,7 +123,7 @@ namespace PrinoVex.Tests.Converters
         /// An event written to an iCalendar file keeps its busy time and its attendees' answers: a
         /// Google event that leaves transparency at its default is opaque and busy, accepted is
         /// CONFIRMED and declined CANCELLED; a Microsoft 365 event shown as busy is opaque, and one
-        /// whose start and end name no zone takes the item's zone.
+        /// whose start and end name no zone takes the item's zone, its times too.
         /// </summary>
         [Fact]
         public void AnEventWrittenToAFileKeepsItsBusyTimeAndAnswers()
@@ -157,6 +158,110 @@ namespace PrinoVex.Tests.Converters
             }) { ItemID = "e2", ParentItemID = "cal", TimeZone = "Europe/Berlin" }, ConverterParam).Item;
             Assert.Equal(Ics.Transparency.OPAQUE, FromMicrosoft.Transp);
             Assert.Equal(("Europe/Berlin", "Europe/Berlin"), (FromMicrosoft.StartTimeZone, FromMicrosoft.EndTimeZone));
+            Assert.Equal(("20240304T080000Z", "20240304T090000Z"), (FromMicrosoft.StartDate, FromMicrosoft.EndDate));
+        }
+
+        /// <summary>
+        /// A Microsoft 365 series that ends after a number of occurrences keeps that count in the
+        /// file.
+        /// </summary>
+        [Theory]
+        [InlineData(Microsoft.Graph.RecurrencePatternType.Weekly)]
+        [InlineData(Microsoft.Graph.RecurrencePatternType.AbsoluteYearly)]
+        public void ASeriesWrittenToAFileEndsAfterItsCount(Microsoft.Graph.RecurrencePatternType Type)
+        {
+            var Series = (IcsEvent)Make("MicrosoftToFileSystem").Convert(new CalendarItem("ann@src.example", new GraphEvent
+            {
+                Subject = "Review",
+                Start = new Microsoft.Graph.DateTimeTimeZone { DateTime = "2024-03-04T09:00:00", TimeZone = "UTC" },
+                End = new Microsoft.Graph.DateTimeTimeZone { DateTime = "2024-03-04T10:00:00", TimeZone = "UTC" },
+                CreatedDateTime = DateTimeOffset.UtcNow,
+                LastModifiedDateTime = DateTimeOffset.UtcNow,
+                Categories = new List<string>(),
+                Recurrence = new Microsoft.Graph.PatternedRecurrence
+                {
+                    Pattern = new Microsoft.Graph.RecurrencePattern { Type = Type, Interval = 1, Month = 3, DayOfMonth = 4, DaysOfWeek = new[] { Microsoft.Graph.DayOfWeek.Monday } },
+                    Range = new Microsoft.Graph.RecurrenceRange { Type = Microsoft.Graph.RecurrenceRangeType.Numbered, NumberOfOccurrences = 5 },
+                },
+            }) { ItemID = "e3", ParentItemID = "cal" }, Param(WorkLoadType.Calendar, "{}", Mapped("cal", "dst-cal", WorkLoadType.Calendar))).Item;
+
+            Assert.Contains("COUNT=5", Series.Recurrence);
+        }
+
+        /// <summary>
+        /// An event read from a file goes to Microsoft 365 into its folder's calendar, under its
+        /// own ID, the file's path.
+        /// </summary>
+        [Fact]
+        public void AnEventFromAFileGoesIntoItsFoldersCalendar()
+        {
+            string Ics = Path.GetTempFileName();
+            File.WriteAllText(Ics, "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\nBEGIN:VEVENT\r\nUID:e4\r\nDTSTAMP:20240301T000000Z\r\n"
+                + "DTSTART:20240304T090000Z\r\nDTEND:20240304T100000Z\r\nSUMMARY:Review\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
+            try
+            {
+                CalendarItem Converted = Make("FilesystemToMicrosoft").Convert(new CalendarItem("ann@src.example", Aspose.Email.Calendar.Appointment.Load(Ics)) { ItemID = Ics, ParentItemID = "cal" },
+                    Param(WorkLoadType.Calendar, "{}", Mapped("cal", "dst-cal", WorkLoadType.Calendar)));
+
+                Assert.Equal((Ics, "dst-cal"), (Converted.ItemID, Converted.ParentItemID));
+            }
+            finally
+            {
+                File.Delete(Ics);
+            }
+        }
+
+        /// <summary>
+        /// A Lotus Notes series on a weekday of a week of the year (here the second Tuesday) is
+        /// indexed on that weekday.
+        /// </summary>
+        [Fact]
+        public void ANotesSeriesOnAWeekdayOfTheYearKeepsItsDay()
+        {
+            var Notes = new PrinoVex.Web.LotusNotes.NSFServiceContract.NotesCalendarResponse
+            {
+                Subject = "Review",
+                STARTDATETIME = new DateTime(2024, 3, 12, 9, 0, 0, DateTimeKind.Utc),
+                EndDateTime = new DateTime(2024, 3, 12, 10, 0, 0, DateTimeKind.Utc),
+                Repeats = "1", RepeatUnit = "YP", RepeatAdjust = new[] { "2.2" }, RepeatHow = "", RepeatInterval = "", RepeatFor = "",
+            };
+
+            var Indexed = (PrinoVex.Forensic.IndexerItems.CalendarItem)Make("LotusNotesToElasticSearch").Convert(new CalendarItem("ann@src.example", Notes) { ItemID = "n1", ParentItemID = "cal" },
+                Param(WorkLoadType.Calendar, "{}", Mapped("cal", "dst-cal", WorkLoadType.Calendar, "Calendar"))).Item;
+
+            Assert.Equal(TORTEZA.SysMessagingItems.WeekDays.Tuesday, Indexed.RecurrenceObject.YearlyRecurrence.WeekDaysEnum);
+        }
+
+        /// <summary>
+        /// A Google event whose recurrence rule cannot be written to a PST (a month day counted
+        /// from the end) carries the failure as a warning.
+        /// </summary>
+        [Fact]
+        public void AGoogleRuleAPstCannotHoldIsAWarning()
+        {
+            CalendarItem Converted = Make("GoogleToPST").Convert(new CalendarItem("ann@src.example", new GoogleEvent
+            {
+                Summary = "Review",
+                Start = new CalendarData.EventDateTime { DateTimeRaw = "2024-03-31T09:00:00Z", TimeZone = "UTC" },
+                End = new CalendarData.EventDateTime { DateTimeRaw = "2024-03-31T10:00:00Z", TimeZone = "UTC" },
+                Organizer = new GoogleEvent.OrganizerData { Email = "ann@src.example" },
+                Recurrence = new List<string> { "RRULE:FREQ=MONTHLY;BYMONTHDAY=-1" },
+            }) { ItemID = "e5", ParentItemID = "cal", Attachments = new List<DocumentItem>() }, Param(WorkLoadType.Calendar, "{}", Mapped("cal", "dst-cal", WorkLoadType.Calendar)));
+
+            Assert.NotEmpty(Converted.WarningErrors);
+        }
+
+        /// <summary>
+        /// A Google contact in no contact group is written to a file as well, in the root folder.
+        /// </summary>
+        [Fact]
+        public void AGoogleContactInNoGroupIsWrittenToAFile()
+        {
+            var Person = new global::Google.Apis.PeopleService.v1.Data.Person { Names = new List<global::Google.Apis.PeopleService.v1.Data.Name> { new global::Google.Apis.PeopleService.v1.Data.Name { GivenName = "Bob" } } };
+
+            ContactItem Converted = Make("GoogleToFileSystem").Convert(new ContactItem("ann@src.example", Person) { ItemID = "c1", ItemName = "Bob" }, Param(WorkLoadType.Contact, "{}", Mapped("ROOT", "dst-root", WorkLoadType.Contact)));
+
+            Assert.Equal(("Bob", "dst-root"), (((PrinoVex.Web.FileSystem.Documents.VCards.VCard)Converted.Item).FirstName, Converted.ParentItemID));
         }
 
         /// <summary>

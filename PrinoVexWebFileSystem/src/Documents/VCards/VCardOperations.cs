@@ -236,7 +236,7 @@ namespace PrinoVex.Web.FileSystem.Documents.VCards {
 
             // Home and work addresses and the six fixed numbers are always written, even when
             // empty, because the constructor creates them and this method does not test them for
-            // content. Primary is never written.
+            // content. Primary is written when it holds a number.
             builder.AppendLine(this.HomeAddress.ToString(this.Version));
             builder.AppendLine(this.WorkAddress.ToString(this.Version));
 
@@ -252,6 +252,9 @@ namespace PrinoVex.Web.FileSystem.Documents.VCards {
             builder.AppendLine(this.HomeFax.ToString());
             builder.AppendLine(this.Mobile.ToString());
             builder.AppendLine(this.Pager.ToString());
+            if (this.Primary.Number != null) {
+                builder.AppendLine(this.Primary.ToString());
+            }
             if (this.ContactNumber != null && this.ContactNumber.Count > 0) {
                 foreach (var number in this.ContactNumber) {
                     builder.AppendLine(number.ToString());
