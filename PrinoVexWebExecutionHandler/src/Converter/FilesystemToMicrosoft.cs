@@ -740,7 +740,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 {
                     ItemID = SourceCalendarItem.ItemID,
                     ItemName = SourceCalendarItem.ItemName,
-                    ParentItemID = destParentFolderID ?? "ROOT"
+                    ParentItemID = destParentFolderID
                 };
                 Helper.AddWarningErrortoItem(calendarItem, RecuuranceError);
                 //Adding Attachments for Calendar Item

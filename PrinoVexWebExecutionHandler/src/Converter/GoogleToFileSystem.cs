@@ -886,7 +886,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 // A contact whose first membership names a contact group is filed under
                 // myContacts. Otherwise (no membership, or a domain one) the parent is a group feed
                 // path built from the user's address split at "@", which needs exactly one "@".
-                if (SourceContact.Memberships?.FirstOrDefault()?.ContactGroupMembership?.ContactGroupResourceName != null && SourceContact.Memberships[0].ContactGroupMembership.ContactGroupResourceName?.Count() > 0)
+                if (SourceContact.Memberships?.FirstOrDefault()?.ContactGroupMembership?.ContactGroupResourceName?.Count() > 0)
                 {
                     ContactItem.ParentItemID = "contactGroups/myContacts";
                 }
