@@ -16,7 +16,7 @@ namespace PrinoVex.Web.ExecutionService
             }
             while (true)
             {
-                // The loop only ends on Completed, Failed or Cancelled. The status is read from
+                // The loop only ends on Completed, Failed or Terminated. The status is read from
                 // the same object each time, so it only changes if something else updates that
                 // instance.
                 if (standardJob.Status == PrinoVex.Web.DataProvider.Model.JobStatus.Completed |

@@ -14,8 +14,8 @@ namespace PrinoVex.Forensic.Indexer
     /// <summary>
     /// Builds a query tree for the search index from a nested RuleGroup. SetFilter or ProcessFilter
     /// fills QueryContainer, and Build returns it. The instance keeps state between calls:
-    /// NestedUniqueIdentifier grows with every nested default-field query, so inner-hit names stay
-    /// distinct across every rule processed by one builder.
+    /// NestedUniqueIdentifier grows with every nested default-field query and every repeated nested
+    /// rule value, so inner-hit names stay distinct across every rule processed by one builder.
     /// </summary>
     public class QueryBuilder : IQueryBuilder
     {
@@ -29,6 +29,10 @@ namespace PrinoVex.Forensic.Indexer
         /// numbers depend on how many queries were built before on this instance.
         /// </summary>
         int NestedUniqueIdentifier;
+        /// <summary>
+        /// Inner-hit names already given to nested rules (see InnerHitsName).
+        /// </summary>
+        readonly HashSet<string> NestedRuleInnerHitsNames = new HashSet<string>();
         public QueryBuilder()
         {
             NestedUniqueIdentifier = 0;
@@ -635,8 +639,8 @@ namespace PrinoVex.Forensic.Indexer
         }
 
         /// <summary>
-        /// The inner-hit name is the rule's Value. Two nested rules with the same Value would
-        /// produce the same inner-hit name.
+        /// The inner-hit name is the rule's Value, with a suffix when an earlier nested rule of
+        /// this builder took that name.
         /// </summary>
         private QueryContainer GetNestedQuery(Rule Rule, QueryContainer QueryToNest)
         {
@@ -644,11 +648,17 @@ namespace PrinoVex.Forensic.Indexer
             {
                 ScoreMode = NestedScoreMode.Max,
                 Path = Rule.Field.Split('.')[0],
-                InnerHits = new InnerHits { Name = Rule.Value },
+                InnerHits = new InnerHits { Name = InnerHitsName(Rule) },
                 Query = QueryToNest,
                 IsVerbatim = true
             };
         }
+        /// <summary>
+        /// A nested rule's inner hits are named by its Value, as the attachment lookups read them.
+        /// A repeated Value takes the NestedUniqueIdentifier suffix, as the search engine refuses a
+        /// query with two inner hits of one name.
+        /// </summary>
+        private string InnerHitsName(Rule Rule) => NestedRuleInnerHitsNames.Add(Rule.Value) ? Rule.Value : $"{Rule.Value}{NestedUniqueIdentifier++}";
         private QueryContainer GetNestedQuery(string Path, string InnerHitsName, QueryContainer QueryToNest)
         {
             return new NestedQuery
@@ -674,7 +684,7 @@ namespace PrinoVex.Forensic.Indexer
                 {
                     ScoreMode = NestedScoreMode.Max,
                     Path = Rule.Field.Split('.')[0],
-                    InnerHits = new InnerHits { Name = Rule.Value },
+                    InnerHits = new InnerHits { Name = InnerHitsName(Rule) },
                     Query = termquery
                 };
             }
@@ -685,7 +695,7 @@ namespace PrinoVex.Forensic.Indexer
                 {
                     ScoreMode = NestedScoreMode.Max,
                     Path = Rule.Field.Split('.')[0],
-                    InnerHits = new InnerHits { Name = Rule.Value },
+                    InnerHits = new InnerHits { Name = InnerHitsName(Rule) },
                     Query = queryToNest
                 };
             }

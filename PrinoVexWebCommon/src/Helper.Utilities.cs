@@ -243,9 +243,17 @@ namespace PrinoVex.Web.Common
         /// </summary>
         public static string GetMimeFromEmailRaw(string Raw)
         {
+            return Encoding.UTF8.GetString(GetMimeBytesFromEmailRaw(Raw));
+        }
+
+        /// <summary>
+        /// The MIME bytes of a raw message as Gmail gives it (base64url).
+        /// </summary>
+        public static byte[] GetMimeBytesFromEmailRaw(string Raw)
+        {
             string Base64 = Raw.Replace('-', '+').Replace('_', '/');
             Base64 = Base64.PadRight(4 * ((Base64.Length + 3) / 4), '=');
-            return Encoding.UTF8.GetString(Convert.FromBase64String(Base64));
+            return Convert.FromBase64String(Base64);
         }
 
         private static HeaderList ReadHeaders(string MimeContent)

@@ -79,9 +79,9 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 // The subject is passed by ref because the folder lookup may rewrite the item
                 // name.
                 Folder EmailParentFolder = GetEmailParentFolder(SourceEmailItem, ConverterParam, ref EmailSubject);
-                // The destination item carries the MIME text as read, so the message body is not
+                // The destination item carries the MIME bytes as read, so the message body is not
                 // re-encoded.
-                DestinationEmailItem = new EmailItem(ConverterParam.DestinationEmailID, ReadMime)
+                DestinationEmailItem = new EmailItem(ConverterParam.DestinationEmailID, Helper.GetMimeBytesFromEmailRaw(Message.Raw))
                 {
                     ItemID = SourceEmailItem.ItemID,
                     ItemName = EmailSubject,

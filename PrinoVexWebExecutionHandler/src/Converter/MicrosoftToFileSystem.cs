@@ -23,16 +23,17 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
         {
             PrinoVex.Web.Common.EmailItem targetEmailItem = null;
             string filename = null;
-            string sourceMimeContentString = null;
+            byte[] sourceMimeContent = null;
             Chilkat.Email SourceEmail = null;
             try
             {
                 Microsoft.Exchange.WebServices.Data.EmailMessage sourceEmailMessage = (Microsoft.Exchange.WebServices.Data.EmailMessage)SourceEmailItem.Item;
-                // The EWS MIME bytes are decoded as UTF-8 and loaded into Chilkat only to read the
-                // subject. The decoded string itself becomes the stored message content.
-                sourceMimeContentString = Encoding.UTF8.GetString(sourceEmailMessage.MimeContent.Content, 0, sourceEmailMessage.MimeContent.Content.Length);
+                // The EWS MIME bytes are loaded into Chilkat only to read the subject. The bytes
+                // themselves become the stored message content, so 8-bit parts in any charset
+                // are written as they came.
+                sourceMimeContent = sourceEmailMessage.MimeContent.Content;
                 SourceEmail = new Chilkat.Email();
-                SourceEmail.SetFromMimeText(sourceMimeContentString);
+                SourceEmail.SetFromMimeBytes(sourceMimeContent);
                 // A missing or empty subject becomes "(No Subject)". Invalid file-name characters
                 // become "_" before the name is trimmed to the configured maximum length.
                 string Subject = SourceEmail.Subject != null && SourceEmail.Subject.Length > 0 ? SourceEmail.Subject : "(No Subject)";
@@ -41,7 +42,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                 // Resolving the parent folder may change the file name through the ref argument,
                 // so the name is read only after this call.
                 PrinoVex.Web.DataProvider.Model.Resource.Folder destinationParent = GetEmailParentFolder(SourceEmailItem, ConverterParam, ref filename);
-                targetEmailItem = new PrinoVex.Web.Common.EmailItem(ConverterParam.DestinationEmailID, sourceMimeContentString)
+                targetEmailItem = new PrinoVex.Web.Common.EmailItem(ConverterParam.DestinationEmailID, sourceMimeContent)
                 {
                     ItemID = SourceEmailItem.ItemID,
                     ItemName = filename,

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Elasticsearch.Net;
 using Nest;
 using Newtonsoft.Json.Linq;
@@ -120,6 +121,13 @@ namespace PrinoVex.Tests.Forensic
             // The attachment lookup reads inner hits under the id it searched for.
             AssertQuery("{'bool':{'must':[{'nested':{'inner_hits':{'name':'att1'},'path':'nAttachments','query':{'multi_match':{'fields':['nAttachments.ID'],'query':'att1'}},'score_mode':'max'}}]}}",
                 Group(Condition.And, false, new Rule { Field = "nAttachments.ID", Value = "att1", SearchType = SearchType.General, IsNestedField = true }));
+
+            // A second nested rule with that value takes a suffix: the search engine refuses a
+            // query with two inner hits of one name.
+            var Twice = JObject.Parse(Json(new QueryBuilder(), Group(Condition.Or, false,
+                new Rule { Field = "nAttachments.ID", Value = "att1", SearchType = SearchType.General, IsNestedField = true },
+                new Rule { Field = "nAttachments.Name", Value = "att1", SearchType = SearchType.General, IsNestedField = true })));
+            Assert.Equal(new[] { "att1", "att10" }, Twice["bool"]["should"].Select(q => (string)q["nested"]["inner_hits"]["name"]));
 
             // A rule without a field searches the default fields; each nested default gets its own
             // inner-hit name, counted up across the builder's rules.
