@@ -64,6 +64,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
             EmailItem DestinationEmailItem = null;
             DocumentItem AttachmentItem = null;
             string MailRaw = null;
+            byte[] MimeBytes = null;
             try
             {
                 if (ConverterParam.ModuleSettings.Email.SourceExportMode == ExportMode.Gmail)
@@ -71,6 +72,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     GmailData.Message gm = (GmailData.Message)SourceEmailItem.Item;
                     mime_data = Helper.GetMimeFromEmailRaw(gm.Raw);
                     MailRaw = Helper.GetMimeFromEmailRaw(gm.Raw);
+                    MimeBytes = Helper.GetMimeBytesFromEmailRaw(gm.Raw);
                     if (string.IsNullOrEmpty(SourceEmailItem.ParentItemID))
                         SourceEmailItem.ParentItemID = "CATEGORY_PERSONAL";
                 }
@@ -79,6 +81,7 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     OutlookData.EmailMessage oem = (OutlookData.EmailMessage)SourceEmailItem.Item;
                     mime_data = Encoding.UTF8.GetString(oem.MimeContent.Content, 0, oem.MimeContent.Content.Length);
                     MailRaw = Encoding.UTF8.GetString(oem.MimeContent.Content, 0, oem.MimeContent.Content.Length);
+                    MimeBytes = oem.MimeContent.Content;
                 }
                 CEmail = new Chilkat.Email();
                 CEmail.SetFromMimeText(mime_data);
@@ -135,7 +138,8 @@ namespace PrinoVex.Web.ExecutionHandler.Converter
                     }
                     return DestinationEmailItem;
                 }
-                DestinationEmailItem = new EmailItem(ConverterParam.DestinationEmailID, mime_data);
+                // An EML file holds the MIME bytes as read, so 8-bit parts keep their charset.
+                DestinationEmailItem = new EmailItem(ConverterParam.DestinationEmailID, MimeBytes);
                 DestinationEmailItem.ItemID = SourceEmailItem.ItemID;
                 DestinationEmailItem.ItemName = FileName;
                 DestinationEmailItem.ItemDateTime = SourceEmailItem.ItemDateTime;

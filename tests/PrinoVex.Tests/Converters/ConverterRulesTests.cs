@@ -280,21 +280,23 @@ namespace PrinoVex.Tests.Converters
         }
 
         /// <summary>
-        /// A Microsoft 365 or Gmail message written to a file keeps its MIME bytes, 8-bit text in
-        /// another charset than UTF-8 included.
+        /// A Microsoft 365 or Gmail message written to a file, as it stands or exported as EML,
+        /// keeps its MIME bytes, 8-bit text in another charset than UTF-8 included.
         /// </summary>
         [Theory]
-        [InlineData("MicrosoftToFileSystem")]
-        [InlineData("GoogleToFileSystem")]
-        public void AMessageWrittenToAFileKeepsItsMimeBytes(string Converter)
+        [InlineData("MicrosoftToFileSystem", "{}")]
+        [InlineData("GoogleToFileSystem", "{}")]
+        [InlineData("MicrosoftToEML", "{\"Email\":{\"SourceExportMode\":\"EWS\",\"DestinationExportMode\":\"EML\"}}")]
+        [InlineData("GoogleToEML", "{\"Email\":{\"SourceExportMode\":\"Gmail\",\"DestinationExportMode\":\"EML\"}}")]
+        public void AMessageWrittenToAFileKeepsItsMimeBytes(string Converter, string Settings)
         {
             byte[] Mime = System.Text.Encoding.Latin1.GetBytes("Subject: Caf\u00e9\r\nContent-Type: text/plain; charset=iso-8859-1\r\nContent-Transfer-Encoding: 8bit\r\n\r\nCaf\u00e9 cr\u00e8me\r\n");
-            object Message = Converter == "GoogleToFileSystem"
+            object Message = Converter.StartsWith("Google")
                 ? new global::Google.Apis.Gmail.v1.Data.Message { Raw = System.Convert.ToBase64String(Mime).Replace('+', '-').Replace('/', '_') }
                 : new Microsoft.Exchange.WebServices.Data.EmailMessage(null) { MimeContent = new Microsoft.Exchange.WebServices.Data.MimeContent("iso-8859-1", Mime) };
 
             EmailItem Converted = Make(Converter).Convert(new EmailItem("jane@src.example", Message) { ItemID = "m1", ParentItemID = "src-parent" },
-                Param(WorkLoadType.Email, "{}", Mapped("src-parent", "dst-parent", WorkLoadType.Email)));
+                Param(WorkLoadType.Email, Settings, Mapped("src-parent", "dst-parent", WorkLoadType.Email)));
 
             Assert.Equal(Mime, Converted.Item);
         }
